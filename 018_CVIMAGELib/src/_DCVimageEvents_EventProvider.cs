@@ -1,0 +1,396 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Collections;
+namespace CVIMAGELib
+{
+    /// <summary>
+    /// Turns the control's COM connection point into .NET events. Each add creates its own sink and
+    /// Advise connection, even for a handler already added. A handler added twice therefore runs
+    /// twice and needs two removes.
+    /// </summary>
+    internal sealed class _DCVimageEvents_EventProvider : _DCVimageEvents_Event, IDisposable
+    {
+        // Fields
+        private System.Collections.ArrayList m_aEventSinkHelpers;
+        /// <summary>
+        /// Null until the first add, and null again after the last sink is removed. The add methods
+        /// test it to decide whether Init must run.
+        /// </summary>
+        private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
+        private System.Runtime.InteropServices.ComTypes.IConnectionPointContainer m_ConnectionPointContainer;
+
+        // Methods
+        private void Init()
+        {
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint point1 = null;
+            // FindConnectionPoint picks the connection point by this interface id. If the
+            // container has none for it, the failure surfaces as an exception and the add fails.
+            Guid guid1 = new Guid(new byte[] { 190, 0x2c, 0x63, 0xa9, 0xb9, 0x48, 0xd3, 0x11, 0x99, 14, 0, 0x60, 8, 0x2c, 0x35, 230 });
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref guid1, out point1);
+            this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)point1;
+            // The list is recreated along with the connection point, so after each call both are
+            // set or both are null.
+            this.m_aEventSinkHelpers = new System.Collections.ArrayList();
+        }
+
+        public void add_StartOfLine(_DCVimageEvents_StartOfLineEventHandler handler)
+        {
+            // Every add and remove locks the same object, so the list, the cookies and the
+            // connection point change together.
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                // Advise runs before the helper is stored, so nothing is recorded if it throws.
+                // The delegate is assigned only afterwards, so an event raised in between reaches
+                // a null delegate and is ignored.
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_StartOfLineDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        public void remove_StartOfLine(_DCVimageEvents_StartOfLineEventHandler handler)
+        {
+            lock (this)
+            {
+                // A remove before any add, or after the last sink was dropped, finds a null list
+                // and does nothing.
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            // Delegate.Equals compares target and method, so a new delegate for
+                            // the same method removes the one added earlier. Only the first match
+                            // is removed.
+                            if ((sinkHelper1.m_StartOfLineDelegate != null) && sinkHelper1.m_StartOfLineDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                // num2 is the count before RemoveAt, so 1 means the list is now
+                                // empty. The connection point is then released and both fields
+                                // reset, so the next add runs Init again. Example: after two adds,
+                                // the second remove sees num2 = 1 and releases.
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as add_StartOfLine; only m_EndOfLineDelegate is set on the new sink.
+        /// </summary>
+        public void add_EndOfLine(_DCVimageEvents_EndOfLineEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_EndOfLineDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        /// <summary>
+        /// Same steps as remove_StartOfLine, matching on m_EndOfLineDelegate.
+        /// </summary>
+        public void remove_EndOfLine(_DCVimageEvents_EndOfLineEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            if ((sinkHelper1.m_EndOfLineDelegate != null) && sinkHelper1.m_EndOfLineDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as add_StartOfLine; only m_NextPixelDelegate is set on the new sink.
+        /// </summary>
+        public void add_NextPixel(_DCVimageEvents_NextPixelEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_NextPixelDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        /// <summary>
+        /// Same steps as remove_StartOfLine, matching on m_NextPixelDelegate.
+        /// </summary>
+        public void remove_NextPixel(_DCVimageEvents_NextPixelEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            if ((sinkHelper1.m_NextPixelDelegate != null) && sinkHelper1.m_NextPixelDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as add_StartOfLine; only m_CVCErrorDelegate is set on the new sink.
+        /// </summary>
+        public void add_CVCError(_DCVimageEvents_CVCErrorEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_CVCErrorDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        /// <summary>
+        /// Same steps as remove_StartOfLine, matching on m_CVCErrorDelegate.
+        /// </summary>
+        public void remove_CVCError(_DCVimageEvents_CVCErrorEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            if ((sinkHelper1.m_CVCErrorDelegate != null) && sinkHelper1.m_CVCErrorDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as add_StartOfLine; only m_ImageSnapedDelegate is set on the new sink.
+        /// </summary>
+        public void add_ImageSnaped(_DCVimageEvents_ImageSnapedEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_ImageSnapedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        /// <summary>
+        /// Same steps as remove_StartOfLine, matching on m_ImageSnapedDelegate.
+        /// </summary>
+        public void remove_ImageSnaped(_DCVimageEvents_ImageSnapedEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            if ((sinkHelper1.m_ImageSnapedDelegate != null) && sinkHelper1.m_ImageSnapedDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as add_StartOfLine; only m_ImageUpdatedDelegate is set on the new sink.
+        /// </summary>
+        public void add_ImageUpdated(_DCVimageEvents_ImageUpdatedEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_ConnectionPoint == null)
+                {
+                    this.Init();
+                }
+                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
+                int num1 = 0;
+                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
+                sinkHelper1.m_dwCookie = num1;
+                sinkHelper1.m_ImageUpdatedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(sinkHelper1);
+            }
+        }
+
+        /// <summary>
+        /// Same steps as remove_StartOfLine, matching on m_ImageUpdatedDelegate.
+        /// </summary>
+        public void remove_ImageUpdated(_DCVimageEvents_ImageUpdatedEventHandler handler)
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    int num2 = this.m_aEventSinkHelpers.Count;
+                    int num1 = 0;
+                    if (0 < num2)
+                    {
+                        do
+                        {
+                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            if ((sinkHelper1.m_ImageUpdatedDelegate != null) && sinkHelper1.m_ImageUpdatedDelegate.Equals(handler))
+                            {
+                                this.m_aEventSinkHelpers.RemoveAt(num1);
+                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                                if (num2 <= 1)
+                                {
+                                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    this.m_ConnectionPoint = null;
+                                    this.m_aEventSinkHelpers = null;
+                                }
+                                break;
+                            }
+                            num1++;
+                        }
+                        while (num1 < num2);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The cast throws InvalidCastException if container is not an IConnectionPointContainer.
+        /// The connection point itself is not looked up until the first add.
+        /// </summary>
+        public _DCVimageEvents_EventProvider(object container)
+        {
+            this.m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)container;
+        }
+
+        public void Dispose()
+        {
+            this.Finalize();
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace CVGRABBERLib
+{
+	/// <summary>
+	/// COM class for the grabber control. ComSourceInterfaces ties its events to _DCVgrabberEvents
+	/// so they appear as .NET events.
+	/// </summary>
+	[ComSourceInterfaces("CVGRABBERLib._DCVgrabberEvents\0\0")]
+	[Guid("4FC36257-4B46-11D3-9912-0060082C35E6")]
+	[ClassInterface(ClassInterfaceType.None)]
+	[ComImport]
+	[TypeLibType((short)34)]
+	public class CVgrabberClass : _DCVgrabber, CVgrabber, _DCVgrabberEvents_Event
+	{
+		/// <summary>
+		/// Calls are bound by DispId, so each id here must stay equal to the one on _DCVgrabber.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(23)]
+		public virtual extern bool GenerateSoftwareTrigger(int TriggerID);
+
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(24)]
+		public virtual extern bool ImageSize(ImageRectCommand ImageRectCommand, ref int Width, ref int Height);
+
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(25)]
+		public virtual extern bool ImageOffset(ImageRectCommand ImageRectCommand, ref int OffsetX, ref int OffsetY);
+
+		[DispId(26)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		public virtual extern bool SendStringCommand(int CommandID, [MarshalAs(UnmanagedType.BStr)] string CommandParameter, [MarshalAs(UnmanagedType.BStr)] string CommandAnswer, ref int CommandAnswerSize);
+
+		[DispId(27)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		public virtual extern bool SendBinaryCommand(int CommandID, ref int CommandParameter, int CommandParameterSize, ref int CommandAnswer, ref int CommandAnswerSize);
+
+		/// <summary>
+		/// Unlike SendStringCommand, the answer comes back as the returned string, not through a
+		/// parameter.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(28)]
+		[return: MarshalAs(UnmanagedType.BStr)]
+		public virtual extern string SendStringCommandEx(int CommandID, DcOperation CommandOperation, [MarshalAs(UnmanagedType.BStr)] string CommandParameter);
+
+		/// <summary>
+		/// -552 is the standard About-box dispatch id.
+		/// </summary>
+		[DispId(-552)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		public virtual extern void AboutBox();
+	}
+}

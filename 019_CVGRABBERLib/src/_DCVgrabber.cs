@@ -1,0 +1,52 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace CVGRABBERLib
+{
+	/// <summary>
+	/// Dispatch-only interface: InterfaceType 2 routes calls through IDispatch by DispId. The ids
+	/// must stay equal to those on CVgrabberClass.
+	/// </summary>
+	[ComImport]
+	[Guid("4FC36255-4B46-11D3-9912-0060082C35E6")]
+	[TypeLibType((short)4112)]
+	[InterfaceType((short)2)]
+	public interface _DCVgrabber
+	{
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(23)]
+		bool GenerateSoftwareTrigger(int TriggerID);
+
+		[DispId(24)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		bool ImageSize(ImageRectCommand ImageRectCommand, ref int Width, ref int Height);
+
+		[DispId(25)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		bool ImageOffset(ImageRectCommand ImageRectCommand, ref int OffsetX, ref int OffsetY);
+
+		/// <summary>
+		/// CommandAnswerSize is by ref, so the control can report a size back to the caller.
+		/// </summary>
+		[DispId(26)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		bool SendStringCommand(int CommandID, [MarshalAs(UnmanagedType.BStr)] string CommandParameter, [MarshalAs(UnmanagedType.BStr)] string CommandAnswer, ref int CommandAnswerSize);
+
+		/// <summary>
+		/// Parameter and answer are single ints passed by ref, each paired with its own size
+		/// argument.
+		/// </summary>
+		[DispId(27)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		bool SendBinaryCommand(int CommandID, ref int CommandParameter, int CommandParameterSize, ref int CommandAnswer, ref int CommandAnswerSize);
+
+		[return: MarshalAs(UnmanagedType.BStr)]
+		[DispId(28)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		string SendStringCommandEx(int CommandID, DcOperation CommandOperation, [MarshalAs(UnmanagedType.BStr)] string CommandParameter);
+
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		[DispId(-552)]
+		void AboutBox();
+	}
+}

@@ -1,0 +1,18 @@
+namespace SystemBrowser.MVVM
+{
+    /// <summary>
+    /// View model that shows a header text.
+    /// </summary>
+    interface IHeaderViewModel : IViewModel
+    {
+        string Header { get; }
+    }
+
+    /// <summary>
+    /// Two-way selection state for list items.
+    /// </summary>
+    interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

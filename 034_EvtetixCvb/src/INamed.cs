@@ -1,0 +1,10 @@
+namespace Evtetix.Cvb
+{
+    /// <summary>
+    /// Exposes a read-only name.
+    /// </summary>
+    public interface INamed
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using Evtetix.Cvb.Foundation.PInvoke;
+using Evtetix.Cvb.Runtime.InteropServices;
+
+namespace Evtetix.Cvb.Foundation.OpcUa
+{
+    /// <summary>
+    /// Default server side VariableTypeNode class.
+    /// </summary>
+    public class ServerVariableTypeNode: ServerNodeBase, IVariableTypeNode
+    {
+        /// <summary>
+        /// Wraps an existing native handle. The public constructor passes null as the server here.
+        /// </summary>
+        internal ServerVariableTypeNode(IntPtr handle, OpcUaServer parent)
+            : base(handle, parent)
+        {
+        }
+
+        /// <summary>
+        /// Constructor for non abstract VariabeType nodes. 
+        /// To create abstract variable types use the <see cref="IsAbstract"/> properly.
+        /// </summary>
+        /// <param name="namespaceIndex">Namespace index between 1 and <see cref="UInt16.MaxValue"/></param>
+        /// <param name="identifier">Variable type identifier for namespace.</param>
+        /// <param name="parent">Parent VariableType node</param>
+        public ServerVariableTypeNode(int namespaceIndex, string identifier, IServerNode parent)
+            : this(CreateNode(namespaceIndex, identifier, EnsureNonNull(parent, nameof(parent)).NodeId), null)
+        {
+        }
+
+        /// <summary>
+        /// Namespace 0 is rejected, and the index must fit a UInt16. For example, 65536 throws
+        /// rather than wrapping to 0 in the cast below. A null identifier is refused before any
+        /// native call.
+        /// </summary>
+        private static IntPtr CreateNode(int namespaceIndex, string identifier, NodeId parent)
+        {
+            if (namespaceIndex < 1 || namespaceIndex > UInt16.MaxValue)
+            {
+                throw new ArgumentOutOfRangeException("Namespace index must be between 1 and 65535");
+            }
+            if (identifier == null)
+            {
+                throw new ArgumentNullException(nameof(identifier));
+            }
+
+            // The false argument always creates a non-abstract type, so IsAbstract has to be set
+            // afterwards if needed.
+            return StringUtilities.UnmanagedStringCall(
+                () => OpcUaLib.CreateVariableTypeW((UInt16)namespaceIndex, identifier, parent.Handle, false),
+                () => OpcUaLib.CreateVariableType((UInt16)namespaceIndex, identifier, parent.Handle, false));
+        }
+
+        /// <summary>
+        /// Sets or gets the abstract flag of the VariableType. 
+        /// As the VariableType must be declared abstract the abstract flag must be set immediately after its instantiation.
+        /// </summary>
+        public bool IsAbstract
+        {
+            // The flag is stored natively as an integer, and any nonzero value reads as true.
+            get { return GetAttributeAsInteger(AttributeId.IsAbstract) != 0; }
+            set { SetAttributeAsInteger(AttributeId.IsAbstract, value ? 1 : 0); }
+        }
+    }
+}
