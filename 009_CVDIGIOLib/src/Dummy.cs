@@ -329,6 +329,26 @@ namespace CVDIGIOLib {
     [ComImport()]
     public partial class CVdigIOClass : _DCVdigIO, CVdigIO, _DCVdigIOEvents_Event {
         
+        [DispId(1)]
+        public extern virtual int NumInputs { get; }
+        
+        [DispId(2)]
+        public extern virtual int NumOutputs { get; }
+        
+        [DispId(3)]
+        public extern virtual int Image { get; set; }
+        
+        [DispId(4)]
+        public extern virtual bool IsBasicDigIO { get; }
+        
+        public extern virtual event _DCVdigIOEvents_CVCErrorEventHandler CVCError;
+        
+        public extern virtual event _DCVdigIOEvents_ImageUpdatedEventHandler ImageUpdated;
+        
+        public extern virtual event _DCVdigIOEvents_ListenerEventHandler Listener;
+        
+        public extern virtual event _DCVdigIOEvents_TogglerEventHandler Toggler;
+        
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(5)]
         public extern virtual int GetInDWORD(int PortGroup);
@@ -526,6 +546,18 @@ namespace CVDIGIOLib {
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _DCVdigIO {
+        
+        [DispId(1)]
+        int NumInputs { get; }
+        
+        [DispId(2)]
+        int NumOutputs { get; }
+        
+        [DispId(3)]
+        int Image { get; set; }
+        
+        [DispId(4)]
+        bool IsBasicDigIO { get; }
         
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(5)]

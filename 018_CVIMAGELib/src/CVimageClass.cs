@@ -21,6 +21,16 @@ namespace CVIMAGELib
     ]
     public class CVimageClass : _DCVimage, CVimage, _DCVimageEvents_Event
     {
+        [DispId(1)]
+        public virtual extern int Image { get; set; }
+        [DispId(2)]
+        public virtual extern bool Grab { get; set; }
+        public virtual extern event _DCVimageEvents_StartOfLineEventHandler StartOfLine;
+        public virtual extern event _DCVimageEvents_EndOfLineEventHandler EndOfLine;
+        public virtual extern event _DCVimageEvents_NextPixelEventHandler NextPixel;
+        public virtual extern event _DCVimageEvents_CVCErrorEventHandler CVCError;
+        public virtual extern event _DCVimageEvents_ImageSnapedEventHandler ImageSnaped;
+        public virtual extern event _DCVimageEvents_ImageUpdatedEventHandler ImageUpdated;
         /// <summary>
         /// Saves the image.
         /// </summary>

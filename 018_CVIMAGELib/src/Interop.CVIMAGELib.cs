@@ -11,6 +11,10 @@ namespace CVIMAGELib
     [ComImport, Guid("A9632CBD-48B9-11D3-990E-0060082C35E6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short) 0x1010)]
     public interface _DCVimage
     {
+        [DispId(1)]
+        int Image { get; set; }
+        [DispId(2)]
+        bool Grab { get; set; }
         /// <summary>
         /// PreserveSig with a bool return means a failed save is reported as false rather than
         /// thrown, so callers must check the result.

@@ -378,6 +378,14 @@ namespace CVIMAGELib
             }
         }
 
+        // The add_/remove_ methods above carry out the _DCVimageEvents_Event events.
+        event _DCVimageEvents_StartOfLineEventHandler _DCVimageEvents_Event.StartOfLine { add { add_StartOfLine(value); } remove { remove_StartOfLine(value); } }
+        event _DCVimageEvents_EndOfLineEventHandler _DCVimageEvents_Event.EndOfLine { add { add_EndOfLine(value); } remove { remove_EndOfLine(value); } }
+        event _DCVimageEvents_NextPixelEventHandler _DCVimageEvents_Event.NextPixel { add { add_NextPixel(value); } remove { remove_NextPixel(value); } }
+        event _DCVimageEvents_CVCErrorEventHandler _DCVimageEvents_Event.CVCError { add { add_CVCError(value); } remove { remove_CVCError(value); } }
+        event _DCVimageEvents_ImageSnapedEventHandler _DCVimageEvents_Event.ImageSnaped { add { add_ImageSnaped(value); } remove { remove_ImageSnaped(value); } }
+        event _DCVimageEvents_ImageUpdatedEventHandler _DCVimageEvents_Event.ImageUpdated { add { add_ImageUpdated(value); } remove { remove_ImageUpdated(value); } }
+
         /// <summary>
         /// The cast throws InvalidCastException if container is not an IConnectionPointContainer.
         /// The connection point itself is not looked up until the first add.
@@ -387,9 +395,30 @@ namespace CVIMAGELib
             this.m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)container;
         }
 
+        /// <summary>
+        /// Unadvises every sink still attached and releases the connection point, leaving the
+        /// provider as before the first add.
+        /// </summary>
+        private void ReleaseAllSinks()
+        {
+            lock (this)
+            {
+                if (this.m_aEventSinkHelpers != null)
+                {
+                    foreach (_DCVimageEvents_SinkHelper sinkHelper1 in this.m_aEventSinkHelpers)
+                    {
+                        this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                    }
+                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                    this.m_ConnectionPoint = null;
+                    this.m_aEventSinkHelpers = null;
+                }
+            }
+        }
+
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseAllSinks();
             GC.SuppressFinalize(this);
         }
     }

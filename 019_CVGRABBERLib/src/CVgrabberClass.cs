@@ -14,6 +14,78 @@ namespace CVGRABBERLib
 	[TypeLibType((short)34)]
 	public class CVgrabberClass : _DCVgrabber, CVgrabber, _DCVgrabberEvents_Event
 	{
+		[DispId(1)]
+		public virtual extern bool CanGrabber { get; }
+
+		[DispId(2)]
+		public virtual extern bool CanPingPong { get; }
+
+		[DispId(3)]
+		public virtual extern bool CanTrigger { get; }
+
+		[DispId(4)]
+		public virtual extern bool CanBoardSelect { get; }
+
+		[DispId(5)]
+		public virtual extern bool CanLinescan { get; }
+
+		[DispId(6)]
+		public virtual extern bool CanCameraSelect { get; }
+
+		[DispId(7)]
+		public virtual extern TriggerMode TriggerMode { get; set; }
+
+		[DispId(8)]
+		public virtual extern int CamPort { get; set; }
+
+		[DispId(9)]
+		public virtual extern int Board { get; set; }
+
+		[DispId(10)]
+		public virtual extern int VBToWait { get; set; }
+
+		[DispId(11)]
+		public virtual extern int Image { get; set; }
+
+		[DispId(12)]
+		public virtual extern int NumPorts { get; }
+
+		[DispId(13)]
+		public virtual extern bool CanGrab2 { get; }
+
+		[DispId(14)]
+		public virtual extern bool CanRingBuffer { get; }
+
+		[DispId(15)]
+		public virtual extern bool CanPropertyChange { get; }
+
+		[DispId(16)]
+		public virtual extern bool CanImageRect { get; }
+
+		[DispId(17)]
+		public virtual extern bool CanBoardSelect2 { get; }
+
+		[DispId(18)]
+		public virtual extern bool CanCameraSelect2 { get; }
+
+		[DispId(19)]
+		public virtual extern bool CanSoftwareTrigger { get; }
+
+		[DispId(20)]
+		public virtual extern bool CanDeviceControl { get; }
+
+		[DispId(21)]
+		public virtual extern bool CanBasicDigIO { get; }
+
+		[DispId(22)]
+		public virtual extern int NumBoards { get; }
+
+		public virtual extern event _DCVgrabberEvents_ImageUpdatedEventHandler ImageUpdated;
+
+		public virtual extern event _DCVgrabberEvents_CVCErrorEventHandler CVCError;
+
+		public virtual extern event _DCVgrabberEvents_ImagePropertyChangedEventHandler ImagePropertyChanged;
+
 		/// <summary>
 		/// Calls are bound by DispId, so each id here must stay equal to the one on _DCVgrabber.
 		/// </summary>

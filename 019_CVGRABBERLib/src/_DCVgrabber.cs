@@ -13,6 +13,72 @@ namespace CVGRABBERLib
 	[InterfaceType((short)2)]
 	public interface _DCVgrabber
 	{
+		[DispId(1)]
+		bool CanGrabber { get; }
+
+		[DispId(2)]
+		bool CanPingPong { get; }
+
+		[DispId(3)]
+		bool CanTrigger { get; }
+
+		[DispId(4)]
+		bool CanBoardSelect { get; }
+
+		[DispId(5)]
+		bool CanLinescan { get; }
+
+		[DispId(6)]
+		bool CanCameraSelect { get; }
+
+		[DispId(7)]
+		TriggerMode TriggerMode { get; set; }
+
+		[DispId(8)]
+		int CamPort { get; set; }
+
+		[DispId(9)]
+		int Board { get; set; }
+
+		[DispId(10)]
+		int VBToWait { get; set; }
+
+		[DispId(11)]
+		int Image { get; set; }
+
+		[DispId(12)]
+		int NumPorts { get; }
+
+		[DispId(13)]
+		bool CanGrab2 { get; }
+
+		[DispId(14)]
+		bool CanRingBuffer { get; }
+
+		[DispId(15)]
+		bool CanPropertyChange { get; }
+
+		[DispId(16)]
+		bool CanImageRect { get; }
+
+		[DispId(17)]
+		bool CanBoardSelect2 { get; }
+
+		[DispId(18)]
+		bool CanCameraSelect2 { get; }
+
+		[DispId(19)]
+		bool CanSoftwareTrigger { get; }
+
+		[DispId(20)]
+		bool CanDeviceControl { get; }
+
+		[DispId(21)]
+		bool CanBasicDigIO { get; }
+
+		[DispId(22)]
+		int NumBoards { get; }
+
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
 		[DispId(23)]
 		bool GenerateSoftwareTrigger(int TriggerID);

@@ -10,6 +10,16 @@ namespace CVRINGBUFFERLib
     [ComImport, ClassInterface(ClassInterfaceType.None), Guid("8FE00216-AEB1-4FF8-82A2-3270A7E8360B"), TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl), ComSourceInterfaces("CVRINGBUFFERLib._DCVringbufferEvents\0\0")]
     public class CVringbufferClass : _DCVringbuffer, CVringbuffer, _DCVringbufferEvents_Event
     {
+        [DispId(1)]
+        public virtual extern int Image { get; set; }
+        [DispId(2)]
+        public virtual extern int NumBuffers { get; set; }
+        [DispId(3)]
+        public virtual extern LockMode LockMode { get; set; }
+        [DispId(4)]
+        public virtual extern int MaxNumBuffers { get; set; }
+        public virtual extern event _DCVringbufferEvents_CVCErrorEventHandler CVCError;
+        public virtual extern event _DCVringbufferEvents_ImageUpdatedEventHandler ImageUpdated;
         /// <summary>
         /// Calls are dispatched by DispId, so each id here must equal the one on _DCVringbuffer for
         /// the same method.

@@ -10,6 +10,14 @@ namespace CVRINGBUFFERLib
     [Guid("D7173A50-C325-46CF-BBC0-68F91642E6BE"), TypeLibType((short)0x1010), ComImport, InterfaceType((short)2)]
     public interface _DCVringbuffer
     {
+        [DispId(1)]
+        int Image { get; set; }
+        [DispId(2)]
+        int NumBuffers { get; set; }
+        [DispId(3)]
+        LockMode LockMode { get; set; }
+        [DispId(4)]
+        int MaxNumBuffers { get; set; }
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(5)]
         double GetTimestamp(int BufferIndex);
         [DispId(10), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]

@@ -155,7 +155,7 @@ namespace CVRINGBUFFERLib
         }
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseAllSinks();
             GC.SuppressFinalize(this);
         }
         private IConnectionPointContainer m_ConnectionPointContainer;

@@ -16,6 +16,42 @@ namespace CVCore3DViewerLib
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _DCVCore3DViewer
     {
+        [DispId(1)]
+        Core3DViewerInteractorMode InteractorMode { get; set; }
+
+        [DispId(3)]
+        bool ShowAxes { get; set; }
+
+        [DispId(-514)]
+        bool Enabled { get; set; }
+
+        [DispId(-504)]
+        short BorderStyle { get; set; }
+
+        [DispId(8)]
+        bool ShowCuttingPlane { get; set; }
+
+        [DispId(27)]
+        bool ShowSelectorBox { get; set; }
+
+        [DispId(29)]
+        int NumLabels { get; }
+
+        [DispId(30)]
+        int NumPointMarkers { get; }
+
+        [DispId(31)]
+        int NumPointClouds { get; }
+
+        [DispId(32)]
+        int NumAreaMarkers { get; }
+
+        [DispId(42)]
+        bool ShowSelectorBoxExtent { get; set; }
+
+        [DispId(43)]
+        bool ShowContextMenu { get; set; }
+
         /// <summary>
         /// DispId -552 is the standard OLE DISPID_ABOUTBOX, so containers can show the control's
         /// about dialog without knowing this interface.

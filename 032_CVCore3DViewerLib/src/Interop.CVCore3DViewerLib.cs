@@ -111,6 +111,11 @@ namespace CVCore3DViewerLib {
                 }
             }
         }
+        // The add_/remove_ methods above carry out the _DCVCore3DViewerEvents_Event event.
+        event _DCVCore3DViewerEvents_OnSelectorBoxMoveEventHandler _DCVCore3DViewerEvents_Event.OnSelectorBoxMove {
+            add { add_OnSelectorBoxMove(value); }
+            remove { remove_OnSelectorBoxMove(value); }
+        }
         public _DCVCore3DViewerEvents_EventProvider(object pContainer) {
             m_ConnectionPointContainer = (IConnectionPointContainer)pContainer;
         }
@@ -127,6 +132,31 @@ namespace CVCore3DViewerLib {
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces("CVCore3DViewerLib._DCVCore3DViewerEvents\0\0")]
     public class CVCore3DViewerClass : _DCVCore3DViewer, CVCore3DViewer, _DCVCore3DViewerEvents_Event {
+        [DispId(1)]
+        public virtual extern Core3DViewerInteractorMode InteractorMode { get; set; }
+        [DispId(3)]
+        public virtual extern bool ShowAxes { get; set; }
+        [DispId(-514)]
+        public virtual extern bool Enabled { get; set; }
+        [DispId(-504)]
+        public virtual extern short BorderStyle { get; set; }
+        [DispId(8)]
+        public virtual extern bool ShowCuttingPlane { get; set; }
+        [DispId(27)]
+        public virtual extern bool ShowSelectorBox { get; set; }
+        [DispId(29)]
+        public virtual extern int NumLabels { get; }
+        [DispId(30)]
+        public virtual extern int NumPointMarkers { get; }
+        [DispId(31)]
+        public virtual extern int NumPointClouds { get; }
+        [DispId(32)]
+        public virtual extern int NumAreaMarkers { get; }
+        [DispId(42)]
+        public virtual extern bool ShowSelectorBoxExtent { get; set; }
+        [DispId(43)]
+        public virtual extern bool ShowContextMenu { get; set; }
+        public virtual extern event _DCVCore3DViewerEvents_OnSelectorBoxMoveEventHandler OnSelectorBoxMove;
         [DispId(-552)]
         public virtual extern void AboutBox();
         [DispId(2)]

@@ -1,0 +1,40 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace CVDISPLAYLib
+{
+    /// <summary>
+    /// Dispatch interface of the display control, with the members AxCVdisplay forwards to. Calls
+    /// bind by DispId; Refresh has the standard DISPID_REFRESH (-550).
+    /// </summary>
+    [ComImport]
+    [Guid("123EAE29-6E1C-492B-A9DE-5332A335DA21")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
+    public interface _DCVdisplay
+    {
+        /// <summary>
+        /// Handle of the image shown, as an int.
+        /// </summary>
+        [DispId(1)]
+        int Image { get; set; }
+
+        /// <summary>
+        /// Text the control shows in its status line.
+        /// </summary>
+        [DispId(2)]
+        string StatusUserText { get; set; }
+
+        [DispId(3)]
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        bool SaveImageByDialog();
+
+        [DispId(4)]
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        bool CopyImageToClipboard();
+
+        [DispId(-550)]
+        [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        void Refresh();
+    }
+}
