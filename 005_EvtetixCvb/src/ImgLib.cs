@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
+using static Cvb.Image;
 
 namespace Evtetix.Cvb
 {
@@ -18,6 +19,115 @@ namespace Evtetix.Cvb
         /// DLL paths. Every import below depends on this name.
         /// </summary>
         public const string IMGLIB = "CVCImg";
+
+        #region "Classic Cvb.Image (002) overloads"
+
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool InverseMatrix(TMatrix matrix, out TMatrix inverseMatrix);
+        [DllImport(IMGLIB)]
+        public static extern double MatrixDeterminant(TMatrix matrix);
+        [DllImport(IMGLIB)]
+        public static extern void MatrixRTransform(double xIn, double yIn, TMatrix matrix, out double xOut, out double yOut);
+        [DllImport(IMGLIB)]
+        public static extern void MatrixITransform(int xIn, int yIn, TMatrix matrix, out int xOut, out int yOut);
+        [DllImport(IMGLIB)]
+        public static extern void MatrixTransformArea(TArea areaIn, TMatrix matrix, out TArea areaOut);
+        [DllImport(IMGLIB)]
+        public static extern void RotationMatrix(double angle, out TMatrix matrix);
+        [DllImport(IMGLIB)]
+        public static extern void SetMatrix(double a11, double a12, double a21, double a22, out TMatrix matrix);
+        [DllImport(IMGLIB)]
+        public static extern void MultiplyMatrices(TMatrix lhs, TMatrix rhs, out TMatrix res);
+        [DllImport(IMGLIB)]
+        public static extern void BoundingRectangle(TArea area, TCoordinateMap coordinateSystem, out TDRect rectangle);
+        [DllImport(IMGLIB)]
+        public static extern bool MaxImageArea(System.IntPtr img, out TArea area);
+        [DllImport(IMGLIB)]
+        public static extern void SetArea(double x0, double y0, double x1, double y1, double x2, double y2, out TArea area);
+        [DllImport(IMGLIB)]
+        public static extern void SetRectArea(double left, double top, double right, double bottom, out TArea area);
+        [DllImport(IMGLIB)]
+        public static extern void SetRectArea(TDRect rect, out TArea area);
+        [DllImport(IMGLIB)]
+        public static extern void ComposeCoordinateMaps(TCoordinateMap coordinateSystem1, TCoordinateMap coordinateSystem2, out TCoordinateMap coordinateSystemOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CoordinateMapIsTranslation(TCoordinateMap coordinateSystem);
+        [DllImport(IMGLIB)]
+        public static extern void CoordinateMapTransform(double xI, double yI, TCoordinateMap coordinateSystem, out double xP, out double yP);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CoordinateMapInverseTransform(double xI, double yI, TCoordinateMap coordinateSystem, out double xP, out double yP);
+        [DllImport(IMGLIB)]
+        public static extern void CoordinateMapTransformArea(TArea areaIn, TCoordinateMap coordinateSystem, out TArea areaOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CoordinateMapInverseTransformArea(TArea areaIn, TCoordinateMap coordinateSystem, out TArea areaOut);
+        [DllImport(IMGLIB)]
+        public static extern void InitCoordinateMap(out TCoordinateMap coordinateSystem);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool InverseCoordinateMap(TCoordinateMap coordinateSystemIn, out TCoordinateMap coordinateSystemOut);
+        [DllImport(IMGLIB)]
+        public static extern bool GetImageCoordinates(System.IntPtr image, out TCoordinateMap coordinateSystem);
+        [DllImport(IMGLIB)]
+        public static extern bool SetImageCoordinates(System.IntPtr image, TCoordinateMap coordinateSystem);
+        [DllImport(IMGLIB)]
+        public static extern void ImageAreaToPixel(System.IntPtr image, TArea imageArea, out TArea pixelArea);
+        [DllImport(IMGLIB)]
+        public static extern void PixelAreaToImage(System.IntPtr image, TArea pixelArea, out TArea imageArea);
+        [DllImport(IMGLIB)]
+        public static extern bool CopyImageArea(System.IntPtr sourceImage, System.IntPtr destinationImage, int sourcePlane, int destinationPlane, TArea area, int targetX, int targetY);
+        [DllImport(IMGLIB)]
+        public static extern bool InitializeImageArea(System.IntPtr image, int plane, TArea area, int value);
+        [DllImport(IMGLIB)]
+        public static extern bool InitializeImageAreaEx(System.IntPtr image, int plane, TArea area, double value);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool ImageHistogram(System.IntPtr image, int plane, int density, TArea area, [MarshalAs(UnmanagedType.LPArray, SizeConst = 256)] int[] histogram);
+        [DllImport(IMGLIB)]
+        public static extern int ScanPlaneUnary(System.IntPtr image, int plane, TArea area, int density, bool useCS, TFPixelUnary pixelCallback, TFLine startLineCallback, TFLine endLineCallback, System.IntPtr pPrivate);
+        [DllImport(IMGLIB)]
+        public static extern int ScanPlaneBinary(System.IntPtr image1, System.IntPtr image2, int plane1, int plane2, TArea area, int density, int dX, int dY, bool useCS, TFPixelBinary pixelBinaryCallback, TFLine startLineCallback, TFLine endLineCalback, System.IntPtr pPrivate);
+        [DllImport(IMGLIB)]
+        public static extern int ScanImageUnary(System.IntPtr image, TArea area, int density, bool useCS, TFPixelUnary pixelCallback, TFLine startLineCallback, TFLine endLineCallback, System.IntPtr pPrivate);
+        [DllImport(IMGLIB)]
+        public static extern int ScanImageBinary(System.IntPtr image1, System.IntPtr image2, TArea area, int density, int dX, int dY, bool useCS, TFPixelBinary pixelCallback, TFLine startLineCallback, TFLine endLineCallback, System.IntPtr pPrivate);
+        [DllImport(IMGLIB)]
+        public static extern bool CreateAreaSubImage(System.IntPtr imageIn, TArea area, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        public static extern int CreateImageFromPointer(System.IntPtr pImageMem, System.IntPtr memSize, int width, int height, int numPlanes, int dataType, System.IntPtr pitchX, System.IntPtr pitchY, System.IntPtr pitchPlane, [MarshalAs(UnmanagedType.LPArray)] int[] planeOrder, PFFINALRELEASE releaseCallback, System.IntPtr pUserData, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateMatrixTransformedImage(System.IntPtr image, TMatrix matrix, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateAffineTransformedImage(System.IntPtr image, ref TCoordinateMap matrix, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateAreaAffineTransformedImage(System.IntPtr image, ref TCoordinateMap matrix, ref TArea area, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateMatrixTransformedImageEx(System.IntPtr image, TMatrix matrix, out System.IntPtr imgOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateSubImage(System.IntPtr image, TArea area, out System.IntPtr imageOut);
+        [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool CreateTransformedImage(System.IntPtr inImage, int targetWidth, int targetHeight, TFNonlinear transformationCallback, System.IntPtr pPrivate, out System.IntPtr outImage);
+        [DllImport(IMGLIB)]
+        public static extern bool CalculateWhiteBalance(System.IntPtr image, TArea area, out double gainRed, out double gainGreen, out double gainBlue);
+        [DllImport(IMGLIB)]
+        public static extern bool TransformPixelListCoordinates(System.IntPtr pixelList, TCoordinateMap coordinateSystem);
+        [DllImport(IMGLIB)]
+        public static extern bool TransformPixelListMatrix(System.IntPtr pixelList, TMatrix matrix, double offsetX, double offsetY);
+        [DllImport(IMGLIB)]
+        public static extern int DrawAreaInImage(System.IntPtr image, int index, TArea area, double intensity, int thickness, int drawMode, int antiAliasMode);
+        [DllImport(IMGLIB)]
+        public static extern int FillAreaInImage(System.IntPtr image, int index, TArea area, double intensity, int drawMode, int antiAliasMode);
+
+        #endregion
 
         #region "License"
 

@@ -5,7 +5,7 @@ namespace EditBindings {
   /// <summary>
   /// Container for command line options.
   /// </summary>
-  internal class Options {
+  internal partial class Options {
     // Switches should only ever be used to very simple commands (like list bindings, list links)
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using Cvb.Image;
+using static Cvb.Image;
 
 namespace Cvb
 {
@@ -1346,7 +1346,7 @@ namespace Cvb
             /// <param name="right">Right</param>
             /// <param name="bottom">Bottom</param>
             /// <param name="imageHandle">The IMG object</param>
-            public TCVCImgPlugInData(int left, int top, int right, int bottom, IMG imageHandle) : this(left, top, right, bottom, (OBJ)imageHandle != (OBJ)null ? ((OBJ)imageHandle).ToIntPtr() : IntPtr.Zero) {}
+            public TCVCImgPlugInData(int left, int top, int right, int bottom, IMG imageHandle) : this(left, top, right, bottom, (OBJ)imageHandle != (OBJ)null ? ((OBJ)imageHandle).ToIntPtr() : 0) {}
 
             /// <summary>
             /// Copies the data from this object to unmanaged memory.

@@ -23,6 +23,11 @@ namespace Evtetix.Cvb
         /// <summary>
         /// Prefer the GenTL interface, if not available use the Vin interface.
         /// </summary>
-        PreferGenTL = 3
+        PreferGenTL = 3,
+
+        /// <summary>
+        /// Open the device without any acquisition, e.g. an interface for its node maps.
+        /// </summary>
+        None = 4
     }
 }

@@ -15,6 +15,49 @@ namespace Evtetix.Cvb
         /// </summary>
         public const string CVCORE3DLIB = "CVCore3D";
 
+        #region "Classic Cvb.Core3D (023) overloads"
+
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateDensePointCloudFromRangeMap")]
+        public static extern int CreateDensePointCloudFromRangeMap(IntPtr rangeMapImage, global::Cvb.Core3D.Factors factors, int flags, out IntPtr pointCloud);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateFactorsCalibrator")]
+        public static extern int CreateFactorsCalibrator(global::Cvb.Core3D.Factors factors, out IntPtr calibrator);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCalibratorGetExtrinsicMatrix")]
+        public static extern int CalibratorGetExtrinsicMatrix(IntPtr calibrator, out global::Cvb.Core3D.Transformation affineTransformation);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCalibratorSetExtrinsicMatrix")]
+        public static extern int CalibratorSetExtrinsicMatrix(IntPtr calibrator, ref global::Cvb.Core3D.Transformation affineTransformation);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DPointCloudCalculateBoundingBox")]
+        public static extern int PointCloudCalculateBoundingBox(IntPtr pointCloud, out global::Cvb.Core3D.Cuboid boundingBox);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DPointCloudCalculateCenterOfGravity")]
+        public static extern int PointCloudCalculateCenterOfGravity(IntPtr pointCloud, out global::Cvb.Core3D.PointD center);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DPointCloudCalculatePlaneFromCuboid")]
+        public static extern int PointCloudCalculatePlaneFromCuboid(IntPtr pointCloud, ref global::Cvb.Core3D.Cuboid AOI, out global::Cvb.Core3D.Plane3D plane);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCalculatePlaneFromPointFs")]
+        public static extern int CalculatePlaneFromPointFs(IntPtr pPoints, UIntPtr numPoints, out global::Cvb.Core3D.Plane3D plane);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCalculatePlaneFromPointDs")]
+        public static extern int CalculatePlaneFromPointDs(IntPtr pPoints, UIntPtr numPoints, out global::Cvb.Core3D.Plane3D plane);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateCroppedPointCloud")]
+        public static extern int CreateCroppedPointCloud(IntPtr pointCloudIn, ref global::Cvb.Core3D.Cuboid clipBox, out IntPtr pointCloudOut);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateScaledPointCloud")]
+        public static extern int CreateScaledPointCloud(IntPtr pointCloudIn, global::Cvb.Core3D.Factors factors, out IntPtr pointCloudOut);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateTransformedPointCloud")]
+        public static extern int CreateTransformedPointCloud(IntPtr pointCloudIn, ref global::Cvb.Core3D.Transformation affineTransformation, out IntPtr pointCloudOut);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DScalePointCloud")]
+        public static extern int ScalePointCloud(IntPtr pointCloudIn, global::Cvb.Core3D.Factors factors, IntPtr pointCloudOut);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DTransformPointCloud")]
+        public static extern int TransformPointCloud(IntPtr pointCloudIn, ref global::Cvb.Core3D.Transformation affineTransformation, IntPtr pointCloudOut);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DMultiplyTransformations")]
+        public static extern int MultiplyTransformations(ref global::Cvb.Core3D.Transformation a, ref global::Cvb.Core3D.Transformation b, out global::Cvb.Core3D.Transformation r);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DInvertTransformation")]
+        public static extern int InvertTransformation(ref global::Cvb.Core3D.Transformation a, out global::Cvb.Core3D.Transformation aInv);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DTransformationDeterminant")]
+        public static extern int TransformationDeterminant(ref global::Cvb.Core3D.Transformation a, out double determinant);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateRangeMapFromPointCloud")]
+        public static extern int CreateRangeMapFromPointCloud(IntPtr pointCloud, global::Cvb.Core3D.Range xRange, global::Cvb.Core3D.Range yRange, int targetWidth, int targetHeight, double backgroundValue, out IntPtr rangeMap);
+        [DllImport(CVCore3DLib.CVCORE3DLIB, EntryPoint = "CVC3DCreateSparsePointCloudFromPointer")]
+        public static extern int CreateSparsePointCloudFromPointer(IntPtr pPlaneBasePtrs, int numPlanes, int datatype, Int64 numPoints, IntPtr pPlaneIncs, global::Cvb.Image.PFFINALRELEASE releaseCallback, IntPtr pPrivate, out IntPtr pointCloud);
+
+        #endregion
+
         // point cloud functions
         /// <summary>
         /// Creates an empty dense point cloud of the specified size.

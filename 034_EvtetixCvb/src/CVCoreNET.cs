@@ -17,6 +17,13 @@ namespace Evtetix.Cvb
     /// </summary>
     public const string CVCORELIB = "CVCore";
 
+    #region "Classic Cvb.Core (011) overloads"
+
+    [DllImport (CVCORELIB, EntryPoint = "CVCGetPFNCValueNameW")]
+    public static extern int GetPFNCValueName(UInt32 PixelFormat, IntPtr name, out IntPtr nameLength);
+
+    #endregion
+
     #region Composite library functions
 
     //---------------------------------------------------------------------------

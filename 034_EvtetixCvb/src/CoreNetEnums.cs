@@ -78,6 +78,21 @@ namespace Evtetix.Cvb
     ///<para>Promote MockTL devices to the device list.</para>
     /// </summary>
     IncludeMockTL = 0x00002000,
+
+    /// <summary>
+    ///<para>Older name: generic (transport layer) devices only, i.e. <see cref="IgnoreVins"/>.</para>
+    /// </summary>
+    ForceGeneric = IgnoreVins,
+
+    /// <summary>
+    ///<para>Older name: the interfaces of the PC, i.e. <see cref="UpToLevelInterface"/> without video inputs.</para>
+    /// </summary>
+    Pcif = UpToLevelInterface | IgnoreVins,
+
+    /// <summary>
+    ///<para>Older name: cameras, i.e. <see cref="UpToLevelDevice"/>.</para>
+    /// </summary>
+    Cameras = UpToLevelDevice,
   }
 
   /// <summary>

@@ -20,6 +20,23 @@ namespace Evtetix.Cvb
         /// entry points at once, so the managed layer and the deployed binary must agree on it.
         /// </summary>
         public const string DRIVERLIB = "CVCDriver";
+
+        #region "Classic Cvb.Driver (017) overloads"
+
+        [DllImport(DRIVERLIB, EntryPoint = "DOEntryGetInfoW", CharSet = CharSet.Unicode)]
+        public static extern Int32 DOEntryGetInfo(IntPtr list, IntPtr index, Int32 infoCommand, IntPtr infoBuffer, out IntPtr infoSize);
+        [DllImport(DRIVERLIB)]
+        public static extern Int32 LSSnap(IntPtr img, global::Cvb.Driver.ILineScan.LSBLOCKCALLBACK blockCallback, global::Cvb.Driver.ILineScan.LSIMAGECALLBACK imageCallback, global::Cvb.Driver.ILineScan.LSERRORCALLBACK errorCallback, IntPtr pPrivate);
+        [DllImport(DRIVERLIB)]
+        public static extern Int32 LSGrab(IntPtr img, global::Cvb.Driver.ILineScan.LSBLOCKCALLBACK blockCallback, global::Cvb.Driver.ILineScan.LSIMAGECALLBACK imageCallback, global::Cvb.Driver.ILineScan.LSERRORCALLBACK errorCallback, IntPtr pPrivate);
+        [DllImport(DRIVERLIB)]
+        public static extern Int32 PCRegisterCallBack(IntPtr img, global::Cvb.Driver.IPropertyChange.CVBDRIVER_PROPERTYCHANGE_CB driverCallback, IntPtr pPrivate);
+        [DllImport(DRIVERLIB)]
+        public static extern Int32 PCUnRegisterCallBack(IntPtr img, global::Cvb.Driver.IPropertyChange.CVBDRIVER_PROPERTYCHANGE_CB driverCallback);
+        [DllImport(DRIVERLIB)]
+        public static extern Int32 NORegister(IntPtr image, Int32 eventID, global::Cvb.Driver.INotify.NONOTIFYCALLBACK callback, IntPtr pPrivate, out IntPtr cookie);
+
+        #endregion
         #region Discover
         /// <summary>
         /// The returned list is owned by the caller and must be released with DOFreeList; the

@@ -21,6 +21,41 @@ namespace Evtetix.Cvb
         /// </summary>
         public const string GENAPILIB = "CVGenApi";
 
+        #region "Classic Cvb.GenApi (029) overloads"
+
+        [DllImport(GENAPILIB, EntryPoint = "NMListNodeW", CharSet = CharSet.Unicode)]
+        public static extern int NMListNode(IntPtr nodeMap, int index, IntPtr nodeName, out IntPtr nodeNameLength);
+        [DllImport(GENAPILIB, EntryPoint = "NMInfoAsStringW", CharSet = CharSet.Unicode)]
+        public static extern int NMInfoAsString(IntPtr nodeMap, int cmd, IntPtr info, out IntPtr infoSize);
+        [DllImport(GENAPILIB, EntryPoint = "NMLoadSetW", CharSet = CharSet.Unicode)]
+        public static extern int NMLoadSet(IntPtr nodeMap, string filename, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMLoadSetExW", CharSet = CharSet.Unicode)]
+        public static extern int NMLoadSetEx(IntPtr nodeMap, string filename, bool validate, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMLoadSetStringW", CharSet = CharSet.Unicode)]
+        public static extern int NMLoadSetString(IntPtr nodeMap, string settings, bool validate, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSet(IntPtr nodeMap, string filename, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetExW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSetEx(IntPtr nodeMap, string filename, string nodeList, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetStringW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSetString(IntPtr nodeMap, IntPtr settings, out IntPtr settingsSize, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetStringW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSetString(IntPtr nodeMap, [MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder settings, ref IntPtr settingsSize, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetStringExW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSetStringEx(IntPtr nodeMap, IntPtr settings, out IntPtr settingsSize, string nodeList, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB, EntryPoint = "NMSaveSetStringExW", CharSet = CharSet.Unicode)]
+        public static extern int NMSaveSetStringEx(IntPtr nodeMap, [MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder settings, ref IntPtr settingsSize, string nodeList, global::Cvb.GenApi.TFNodeProc callback, IntPtr pPrivate);
+        [DllImport(GENAPILIB)]
+        public static extern int NRegisterUpdate(IntPtr node, global::Cvb.GenApi.TFNode callback, IntPtr pPrivate, out IntPtr handle);
+        [DllImport(GENAPILIB, EntryPoint = "NInfoAsStringW", CharSet = CharSet.Unicode)]
+        public static extern int NInfoAsString(IntPtr node, int cmd, IntPtr Info, out IntPtr infoSize);
+        [DllImport(GENAPILIB, EntryPoint = "NListW", CharSet = CharSet.Unicode)]
+        public static extern int NList(IntPtr node, int list, int index, IntPtr Entry, out IntPtr entrySize);
+        [DllImport(GENAPILIB, EntryPoint = "NGetAsStringW", CharSet = CharSet.Unicode)]
+        public static extern int NGetAsString(IntPtr node, IntPtr value, out IntPtr entrySize);
+
+        #endregion
+
         /// <summary>
         /// Returns the version of the GenApi library
         /// </summary>

@@ -18,9 +18,9 @@ namespace Evtetix.Cvb
         /// <param name="locality">The locality used to filter outliers.</param>
         /// <returns>The calculated plane.</returns>
         /// <exception cref="ArgumentNullException"/>
-        public static Plane Plane(Point3Dd[] points, double locality)
+        public static Geometry3D.Plane Plane(Point3Dd[] points, double locality)
         {
-            var pl = new Plane();
+            var pl = new Geometry3D.Plane();
             // Because pts starts empty, an empty input skips the loop and returns a default Plane
             // without calling native code.
             var pts = new Point3Dd[0];
@@ -40,7 +40,7 @@ namespace Evtetix.Cvb
         /// <param name="points">The points to be used.</param>
         /// <returns>The calculated plane.</returns>
         /// <exception cref="ArgumentNullException"/>
-        public unsafe static Plane Plane(Point3Dd[] points)
+        public unsafe static Geometry3D.Plane Plane(Point3Dd[] points)
         {
             // The null check comes before fixed, so a null array gets ArgumentNullException rather
             // than a null pointer passed to native code.
@@ -50,7 +50,7 @@ namespace Evtetix.Cvb
             // array pins to a null pointer.
             fixed (Point3Dd* pointsPtr = points)
             {
-                Plane plane;
+                Geometry3D.Plane plane;
                 // The length is passed as a count of points, not bytes.
                 var result = CVCore3DLib.CalculatePlaneFromPointDs(new IntPtr(pointsPtr), (UIntPtr) points.Length, out plane);
                 if (result < 0)
@@ -72,9 +72,9 @@ namespace Evtetix.Cvb
         /// <param name="locality">The locality used to filter outliers.</param>
         /// <returns>The calculated plane.</returns>
         /// <exception cref="ArgumentNullException"/>
-        public static Plane Plane(Point3Df[] points, float locality)
+        public static Geometry3D.Plane Plane(Point3Df[] points, float locality)
         {
-            var pl = new Plane();
+            var pl = new Geometry3D.Plane();
             // Because pts starts empty, an empty input skips the loop and returns a default Plane.
             var pts = new Point3Df[0];
             while (points.Length != pts.Length)
@@ -92,7 +92,7 @@ namespace Evtetix.Cvb
         /// <param name="points">The points to be used.</param>
         /// <returns>The calculated plane.</returns>
         /// <exception cref="ArgumentNullException"/>
-        public unsafe static Plane Plane(Point3Df[] points)
+        public unsafe static Geometry3D.Plane Plane(Point3Df[] points)
         {
             if (points == null)
                 throw new ArgumentNullException(nameof(points));
@@ -100,7 +100,7 @@ namespace Evtetix.Cvb
             // null pointer with a count of zero.
             fixed (Point3Df* pointsPtr = points)
             {
-                Plane plane;
+                Geometry3D.Plane plane;
                 // The float overload passes Point3Df elements, so the native function must be the
                 // one that reads single-precision points.
                 var result = CVCore3DLib.CalculatePlaneFromPointFs(new IntPtr(pointsPtr), (UIntPtr) points.Length, out plane);

@@ -266,7 +266,7 @@ namespace Evtetix.Cvb
         {
             // A colour becomes three intensities in R, G, B order, so the image must have exactly
             // three planes or the plane count check throws.
-            DrawLine(image, new[] {color.R, color.G, color.B}, thickness, x1, y1, x2, y2);
+            DrawLine(image, new double[] {color.R, color.G, color.B}, thickness, x1, y1, x2, y2);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace Evtetix.Cvb
         /// <param name="line">The line.</param>
         public static void DrawLine(Image image, RgbColor color, int thickness, Line line)
         {
-            DrawLine(image, new[] { color.R, color.G, color.B }, thickness, line);
+            DrawLine(image, new double[] { color.R, color.G, color.B }, thickness, line);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace Evtetix.Cvb
         /// <param name="pt2">The second line point.</param>
         public static void DrawLine(Image image, RgbColor color, int thickness, Point2D pt1, Point2D pt2)
         {
-            DrawLine(image, new[] { color.R, color.G, color.B }, thickness, pt1.X, pt1.Y, pt2.X, pt2.Y);
+            DrawLine(image, new double[] { color.R, color.G, color.B }, thickness, pt1.X, pt1.Y, pt2.X, pt2.Y);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Evtetix.Cvb
         /// <param name="points">The points.</param>
         public static void DrawLines(Image image, RgbColor color, int thickness, params Point2D[] points)
         {
-            DrawLines(image, new[] { color.R, color.G, color.B }, thickness, points);
+            DrawLines(image, new double[] { color.R, color.G, color.B }, thickness, points);
         }
 
         /* DrawCircle */
@@ -432,7 +432,7 @@ namespace Evtetix.Cvb
         /// <param name="radius">The radius of the circle in pixels.</param>
         public static void DrawCircle(Image image, RgbColor color, int thickness, int centerX, int centerY, int radius)
         {
-            DrawCircle(image, new[] { color.R, color.G, color.B }, thickness, centerX, centerY, radius);
+            DrawCircle(image, new double[] { color.R, color.G, color.B }, thickness, centerX, centerY, radius);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace Evtetix.Cvb
         /// <param name="radius">The radius of the circle in pixels.</param>
         public static void DrawCircle(Image image, RgbColor color, int thickness, Point2D center, int radius)
         {
-            DrawCircle(image, new[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radius);
+            DrawCircle(image, new double[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radius);
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace Evtetix.Cvb
         {
             // Same rounding as the intensity overload, with the three colour channels as
             // intensities.
-            DrawCircle(image, new[] { color.R, color.G, color.B }, thickness, (int)Math.Round(circle.Center.X), (int)Math.Round(circle.Center.Y), (int)Math.Round(circle.Radius));
+            DrawCircle(image, new double[] { color.R, color.G, color.B }, thickness, (int)Math.Round(circle.Center.X), (int)Math.Round(circle.Center.Y), (int)Math.Round(circle.Radius));
         }
 
         /* FillCircle */
@@ -571,7 +571,7 @@ namespace Evtetix.Cvb
         /// <param name="radius">The radius of the circle in pixels.</param>
         public static void FillCircle(Image image, RgbColor color, int centerX, int centerY, int radius)
         {
-            FillCircle(image, new[] { color.R, color.G, color.B }, centerX, centerY, radius);
+            FillCircle(image, new double[] { color.R, color.G, color.B }, centerX, centerY, radius);
         }
 
         /// <summary>
@@ -583,7 +583,7 @@ namespace Evtetix.Cvb
         /// <param name="radius">The radius of the circle in pixels.</param>
         public static void FillCircle(Image image, RgbColor color, Point2D center, int radius)
         {
-            FillCircle(image, new[] { color.R, color.G, color.B }, center.X, center.Y, radius);
+            FillCircle(image, new double[] { color.R, color.G, color.B }, center.X, center.Y, radius);
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace Evtetix.Cvb
         /// <param name="circle">The circle to fill.</param>
         public static void FillCircle(Image image, RgbColor color, Circle circle)
         {
-            FillCircle(image, new[] { color.R, color.G, color.B }, (int)Math.Round(circle.Center.X), (int)Math.Round(circle.Center.Y), (int)Math.Round(circle.Radius));
+            FillCircle(image, new double[] { color.R, color.G, color.B }, (int)Math.Round(circle.Center.X), (int)Math.Round(circle.Center.Y), (int)Math.Round(circle.Radius));
         }
 
         /* DrawEllipse */
@@ -801,7 +801,7 @@ namespace Evtetix.Cvb
         {
             // The colour channels become the per-plane intensities, so the image must have three
             // planes.
-            DrawEllipse(image, new[] { color.R, color.G, color.B }, thickness, centerX, centerY, radiusA, radiusB, rotation);
+            DrawEllipse(image, new double[] { color.R, color.G, color.B }, thickness, centerX, centerY, radiusA, radiusB, rotation);
         }
 
         /// <summary>
@@ -816,7 +816,7 @@ namespace Evtetix.Cvb
         /// <param name="radiusB">The radius of the ellipse in y-direction in pixels.</param>
         public static void DrawEllipse(Image image, RgbColor color, int thickness, int centerX, int centerY, int radiusA, int radiusB)
         {
-            DrawEllipse(image, new[] { color.R, color.G, color.B }, thickness, centerX, centerY, radiusA, radiusB, Angle.Zero);
+            DrawEllipse(image, new double[] { color.R, color.G, color.B }, thickness, centerX, centerY, radiusA, radiusB, Angle.Zero);
         }
 
         /// <summary>
@@ -831,7 +831,7 @@ namespace Evtetix.Cvb
         /// <param name="rotation">The rotation of the ellipse in pixel rows direction.</param>
         public static void DrawEllipse(Image image, RgbColor color, int thickness, Point2D center, int radiusA, int radiusB, Angle rotation)
         {
-            DrawEllipse(image, new[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radiusA, radiusB, rotation);
+            DrawEllipse(image, new double[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radiusA, radiusB, rotation);
         }
 
         /// <summary>
@@ -845,7 +845,7 @@ namespace Evtetix.Cvb
         /// <param name="radiusB">The radius of the ellipse in y-direction in pixels.</param>
         public static void DrawEllipse(Image image, RgbColor color, int thickness, Point2D center, int radiusA, int radiusB)
         {
-            DrawEllipse(image, new[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radiusA, radiusB, Angle.Zero);
+            DrawEllipse(image, new double[] { color.R, color.G, color.B }, thickness, center.X, center.Y, radiusA, radiusB, Angle.Zero);
         }
 
         /// <summary>
@@ -857,7 +857,7 @@ namespace Evtetix.Cvb
         /// <param name="ellipse">The ellipse to draw.</param>
         public static void DrawEllipse(Image image, RgbColor color, int thickness, Ellipse ellipse)
         {
-            DrawEllipse(image, new[] { color.R, color.G, color.B }, thickness, (int)Math.Round(ellipse.Center.X), (int)Math.Round(ellipse.Center.Y), (int)Math.Round(ellipse.RadiusA), (int)Math.Round(ellipse.RadiusB), ellipse.Rotation);
+            DrawEllipse(image, new double[] { color.R, color.G, color.B }, thickness, (int)Math.Round(ellipse.Center.X), (int)Math.Round(ellipse.Center.Y), (int)Math.Round(ellipse.RadiusA), (int)Math.Round(ellipse.RadiusB), ellipse.Rotation);
         }
 
         /* FillEllipse */
@@ -1044,7 +1044,7 @@ namespace Evtetix.Cvb
         /// <param name="rotation">The rotation of the ellipse in pixel rows direction.</param>
         public static void FillEllipse(Image image, RgbColor color, int centerX, int centerY, int radiusA, int radiusB, Angle rotation)
         {
-            FillEllipse(image, new[] { color.R, color.G, color.B }, centerX, centerY, radiusA, radiusB, rotation);
+            FillEllipse(image, new double[] { color.R, color.G, color.B }, centerX, centerY, radiusA, radiusB, rotation);
         }
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace Evtetix.Cvb
         /// <param name="radiusB">The radius of the ellipse in y-direction in pixels.</param>
         public static void FillEllipse(Image image, RgbColor color, int centerX, int centerY, int radiusA, int radiusB)
         {
-            FillEllipse(image, new[] { color.R, color.G, color.B }, centerX, centerY, radiusA, radiusB, Angle.Zero);
+            FillEllipse(image, new double[] { color.R, color.G, color.B }, centerX, centerY, radiusA, radiusB, Angle.Zero);
         }
 
         /// <summary>
@@ -1072,7 +1072,7 @@ namespace Evtetix.Cvb
         /// <param name="rotation">The rotation of the ellipse in pixel rows direction.</param>
         public static void FillEllipse(Image image, RgbColor color, Point2D center, int radiusA, int radiusB, Angle rotation)
         {
-            FillEllipse(image, new[] { color.R, color.G, color.B }, center.X, center.Y, radiusA, radiusB, rotation);
+            FillEllipse(image, new double[] { color.R, color.G, color.B }, center.X, center.Y, radiusA, radiusB, rotation);
         }
 
         /// <summary>
@@ -1085,7 +1085,7 @@ namespace Evtetix.Cvb
         /// <param name="radiusB">The radius of the ellipse in y-direction in pixels.</param>
         public static void FillEllipse(Image image, RgbColor color, Point2D center, int radiusA, int radiusB)
         {
-            FillEllipse(image, new[] { color.R, color.G, color.B }, center.X, center.Y, radiusA, radiusB, Angle.Zero);
+            FillEllipse(image, new double[] { color.R, color.G, color.B }, center.X, center.Y, radiusA, radiusB, Angle.Zero);
         }
 
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace Evtetix.Cvb
         /// <param name="ellipse">The ellipse to fill.</param>
         public static void FillEllipse(Image image, RgbColor color, Ellipse ellipse)
         {
-            FillEllipse(image, new[] { color.R, color.G, color.B }, (int)Math.Round(ellipse.Center.X), (int)Math.Round(ellipse.Center.Y), (int)Math.Round(ellipse.RadiusA), (int)Math.Round(ellipse.RadiusB), ellipse.Rotation);
+            FillEllipse(image, new double[] { color.R, color.G, color.B }, (int)Math.Round(ellipse.Center.X), (int)Math.Round(ellipse.Center.Y), (int)Math.Round(ellipse.RadiusA), (int)Math.Round(ellipse.RadiusB), ellipse.Rotation);
         }
 
         /// <summary>
@@ -1214,7 +1214,7 @@ namespace Evtetix.Cvb
         public static void DrawRectangle(Image image, RgbColor clr, int thickness, Area2D rectangle)
         {
             // The colour becomes R, G, B intensities, so the image needs exactly three planes.
-            DrawRectangle(image, new[]{ clr.R, clr.G, clr.B }, thickness, rectangle);
+            DrawRectangle(image, new double[]{ clr.R, clr.G, clr.B }, thickness, rectangle);
         }
 
         /// <summary>
@@ -1303,7 +1303,7 @@ namespace Evtetix.Cvb
         public static void FillRectangle(Image image, RgbColor clr, Area2D rectangle)
         {
             // The colour channels map to planes 0, 1 and 2.
-            FillRectangle(image, new[] { clr.R, clr.G, clr.B }, rectangle);
+            FillRectangle(image, new double[] { clr.R, clr.G, clr.B }, rectangle);
         }
 
         /// <summary>

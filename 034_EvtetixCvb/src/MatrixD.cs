@@ -209,6 +209,14 @@ public struct MatrixD
 	}
 
 	/// <summary>
+	/// Matrix times column vector.
+	/// </summary>
+	public static Point2Dd operator * ( MatrixD lhs, Point2Dd rhs )
+	{
+		return new Point2Dd( lhs.A11 * rhs.X + lhs.A12 * rhs.Y, lhs.A21 * rhs.X + lhs.A22 * rhs.Y );
+	}
+
+	/// <summary>
 	/// Equality is exact per element with no tolerance.
 	/// </summary>
 	public override bool Equals( object obj )

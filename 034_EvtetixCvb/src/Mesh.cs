@@ -43,7 +43,7 @@ namespace Evtetix.Cvb
             // cloud whose points match T.
             var type = PointCloud.PointTypeToFlags<T>();
             IntPtr pointCloud;
-            var result = Evtetix.Cvb.Interop.CVCore3DLib.LoadFile(file, (int)type, out pointCloud);
+            var result = CVCore3DLib.LoadFile(file, (int)type, out pointCloud);
             if (result < 0) throw SystemInfo.GetLastError();
             return new Mesh<T>(pointCloud);
         }
@@ -71,7 +71,7 @@ namespace Evtetix.Cvb
             long num;
             // This reads Handle, which needs _pointCloud to be set already. The table is fetched
             // once, so NumPolygons stays fixed for the life of the mesh.
-            var result = Evtetix.Cvb.Interop.CVCore3DLib.GetPointCloudPolygonTable(Handle, out _polygonTablePtr, out num);
+            var result = CVCore3DLib.GetPointCloudPolygonTable(Handle, out _polygonTablePtr, out num);
             if (result < 0) throw SystemInfo.GetLastError();
             NumPolygons = num;
         }
@@ -281,7 +281,7 @@ namespace Evtetix.Cvb
 
                 // IntPtr.Zero can serve as the last parameter because an IHasComponentsPointer implementation will be
                 // left unused when the target cloud is dense; hence the method won't try to handle the last parameter
-                var result = Evtetix.Cvb.Interop.CVCore3DLib.RasterMeshToDensePointCloud(Handle, ptr, ref cameraTranslation, IntPtr.Zero, denseCloud.Handle);
+                var result = CVCore3DLib.RasterMeshToDensePointCloud(Handle, ptr, ref cameraTranslation, IntPtr.Zero, denseCloud.Handle);
                 if (result < 0) throw SystemInfo.GetLastError();
             }
         }
@@ -308,7 +308,7 @@ namespace Evtetix.Cvb
                 IntPtr handle;
                 // The returned native handle is wrapped right away, so the new DensePointCloud
                 // owns it.
-                var result = Evtetix.Cvb.Interop.CVCore3DLib.CreateRasterMeshToDensePointCloud(Handle, ptr, ref cameraTranslation, xResIncrement, yResIncrement, IntPtr.Zero, out handle);
+                var result = CVCore3DLib.CreateRasterMeshToDensePointCloud(Handle, ptr, ref cameraTranslation, xResIncrement, yResIncrement, IntPtr.Zero, out handle);
                 if (result < 0) throw SystemInfo.GetLastError();
                 return new DensePointCloud(handle);
             }

@@ -72,7 +72,7 @@ namespace Evtetix.Cvb
 
             // The native argument order differs from the constructors: zDivisor comes before the
             // two center coordinates.
-            var result = Evtetix.Cvb.Interop.CVCore3DLib.CreatePinholeCameraCalibrator(fx, fy, zDivisor, center.X, center.Y, out handle);
+            var result = CVCore3DLib.CreatePinholeCameraCalibrator(fx, fy, zDivisor, center.X, center.Y, out handle);
             if (result < 0) throw SystemInfo.GetLastError();
 
             return handle;

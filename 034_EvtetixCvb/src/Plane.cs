@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Evtetix.Cvb.Interop;
 using Evtetix.Cvb.Runtime.InteropServices;
 using Evtetix.Cvb.Utilities;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Evtetix.Cvb.Interop;
 using Evtetix.Cvb.Runtime.InteropServices;
 using Evtetix.Cvb.Utilities;
 

@@ -1,3 +1,4 @@
+using Evtetix.Cvb.Driver;
 using Evtetix.Cvb.Imaging;
 using Evtetix.Cvb.Imaging.Processing;
 using Evtetix.Cvb.Utilities;
@@ -6,7 +7,7 @@ namespace Evtetix.Cvb
 {
 	public class VideoBufferImage : BufferImage
 	{
-		internal VideoBufferImage(VideoDevice device, ImageLayout layout)
+		internal VideoBufferImage(VideoDevice device, BufferImage.ImageLayout layout)
 			: base(device, layout)
 		{
 			// The frame time is read once, when the image is created, and does not follow later

@@ -127,7 +127,7 @@ namespace Evtetix.Cvb
 				oldImage.IncreaseRefCount();
 				// When reused, the same image moves to the new handle with no added pressure.
 				// Otherwise it is marked disconnected, and the getter creates a fresh image.
-				if (mode == DeviceUpdateMode.ReuseDeviceImage) {
+				if (mode == DeviceUpdateMode.UpdateDeviceImage) {
 					oldImage.ChangeHandle(newHandle, UseMemoryPressure.No);
 				}
 				else {

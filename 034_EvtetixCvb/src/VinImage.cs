@@ -1,3 +1,5 @@
+using Evtetix.Cvb.Driver;
+
 namespace Evtetix.Cvb
 {
 	/// <summary>

@@ -542,6 +542,12 @@ namespace Evtetix.Cvb {
                 set => *GetEntry(index) = value;
             }
 
+            // Yields the entries of the pixels, without the fringe.
+            IEnumerator<IntPtr> IEnumerable<IntPtr>.GetEnumerator() {
+                for (int i = 0; i < MaxIndex - VpatFringe; ++i)
+                    yield return this[i];
+            }
+
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
                 return ((IEnumerable<IntPtr>)this).GetEnumerator();
             }
@@ -559,6 +565,12 @@ namespace Evtetix.Cvb {
                 set => *GetEntry(index) = (IntPtr)value;
             }
 
+            // Yields the entries of the pixels, without the fringe.
+            IEnumerator<int> IEnumerable<int>.GetEnumerator() {
+                for (int i = 0; i < MaxIndex - VpatFringe; ++i)
+                    yield return this[i];
+            }
+
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
                 return ((IEnumerable<int>)this).GetEnumerator();
             }
@@ -572,6 +584,12 @@ namespace Evtetix.Cvb {
                 // In a 32-bit process, converting a long outside the Int32 range to IntPtr throws
                 // OverflowException.
                 set => *GetEntry(index) = (IntPtr)value;
+            }
+
+            // Yields the entries of the pixels, without the fringe.
+            IEnumerator<long> IEnumerable<long>.GetEnumerator() {
+                for (int i = 0; i < MaxIndex - VpatFringe; ++i)
+                    yield return this[i];
             }
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {

@@ -408,7 +408,7 @@ namespace Evtetix.Cvb.CodeReader
                 if (CodeReaderLib.GetDecoderResultTimeLimitReached(decoderResult, out bool limitReached) < 0) {
                     SystemInfo.ThrowLastError(true);
                 }
-                return new TimeLimitedResult(MakeResults(decoderResult), limitReached ? TimeLimitStatus.Reached : TimeLimitStatus.NotReached);
+                return new TimeLimitedResult(MakeResults(decoderResult), limitReached ? TimeLimitStatus.TimeLimitReached : TimeLimitStatus.InTime);
             }
             finally
             {

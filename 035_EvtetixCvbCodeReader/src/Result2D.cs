@@ -53,13 +53,13 @@ public readonly struct Result2D
 	internal static Result2D? FromHandle(IntPtr decoderResult, int index)
 	{
 		double width;
-		if (CodeReaderLib.GetDecoderResultDouble(decoderResult, index, VPDRResultDouble.VPDRD_Quadrangle_Size_cx, out width) < 0)
+		if (CodeReaderLib.GetDecoderResultDouble(decoderResult, index, (int)ResultPropertyDouble.Width, out width) < 0)
 		{
 			return null;
 		}
 
 		double height;
-		if (CodeReaderLib.GetDecoderResultDouble(decoderResult, index, VPDRResultDouble.VPDRD_Quadrangle_Size_cy, out height) < 0)
+		if (CodeReaderLib.GetDecoderResultDouble(decoderResult, index, (int)ResultPropertyDouble.Height, out height) < 0)
 		{
 			return null;
 		}
@@ -73,37 +73,37 @@ public readonly struct Result2D
 		}
 
 		int ecc;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_ErrorCorrectionCodewords, out ecc) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.ErrorCorrectionCodewords, out ecc) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}
 
 		int eccErasure;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_ErrorCorrectionErasureCodewords, out eccErasure) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.ErrorCorrectionErasureCodewords, out eccErasure) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}
 
 		int quality;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_Quality, out quality) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.Quality, out quality) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}
 
 		int rows;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_SymbolRows, out rows) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.Rows, out rows) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}
 
 		int columns;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_SymbolColumns, out columns) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.Columns, out columns) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}
 
 		int composite;
-		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, VPDRResultInt.VPDRI_CompositeType, out composite) < 0)
+		if (CodeReaderLib.GetDecoderResultInt(decoderResult, index, (int)ResultPropertyInt.CompositeType, out composite) < 0)
 		{
 			Utilities.SystemInfo.ThrowLastError(true);
 		}

@@ -8,7 +8,7 @@ namespace Evtetix.Cvb.GevServer
     /// <summary>
     /// Wraps node accessible by GevServer genapi.
     /// </summary>
-    public class FloatNode : FloatBaseNode, IConfigurableFloatNode
+    public class FloatNode : FloatBaseNode, IConfigurableFloatNode, IHasValueConfig<FloatBaseNode, double>
     {
         /// <summary>
         /// Creates a new <see cref="FloatNode"/> and registers it to <see cref="Namespace.Standard"/>.

@@ -50,8 +50,8 @@ namespace Evtetix.Cvb.GevServer
             if (size.Height < 1)
                 throw new ArgumentOutOfRangeException(nameof(size), "Height must be larger or equal to 1");
 
-            if (pixelFormat == PfncFormat.Undefined)
-                throw new ArgumentException($"Must not be {PfncFormat.Undefined}", nameof(pixelFormat));
+            if (pixelFormat == PfncFormat.InvalidPixelFormat)
+                throw new ArgumentException($"Must not be {PfncFormat.InvalidPixelFormat}", nameof(pixelFormat));
 
             var initInfo = new GevServerLib.FixedSizeInitInfo()
             {
@@ -81,8 +81,8 @@ namespace Evtetix.Cvb.GevServer
             if (maxSize.Height < 1)
                 throw new ArgumentOutOfRangeException(nameof(maxSize), "Height must be larger or equal to 1");
 
-            if (pixelFormat == PfncFormat.Undefined)
-                throw new ArgumentException($"Must not be {PfncFormat.Undefined}", nameof(pixelFormat));
+            if (pixelFormat == PfncFormat.InvalidPixelFormat)
+                throw new ArgumentException($"Must not be {PfncFormat.InvalidPixelFormat}", nameof(pixelFormat));
 
             // A dynamic server starts at its maximum size, so the base width and height equal the
             // maximums.

@@ -1,8 +1,8 @@
 using nint = global::System.IntPtr;
-using NodeVisibility = Evtetix.Cvb.GenApi.NodeVisibility;
-using NodeRepresentation = Evtetix.Cvb.GenApi.NodeRepresentation;
-using RegNodeAccessMode = Evtetix.Cvb.GenApi.RegNodeAccessMode;
-using RegNodeCachingMode = Evtetix.Cvb.GenApi.RegNodeCachingMode;
+using NodeVisibility = Evtetix.Cvb.GenApi.Visibility;
+using NodeRepresentation = Evtetix.Cvb.GenApi.NumberRepresentation;
+using RegNodeAccessMode = Evtetix.Cvb.GenApi.AccessMode;
+using RegNodeCachingMode = Evtetix.Cvb.GenApi.CacheMode;
 
 using System;
 using System.IO;
@@ -373,28 +373,28 @@ namespace Evtetix.Cvb.GevServer
     public static extern int SendEvent(nint server, ushort eventID);
 
     [DllImport(DLL, EntryPoint = "CreateGSCategoryNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateCategoryNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateCategoryNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSCategoryNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateCategoryNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateCategoryNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSStringNodeWEx", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateStringNodeExW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateStringNodeExW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSStringNodeEx", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateStringNodeEx(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateStringNodeEx(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSIntegerNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateIntegerNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateIntegerNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSIntegerNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateIntegerNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateIntegerNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloatNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateFloatNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateFloatNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloatNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateFloatNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateFloatNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "GSNGetAsInteger", CallingConvention = CallingConvention.StdCall)]
     public static extern int GetNodeValue(nint node, out long value);
@@ -409,16 +409,16 @@ namespace Evtetix.Cvb.GevServer
     public static extern int SetNodeValue(nint node, double value);
 
     [DllImport(DLL, EntryPoint = "CreateGSBooleanNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateBooleanNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateBooleanNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSBooleanNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateBooleanNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateBooleanNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSCommandNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateCommandNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateCommandNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSCommandNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateCommandNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateCommandNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "GSNGetAsBoolean", CallingConvention = CallingConvention.StdCall)]
     public static extern int GetNodeValue(nint node, out bool value);
@@ -427,16 +427,16 @@ namespace Evtetix.Cvb.GevServer
     public static extern int SetNodeValue(nint node, bool value);
 
     [DllImport(DLL, EntryPoint = "CreateGSEnumEntryNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateEnumEntryNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateEnumEntryNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSEnumEntryNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateEnumEntryNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateEnumEntryNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSEnumerationNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateEnumerationNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateEnumerationNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSEnumerationNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateEnumerationNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateEnumerationNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "GSNGetAsStringW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
     private static extern int GetNodeValueW(nint node, [MarshalAs(UnmanagedType.LPWStr)] StringBuilder buffer, ref nint size);
@@ -451,41 +451,41 @@ namespace Evtetix.Cvb.GevServer
     public static extern int SetNodeValue(nint node, string value);
 
     [DllImport(DLL, EntryPoint = "CreateGSInt32NodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateInt32RegNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateInt32RegNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSInt32Node", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateInt32RegNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateInt32RegNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSInt64NodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateInt64RegNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateInt64RegNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSInt64Node", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateInt64RegNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateInt64RegNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloat32NodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateFloat32RegNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateFloat32RegNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloat32Node", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateFloat32RegNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateFloat32RegNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloat64NodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateFloat64RegNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateFloat64RegNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     [DllImport(DLL, EntryPoint = "CreateGSFloat64Node", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateFloat64RegNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address);
+    public static extern nint CreateFloat64RegNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address);
 
     /// <summary>
     /// This is the only string-register import. It always uses the wide entry point, and there is
     /// no ANSI pairing.
     /// </summary>
     [DllImport(DLL, EntryPoint = "CreateGSStringNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode, ThrowOnUnmappableChar = true)]
-    public static extern nint CreateStringRegNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace, long address, long length);
+    public static extern nint CreateStringRegNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace, long address, long length);
 
     [DllImport(DLL, EntryPoint = "CreateGSIntSwissKnifeNodeW", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-    public static extern nint CreateIntSwissKnifeNodeW(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateIntSwissKnifeNodeW(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "CreateGSIntSwissKnifeNode", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    public static extern nint CreateIntSwissKnifeNode(string nodeName, global::Evtetix.Cvb.GenApi.Namespace nameSpace);
+    public static extern nint CreateIntSwissKnifeNode(string nodeName, global::Evtetix.Cvb.GevServer.Namespace nameSpace);
 
     [DllImport(DLL, EntryPoint = "GSNType", CallingConvention = CallingConvention.StdCall)]
     public static extern int GetNodeType(nint node, out NodeType type);

@@ -42,7 +42,7 @@ namespace Evtetix.Cvb.GevServer
             if (size.Height < 1)
                 throw new ArgumentOutOfRangeException("size", "Height must be larger or equal to 1");
             if (pixelFormat == 0)
-                throw new ArgumentException(string.Format("Must not be {0}", PfncFormat.UnknownPixelFormat), "pixelFormat");
+                throw new ArgumentException(string.Format("Must not be {0}", PfncFormat.InvalidPixelFormat), "pixelFormat");
 
             // Offsets and padding start at zero; only the payload type, pixel format and size are
             // set here.
@@ -62,7 +62,7 @@ namespace Evtetix.Cvb.GevServer
         /// <summary>
         /// Gets or sets the pixel format of the image.
         /// </summary>
-        /// <exception cref="ArgumentException">Value was <see cref="PfncFormat.UnknownPixelFormat"/>.</exception>
+        /// <exception cref="ArgumentException">Value was <see cref="PfncFormat.InvalidPixelFormat"/>.</exception>
         public PfncFormat PixelFormat
         {
             get { return (PfncFormat)_data.PixelFormat; }
@@ -70,7 +70,7 @@ namespace Evtetix.Cvb.GevServer
             {
                 // Zero is the unknown pixel format and is refused, as in the constructor.
                 if (value == 0)
-                    throw new ArgumentException(string.Format("Must not be {0}", PfncFormat.UnknownPixelFormat), "PixelFormat");
+                    throw new ArgumentException(string.Format("Must not be {0}", PfncFormat.InvalidPixelFormat), "PixelFormat");
                 _data.PixelFormat = (UInt32)value;
             }
         }

@@ -11,7 +11,7 @@ namespace Evtetix.Cvb.GevServer
     /// An integer node whose value, minimum, maximum and increment are either given directly or taken from other integer nodes.
     /// </P>
     /// </summary>
-    public class IntegerNode : IntegerBaseNode, IConfigurableIntegerNode
+    public class IntegerNode : IntegerBaseNode, IConfigurableIntegerNode, IHasValueConfig<IntegerBaseNode, long>
     {
         /// <summary>
         /// Splits a possibly qualified name into its node name and namespace before delegating to

@@ -167,7 +167,7 @@ namespace Evtetix.Cvb.GevServer
 
                 // Editable only while the server is Closed; with no node map the comparison is
                 // true, so it reports read-only.
-                return Parent.NodeMap?.Server.State != DeviceState.Closed;
+                return Parent.NodeMap?.Server.State != GevServerState.Configuration;
             }
         }
 

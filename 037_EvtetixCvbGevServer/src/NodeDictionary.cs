@@ -91,7 +91,7 @@ namespace Evtetix.Cvb.GevServer
 
                 // Editable only while the server is Closed; a missing parent, map or server counts
                 // as read-only.
-                return Parent?.NodeMap?.Server?.State != DeviceState.Closed;
+                return Parent?.NodeMap?.Server?.State != GevServerState.Configuration;
             }
         }
 

@@ -353,7 +353,7 @@ namespace Evtetix.Cvb.GevServer
 
                 // The map can only be changed while the server is Closed; in every other state it
                 // reports itself as read-only.
-                return Server.State != GevServerLib.ServerState.Closed;
+                return Server.State != GevServerState.Configuration;
             }
         }
 

@@ -7,10 +7,10 @@ namespace Evtetix.Tests
         [Fact]
         public void ErrorCodesAreFlaggedAndUnflagged()
         {
-            Assert.Equal(0, Cvb.Error.CVC_ERROR(0));
-            int flagged = Cvb.Error.CVC_ERROR((int)Cvb.Error.CVC_ERROR_CODES.CVC_E_TIMEOUT);
+            Assert.Equal(0, global::Cvb.Error.CVC_ERROR(0));
+            int flagged = global::Cvb.Error.CVC_ERROR((int)global::Cvb.Error.CVC_ERROR_CODES.CVC_E_TIMEOUT);
             Assert.True(flagged < 0);
-            Assert.Equal(4, Cvb.Error.CVC_ERROR_FROM_HRES(flagged));
+            Assert.Equal(4, global::Cvb.Error.CVC_ERROR_FROM_HRES(flagged));
         }
     }
 }

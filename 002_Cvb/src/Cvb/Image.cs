@@ -415,12 +415,12 @@ namespace Cvb
         {
             // A null argument yields an IMG with handle zero, not null, so callers get a non-null
             // object either way.
-            return new IMG(obj != null ? obj.ToIntPtr() : IntPtr.Zero);
+            return new IMG(obj != null ? obj.ToIntPtr() : 0);
         }
 
         public static Image.IMG ToCvbIMG(Image.IMG obj)
         {
-            return new IMG(obj != null ? obj.ToIntPtr() : IntPtr.Zero);
+            return new IMG(obj != null ? obj.ToIntPtr() : 0);
         }
 
         public static Image.OBJ ToCvbOBJ(int obj)
@@ -432,17 +432,17 @@ namespace Cvb
         {
             // This copies only the handle value, and both wrappers then refer to the same native
             // object. Releasing through one makes the handle in the other stale.
-            return new OBJ(obj != null ? obj.ToIntPtr() : IntPtr.Zero);
+            return new OBJ(obj != null ? obj.ToIntPtr() : 0);
         }
 
         public static Image.OBJ ToCvbOBJ(Image.IMG obj)
         {
-            return new OBJ(obj != null ? obj.ToIntPtr() : IntPtr.Zero);
+            return new OBJ(obj != null ? obj.ToIntPtr() : 0);
         }
 
         public static Image.OBJ ToCvbOBJ(Image.PIXELLIST obj)
         {
-            return new OBJ(obj != null ? obj.ToIntPtr() : IntPtr.Zero);
+            return new OBJ(obj != null ? obj.ToIntPtr() : 0);
         }
 
         public static bool GetImageVPA(Image.IMG img, int index, out nint pBase, out nint addrVPAT)
@@ -490,9 +490,9 @@ namespace Cvb
             StringBuilder mgcNumber = new();
             StringBuilder pvdName = new();
             StringBuilder tID = new();
-            nint szMagicNumber = IntPtr.Zero;
-            nint szProviderName = IntPtr.Zero;
-            nint szToolID = IntPtr.Zero;
+            IntPtr szMagicNumber = IntPtr.Zero;
+            IntPtr szProviderName = IntPtr.Zero;
+            IntPtr szToolID = IntPtr.Zero;
             int result = Evtetix.Cvb.ImgLib.GetMagicNumber(new IntPtr(index), pvdName, ref szProviderName, tID, ref szToolID, mgcNumber, ref szMagicNumber, out serialNumber);
             // If the size query fails, the second call is skipped, the out strings are empty, and
             // the negative result is returned unchanged.
@@ -529,8 +529,8 @@ namespace Cvb
         {
             StringBuilder mgcNumber = new();
             StringBuilder pvdName = new();
-            nint szMagicNumber = IntPtr.Zero;
-            nint szProviderName = IntPtr.Zero;
+            IntPtr szMagicNumber = IntPtr.Zero;
+            IntPtr szProviderName = IntPtr.Zero;
             int result = Evtetix.Cvb.ImgLib.GetToolMagicNumber(toolID, new IntPtr(index), pvdName, ref szProviderName, mgcNumber, ref szMagicNumber, out serialNumber);
             // On a failed size query the strings stay empty and the error code is returned.
             if (result >= 0)

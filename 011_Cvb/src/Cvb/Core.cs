@@ -44,7 +44,7 @@ namespace Cvb
     /// returns the native code, where a value &gt;= 0 means success and a negative value is an
     /// error.
     /// </summary>
-    public static class Core
+    public static partial class Core
     {
 
         #region enums
@@ -817,7 +817,7 @@ namespace Cvb
                 // len goes back by ref, so the native side sees the capacity it asked for. The
                 // returned code is from this second call; only the first call's result decides
                 // whether the buffer is allocated.
-                retVal = CVCoreLib.GetPFNCValueName((uint)format, buffer, ref len);
+                retVal = CVCoreLib.GetPFNCValueNameW((uint)format, buffer, ref len);
                 name = buffer.ToString();
             }
             return retVal;

@@ -123,7 +123,7 @@ namespace Evtetix.Cvb.Driver
 					return Processing.StandardProcessing<IntPtr>(
 						(out IntPtr handle) => ImgLib.CreateImageFromPointer(basePlane.GetLinearAccess().BasePtr, MemSize,
 							image.Width, image.Height, PlaneOrder.Length, basePlane.DataType.NativeDescriptor,
-							XInc, YInc, PlaneInc, PlaneOrder, null, IntPtr.Zero, out handle));
+							XInc, YInc, PlaneInc, PlaneOrder, (FinalReleaseCallback)null, IntPtr.Zero, out handle));
 				}
 			}
 
@@ -147,7 +147,7 @@ namespace Evtetix.Cvb.Driver
 							ImgLib.CreateImageFromPointer(vpat.BasePtr, memSize,
 								width, height, 1, dataType.NativeDescriptor,
 								new IntPtr(1), new IntPtr(height), IntPtr.Zero, new int[1],
-								null, IntPtr.Zero, out created));
+								(FinalReleaseCallback)null, IntPtr.Zero, out created));
 					try
 					{
 						IntPtr baseAddress, vpatAddress;

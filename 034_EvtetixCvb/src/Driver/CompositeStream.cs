@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Diagnostics.CodeAnalysis;
 
-using Runtime = Evtetix.Cvb.Runtime.InteropServices;
+using Evtetix.Cvb.Runtime.InteropServices;
 using Evtetix.Cvb.Utilities;
 
 namespace Evtetix.Cvb.Driver

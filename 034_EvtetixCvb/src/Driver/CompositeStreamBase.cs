@@ -15,7 +15,7 @@ namespace Evtetix.Cvb.Driver
 	/// Provides capabilities to receive composites from a <see cref="Device"/>
 	/// Implements <see cref="IStream"/>.
 	/// </summary>
-	public abstract class CompositeStreamBase : IStream
+	public abstract class CompositeStreamBase : IStream, INativeHandle
 	{
 		/// <summary>
 		/// Creates a stream of the chosen type.
@@ -163,7 +163,7 @@ namespace Evtetix.Cvb.Driver
 		{
 			get
 			{
-				if( IsDisposed == true) { throw new System.ObjectDisposedException( typeof( Driver.Device).Name); }
+				if( IsDisposed == true) { throw new System.ObjectDisposedException( typeof( Device).Name); }
 				// Double-checked creation: the unlocked test avoids taking the lock on every read,
 				// and the locked test keeps two threads from both creating a dictionary.
 				if( this._nodeMaps == null)

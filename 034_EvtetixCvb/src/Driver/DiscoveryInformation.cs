@@ -67,7 +67,7 @@ namespace Evtetix.Cvb.Driver
         /// </summary>
         public IEnumerator<KeyValuePair<DiscoveryProperties, string>> GetEnumerator()
         {
-            foreach (DiscoveryProperties id in Enum.GetValues(typeof(DiscoveryProperties)))
+            foreach (var id in Enum.GetValues(typeof(DiscoveryProperties)).Cast<DiscoveryProperties>().Distinct())
             {
                 if (TryGetProperty(id, out var prop))
                     yield return new KeyValuePair<DiscoveryProperties, string>(id, prop);

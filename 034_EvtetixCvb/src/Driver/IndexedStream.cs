@@ -57,7 +57,7 @@ namespace Evtetix.Cvb.Driver
 				try
 				{
 					var status = InnerWaitFor(MaxTimeoutValue, out StreamImage image);
-					if (status == WaitStatus.Success)
+					if (status == WaitStatus.Ok)
 						SendImageToObservers(image);
 					else if (status == WaitStatus.Abort)
 						break;

@@ -12,11 +12,11 @@ namespace Evtetix.Cvb.Driver
 	public class MultiPartImage : StreamImage
 	{
 		/// <summary>
-		/// Creates a new <see cref="IImageVPA"/> backed MultiPartImage from an existing VPA <see cref="Driver.Composite"/>.
+		/// Creates a new <see cref="IImageVPA"/> backed MultiPartImage from an existing VPA <see cref="Composite"/>.
 		/// </summary>
 		/// <param name="obj">Composite to create the image from.</param>
 		/// <returns>The new image sharing the native object.</returns>
-		public static MultiPartImage FromComposite( Driver.Composite obj)
+		public static MultiPartImage FromComposite( Composite obj)
 		{
 			if( obj == null) { throw new System.ArgumentNullException( "obj"); }
 			// The constructor does not add a reference, so the share call afterwards gives the new
@@ -32,7 +32,7 @@ namespace Evtetix.Cvb.Driver
 			if( !ImgLib.IsImage( handle) ) { throw new System.ArgumentException( "Native handle is not an IImageVPA type"); }
 			// Parts shares the same native object with a separate reference, so the image and
 			// Parts each release their own reference.
-			this.Parts = Driver.Composite.FromHandle( handle, ShareObject.Yes);
+			this.Parts = Composite.FromHandle( handle, ShareObject.Yes);
 		}
 
 		/// <summary>
@@ -49,8 +49,8 @@ namespace Evtetix.Cvb.Driver
 		}
 
 		/// <summary>
-		/// Gets the individual parts as <see cref="Driver.Composite"/>.
+		/// Gets the individual parts as <see cref="Composite"/>.
 		/// </summary>
-		public Driver.Composite Parts { get; private set; }
+		public Composite Parts { get; private set; }
 	}
 }

@@ -32,6 +32,20 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public const int NewMetaData = 0x05;
 
+    /// <summary>
+    /// Holds one observable per event the device supports, keyed by its event ID.
+    /// </summary>
+    internal NotifyDictionary(Device device)
+      : base(new Dictionary<int, INotifyObservable>())
+    {
+      var num = StandardProcessing((out IntPtr count) => DriverLib.NOGetNumSupported(device.Handle, out count)).ToInt32();
+      for (var i = 0; i < num; i++)
+      {
+        var observable = new NotifyObservable(device, i);
+        Dictionary[observable.ID] = observable;
+      }
+    }
+
     ~NotifyDictionary()
     {
       Dispose(false);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Evtetix.Cvb.Runtime.InteropServices;
 using Evtetix.Cvb.Utilities;
 
 namespace Evtetix.Cvb.Driver
@@ -8,8 +9,8 @@ namespace Evtetix.Cvb.Driver
 	/// This class provides access to point clouds acquired by a device stream.
 	/// </summary>
 	/// <remarks>
-	/// The returned <see cref="Driver.PointCloud"/> objects are released
-	/// when this stream is disposed, or earlier by invoking <see cref="Driver.PointCloud.Dispose()"/> on them.
+	/// The returned <see cref="PointCloud"/> objects are released
+	/// when this stream is disposed, or earlier by invoking <see cref="PointCloud.Dispose()"/> on them.
 	/// </remarks>
 	public class PointCloudStream : Driver.CompositeStreamBase
 	{
@@ -39,7 +40,7 @@ namespace Evtetix.Cvb.Driver
 			{
 				// No: the new point cloud takes over the reference returned by the wait instead of
 				// adding one, so the native object has no extra owner.
-				var present = Driver.PointCloud.FromHandle( imgHandle, ShareObject.No);
+				var present = PointCloud.FromHandle( imgHandle, ShareObject.No);
 				// Registering ties the point cloud's lifetime to the stream, so it is disposed
 				// with the stream unless the caller disposes it first.
 				return RegisterComposite( present);
@@ -118,7 +119,7 @@ namespace Evtetix.Cvb.Driver
 			if (waitStatus == WaitStatus.Ok)
 			{
 				// No means the wrapper takes over the reference returned by the wait.
-				var present = Driver.PointCloud.FromHandle(imgHandle, ShareObject.No);
+				var present = PointCloud.FromHandle(imgHandle, ShareObject.No);
 				return RegisterComposite(present);
 			}
 			return null;

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using Evtetix.Cvb.Runtime.InteropServices;
 using static Evtetix.Cvb.Runtime.InteropServices.Processing;
-using IndirectBinding = Evtetix.Cvb.Runtime.InteropServices.Processing.StandardProcessingFunction1<IntPtr>;
+using IndirectBinding = Evtetix.Cvb.Runtime.InteropServices.Processing.StandardProcessingFunction1<System.IntPtr>;
 using VoidBinding = Evtetix.Cvb.Runtime.InteropServices.Processing.StandardProcessingFunctionVoid;
 
 namespace Evtetix.Cvb.Driver
@@ -222,7 +222,7 @@ namespace Evtetix.Cvb.Driver
 
 			// Old buffer images are disposed only when the device image is reused; in the other
 			// mode they are left to whoever holds them.
-			if (mode == DeviceUpdateMode.ReuseDeviceImage)
+			if (mode == DeviceUpdateMode.UpdateDeviceImage)
 				UnlockBuffers(tmpImageList);
 		}
 

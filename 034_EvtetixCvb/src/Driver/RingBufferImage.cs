@@ -25,6 +25,18 @@ namespace Evtetix.Cvb.Driver
 			this.RawTimestamp = rawTimestamp;
 		}
 
+		/// <summary>
+		/// Wraps the image of one buffer of the ring; the timestamp is taken when available.
+		/// </summary>
+		internal RingBufferImage(RingBuffer ringBuffer, int bufferIndex)
+			: base(Processing.StandardProcessing((out IntPtr handle) => DriverLib.RBGetBufferImage(ringBuffer.Parent.Handle, bufferIndex, out handle)))
+		{
+			this.Parent = ringBuffer;
+			this.BufferIndex = bufferIndex;
+			if (DriverLib.RBGetRingBufferInfo(ringBuffer.Parent.Handle, bufferIndex, TimestampInfo, out var timestamp) >= 0)
+				this.RawTimestamp = timestamp;
+		}
+
 		private static IntPtr CreateTestImage(Size2D size, Int32 numPlanes, DataType dataType)
 		{
 			if (!ImgLib.CreateGenericImageDT(numPlanes, size.Width, size.Height,

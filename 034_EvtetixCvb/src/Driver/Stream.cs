@@ -12,7 +12,7 @@ namespace Evtetix.Cvb.Driver
     /// <see cref="Device"/> objects.
     /// </summary>
     [DebuggerDisplay("Running = {IsRunning}")]
-    public abstract class Stream : IStream, IDisposable
+    public abstract class Stream : IStream, IAcquisition, IDisposable
     {
         /// <summary>
         /// Contains the maximum amount of time a <see cref="Stream"/> waiting method can

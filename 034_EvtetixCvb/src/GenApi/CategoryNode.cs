@@ -43,7 +43,7 @@ namespace Evtetix.Cvb.GenApi
     /// </summary>
     [DebuggerTypeProxy(typeof(CategoryNodeDebugView))]
     [DebuggerDisplay("{Name} : Count = {NodeCount}", Name = "{Name}")]
-    public class CategoryNode : ValueNode, ICategoryNode
+    public class CategoryNode : ValueNode, ICategoryNode, IEnumerable<Node>
     {
         internal CategoryNode(NodeMap parent, IntPtr handle) : base(parent, handle) { }
 

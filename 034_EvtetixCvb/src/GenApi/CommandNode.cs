@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using Evtetix.Cvb.Properties;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 namespace Evtetix.Cvb.GenApi
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Evtetix.Cvb.Properties;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 using Evtetix.Cvb.Utilities;
 
 namespace Evtetix.Cvb.GenApi

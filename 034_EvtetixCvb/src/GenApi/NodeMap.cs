@@ -8,7 +8,7 @@ using System.Linq;
 using System.Text;
 using Evtetix.Cvb.Collections.Generic;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 using Evtetix.Cvb.Properties;
 using Evtetix.Cvb.Utilities;
@@ -22,7 +22,7 @@ namespace Evtetix.Cvb.GenApi
   /// </summary>
   [DebuggerTypeProxy(typeof(NodeMapDebugView))]
   [DebuggerDisplay("Count = {Count}", Name = "{ModuleName}")]
-  public sealed class NodeMap : ReadOnlyDictionaryBase<string, Node>, INodeMap
+  public sealed class NodeMap : ReadOnlyDictionaryBase<string, Node>, INodeMap, INativeHandle
   {
     /// <summary>
     /// The map owns the handle from here on. _lastPoll starts now, so the first PollNodes reports
@@ -667,7 +667,7 @@ namespace Evtetix.Cvb.GenApi
     public void LoadSettings(string filename)
     {
       NativeCall(() => StringUtilities.UnmanagedStringCall(() => GenApiLib.NMLoadSetW(Handle, filename, null, IntPtr.Zero),
-                                             () => GenApiLib.NMLoadSet(Handle, filename, null, IntPtr.Zero)));
+                                             () => GenApiLib.NMLoadSet(Handle, filename, (NodeProcessCallback)null, IntPtr.Zero)));
     }
 
 
@@ -678,7 +678,7 @@ namespace Evtetix.Cvb.GenApi
     public void SaveSettings(string filename)
     {
       NativeCall(() => StringUtilities.UnmanagedStringCall(() => GenApiLib.NMSaveSetW(Handle, filename, null, IntPtr.Zero),
-                                             () => GenApiLib.NMSaveSet(Handle, filename, null, IntPtr.Zero)));
+                                             () => GenApiLib.NMSaveSet(Handle, filename, (NodeProcessCallback)null, IntPtr.Zero)));
     }
 
     /// <summary>
@@ -691,7 +691,7 @@ namespace Evtetix.Cvb.GenApi
       // Names are joined with "|": {"Gain", "ExposureTime"} becomes "Gain|ExposureTime". A null
       // array throws ArgumentNullException from string.Join.
       NativeCall(() => StringUtilities.UnmanagedStringCall(() => GenApiLib.NMSaveSetExW(Handle, filename, string.Join("|", nodeNames), null, IntPtr.Zero),
-                                             () => GenApiLib.NMSaveSetEx(Handle, filename, string.Join("|", nodeNames), null, IntPtr.Zero)));
+                                             () => GenApiLib.NMSaveSetEx(Handle, filename, string.Join("|", nodeNames), (NodeProcessCallback)null, IntPtr.Zero)));
     }
 
     /// <summary>

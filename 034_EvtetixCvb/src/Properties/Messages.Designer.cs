@@ -103,6 +103,15 @@ namespace Evtetix.Cvb.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Cannot access a disposed {0} object..
+        /// </summary>
+        internal static string GenericObjectDisposed {
+            get {
+                return ResourceManager.GetString("GenericObjectDisposed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The format is not supported..
         /// </summary>
         internal static string ImageFormatNotSupported {

@@ -206,11 +206,11 @@ namespace Evtetix.Cvb.Utilities
         // IOException.
         const int bufferSize = 260;
 
-        String result = StringUtilities.GetUnmanagedString(
+        String result = StringUtilities.GetUnmanagedString(new[] {
           new StringUtilities.StringQueryFixedLength<bool>(
             (s, size) => UtilitiesLib.GetCVBDirectoryW(s, new IntPtr(size))),
           new StringUtilities.StringQueryFixedLength<bool>(
-            (s, size) => UtilitiesLib.GetCVBDirectory(s, new IntPtr(size))),
+            (s, size) => UtilitiesLib.GetCVBDirectory(s, new IntPtr(size))) },
           bufferSize, (x => x));
 
         if (string.IsNullOrEmpty(result))
@@ -232,11 +232,11 @@ namespace Evtetix.Cvb.Utilities
       {
         const int bufferSize = 260;
 
-        String result = StringUtilities.GetUnmanagedString(
+        String result = StringUtilities.GetUnmanagedString(new[] {
           new StringUtilities.StringQueryFixedLength<bool>(
             (s, size) => UtilitiesLib.GetCVBDataDirectoryW(s, new IntPtr(size))),
           new StringUtilities.StringQueryFixedLength<bool>(
-            (s, size) => UtilitiesLib.GetCVBDataDirectory(s, new IntPtr(size))),
+            (s, size) => UtilitiesLib.GetCVBDataDirectory(s, new IntPtr(size))) },
           bufferSize, (x => x));
 
         if (string.IsNullOrEmpty(result))

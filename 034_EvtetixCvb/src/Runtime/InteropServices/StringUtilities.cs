@@ -215,7 +215,7 @@ namespace Evtetix.Cvb.Runtime.InteropServices
         /// <param name="functions">The native functions to call (supported OS dependent).</param>
         /// <returns>The result.</returns>
         public static TRes UnmanagedStringCall<TRes>(
-            Func<TRes>[] functions)
+            params Func<TRes>[] functions)
         {
             // The index rule is the same: 0 for Windows and 1 for Linux. The result of the chosen
             // call is returned without any check.
@@ -230,7 +230,7 @@ namespace Evtetix.Cvb.Runtime.InteropServices
         /// </summary>
         /// <param name="functions">The native functions to call (supported OS dependent).</param>
         public static void UnmanagedStringCall(
-            Action[] functions)
+            params Action[] functions)
         {
             // This is the void form, with the same index rule; other systems throw
             // InvalidOperationException.

@@ -1,0 +1,57 @@
+using System;
+using System.Windows.Forms;
+using Cvb;
+
+namespace CSMultiCam {
+	/// <summary>
+	/// Start window of the multi-camera viewer: every image or driver file opened here gets its own
+	/// <see cref="ImageForm"/>, and its image lives until that form is closed.
+	/// </summary>
+	public class MainForm : Form {
+		private readonly OpenFileDialog _openDialog = new OpenFileDialog();
+
+		public MainForm() {
+			Text = "CSMultiCam";
+			_openDialog.Filter = "Image and driver files|*.bmp;*.vin;*.emu;*.avi|All files|*.*";
+			_openDialog.Multiselect = true;
+			Button btnOpen = new Button();
+			btnOpen.Text = "Open image or driver...";
+			btnOpen.Dock = DockStyle.Fill;
+			btnOpen.Click += btnOpen_Click;
+			Controls.Add(btnOpen);
+			ClientSize = new System.Drawing.Size(240, 60);
+		}
+
+		[STAThread]
+		public static void Main() {
+			Application.EnableVisualStyles();
+			Application.Run(new MainForm());
+		}
+
+		private void btnOpen_Click(object sender, EventArgs e) {
+			if(_openDialog.ShowDialog(this) != DialogResult.OK) {
+				return;
+			}
+			foreach(string path in _openDialog.FileNames) {
+				OpenImageForm(path);
+			}
+		}
+
+		private void OpenImageForm(string path) {
+			SharedImg img;
+			if(!Cvb.Image.LoadImageFile(path, out img)) {
+				MessageBox.Show(this, "Error loading " + path, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			try {
+				ImageForm form = new ImageForm(img);
+				form.Text = path;
+				form.FormClosed += (s, args) => img.Dispose();
+				form.Show();
+			} catch(Exception ex) {
+				img.Dispose();
+				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Evtetix.Cvb.Collections.Generic {
+  /// <summary>
+  /// Direction of a sort.
+  /// </summary>
+  public enum SortDirection {
+    Ascending,
+    Descending,
+  }
+}

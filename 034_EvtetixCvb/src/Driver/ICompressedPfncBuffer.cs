@@ -1,0 +1,10 @@
+namespace Evtetix.Cvb.Driver
+{
+    /// <summary>
+    /// A PFNC buffer whose data is encoded.
+    /// </summary>
+    public interface ICompressedPfncBuffer : IPfncBuffer
+    {
+        CompressionType CompressionType { get; }
+    }
+}

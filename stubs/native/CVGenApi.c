@@ -1,0 +1,766 @@
+/* Stand-in, not the vendor runtime: libCVGenApi, the GenICam node maps behind the wrappers' GenApiLib
+ * and EditBindings' CVGenApiLib. A node map is really loaded from a GenICam XML file (libxml2);
+ * nodes are CvObjects (cvobject.h, freed by libCVCImg's ReleaseObject). There is no device behind
+ * it: values live in the nodes themselves (pValue/pMin/pMax/pInc/pIs* links are followed).
+ * Ansi entry points take UTF-8 char*, the ...W ones UTF-16. String outputs use size-then-fill: a
+ * NULL buffer only reports the size (characters including the terminating zero). */
+#include <ctype.h>
+#include <float.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+#include <strings.h>
+#include <libxml/parser.h>
+#include <libxml/hash.h>
+#include "cvobject.h"
+#include "cvcimg.h"
+
+#define E_ERROR    ((int)0x80000001)
+#define E_PARAM    ((int)0x80000002)
+#define E_FILEIO   ((int)0x80000003)
+#define E_NOTSUP   ((int)0x80000013)
+#define E_WRONGOBJ ((int)0x8000001D)
+#define E_ACCESS   ((int)0x8000002D)
+#define E_NOTFOUND ((int)0x8000002E)
+
+enum { NT_Boolean = 1, NT_Category, NT_Command, NT_Enumeration, NT_EnumEntry, NT_Float, NT_Integer,
+       NT_String, NT_Port, NT_Node };
+enum { AM_NI, AM_NA, AM_RO, AM_WO, AM_RW };
+
+typedef struct { char *k, *v; } Prop;
+typedef struct Reg { void (*cb)(void *node, void *priv); void *priv; struct Reg *next; } Reg;
+typedef struct NodeMap NodeMap;
+typedef struct Node {
+  CvObject obj;
+  NodeMap *map; /* NULL once the map is gone */
+  int type, idx, verify;
+  char *name, *sym; /* sym: symbolic name of an EnumEntry */
+  Prop *p; int np;  /* child elements of the XML node, in order */
+  int64_t ival; double fval; char *sval;
+  long polled;
+  Reg *regs;
+} Node;
+struct NodeMap {
+  CvObject obj;
+  Node **nodes; int n, cap;
+  xmlHashTablePtr byname;
+  Prop *attrs; int nattrs; /* attributes of RegisterDescription */
+};
+typedef struct { char t; int64_t i; double f; const char *s; } Var; /* t: i, f, b, s */
+
+static const char *prop(Prop *p, int np, const char *k) {
+  for (int i = 0; i < np; i++) if (!strcmp(p[i].k, k)) return p[i].v;
+  return NULL;
+}
+static void add_prop(Prop **p, int *np, const char *k, const char *v) {
+  *p = realloc(*p, (*np + 1) * sizeof(Prop));
+  (*p)[*np].k = strdup(k); (*p)[*np].v = strdup(v); (*np)++;
+}
+static void free_props(Prop *p, int np) {
+  for (int i = 0; i < np; i++) { free(p[i].k); free(p[i].v); }
+  free(p);
+}
+#define NPROP(n, k) prop((n)->p, (n)->np, k)
+
+static Node *find(NodeMap *m, const char *name) {
+  return m && m->byname && name ? xmlHashLookup(m->byname, (const xmlChar *)name) : NULL;
+}
+static Node *link_(Node *n, const char *k) { return n->map ? find(n->map, NPROP(n, k)) : NULL; }
+/* the node that holds the value: follows pValue */
+static Node *cell(Node *n) {
+  Node *t;
+  for (int d = 0; d < 8 && (t = link_(n, "pValue")); d++) n = t;
+  return n;
+}
+
+static int parse_int(const char *s, int64_t *o) {
+  char *e;
+  if (!s || !*s) return E_PARAM;
+  *o = strtoll(s, &e, 0);
+  return *e ? E_PARAM : 0;
+}
+static int parse_flt(const char *s, double *o) {
+  char *e;
+  if (!s || !*s) return E_PARAM;
+  *o = strtod(s, &e);
+  return *e ? E_PARAM : 0;
+}
+static int parse_bool(const char *s, int64_t *o) {
+  static const char *t[] = {"1", "true", "yes", "on"}, *f[] = {"0", "false", "no", "off"};
+  for (int i = 0; i < 4; i++) {
+    if (s && !strcasecmp(s, t[i])) return *o = 1, 0;
+    if (s && !strcasecmp(s, f[i])) return *o = 0, 0;
+  }
+  return parse_int(s, o);
+}
+static int word(const char *s, const char *const *w, int nw, int first, int def) {
+  for (int i = 0; s && i < nw; i++) if (!strcmp(s, w[i])) return first + i;
+  return def;
+}
+
+static int64_t cell_int(Node *c) {
+  int64_t v = 0;
+  if (c->type == NT_Float) return (int64_t)c->fval;
+  if (c->type == NT_String) parse_int(c->sval, &v); else v = c->ival;
+  return v;
+}
+static double cell_flt(Node *c) {
+  double v = 0;
+  if (c->type == NT_Float) return c->fval;
+  if (c->type == NT_String) parse_flt(c->sval, &v); else v = (double)c->ival;
+  return v;
+}
+static void cell_put(Node *c, int64_t i, double f, int isf) {
+  char t[64];
+  if (c->type == NT_Float) c->fval = isf ? f : (double)i;
+  else if (c->type == NT_String) {
+    isf ? snprintf(t, sizeof t, "%.15g", f) : snprintf(t, sizeof t, "%lld", (long long)i);
+    free(c->sval); c->sval = strdup(t);
+  } else c->ival = isf ? (int64_t)f : i;
+}
+
+static int access_mode(Node *n, int d) {
+  Node *t;
+  if ((t = link_(n, "pIsImplemented")) && !cell_int(cell(t))) return AM_NI;
+  if ((t = link_(n, "pIsAvailable")) && !cell_int(cell(t))) return AM_NA;
+  int am = n->type == NT_Category || n->type == NT_EnumEntry ? AM_RO : n->type == NT_Command ? AM_WO : AM_RW;
+  if (d < 8 && (t = link_(n, "pValue"))) am = access_mode(t, d + 1);
+  static const char *ams[] = {"NI", "NA", "RO", "WO", "RW"};
+  const char *s = NPROP(n, "ImposedAccessMode");
+  int im = word(s ? s : NPROP(n, "AccessMode"), ams, 5, AM_NI, -1);
+  if (im >= 0 && (am == AM_RW || im < AM_RO)) am = im;
+  if ((t = link_(n, "pIsLocked")) && cell_int(cell(t))) am = am == AM_RW ? AM_RO : am == AM_WO ? AM_NA : am;
+  return am;
+}
+
+/* limits: the p-link, else the element, else the default */
+static int64_t lim_int(Node *n, const char *k, int64_t def) {
+  char pk[16]; Node *t; int64_t v;
+  snprintf(pk, sizeof pk, "p%s", k);
+  if ((t = link_(n, pk))) return cell_int(cell(t));
+  return parse_int(NPROP(n, k), &v) ? def : v;
+}
+static int lim_flt(Node *n, const char *k, double def, double *o) {
+  char pk[16]; Node *t;
+  snprintf(pk, sizeof pk, "p%s", k);
+  if ((t = link_(n, pk))) return *o = cell_flt(cell(t)), 0;
+  if (!parse_flt(NPROP(n, k), o)) return 0;
+  *o = def;
+  return E_NOTSUP;
+}
+
+static Node *entry_at(Node *e, int idx, int *count) {
+  Node *r = NULL; int c = 0;
+  for (int i = 0; i < e->np; i++)
+    if (!strcmp(e->p[i].k, "EnumEntry") && c++ == idx) r = find(e->map, e->p[i].v);
+  if (count) *count = c;
+  return r;
+}
+static Node *entry_by(Node *e, const char *sym, int64_t val) {
+  Node *x;
+  for (int i = 0; (x = entry_at(e, i, NULL)); i++)
+    if (sym ? !strcmp(x->sym, sym) || !strcmp(x->name, sym) : x->ival == val) return x;
+  return NULL;
+}
+
+/* ---- values ---- */
+static int read_value(Node *n, Var *v) {
+  Node *c = cell(n);
+  switch (n->type) {
+  case NT_Integer: case NT_Enumeration: v->t = 'i'; v->i = cell_int(c); return 0;
+  case NT_EnumEntry: v->t = 'i'; v->i = n->ival; return 0;
+  case NT_Float: v->t = 'f'; v->f = cell_flt(c); return 0;
+  case NT_Boolean: {
+    int64_t on = 1;
+    if (c == n) { v->t = 'b'; v->i = n->ival != 0; return 0; }
+    parse_int(NPROP(n, "OnValue"), &on);
+    v->t = 'b'; v->i = cell_int(c) == on; return 0;
+  }
+  case NT_String:
+    if (c->type != NT_String) return E_NOTSUP;
+    v->t = 's'; v->s = c->sval ? c->sval : ""; return 0;
+  case NT_Command: v->t = 'b'; v->i = 1; return 0; /* executes at once, so always done */
+  }
+  return E_NOTSUP;
+}
+static int var_int(Var *v, int64_t *o) {
+  if (v->t == 's') return parse_int(v->s, o);
+  *o = v->t == 'f' ? (int64_t)v->f : v->i;
+  return 0;
+}
+static int var_flt(Var *v, double *o) {
+  if (v->t == 's') return parse_flt(v->s, o);
+  *o = v->t == 'f' ? v->f : (double)v->i;
+  return 0;
+}
+static int var_bool(Var *v, int64_t *o) {
+  if (v->t == 's') return parse_bool(v->s, o);
+  *o = v->t == 'f' ? v->f != 0 : v->i != 0;
+  return 0;
+}
+static const char *var_str(Var *v, char *t) {
+  if (v->t == 's') return v->s;
+  if (v->t == 'f') snprintf(t, 64, "%.15g", v->f); else snprintf(t, 64, "%lld", (long long)v->i);
+  return t;
+}
+
+static void fire(Node *n) {
+  for (Reg *r = n->regs, *nx; r; r = nx) { nx = r->next; r->cb(n, r->priv); }
+}
+/* calls the update callbacks of n, of its value node and of nodes that depend on those */
+static void notify(Node *n) {
+  static const char *deps[] = {"pValue", "pMin", "pMax", "pInc", "pIsAvailable", "pIsImplemented",
+                               "pIsLocked", "pInvalidator", "pVariable"};
+  NodeMap *m = n->map;
+  if (!m) { fire(n); return; }
+  char *hit = calloc(m->n, 1);
+  hit[n->idx] = 1; hit[cell(n)->idx] = 1;
+  for (int pass = 0, more = 1; more && pass < 4; pass++) {
+    more = 0;
+    for (int j = 0; j < m->n; j++) {
+      Node *x = m->nodes[j], *t;
+      for (int i = 0; !hit[j] && i < x->np; i++)
+        if (word(x->p[i].k, deps, 9, 1, 0) && (t = find(m, x->p[i].v)) && hit[t->idx]) hit[j] = more = 1;
+    }
+  }
+  for (int j = 0; j < m->n; j++) if (hit[j]) fire(m->nodes[j]);
+  free(hit);
+}
+
+static int write_value(Node *n, Var *v) {
+  Node *c = cell(n), *e;
+  int64_t i; double f, lo, hi; int r;
+  switch (n->type) {
+  case NT_Integer:
+    if ((r = var_int(v, &i))) return r;
+    int64_t mn = lim_int(n, "Min", INT64_MIN), inc = lim_int(n, "Inc", 1);
+    if (i < mn || i > lim_int(n, "Max", INT64_MAX) || (inc > 1 && (i - mn) % inc)) return E_PARAM;
+    cell_put(c, i, 0, 0); break;
+  case NT_Float:
+    if ((r = var_flt(v, &f))) return r;
+    lim_flt(n, "Min", -DBL_MAX, &lo); lim_flt(n, "Max", DBL_MAX, &hi);
+    if (f < lo || f > hi) return E_PARAM;
+    cell_put(c, 0, f, 1); break;
+  case NT_Boolean:
+    if ((r = var_bool(v, &i))) return r;
+    if (c == n) n->ival = i != 0;
+    else {
+      int64_t on = 1, off = 0;
+      parse_int(NPROP(n, "OnValue"), &on); parse_int(NPROP(n, "OffValue"), &off);
+      cell_put(c, i ? on : off, 0, 0);
+    }
+    break;
+  case NT_String:
+    if (c->type != NT_String) return E_NOTSUP;
+    { char t[64]; const char *s = var_str(v, t); free(c->sval); c->sval = strdup(s); }
+    break;
+  case NT_Enumeration:
+    if (v->t == 's') e = entry_by(n, v->s, 0);
+    else if ((r = var_int(v, &i))) return r;
+    else e = entry_by(n, NULL, i);
+    if (!e || access_mode(e, 0) < AM_RO) return E_PARAM;
+    cell_put(c, e->ival, 0, 0); break;
+  case NT_Command:
+    if ((r = var_bool(v, &i))) return r;
+    if (!i) return 0;
+    if (c != n) { int64_t cv = 1; parse_int(NPROP(n, "CommandValue"), &cv); cell_put(c, cv, 0, 0); }
+    break;
+  default: return E_NOTSUP;
+  }
+  notify(n);
+  return 0;
+}
+
+static int get_value(void *h, Var *v) {
+  Node *n = h;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  int am = n->type == NT_Command ? AM_RO : access_mode(n, 0);
+  if (am != AM_RO && am != AM_RW) return E_ACCESS;
+  return read_value(n, v);
+}
+static int set_value(void *h, Var v) {
+  Node *n = h;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  int am = access_mode(n, 0);
+  if (am != AM_WO && am != AM_RW) return CvStubSetError(E_ACCESS, "%s is not writable", n->name), E_ACCESS;
+  int r = write_value(n, &v);
+  if (r < 0) CvStubSetError(r, "%s: value not accepted", n->name);
+  return r;
+}
+/* value as text: enumerations and entries give their symbolic name */
+static int get_text(void *h, const char **s, char *t) {
+  Var v; Node *n = h, *e;
+  int r = get_value(h, &v);
+  if (r < 0) return r;
+  if (n->type == NT_EnumEntry) return *s = n->sym, 0;
+  if (n->type == NT_Enumeration) return (e = entry_by(n, NULL, v.i)) ? (*s = e->sym, 0) : E_NOTSUP;
+  *s = var_str(&v, t);
+  return 0;
+}
+
+/* ---- node info (ids as in the wrappers' NodeInfo / TNodeInfo) ---- */
+static int info(void *h, int cmd, Var *v) {
+  static const char *vis[] = {"Beginner", "Expert", "Guru"}, *cache[] = {"NoCache", "WriteThrough", "WriteAround"},
+                    *rep[] = {"Linear", "Logarithmic", "Boolean", "PureNumber", "HexNumber", "IPV4Address", "MACAddress"};
+  Node *n = h; const char *s; int c;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  v->t = 'i'; v->i = 0;
+  switch (cmd) {
+  case 0: v->t = 's'; v->s = n->name; return 0;
+  case 1: v->t = 's'; v->s = (s = NPROP(n, "DisplayName")) ? s : n->name; return 0;
+  case 2: v->i = access_mode(n, 0); return 0;
+  case 3: case 4: case 5: {
+    static const char *k[] = {"Max", "Min", "Inc"};
+    static const int64_t d[] = {INT64_MAX, INT64_MIN, 1};
+    if (n->type == NT_Integer) { v->i = lim_int(n, k[cmd - 3], d[cmd - 3]); return 0; }
+    if (n->type != NT_Float) return E_NOTSUP;
+    v->t = 'f';
+    return lim_flt(n, k[cmd - 3], cmd == 3 ? DBL_MAX : -DBL_MAX, &v->f) && cmd == 5 ? E_NOTSUP : 0;
+  }
+  case 6: if (n->type != NT_Enumeration) return E_NOTSUP;
+    entry_at(n, -1, &c); v->i = c; return 0;
+  case 7: v->t = 'b'; v->i = (s = NPROP(n, "Streamable")) && !strcmp(s, "Yes"); return 0;
+  case 8: v->i = word(NPROP(n, "Cachable"), cache, 3, 0, 1); return 0;
+  case 9: case 10: case 13: case 17: {
+    const char *k = cmd == 9 ? "ToolTip" : cmd == 10 ? "Description" : cmd == 13 ? "EventID" : "Unit";
+    v->t = 's'; v->s = (s = NPROP(n, k)) ? s : ""; return 0;
+  }
+  case 11: v->i = (s = NPROP(n, "Visibility")) && !strcmp(s, "Invisible") ? -1 : word(s, vis, 3, 0, 0); return 0;
+  case 12: v->i = -1; parse_int(NPROP(n, "PollingTime"), &v->i); return 0;
+  case 14: parse_int(NPROP(n, "Address"), &v->i); return 0;
+  case 15: parse_int(NPROP(n, "Length"), &v->i); return 0;
+  case 16: v->i = word(NPROP(n, "Representation"), rep, 7, 0, 3); return 0;
+  case 18: v->t = 's'; v->s = (s = NPROP(n, "pAlias")) ? s : ""; return 0;
+  case 19: v->t = 'b'; v->i = (s = NPROP(n, "IsDeprecated")) && !strcmp(s, "Yes"); return 0;
+  case 20: /* a feature: listed by some category */
+    v->t = 'b';
+    for (int j = 0; n->map && j < n->map->n; j++) {
+      Node *x = n->map->nodes[j];
+      for (int i = 0; i < x->np; i++) if (!strcmp(x->p[i].k, "pFeature") && !strcmp(x->p[i].v, n->name)) v->i = 1;
+    }
+    return 0;
+  }
+  return E_PARAM;
+}
+
+/* ---- node lists: 0 children of a category, 1 selected, 2 enum entries, 3 selecting ---- */
+static int list_item(void *h, int list, int idx, const char **name, int *count) {
+  static const char *key[] = {"pFeature", "pSelected", "EnumEntry"};
+  Node *n = h; int c = 0;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE) || list < 0 || list > 3) return E_PARAM;
+  *name = NULL;
+  if ((list == 0 && n->type != NT_Category) || (list == 2 && n->type != NT_Enumeration)) {
+    if (count) *count = 0;
+    return E_WRONGOBJ;
+  }
+  if (list < 3) {
+    for (int i = 0; i < n->np; i++) if (!strcmp(n->p[i].k, key[list]) && c++ == idx) *name = n->p[i].v;
+  } else {
+    for (int j = 0; n->map && j < n->map->n; j++) {
+      Node *x = n->map->nodes[j];
+      for (int i = 0; i < x->np; i++)
+        if (!strcmp(x->p[i].k, "pSelected") && !strcmp(x->p[i].v, n->name)) { if (c++ == idx) *name = x->name; break; }
+    }
+  }
+  if (count) *count = c;
+  return count || *name ? 0 : E_PARAM;
+}
+
+/* ---- strings in and out ---- */
+static int put_a(const char *s, char *buf, intptr_t *size) {
+  intptr_t k = strlen(s);
+  if (!size) return E_PARAM;
+  if (buf && *size > 0) { intptr_t c = k < *size ? k : *size - 1; memcpy(buf, s, c); buf[c] = 0; }
+  *size = k + 1;
+  return 0;
+}
+static int put_w(const char *s, uint16_t *buf, intptr_t *size) {
+  const unsigned char *p = (const unsigned char *)s;
+  intptr_t k = 0, cap;
+  if (!size) return E_PARAM;
+  cap = buf ? *size : 0;
+  while (*p) {
+    uint32_t c = *p++;
+    int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+    if (extra) c &= 0x3F >> extra;
+    while (extra-- > 0 && (*p & 0xC0) == 0x80) c = c << 6 | (*p++ & 0x3F);
+    if (c >= 0x10000) { c -= 0x10000; if (k + 1 < cap) buf[k] = 0xD800 | c >> 10; k++; c = 0xDC00 | (c & 0x3FF); }
+    if (k + 1 < cap) buf[k] = (uint16_t)c;
+    k++;
+  }
+  if (cap > 0) buf[k < cap ? k : cap - 1] = 0;
+  *size = k + 1;
+  return 0;
+}
+static char *from_w(const uint16_t *w) {
+  size_t n = 0;
+  while (w && w[n]) n++;
+  char *o = malloc(n * 3 + 1), *p = o;
+  for (size_t i = 0; i < n; i++) {
+    uint32_t c = w[i];
+    if (c >= 0xD800 && c < 0xDC00 && i + 1 < n && w[i + 1] >= 0xDC00 && w[i + 1] < 0xE000)
+      c = 0x10000 + ((c - 0xD800) << 10) + (w[++i] - 0xDC00);
+    if (c < 0x80) *p++ = c;
+    else if (c < 0x800) { *p++ = 0xC0 | c >> 6; *p++ = 0x80 | (c & 63); }
+    else if (c < 0x10000) { *p++ = 0xE0 | c >> 12; *p++ = 0x80 | (c >> 6 & 63); *p++ = 0x80 | (c & 63); }
+    else { *p++ = 0xF0 | c >> 18; *p++ = 0x80 | (c >> 12 & 63); *p++ = 0x80 | (c >> 6 & 63); *p++ = 0x80 | (c & 63); }
+  }
+  *p = 0;
+  return o;
+}
+
+/* ---- loading ---- */
+static void node_destroy(CvObject *o) {
+  Node *n = (Node *)o;
+  for (Reg *r = n->regs, *nx; r; r = nx) { nx = r->next; free(r); }
+  free_props(n->p, n->np);
+  free(n->name); free(n->sym); free(n->sval); free(n);
+}
+static void map_clear(NodeMap *m) {
+  for (int i = 0; i < m->n; i++) { m->nodes[i]->map = NULL; cvobj_release(m->nodes[i]); }
+  free(m->nodes); m->nodes = NULL; m->n = m->cap = 0;
+  if (m->byname) xmlHashFree(m->byname, NULL);
+  m->byname = NULL;
+  free_props(m->attrs, m->nattrs); m->attrs = NULL; m->nattrs = 0;
+}
+static void map_destroy(CvObject *o) { map_clear((NodeMap *)o); free(o); }
+
+static int node_type(const char *el) {
+  static const struct { const char *e; int t; } tab[] = {
+    {"Boolean", NT_Boolean}, {"Category", NT_Category}, {"Command", NT_Command}, {"Enumeration", NT_Enumeration},
+    {"EnumEntry", NT_EnumEntry}, {"Float", NT_Float}, {"FloatReg", NT_Float}, {"SwissKnife", NT_Float},
+    {"Converter", NT_Float}, {"Integer", NT_Integer}, {"IntReg", NT_Integer}, {"MaskedIntReg", NT_Integer},
+    {"IntSwissKnife", NT_Integer}, {"IntConverter", NT_Integer}, {"StructEntry", NT_Integer},
+    {"String", NT_String}, {"StringReg", NT_String}, {"Port", NT_Port}};
+  for (size_t i = 0; i < sizeof tab / sizeof *tab; i++) if (!strcmp(el, tab[i].e)) return tab[i].t;
+  return NT_Node;
+}
+static char *trimmed(xmlNode *c) {
+  char *s = (char *)xmlNodeGetContent(c), *b = s, *e;
+  if (!s) return strdup("");
+  while (isspace((unsigned char)*b)) b++;
+  for (e = b + strlen(b); e > b && isspace((unsigned char)e[-1]); e--) ;
+  char *r = strndup(b, e - b);
+  xmlFree(s);
+  return r;
+}
+
+static int load_node(NodeMap *m, xmlNode *e, const char *owner) {
+  const char *el = (const char *)e->name;
+  if (!strcmp(el, "Group") || !strcmp(el, "StructReg")) {
+    for (xmlNode *c = e->children; c; c = c->next)
+      if (c->type == XML_ELEMENT_NODE && load_node(m, c, NULL) < 0) return E_ERROR;
+    return 0;
+  }
+  xmlChar *nm = xmlGetProp(e, (const xmlChar *)"Name");
+  if (!nm) return 0;
+  Node *n = cvobj_alloc(sizeof(Node), CVOBJ_KIND_NODE, node_destroy);
+  n->name = strdup((char *)nm);
+  xmlFree(nm);
+  n->map = m; n->type = node_type(el); n->idx = m->n;
+  if (m->n == m->cap) m->nodes = realloc(m->nodes, (m->cap = m->cap * 2 + 64) * sizeof(Node *));
+  m->nodes[m->n++] = n;
+  if (xmlHashAddEntry(m->byname, (const xmlChar *)n->name, n)) {
+    CvStubSetError(E_ERROR, "node %s is defined twice", n->name);
+    return E_ERROR;
+  }
+  for (xmlNode *c = e->children; c; c = c->next) {
+    if (c->type != XML_ELEMENT_NODE) continue;
+    if (!strcmp((const char *)c->name, "EnumEntry")) {
+      if (load_node(m, c, n->name) < 0) return E_ERROR;
+      xmlChar *en = xmlGetProp(c, (const xmlChar *)"Name");
+      if (en) { add_prop(&n->p, &n->np, "EnumEntry", (char *)en); xmlFree(en); }
+      continue;
+    }
+    char *t = trimmed(c);
+    add_prop(&n->p, &n->np, (const char *)c->name, t);
+    free(t);
+  }
+  const char *v = NPROP(n, "Value");
+  if (n->type == NT_Float) parse_flt(v, &n->fval);
+  else if (n->type == NT_String) n->sval = strdup(v ? v : "");
+  else if (n->type == NT_Boolean) parse_bool(v, &n->ival);
+  else parse_int(v, &n->ival);
+  if (n->type == NT_EnumEntry) {
+    const char *s = NPROP(n, "Symbolic");
+    size_t k = owner ? strlen(owner) : 0;
+    if (!s && owner && !strncmp(n->name, "EnumEntry_", 10) && !strncmp(n->name + 10, owner, k) && n->name[10 + k] == '_')
+      s = n->name + 11 + k;
+    n->sym = strdup(s ? s : n->name);
+  }
+  return 0;
+}
+
+static int load_doc(NodeMap *m, xmlDoc *doc) {
+  xmlNode *root = doc ? xmlDocGetRootElement(doc) : NULL;
+  if (!root || strcmp((const char *)root->name, "RegisterDescription")) {
+    xmlError *x = xmlGetLastError();
+    if (doc) CvStubSetError(E_ERROR, "the root element is not RegisterDescription");
+    else if (x && x->message) CvStubSetError(E_ERROR, "line %d: %.*s", x->line, (int)strcspn(x->message, "\n"), x->message);
+    else CvStubSetError(E_ERROR, "not XML");
+    return E_ERROR;
+  }
+  map_clear(m);
+  m->byname = xmlHashCreate(256);
+  for (xmlAttr *a = root->properties; a; a = a->next) {
+    xmlChar *v = xmlNodeGetContent((xmlNode *)a);
+    add_prop(&m->attrs, &m->nattrs, (const char *)a->name, v ? (char *)v : "");
+    xmlFree(v);
+  }
+  for (xmlNode *c = root->children; c; c = c->next)
+    if (c->type == XML_ELEMENT_NODE && load_node(m, c, NULL) < 0) return map_clear(m), E_ERROR;
+  /* every node reference (pValue, pFeature, ...) must name a node */
+  for (int j = 0; j < m->n; j++) {
+    Node *x = m->nodes[j];
+    for (int i = 0; i < x->np; i++)
+      if (x->p[i].k[0] == 'p' && isupper((unsigned char)x->p[i].k[1]) && !find(m, x->p[i].v)) {
+        CvStubSetError(E_ERROR, "node %s: %s refers to the unknown node '%s'", x->name, x->p[i].k, x->p[i].v);
+        return map_clear(m), E_ERROR;
+      }
+  }
+  return 0;
+}
+
+/* ==== exported entry points ==== */
+
+/* the GenApi schema version this stand-in reads */
+int GetGenApiVersion(int *major, int *minor, int *subMinor) {
+  *major = 1; *minor = 1; *subMinor = 0;
+  return 0;
+}
+
+int CreateNodeMap(void **nodeMap) {
+  if (!nodeMap) return E_PARAM;
+  *nodeMap = cvobj_alloc(sizeof(NodeMap), CVOBJ_KIND_NODEMAP, map_destroy);
+  return *nodeMap ? 0 : E_ERROR;
+}
+
+int NMLoadXMLFile(void *nodeMap, const char *fileName) {
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !fileName) return E_PARAM;
+  FILE *f = fopen(fileName, "rb");
+  if (!f) return CvStubSetError(E_FILEIO, "cannot open %s", fileName), E_FILEIO;
+  fclose(f);
+  xmlResetLastError();
+  xmlDoc *doc = xmlReadFile(fileName, NULL, XML_PARSE_NONET | XML_PARSE_NOERROR | XML_PARSE_NOWARNING);
+  int r = load_doc(nodeMap, doc);
+  xmlFreeDoc(doc);
+  return r;
+}
+
+int IsNodeMap(void *nodeMap) { return cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP); }
+int IsNode(void *node) { return cvobj_is(node, CVOBJ_KIND_NODE); }
+
+int NMNodeCount(void *nodeMap, int *count) {
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP)) return E_PARAM;
+  *count = ((NodeMap *)nodeMap)->n;
+  return 0;
+}
+
+static int nm_list(void *nodeMap, int index, const char **s) {
+  NodeMap *m = nodeMap;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || index < 0 || index >= m->n) return E_PARAM;
+  *s = m->nodes[index]->name;
+  return 0;
+}
+int NMListNode(void *nodeMap, int index, char *name, intptr_t *size) {
+  const char *s; int r = nm_list(nodeMap, index, &s);
+  return r < 0 ? r : put_a(s, name, size);
+}
+int NMListNodeW(void *nodeMap, int index, uint16_t *name, intptr_t *size) {
+  const char *s; int r = nm_list(nodeMap, index, &s);
+  return r < 0 ? r : put_w(s, name, size);
+}
+
+/* hands out a shared reference: the caller releases it with ReleaseObject */
+int NMGetNode(void *nodeMap, const char *name, void **node) {
+  Node *n;
+  if (node) *node = NULL;
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !name || !node) return E_PARAM;
+  if (!(n = find(nodeMap, name))) return E_NOTFOUND;
+  cvobj_share(n);
+  *node = n;
+  return 0;
+}
+int NMGetNodeW(void *nodeMap, const uint16_t *name, void **node) {
+  char *s = name ? from_w(name) : NULL;
+  int r = NMGetNode(nodeMap, s, node);
+  free(s);
+  return r;
+}
+
+/* node map info: 0 vendor, 1 model, 2-4 schema version, 5-7 device version, 8 namespace,
+ * 9 product GUID, 10 version GUID, 11 tooltip */
+static int nm_info(void *nodeMap, int cmd, Var *v) {
+  static const char *attr[] = {"VendorName", "ModelName", "SchemaMajorVersion", "SchemaMinorVersion",
+    "SchemaSubMinorVersion", "MajorVersion", "MinorVersion", "SubMinorVersion", "StandardNameSpace",
+    "ProductGuid", "VersionGuid", "ToolTip"};
+  NodeMap *m = nodeMap;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || cmd < 0 || cmd > 11) return E_PARAM;
+  const char *s = prop(m->attrs, m->nattrs, attr[cmd]);
+  v->t = 's'; v->s = s ? s : "";
+  if (cmd >= 2 && cmd <= 7) { v->t = 'i'; v->i = 0; parse_int(s, &v->i); }
+  return 0;
+}
+int NMInfoAsInteger(void *nodeMap, int cmd, int64_t *info) {
+  Var v; int r = nm_info(nodeMap, cmd, &v);
+  return r < 0 ? r : var_int(&v, info) ? E_NOTSUP : 0;
+}
+int NMInfoAsFloat(void *nodeMap, int cmd, double *info) {
+  Var v; int r = nm_info(nodeMap, cmd, &v);
+  return r < 0 ? r : var_flt(&v, info) ? E_NOTSUP : 0;
+}
+int NMInfoAsBoolean(void *nodeMap, int cmd, int *info) {
+  Var v; int64_t b; int r = nm_info(nodeMap, cmd, &v);
+  if (r < 0) return r;
+  if (var_bool(&v, &b)) return E_NOTSUP;
+  *info = b != 0;
+  return 0;
+}
+int NMInfoAsString(void *nodeMap, int cmd, char *info, intptr_t *size) {
+  Var v; char t[64]; int r = nm_info(nodeMap, cmd, &v);
+  return r < 0 ? r : put_a(var_str(&v, t), info, size);
+}
+int NMInfoAsStringW(void *nodeMap, int cmd, uint16_t *info, intptr_t *size) {
+  Var v; char t[64]; int r = nm_info(nodeMap, cmd, &v);
+  return r < 0 ? r : put_w(var_str(&v, t), info, size);
+}
+
+/* nodes with a PollingTime get their update callbacks once that time has passed */
+int NMPollNodes(void *nodeMap, int deltaMs) {
+  NodeMap *m = nodeMap;
+  int64_t pt;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP)) return E_PARAM;
+  for (int j = 0; j < m->n; j++) {
+    Node *n = m->nodes[j];
+    if (parse_int(NPROP(n, "PollingTime"), &pt) || pt <= 0) continue;
+    if ((n->polled += deltaMs) >= pt) { n->polled = 0; notify(n); }
+  }
+  return 0;
+}
+
+int NType(void *node, int *type) {
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  *type = ((Node *)node)->type;
+  return 0;
+}
+
+/* nothing is cached, so there is nothing to invalidate */
+int NInvalidate(void *node) { return cvobj_is(node, CVOBJ_KIND_NODE) ? 0 : E_PARAM; }
+
+int NRegisterUpdate(void *node, void (*callback)(void *, void *), void *priv, void **handle) {
+  Node *n = node;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE) || !callback || !handle) return E_PARAM;
+  Reg *r = calloc(1, sizeof(Reg));
+  r->cb = callback; r->priv = priv; r->next = n->regs; n->regs = r;
+  *handle = r;
+  return 0;
+}
+int NDeregisterUpdate(void *node, void *handle) {
+  Node *n = node;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  for (Reg **pp = &n->regs; *pp; pp = &(*pp)->next)
+    if (*pp == handle) { Reg *r = *pp; *pp = r->next; free(r); return 0; }
+  return E_PARAM;
+}
+
+int NInfoAsInteger(void *node, int cmd, int64_t *out) {
+  Var v; int r = info(node, cmd, &v);
+  return r < 0 ? r : var_int(&v, out) ? E_NOTSUP : 0;
+}
+int NInfoAsFloat(void *node, int cmd, double *out) {
+  Var v; int r = info(node, cmd, &v);
+  return r < 0 ? r : var_flt(&v, out) ? E_NOTSUP : 0;
+}
+int NInfoAsBoolean(void *node, int cmd, int *out) {
+  Var v; int64_t b; int r = info(node, cmd, &v);
+  if (r < 0) return r;
+  if (var_bool(&v, &b)) return E_NOTSUP;
+  *out = b != 0;
+  return 0;
+}
+int NInfoAsString(void *node, int cmd, char *out, intptr_t *size) {
+  Var v; char t[64]; int r = info(node, cmd, &v);
+  return r < 0 ? r : put_a(var_str(&v, t), out, size);
+}
+int NInfoAsStringW(void *node, int cmd, uint16_t *out, intptr_t *size) {
+  Var v; char t[64]; int r = info(node, cmd, &v);
+  return r < 0 ? r : put_w(var_str(&v, t), out, size);
+}
+
+/* the index-th entry of an enumeration: its value and symbolic name */
+static int info_enum(void *node, int index, int64_t *value, Node **e) {
+  Node *n = node;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (n->type != NT_Enumeration) return E_NOTSUP;
+  if (!(*e = entry_at(n, index, NULL))) return E_PARAM;
+  *value = (*e)->ival;
+  return 0;
+}
+int NInfoEnumW(void *node, int index, int64_t *value, uint16_t *s, intptr_t *size) {
+  Node *e; int r = info_enum(node, index, value, &e);
+  return r < 0 ? r : put_w(e->sym, s, size);
+}
+
+int NListCount(void *node, int list, int *count) {
+  const char *s;
+  if (!count) return E_PARAM;
+  return list_item(node, list, -1, &s, count);
+}
+int NList(void *node, int list, int index, char *entry, intptr_t *size) {
+  const char *s; int r = list_item(node, list, index, &s, NULL);
+  return r < 0 ? r : put_a(s, entry, size);
+}
+int NListW(void *node, int list, int index, uint16_t *entry, intptr_t *size) {
+  const char *s; int r = list_item(node, list, index, &s, NULL);
+  return r < 0 ? r : put_w(s, entry, size);
+}
+
+int NGetAsInteger(void *node, int64_t *value) {
+  Var v; int r = get_value(node, &v);
+  return r < 0 ? r : var_int(&v, value) ? E_NOTSUP : 0;
+}
+int NGetAsFloat(void *node, double *value) {
+  Var v; int r = get_value(node, &v);
+  return r < 0 ? r : var_flt(&v, value) ? E_NOTSUP : 0;
+}
+int NGetAsBoolean(void *node, int *value) {
+  Var v; int64_t b; int r = get_value(node, &v);
+  if (r < 0) return r;
+  if (var_bool(&v, &b)) return E_NOTSUP;
+  *value = b != 0;
+  return 0;
+}
+int NGetAsString(void *node, char *value, intptr_t *size) {
+  const char *s; char t[64]; int r = get_text(node, &s, t);
+  return r < 0 ? r : put_a(s, value, size);
+}
+int NGetAsStringW(void *node, uint16_t *value, intptr_t *size) {
+  const char *s; char t[64]; int r = get_text(node, &s, t);
+  return r < 0 ? r : put_w(s, value, size);
+}
+
+int NSetAsInteger(void *node, int64_t value) { return set_value(node, (Var){'i', value, 0, NULL}); }
+int NSetAsFloat(void *node, double value) { return set_value(node, (Var){'f', 0, value, NULL}); }
+int NSetAsBoolean(void *node, int value) { return set_value(node, (Var){'b', value != 0, 0, NULL}); }
+int NSetAsString(void *node, const char *value) {
+  return value ? set_value(node, (Var){'s', 0, 0, value}) : E_PARAM;
+}
+int NSetAsStringW(void *node, const uint16_t *value) {
+  if (!value) return E_PARAM;
+  char *s = from_w(value);
+  int r = NSetAsString(node, s);
+  free(s);
+  return r;
+}
+
+/* verify modes 0 none .. 3 read and write; kept with the node */
+int NGetVerifyMode(void *node, int *mode) {
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  *mode = ((Node *)node)->verify;
+  return 0;
+}
+int NSetVerifyMode(void *node, int mode) {
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  ((Node *)node)->verify = mode;
+  return 0;
+}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Evtetix.Cvb;
+using Xunit;
+using ClassicImage = Cvb.Image;
+using SharedImg = Cvb.SharedImg;
+
+namespace Evtetix.Tests
+{
+    public class ImageTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "evtetix-tests-" + Guid.NewGuid().ToString("N"));
+
+        public ImageTests() { Directory.CreateDirectory(_dir); }
+
+        public void Dispose() { Directory.Delete(_dir, true); }
+
+        [Fact]
+        public void ColorImageKeepsItsPlanesThroughTheClassicApi()
+        {
+            string path = Path.Combine(_dir, "rgb.bmp");
+            Assert.True(ClassicImage.CreateGenericImage(3, 5, 4, false, out SharedImg image));
+            using (image)
+            {
+                for (int plane = 0; plane < 3; ++plane)
+                {
+                    int value = 40 * plane + 7;
+                    Assert.True(ClassicImage.SetPixel(image, plane, 4, 3, ref value));
+                }
+                Assert.True(ClassicImage.WriteImageFile(image, path));
+            }
+            Assert.True(ClassicImage.LoadImageFile(path, out SharedImg loaded));
+            using (loaded)
+            {
+                Assert.Equal(3, ClassicImage.ImageDimension(loaded));
+                for (int plane = 0; plane < 3; ++plane)
+                    Assert.Equal(40 * plane + 7, ClassicImage.PixVal(loaded, plane, 4, 3));
+            }
+        }
+
+        [Fact]
+        public void MissingOrForeignFilesFailToLoad()
+        {
+            string text = Path.Combine(_dir, "text.bmp");
+            File.WriteAllText(text, "not a bitmap");
+            Assert.False(ClassicImage.LoadImageFile(text, out SharedImg img));
+        }
+    }
+}
