@@ -119,5 +119,31 @@ namespace Evtetix.Cvb.Foundation
             // Uses the base class's AOI overload over the whole lattice.
             return ExtractProjectedPointsFromPiece(cloud, new Rect() {Width = size.Width, Height = size.Height});
         }
+
+        /// <summary>
+        /// Extracts the projected points of the piece faces within the given AOI.
+        /// </summary>
+        /// <param name="cloud">The colored dense point cloud.</param>
+        /// <param name="aoi">AOI on the cloud.</param>
+        /// <returns>One projected point per face of the piece.</returns>
+        public override unsafe Point3Dd[] ExtractProjectedPointsFromPiece(DensePointCloud cloud, Rect aoi)
+        {
+            if (cloud == null)
+            {
+                throw new ArgumentNullException(nameof(cloud));
+            }
+
+            var points = new Point3Dd[12];
+            fixed (Point3Dd* pointsPtr = points)
+            {
+                var result = CVMetricLib.AQS12ExtractProjectedPointsFromDensePointCloudRect(cloud.Handle, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, Handle, (IntPtr)pointsPtr);
+                if (result < 0)
+                {
+                    throw CvbException.FromCvbResult(result, "Error extracting projected points");
+                }
+            }
+
+            return points;
+        }
     }
 }

@@ -67,5 +67,19 @@ namespace Evtetix.Cvb.Foundation
 			// elsewhere, using the full image bounds.
 			return ExtractProjectedPointsFromPiece(rangeMapPlane, rangeMapPlane.Parent.Bounds);
 		}
+
+		/// <inheritdoc />
+		public override unsafe Point3Dd[] ExtractProjectedPointsFromPiece(ImagePlane rangeMapPlane, Rect aoi)
+		{
+			// One projected point per face of the piece, written by the native call.
+			var points = new Point3Dd[12];
+			fixed (Point3Dd* pointsPtr = points)
+			{
+				int result = CVMetricLib.AQS12ExtractProjectedPointsFromRangeMapRect(rangeMapPlane.Parent.Handle, rangeMapPlane.Plane, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, Handle, (IntPtr)pointsPtr);
+				if (result < 0)
+					throw CvbException.FromCvbResult(result, "Error extracting projected points");
+			}
+			return points;
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Evtetix.Cvb.Foundation.Properties;
-using Evtetix.Cvb.Internal;
 using Evtetix.Cvb.Runtime.InteropServices;
 
 namespace Evtetix.Cvb.Foundation {
@@ -170,9 +169,9 @@ namespace Evtetix.Cvb.Foundation {
       // Unlike the overload taking a destination, only the source is passed to the processing
       // step, because no destination exists yet.
       Processing.StandardProcessing(imgSrc, () => BayerToRGBLib.etBayerToRGB(imgSrc.Handle, ref imgDst, (int)pattern, (int)conversion, (int)gamma, ref whiteBalance), ReturnCodeTranslation);
-      // The new handle is wrapped with PreferLibaryDisposesObject, so the library side is
-      // preferred for disposing the native object.
-      return Image.FromHandle(imgDst, ShareObject.PreferLibaryDisposesObject);
+      // The new handle is wrapped with ShareObject.Yes, so the wrapper adopts the reference
+      // the library handed out.
+      return Image.FromHandle(imgDst, ShareObject.Yes);
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Evtetix.Cvb.ComponentModel;
 using Evtetix.Cvb.Foundation.Properties;
 using Evtetix.Cvb.Runtime.InteropServices;
 

@@ -187,7 +187,7 @@ namespace Evtetix.Cvb.Foundation {
     private static void Apply(this BlobFilter filter, BlobAnalyzer analyzer)
     {
       // NoFilter is not copied, so the analyzer's own border setting is left untouched.
-      if(filter.BorderFilter!= BorderFilter.NoFilter)
+      if(filter.BorderFilter!= BlobBorderFilter.None)
       {
         analyzer.BorderFilter = filter.BorderFilter;
       }

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Security.Permissions;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 namespace Evtetix.Cvb.Foundation
 {
@@ -70,7 +70,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetAOI(this.Handle, value.X, value.Y, value.Width, value.Height)));
+        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetArea(this.Handle, this._plane.Plane, value.Left, value.Top, value.Right, value.Bottom)));
       }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using Evtetix.Cvb.Internal;
 
 namespace Evtetix.Cvb.Foundation {
 

@@ -102,6 +102,7 @@ public enum EdgeType {
     Ignore,
     Positive,
     Negative,
+    Stepwise,
 }
 
 /// <summary>
@@ -212,6 +213,7 @@ public enum PreDefinedPixelSizeMode {
 public enum ProjectionMode {
     Average,
     Sum,
+    Combination,
 }
 
 public enum RangeFilter {

@@ -37,11 +37,11 @@ namespace Evtetix.Cvb.Foundation
             if (plane.Parent.IsDisposed)
                 throw new ObjectDisposedException(plane.Parent.GetType().Name);
 
-            // The result takes ownership of the new native handle (ShareObject.False) and records
+            // The result takes ownership of the new native handle (ShareObject.Yes) and records
             // the requested normalization, so a later Inverse without an explicit normalization
             // undoes the same one. The disposed check above runs before plane.Parent.Handle is
             // read inside the delegate.
-            return new FftImage(StandardProcessing(delegate(out IntPtr x) { return FoundationLib.FFTFwd(plane.Parent.Handle, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, plane.Plane, (int)normalization, (int)window, out x); }), ShareObject.False, normalization);
+            return new FftImage(StandardProcessing(delegate(out IntPtr x) { return FoundationLib.FFTFwd(plane.Parent.Handle, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, plane.Plane, (int)normalization, (int)window, out x); }), ShareObject.Yes, normalization);
         }
         /// <summary>
         /// Sets up the inverse Fast Fourier Transform, converting a frequency domain image back to its image plane representation.
@@ -101,7 +101,7 @@ namespace Evtetix.Cvb.Foundation
             if (img1.Normalization == img2.Normalization)
                 normalization = img1.Normalization;
 
-            return new FftImage(handle, ShareObject.False, normalization);
+            return new FftImage(handle, ShareObject.Yes, normalization);
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Evtetix.Cvb.Foundation
             if (img1.Normalization == img2.Normalization)
                 normalization = img1.Normalization;
 
-            return new FftImage(handle, ShareObject.False, normalization);
+            return new FftImage(handle, ShareObject.Yes, normalization);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace Evtetix.Cvb.Foundation
 
                 // The filter is built to match img and inherits its normalization, so multiplying
                 // it with img keeps the normalization rule in Multiply from dropping to None.
-                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTBandStopFilter(img.Handle, center1, center2, width, out x); }), ShareObject.False, img.Normalization);
+                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTBandStopFilter(img.Handle, center1, center2, width, out x); }), ShareObject.Yes, img.Normalization);
             }
 
             /// <summary>
@@ -200,7 +200,7 @@ namespace Evtetix.Cvb.Foundation
 
                 // As with the band-stop, the new filter owns its handle and copies img's
                 // normalization.
-                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTBandPassFilter(img.Handle, center1, center2, width, out x); }), ShareObject.False, img.Normalization);
+                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTBandPassFilter(img.Handle, center1, center2, width, out x); }), ShareObject.Yes, img.Normalization);
             }
 
             /// <summary>
@@ -230,7 +230,7 @@ namespace Evtetix.Cvb.Foundation
 
                 // Unlike the band filters, high- and low-pass take a single radius instead of two
                 // center coordinates.
-                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTHighPassFilter(img.Handle, center, width, out x); }), ShareObject.False, img.Normalization);
+                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTHighPassFilter(img.Handle, center, width, out x); }), ShareObject.Yes, img.Normalization);
             }
 
             /// <summary>
@@ -259,7 +259,7 @@ namespace Evtetix.Cvb.Foundation
                     throw new ObjectDisposedException(img.GetType().Name);
 
                 // The filter inherits img's normalization so that Multiply with img keeps it.
-                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTLowPassFilter(img.Handle, center, width, out x); }), ShareObject.False, img.Normalization);
+                return new FftImage(StandardProcessing(img, delegate(out IntPtr x) { return FoundationLib.CreateFFTLowPassFilter(img.Handle, center, width, out x); }), ShareObject.Yes, img.Normalization);
             }
         }
     }

@@ -96,9 +96,9 @@ namespace Evtetix.Cvb.Foundation
 			if (img.IsDisposed)
 				throw new ObjectDisposedException(img.GetType().Name);
 			// StandardProcessing returns the raw native handle, which is wrapped with
-			// ShareObject.Share. The state is marked None because the pixel data is only
+			// ShareObject.Yes (the wrapper adopts the new reference). The state is marked None because the pixel data is only
 			// repackaged, not transformed.
-			return new FftImage(Evtetix.Cvb.Runtime.InteropServices.Processing.StandardProcessing<IntPtr>(img, delegate(out IntPtr x) { return FoundationLib.CVBImageToFFTImage(img.Handle, out x); }), Evtetix.Cvb.Runtime.InteropServices.ShareObject.Share, FftNormalization.None);
+			return new FftImage(Evtetix.Cvb.Runtime.InteropServices.Processing.StandardProcessing<IntPtr>(img, delegate(out IntPtr x) { return FoundationLib.CVBImageToFFTImage(img.Handle, out x); }), Evtetix.Cvb.Runtime.InteropServices.ShareObject.Yes, FftNormalization.None);
 		}
 	} // class
 	#endregion

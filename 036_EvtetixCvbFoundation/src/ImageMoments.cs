@@ -153,7 +153,7 @@ namespace Evtetix.Cvb.Foundation
             if (IsDisposed) throw new ObjectDisposedException(GetType().Name);
             double imgMoment;
             var r = FoundationLib.GetSpatialImageMoment(Handle, (int)xOrder, (int)yOrder, offset.X, offset.Y,
-                (normalization != MomentsNormalization.Raw), out imgMoment);
+                (normalization != MomentsNormalization.Unnormalized), out imgMoment);
             if (r < 0) throw CvbException.FromCvbResult(r);
             return imgMoment;
         }
@@ -170,7 +170,7 @@ namespace Evtetix.Cvb.Foundation
             if (IsDisposed) throw new ObjectDisposedException(GetType().Name);
             double imgMoment;
             var r = FoundationLib.GetCentralImageMoment(Handle, (int)xOrder, (int)yOrder,
-                (normalization != MomentsNormalization.Raw), out imgMoment);
+                (normalization != MomentsNormalization.Unnormalized), out imgMoment);
             if (r < 0) throw CvbException.FromCvbResult(r);
             return imgMoment;
         }

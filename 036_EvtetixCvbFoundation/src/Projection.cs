@@ -81,7 +81,7 @@ namespace Evtetix.Cvb.Foundation
             // Derive, Filter and ToAverageProjection ignore the native call's result, so a failed
             // call reaches this point as a zero handle and throws here.
             if (handle == IntPtr.Zero)
-                throw CvbException.FromCvbResult(CvbResult.CVB_E_FAIL);
+                throw CvbException.FromCvbResult(ErrorCodes.Error);
 
             // Wrapping the handle lets both Dispose and the finalizer release it.
             this.handle_ = new SafeProjectionHandle(handle);
@@ -117,7 +117,7 @@ namespace Evtetix.Cvb.Foundation
                     fixed (ProjectionValue* pv = &this._values[0])
                     {
                         if (!EdgeLib.CopyDoubleBuffer(this.Handle, new IntPtr(pv)))
-                            throw CvbException.FromCvbResult(CvbResult.CVB_E_FAIL);
+                            throw CvbException.FromCvbResult(ErrorCodes.Error);
                     }
                 }
 
@@ -159,7 +159,7 @@ namespace Evtetix.Cvb.Foundation
             IntPtr pResult;
             // The full projection length is passed as the range to search.
             if (!EdgeLib.ZeroCrossings(this.Handle, new IntPtr(this.Length), out pResult))
-                throw CvbException.FromCvbResult(CvbResult.CVB_E_FAIL);
+                throw CvbException.FromCvbResult(ErrorCodes.Error);
 
             try
             {

@@ -33,8 +33,8 @@ namespace Evtetix.Cvb.Foundation
             if (axis == 0)
                 throw new ArgumentException(string.Format(Messages.InsufficientData, "creating the test image (need at least one axis selected!)"));
             // Both flags may be set, giving a ramp along both axes at once.
-            bool axisHorizontal = ((axis & Axis.Horizontal) > 0);
-            bool axisVertical = ((axis & Axis.Vertical) > 0);
+            bool axisHorizontal = ((axis & Axis.X) > 0);
+            bool axisVertical = ((axis & Axis.Y) > 0);
 
             DecomposeTestImageDataType(dataType, out int bitsPerPixel, out bool isSigned, out bool isFloat);
 

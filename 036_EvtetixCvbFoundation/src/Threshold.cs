@@ -76,7 +76,7 @@ namespace Evtetix.Cvb.Foundation
         {
             // The native routine takes the area as a double rectangle, converted here from the
             // integer bounds.
-            var tmpAoi = new FRectD(aoi.Left, aoi.Top, aoi.Right, aoi.Bottom);
+            var tmpAoi = new RectD(aoi.Left, aoi.Top, aoi.Right, aoi.Bottom);
             Processing.StandardProcessing(() =>
                 FoundationLib.FBlobBinariseImage(plane.Parent.Handle, ref tmpAoi, plane.Plane, range.Min, range.Max, dst.Handle));
             // Writes straight into dst through its handle, so listeners must be told its pixels

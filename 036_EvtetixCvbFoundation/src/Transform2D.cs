@@ -244,7 +244,7 @@ namespace Evtetix.Cvb.Foundation
             // true). A value carrying neither bit passes (false, false). Any bits other than these
             // two never reach the native call.
             return StandardProcessingImg(image, (out IntPtr result)
-                => FoundationLib.MirrorImage(image.Handle, (axis & Axis.XAxis) > 0, (axis & Axis.YAxis) > 0, out result));
+                => FoundationLib.MirrorImage(image.Handle, (axis & Axis.X) > 0, (axis & Axis.Y) > 0, out result));
         }
 
         //--------// Mapping Image Coordinates with a Special Transformation //--------//

@@ -10,12 +10,10 @@ namespace Evtetix.Cvb.Foundation.OpcUa
     using System.Text;
 
     using Evtetix.Cvb.Collections.Generic;
-    using Evtetix.Cvb.Foundation.Diagnostics.CodeAnalysis;
+    using System.Diagnostics.CodeAnalysis;
     using Evtetix.Cvb.Foundation.PInvoke;
     using Evtetix.Cvb.Runtime.InteropServices;
-    using Evtetix.Cvb.Runtime.InteropServices.Processing;
-    using Evtetix.Cvb.Runtime.Serialization;
-    using Evtetix.Cvb.Runtime.Serialization.Vortex;
+    using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
     #endregion
 
@@ -420,8 +418,8 @@ namespace Evtetix.Cvb.Foundation.OpcUa
                         throw new ObjectDisposedException(GetType().Name);
                     }
 
-                    return StringUtilities.GetUnmanagedString((StringBuilder s, ref UIntPtr l) => OpcUaLib.NGetMethodArgumentAsStringW(Handle, ParameterType.Output, (UIntPtr)index, s, ref l),
-                                                               (StringBuilder s, ref UIntPtr l) => OpcUaLib.NGetMethodArgumentAsString(Handle, ParameterType.Output, (UIntPtr)index, s, ref l),
+                    return StringUtilities.GetUnmanagedString(new StringUtilities.StringQuery<int, UIntPtr>[] {(StringBuilder s, ref UIntPtr l) => OpcUaLib.NGetMethodArgumentAsStringW(Handle, ParameterType.Output, (UIntPtr)index, s, ref l),
+                                                               (StringBuilder s, ref UIntPtr l) => OpcUaLib.NGetMethodArgumentAsString(Handle, ParameterType.Output, (UIntPtr)index, s, ref l)},
                                                                x => x >= 0,
                                                                x =>
                                                                    {

@@ -1,5 +1,5 @@
 using Evtetix.Cvb.Foundation.PInvoke;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 using System;
 
 namespace Evtetix.Cvb.Foundation.OpcUa

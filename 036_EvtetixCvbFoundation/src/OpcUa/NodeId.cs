@@ -3,8 +3,7 @@ using System.Diagnostics;
 using System.Text;
 using Evtetix.Cvb.Foundation.PInvoke;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Extensions;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 namespace Evtetix.Cvb.Foundation.OpcUa
 {

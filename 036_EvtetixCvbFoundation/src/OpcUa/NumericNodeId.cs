@@ -1,6 +1,6 @@
 using System;
 using Evtetix.Cvb.Foundation.PInvoke;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 namespace Evtetix.Cvb.Foundation.OpcUa
 {

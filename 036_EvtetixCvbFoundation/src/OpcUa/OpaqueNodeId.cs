@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Evtetix.Cvb.Foundation.PInvoke;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 
 namespace Evtetix.Cvb.Foundation.OpcUa
 {
@@ -30,6 +30,24 @@ namespace Evtetix.Cvb.Foundation.OpcUa
             fixed (byte* ptr = identifier)
 			{
            return OpcUaLib.CreateNodeId(namespaceIndex, (IntPtr)ptr, (UIntPtr)((ulong)identifier.Length));
+            }
+        }
+
+        /// <summary>
+        /// The byte-string identifier; the length is queried first, then the bytes are filled in.
+        /// </summary>
+        public unsafe byte[] Identifier
+        {
+            get
+            {
+                var length = this.NativeCall<UIntPtr>((out UIntPtr l) => { l = UIntPtr.Zero; return OpcUaLib.GetOpaqueId(Handle, IntPtr.Zero, ref l); });
+                var identifier = new byte[length.ToUInt64()];
+                fixed (byte* ptr = identifier)
+                {
+                    var p = (IntPtr)ptr;
+                    this.NativeCall(() => OpcUaLib.GetOpaqueId(Handle, p, ref length));
+                }
+                return identifier;
             }
         }
 

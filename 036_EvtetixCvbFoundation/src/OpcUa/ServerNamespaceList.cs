@@ -3,7 +3,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
 using PInvoke;
 using Evtetix.Cvb.Properties;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 using System;
 using System.Collections;
 using System.Collections.Generic;

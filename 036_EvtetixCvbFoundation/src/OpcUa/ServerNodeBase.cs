@@ -45,13 +45,13 @@ public class ServerNodeBase : NodeBase, IServerNode
     }
 
   /// <summary>
-  /// Use ShareObject.YES only for handles not already shared, so each wrapper has one matching
+  /// Use ShareObject.Yes only for handles not already shared, so each wrapper has one matching
   /// release.
   /// </summary>
   public static ServerNodeBase FromHandle(IntPtr handle, ShareObject doShare, OpcUaServer parent)
     {
     var returnObject = FromHandle(handle, parent);
-    if (doShare == ShareObject.YES)
+    if (doShare == ShareObject.Yes)
        { // perform a share on node from native code to make sure native 
        // resources are keepalive until the user releases the object.
 

@@ -1,9 +1,8 @@
 namespace Evtetix.Cvb.Foundation.OpcUa
 {
-using DotNetExtensions;
 using PInvoke;
 using Evtetix.Cvb.Runtime.InteropServices;
-using Evtetix.Cvb.Runtime.InteropServices.Processing;
+using static Evtetix.Cvb.Runtime.InteropServices.Processing;
 using System;
 using System.Collections.Generic;
 

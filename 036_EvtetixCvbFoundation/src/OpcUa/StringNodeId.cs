@@ -79,9 +79,9 @@ namespace Evtetix.Cvb.Foundation.OpcUa
             {
                 // The text is read into a StringBuilder in wide or narrow form. Negative results
                 // throw with the native error text.
-                return StringUtilities.GetUnmanagedString(
+                return StringUtilities.GetUnmanagedString(new StringUtilities.StringQuery<int, UIntPtr>[] {
                     (StringBuilder s, ref UIntPtr l) => OpcUaLib.GetIdW(Handle, s, ref l),
-                    (StringBuilder s, ref UIntPtr l) => OpcUaLib.GetId(Handle, s, ref l),
+                    (StringBuilder s, ref UIntPtr l) => OpcUaLib.GetId(Handle, s, ref l) },
                     x => x >= 0,
                     res => { throw CvbException.FromCvbResult(res, OpcUaLib.GetLastErrorText()); });
             }

@@ -7,6 +7,8 @@ using StringBuilder = System.Text.StringBuilder;
 
 namespace Evtetix.Cvb.Foundation.PInvoke
 {
+    using DataType = Evtetix.Cvb.Foundation.OpcUa.DataType;
+
     /// <summary>
     /// This attribute removes the unmanaged-code permission stack walk on every call into CVOpcUa.
     /// That matters for the many small attribute and argument calls below. Because the class is

@@ -770,11 +770,11 @@ namespace Evtetix.Cvb
     public extern static int FBlobGetLimitHeight(iTPointer blob, out int min, out int max);
 
     /// <summary>
-    /// FRectD is passed by ref here, that is as a pointer, while DoLine2DClip takes it by value.
+    /// RectD is passed by ref here, that is as a pointer, while DoLine2DClip takes it by value.
     /// The two signatures are not interchangeable.
     /// </summary>
     [DllImport(FOUNDATIONLIB)]
-    public extern static int FBlobBinariseImage(iTPointer imageIn, ref FRectD rect, int index, int low, int high, iTPointer imageOut);
+    public extern static int FBlobBinariseImage(iTPointer imageIn, ref RectD rect, int index, int low, int high, iTPointer imageOut);
 
     [DllImport(FOUNDATIONLIB)]
     public extern static int FBlobExec(iTPointer blob);
@@ -907,7 +907,7 @@ namespace Evtetix.Cvb
     /// ref.
     /// </summary>
     [DllImport(FOUNDATIONLIB)]
-    public extern static int DoLine2DClip(iTPointer line, FRectD clippingRect, out iTPointer clip1, out iTPointer clip2);
+    public extern static int DoLine2DClip(iTPointer line, RectD clippingRect, out iTPointer clip1, out iTPointer clip2);
 
     [DllImport(FOUNDATIONLIB)]
     public extern static int GetAngleDegrees(iTPointer angle, out double degrees);

@@ -1,4 +1,4 @@
-using Evtetix.Cvb.Foundation.ZxBarcode;
+using static Evtetix.Cvb.Foundation.ZxBarcode;
 using System;
 using System.Runtime.InteropServices;
 using System.Security;

@@ -1,5 +1,3 @@
-using OpcUa.Core;
-
 namespace Evtetix.Cvb.Foundation.OpcUa.Namespace0
 {
     /// <summary>

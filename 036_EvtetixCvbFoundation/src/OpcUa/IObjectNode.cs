@@ -1,0 +1,9 @@
+namespace Evtetix.Cvb.Foundation.OpcUa
+{
+    /// <summary>
+    /// Represents an object node.
+    /// </summary>
+    public interface IObjectNode : INode
+    {
+    }
+}
