@@ -73,38 +73,4 @@ namespace Evtetix.Cvb
 
 
 
-    // Callback definitons
-    // ===================
-
-    /// <remarks/>
-    internal delegate bool PixelUnaryCallback(
-        IntPtr pPrivate,
-        IntPtr pPixel,
-        int x,
-        int y);
-
-    /// <remarks/>
-    internal delegate bool PixelBinaryCallback(
-        IntPtr pPrivate,
-        IntPtr pPixel1,
-        IntPtr pPixel2,
-        int x,
-        int y);
-
-    /// <remarks/>
-    internal delegate bool ProgressCallback(
-         IntPtr pPrivate,
-         int StepsTotal,
-         int StepsDone);
-
-    /// <remarks/>
-    internal delegate bool LineCallback(
-        IntPtr pPrivate,
-        int linesToDo);
-
-    /// <remarks/>
-    internal delegate void NonlinearCallback(
-        IntPtr pPrivate,
-        ref double X, 
-        ref double y);
 }

@@ -440,7 +440,7 @@ public class Classifier : INativeHandle, IDisposable
 		{
 			// NOTE: The Manto-specific results are a proper subset of the NET-level 1 results.
 			// Thus, a conversion is very easy.
-			MantoLib.MCSearchResultRef(results, i, out SearchResult native);
+			MantoLib.MCSearchResultRef(results, i, out Evtetix.Cvb.SearchResult native);
 			// The class name is taken from the managed collection by index, which costs one native
 			// lookup for each result.
 			list[i] = new(Classes[native.ClassIndex].Name, native.ClassIndex, native.Confidence, new(native.X, native.Y));

@@ -154,7 +154,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 				throw new ArgumentNullException(string.Format(Messages.GenericObjectDisposed, plane.Parent.GetType().Name));
 			// Only unsigned 8-bit planes are searched.
 			if (plane.DataType.BitsPerPixel != 8 || plane.DataType.IsUnsignedInteger == false)
-				throw CvbException.FromCvbResult(EvtetixResult.NotSupported);
+				throw CvbException.FromCvbResult(ErrorCodes.NotSupported);
 			if (relativeThreshold < 0.0 || relativeThreshold > 1.0)
 				throw new ArgumentOutOfRangeException(string.Format(Messages.ValueOutOfRange, 0.0, "relativeThreshold", 1.0));
 			if (minimumThreshold <= 0)
@@ -171,7 +171,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 			SymmetryParameters symmetryParameters = new SymmetryParameters(rotationRange, scaleRange);
 			nint pixelList;
 			if (!ShapeFinderLib.SF2SearchEx(this.Handle, plane.Parent.Handle, plane.Plane, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, symmetryParameters, out pixelList))
-				throw CvbException.FromCvbResult(EvtetixResult.RuntimeError);
+				throw CvbException.FromCvbResult(ErrorCodes.Error);
 
 			// The native result list is always released after conversion.
 			return ResultListFromPixelList(precision, pixelList, true);
@@ -195,7 +195,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 			if (plane.Parent.IsDisposed)
 				throw new ArgumentNullException(string.Format(Messages.GenericObjectDisposed, plane.Parent.GetType().Name));
 			if (plane.DataType.BitsPerPixel != 8 || plane.DataType.IsUnsignedInteger == false)
-				throw CvbException.FromCvbResult(EvtetixResult.NotSupported);
+				throw CvbException.FromCvbResult(ErrorCodes.NotSupported);
 			if (relativeThreshold < 0.0 || relativeThreshold > 1.0)
 				throw new ArgumentOutOfRangeException(string.Format(Messages.ValueOutOfRange, 0.0, "relativeThreshold", 1.0));
 			if (minimumThreshold <= 0)
@@ -208,7 +208,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 			ShapeFinderLib.SetSF2SearchAllPars(this.Handle, searchAllParameters);
 			nint pixelList;
 			if (!ShapeFinderLib.SF2Search(this.Handle, plane.Parent.Handle, plane.Plane, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, out pixelList))
-				throw CvbException.FromCvbResult(EvtetixResult.RuntimeError);
+				throw CvbException.FromCvbResult(ErrorCodes.Error);
 			
 			// Convert the result
 			return ResultListFromPixelList(precision, pixelList, true);

@@ -238,7 +238,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 
 			// Check parameters
 			if (plane.DataType.BitsPerPixel != 8 || plane.DataType.IsSignedInteger)
-				throw CvbException.FromCvbResult(EvtetixResult.NotSupported);
+				throw CvbException.FromCvbResult(ErrorCodes.NotSupported);
 
 			// The anchor must lie inside the image; the teach window need only overlap it.
 			if (!plane.Parent.Contains(position))
@@ -274,7 +274,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 			// A zero handle means no usable features were found, e.g. too little contrast.
 			if (hClassifier == IntPtr.Zero)
 			{
-				throw CvbException.FromCvbResult(EvtetixResult.RuntimeError, Messages.NoClassifierGenerated);
+				throw CvbException.FromCvbResult(ErrorCodes.Error, Messages.NoClassifierGenerated);
 			}
 
 			return new Classifier(hClassifier);

@@ -15,7 +15,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 
 			// Unlike the search, any 8-bit type that is not signed is accepted here.
 			if (plane.DataType.BitsPerPixel != 8 || plane.DataType.IsSignedInteger)
-				throw CvbException.FromCvbResult(EvtetixResult.NotSupported);
+				throw CvbException.FromCvbResult(ErrorCodes.NotSupported);
 
 			// Compute the edge images
 			nint image;
@@ -23,10 +23,10 @@ namespace Evtetix.Cvb.ShapeFinder2
 
 			// Check the output image
 			if (image == IntPtr.Zero)
-				throw CvbException.FromCvbResult(EvtetixResult.RuntimeError);
+				throw CvbException.FromCvbResult(ErrorCodes.Error);
 
 			// The returned image takes ownership of the native handle created by the filter.
-			return Image.FromHandle(image, ShareObject.Children);
+			return Image.FromHandle(image, ShareObject.Yes);
 		}
 
 		public static Image Pyramid(Image image)
@@ -40,7 +40,7 @@ namespace Evtetix.Cvb.ShapeFinder2
 			// 8-bit unsigned data.
 			if (image.Planes[0].DataType.BitsPerPixel != 8 ||
 					image.Planes[0].DataType.IsSignedInteger || image.Planes.DataTypesIdentical == false)
-				throw CvbException.FromCvbResult(EvtetixResult.NotSupported);
+				throw CvbException.FromCvbResult(ErrorCodes.NotSupported);
 
 			// Compute the pyramid image
 			nint resultImage;
@@ -48,9 +48,9 @@ namespace Evtetix.Cvb.ShapeFinder2
 
 			// Check the output image
 			if (resultImage == IntPtr.Zero)
-				throw CvbException.FromCvbResult(EvtetixResult.RuntimeError);
+				throw CvbException.FromCvbResult(ErrorCodes.Error);
 
-			return Image.FromHandle(resultImage, ShareObject.Children);
+			return Image.FromHandle(resultImage, ShareObject.Yes);
 		}
 	}
 }

@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+// The WPF library (part 010) uses the internal native wrappers (ImgLib, callbacks, ...) of this
+// assembly instead of compiling its own copies.
+[assembly: InternalsVisibleTo("Evtetix.Cvb.Wpf")]
