@@ -1,4 +1,4 @@
-using iCVGenApi;
+using static Cvb.GenApi;
 
 namespace CSMultiCam
 {

@@ -60,7 +60,7 @@ namespace CSMultiCam
         {
             SharedNode nde = null;
             // On failure nde remains null, which callers treat as "node not found".
-            GenApi.NMGetNode(map, nodeName, ref nde);
+            GenApi.NMGetNode(map, nodeName, out nde);
             return nde;
 		}
 
@@ -95,7 +95,7 @@ namespace CSMultiCam
                 // The command fills hRemoteDevNodeMap with 8 bytes, the size passed in
                 // szHRemoteDevNodeMap; the result code is not checked, so a failed call leaves it
                 // at 0.
-                Driver.IDeviceControl.DCBinaryCommand(img, Driver.IDeviceControl.DeviceCtrlCmd(512, Driver.IDeviceControl.DC_OPERATION.DC_OP_GET), IntPtr.Zero, 0, new IntPtr(&hRemoteDevNodeMap), ref szHRemoteDevNodeMap);
+                Driver.IDeviceControl.DCBinaryCommand(img, Driver.IDeviceControl.DeviceCtrlCmd(512, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&hRemoteDevNodeMap), ref szHRemoteDevNodeMap);
 
                 using (SharedNodeMap map = new SharedNodeMap(new IntPtr((long)hRemoteDevNodeMap)))
                 {
@@ -116,7 +116,7 @@ namespace CSMultiCam
                             }
                             else
                             {
-                                if (GenApi.NGetAsString(nde, ref sTLType) >= 0)
+                                if (GenApi.NGetAsString(nde, out sTLType) >= 0)
                                 {
                                     return true;
                                 }

@@ -157,7 +157,7 @@ namespace CSMultiCam {
 				// transport layers, and only when the driver exposes a node map handle. Otherwise
 				// the grid panel stays collapsed and its toggle button stays hidden.
 				if(Driver.INodeMapHandle.CanNodeMapHandle(image)) {
-					Driver.INodeMapHandle.NMHGetNodeMap(image, ref _nodeMapDevice);
+					Driver.INodeMapHandle.NMHGetNodeMap(image, out _nodeMapDevice);
 					cvGrid.NodeMap = (int)_nodeMapDevice;
 					cbNodeMap.Items.Add("Device Node Map");
 					cbNodeMap.SelectedIndex = 0;
@@ -172,7 +172,7 @@ namespace CSMultiCam {
                 IntPtr dataRead = new IntPtr(8);
                 // The data stream node map handle is written straight into the 8-byte local
                 // through a pointer. This is why the method is unsafe.
-                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)Driver.IDeviceControl.DC_DEVICECTLCMD_DSNODEMAPHANDLE, Driver.IDeviceControl.DC_OPERATION.DC_OPERATION_GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
+                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)DC_PARAM_GENICAM.DC_DATASTREAM_NODEMAP, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
                 _nodeMapDataStream = new SharedNodeMap(new IntPtr((long)handleDsnm));
     		    IntPtr errorCode = _nodeMapDataStream.Handle;
 				// This entry sits at index 1 only when the device entry above was added first.
@@ -249,15 +249,15 @@ namespace CSMultiCam {
             // IGrab2 interface.
             if(Driver.IGrab2.CanGrab2(image)) {
                 double numLostImages = 0;
-                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_CMD_NUM_OF_LOST_IMAGES, out numLostImages);
+                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_NUMBER_IMAGES_LOST, out numLostImages);
                 double numLostImagesBecauseBufferUnderrun = 0;
-                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_CMD_NUM_OF_UNDERRUN_LOST_IMAGES, out numLostImagesBecauseBufferUnderrun);
+                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_NUMBER_IMAGES_LOST_LOCKED, out numLostImagesBecauseBufferUnderrun);
                 double numLostTriggers = 0;
-                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_CMD_NUM_OF_LOST_TRIGGERS, out numLostTriggers);
+                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_NUMBER_TRIGGERS_LOST, out numLostTriggers);
                 double numCorruptBuffers = 0;
-                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_CMD_NUM_OF_CORRUPTED_BUFFERS, out numCorruptBuffers);
+                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.G2INFO_NumBuffersCorrupt, out numCorruptBuffers);
                 double numCorruptlyDelBuf = 0;
-                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_CMD_NUM_OF_CORRUPTED_BUFFERS_DELIVERED, out numCorruptlyDelBuf);
+                Driver.IGrab2.G2GetGrabStatus(image, Driver.IGrab2.TGrabInfoCMD.G2INFO_NumBuffersCorruptOnDelivery, out numCorruptlyDelBuf);
                 debugText = "Lost images: " + numLostImages +
                     "\r\nLost images caused by locked buffers: " + numLostImagesBecauseBufferUnderrun +
                     "\r\nLost Triggers: " + numLostTriggers +
@@ -275,7 +275,7 @@ namespace CSMultiCam {
                 long value = 0;
                 using(SharedNode node1 = GenICamUtil.GetNode(_nodeMapDataStream, "EnablePacketResend")) {
                     if(node1 != null && node1.Handle != IntPtr.Zero) {
-                        GenApi.NGetAsInteger(node1, ref value);
+                        GenApi.NGetAsInteger(node1, out value);
 						debugText += "Packet Resend is: ";
                         if(value == 0) {
 							debugText += "disabled\r\n";
@@ -287,7 +287,7 @@ namespace CSMultiCam {
 
                 using(SharedNode node2 = GenICamUtil.GetNode(_nodeMapDataStream, "GevSCPD")) {
                     if(node2 != null && node2.Handle != IntPtr.Zero) {
-                        GenApi.NGetAsInteger(node2, ref value);
+                        GenApi.NGetAsInteger(node2, out value);
 						debugText += "Inter Packet Delay is: " + value + "\r\n" +
 							"For multi-camera system or if you use switches you should use a value of at least 50.\r\n";
                     }
@@ -295,7 +295,7 @@ namespace CSMultiCam {
 
                 using(SharedNode node3 = GenICamUtil.GetNode(_nodeMapDevice, "GevSCPSPacketSize")) {
                     if(node3 != null && node3.Handle != IntPtr.Zero) {
-                        GenApi.NGetAsInteger(node3, ref value);
+                        GenApi.NGetAsInteger(node3, out value);
 						debugText += "Packet Size is: " + value + "\r\n" +
 							"Be aware not to select a packet size bigger then packet size of the NIC. 8192 is a good value.\r\n";
                     }
@@ -303,7 +303,7 @@ namespace CSMultiCam {
 
                 using(SharedNode node4 = GenICamUtil.GetNode(_nodeMapDevice, "NumOOOPacketsBeforeResend")) {
                     if(node4 != null && node4.Handle != IntPtr.Zero) {
-                        GenApi.NGetAsInteger(node4, ref value);
+                        GenApi.NGetAsInteger(node4, out value);
 						debugText += "Number of Out Of Order Packets Before Resend is: " + value + "\r\n" +
 							"Be aware to set a value of min. 200 for LAG configurations.\r\n";
                     }
@@ -311,7 +311,7 @@ namespace CSMultiCam {
 
                 ulong handleDsnm = 0;
                 IntPtr dataRead = new IntPtr(8);
-                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)Driver.IDeviceControl.DC_DEVICECTLCMD_PACKETSRECOVEREDBYRESEND, Driver.IDeviceControl.DC_OPERATION.DC_OPERATION_GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
+                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)DC_PARAM_GENICAM.DC_BUFFER_INFO_NUM_PACKETS_MISSING, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
 				debugText += "Number of packets that have been missing: " + handleDsnm + "\r\n";
             }
 

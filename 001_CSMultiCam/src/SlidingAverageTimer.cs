@@ -27,7 +27,7 @@ namespace CSMultiCam
             }
             AverageWindow = averageWindow;
             Utilities.TWCreate(out _timerHandle);
-            Utilities.TWSetUnit(_timerHandle, Utilities.TTWUNIT.TWUNIT_MS);
+            Utilities.TWSetUnit(_timerHandle, Utilities.TTWUNIT.TW_MILLISECONDS);
             Reset();
         }
 

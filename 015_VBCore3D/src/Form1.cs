@@ -171,7 +171,7 @@ namespace VBCore3D
 			tempPointCloud = null;
 			// A negative return means failure. The display is refreshed either way, and on failure
 			// it shows the previous cloud again.
-			if (Core3D.LoadFile(path, ref tempPointCloud) >= 0)
+			if (Core3D.LoadFile(path, out tempPointCloud) >= 0)
 			{
 				// dispose of the previous instance
 				if (_pointCloud is object)
@@ -230,7 +230,7 @@ namespace VBCore3D
 			transformation.Translation = translation;
 			// The rotation is written straight into the Matrix field of the local struct through
 			// ref. The angles come from spinners limited to ±360 degrees.
-			Core3D.RotationMatrixFromRollPitchYaw(double.Parse(NumericUpDown_Roll.Text), double.Parse(NumericUpDown_Pitch.Text), double.Parse(NumericUpDown_Yaw.Text), ref transformation.Matrix);
+			Core3D.RotationMatrixFromRollPitchYaw(double.Parse(NumericUpDown_Roll.Text), double.Parse(NumericUpDown_Pitch.Text), double.Parse(NumericUpDown_Yaw.Text), out transformation.Matrix);
 			// transform the Point Cloud, overwrite the source. 
 			// as already a device created point cloud is passed, the target one also has to be a device created point cloud.
 			Core3D.TransformPointCloud((Cvb.Core.COMPOSITE)_pointCloud, transformation, (Cvb.Core.COMPOSITE)_pointCloud);
@@ -252,7 +252,7 @@ namespace VBCore3D
 			cuboidROI.Z.Min = double.Parse(NumericUpDown_Zmin.Text);
 			cuboidROI.Z.Max = double.Parse(NumericUpDown_Zmax.Text);
 			// crop the Point Cloud
-			Core3D.CreateCroppedPointCloud((Cvb.Core.COMPOSITE)_pointCloud, cuboidROI, ref _pointCloud);
+			Core3D.CreateCroppedPointCloud((Cvb.Core.COMPOSITE)_pointCloud, cuboidROI, out _pointCloud);
 			// fill in GUI values of the cropping tab
 			FillCurrentMaxCropValues();
 			// add Point Cloud to display
@@ -265,7 +265,7 @@ namespace VBCore3D
 			string path;
 			path = GetPathFromDialog(3);
 			// calibrator instance has to be passed
-			if (Core3D.LoadCalibrator(path, ref _calibrator) < 0)
+			if (Core3D.LoadCalibrator(path, out _calibrator) < 0)
 			{
 				MessageBox.Show("Error loading calibration file.");
 			}
@@ -357,7 +357,7 @@ namespace VBCore3D
 			if (RadioButton_CalibFile.Checked)
 			{
 				// a calibrator file has been loaded via the button 
-				if (Core3D.CreateCalibratedPointCloudFromRangeMap((Cvb.Image.IMG)AxCVimage1.Image, _calibrator, default(Core3D.PointCloudFlags), ref tempPointCloud) >= 0)
+				if (Core3D.CreateCalibratedPointCloudFromRangeMap((Cvb.Image.IMG)AxCVimage1.Image, _calibrator, default(Core3D.PointCloudFlags), out tempPointCloud) >= 0)
 				{
 					// The old cloud is disposed only after the new one was created successfully,
 					// so _pointCloud always holds a usable cloud or null.
@@ -386,7 +386,7 @@ namespace VBCore3D
 				factors.X = double.Parse(NumericUpDown_X.Text);
 				factors.Y = double.Parse(NumericUpDown_Y.Text);
 				factors.Z = double.Parse(NumericUpDown_Z.Text);
-				if (Core3D.CreateDensePointCloudFromRangeMap((Cvb.Image.IMG)AxCVimage1.Image, factors, default(Core3D.PointCloudFlags), ref tempPointCloud) >= 0)
+				if (Core3D.CreateDensePointCloudFromRangeMap((Cvb.Image.IMG)AxCVimage1.Image, factors, default(Core3D.PointCloudFlags), out tempPointCloud) >= 0)
 				{
 					if (_pointCloud is object)
 					{
@@ -456,7 +456,7 @@ namespace VBCore3D
 		{
 			Core3D.Cuboid cuboidROI = default(Core3D.Cuboid);
 			// bounding box/cropping 
-			Core3D.PointCloudCalculateBoundingBox((Cvb.Core.COMPOSITE)_pointCloud, ref cuboidROI);
+			Core3D.PointCloudCalculateBoundingBox((Cvb.Core.COMPOSITE)_pointCloud, out cuboidROI);
 			// fill the numericUpDown for the cropping tap with the current max bounds
 			NumericUpDown_Xmin.Text = cuboidROI.X.Min.ToString();
 			// Writing Text does not raise any handler here, since the crop spinners have no
