@@ -121,7 +121,7 @@ namespace Evtetix.Cvb.Spectral
         /// Creates a new instance in its initial state.
         /// </summary>
         protected Cube(IntPtr handle)
-            : this(handle, UseMemoryPressure.DeriveFromOwnership)
+            : this(handle, UseMemoryPressure.Yes)
         {
         }
 
@@ -140,7 +140,7 @@ namespace Evtetix.Cvb.Spectral
             // The handle is wrapped first because GuessMemoryPressure reads MetaData and DataType,
             // and both go through Handle.
             _handle = new SafeCvbObjectHandle(handle);
-            if (useMemoryPressure == UseMemoryPressure.DeriveFromOwnership)
+            if (useMemoryPressure == UseMemoryPressure.Yes)
             {
                 // Memory pressure is only estimated and added on this path. Dispose(bool) removes
                 // exactly the recorded amount, so the two stay balanced.

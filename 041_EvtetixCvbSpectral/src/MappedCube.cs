@@ -9,7 +9,7 @@ namespace Evtetix.Cvb.Spectral
     public class MappedCube : Cube
     {
         internal MappedCube(IntPtr handle)
-            : base(handle, UseMemoryPressure.ForceOn)
+            : base(handle, UseMemoryPressure.No)
         {
             // The base constructor has already wrapped the handle when this check rejects it. Any
             // other kind throws.

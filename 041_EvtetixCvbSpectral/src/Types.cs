@@ -3,14 +3,6 @@ using System;
 
 namespace Evtetix.Cvb.Spectral
 {
-    /// <summary>
-    /// Internal: Callback invoked on the final release of a buffer.
-    /// </summary>
-    internal delegate void FinalReleaseCallback(IntPtr pBufferBase, IntPtr pUserData);
-}
-
-namespace Evtetix.Cvb.Spectral
-{
 	/// <summary>
 	/// Internal: Cube types.
 	/// </summary>

@@ -202,7 +202,7 @@ namespace Evtetix.Cvb.SampleDatabase
 
             // Lists with vector data are rejected. The handle is released first because no wrapper
             // will take ownership of it.
-            if (dataType == TSilDataType.SDT_VECTOR)
+            if (dataType == TSilDataType.SDT_FloatData)
             {
                 SilLib.ReleaseObject(ref handle);
                 throw new System.NotImplementedException(Messages.FloatVectorSilNotImplemented);

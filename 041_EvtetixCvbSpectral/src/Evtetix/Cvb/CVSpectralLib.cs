@@ -189,7 +189,7 @@ namespace Evtetix.Cvb
 		/// native side calls it.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImportAttribute(CVSPECTRALLIB, EntryPoint = "CVSCreateCubeFromPointer")]
-		public static extern int CreateCubeFromPointer(System.IntPtr pCubeMemory, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.LPArray)] int[] NumbersOfDimensions, int DataType, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.LPArray)] int[] IncrementsOfDimensions, Evtetix.Cvb.Spectral.FinalReleaseCallback ReleaseCallback, System.IntPtr pPrivate, out System.IntPtr ImageCubeOut);
+		public static extern int CreateCubeFromPointer(System.IntPtr pCubeMemory, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.LPArray)] int[] NumbersOfDimensions, int DataType, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.LPArray)] int[] IncrementsOfDimensions, FinalReleaseCallback ReleaseCallback, System.IntPtr pPrivate, out System.IntPtr ImageCubeOut);
 		#endregion
 		#region "Work with Cube"
 		/// <summary>
