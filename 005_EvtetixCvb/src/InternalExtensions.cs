@@ -19,7 +19,7 @@ namespace Evtetix.Cvb
         {
             // Reads at most 16 bytes starting at the first code field. The pointer never steps
             // past a zero byte, so nothing after the first zero is appended.
-            sbyte* what = &fm.PreproCodePart1;
+            sbyte* what = (sbyte*)&fm.PreproCodePart1;
             var stb = new System.Text.StringBuilder(PreprocessingMaxLength + 1);
             for (int i = 0; i < (PreprocessingMaxLength + 1); ++i)
             {

@@ -12,18 +12,6 @@ namespace Evtetix.Cvb
 	/// pPrivate can be freed there.
 	/// </summary>
 	internal delegate void LearningDataFinalRelease(IntPtr pPrivate);
-	/// <summary>
-	/// Returning false from a callback declared as bool is the usual way to ask the native loop to
-	/// stop early.
-	/// </summary>
-	internal delegate bool LineCallback(IntPtr pPrivate, int linesToDo);
-	internal delegate void NonlinearCallback(IntPtr pPrivate, ref double X, ref double y);
-	internal delegate bool PixelBinaryCallback(IntPtr pPrivate, IntPtr pPixel1, IntPtr pPixel2, int x, int y);
-	internal delegate bool PixelUnaryCallback(IntPtr pPrivate, IntPtr pPixel, int x, int y);
-	/// <summary>
-	/// StepsDone counts up toward StepsTotal; a return value of false asks the native side to stop.
-	/// </summary>
-	internal delegate bool ProgressCallback(IntPtr pPrivate, int StepsTotal, int StepsDone);
 	internal delegate bool ProgressReportDelegate(IntPtr pPrivate, int id);
 	internal delegate void ReleaseProgressReportDelegate(IntPtr pPrivate, int id);
 	/// <summary>

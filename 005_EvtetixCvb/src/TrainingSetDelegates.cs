@@ -118,14 +118,4 @@ namespace Evtetix.Cvb
     [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Ansi)]
     internal delegate int GetLearningDataOutputDimension(IntPtr pPrivate);
 
-    // callback for TMTrainingSetFactory.CreateOnCallbackTraining()
-    [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-    internal delegate void FinalReleaseCallback(
-            // returns:	Release objects and destroy all references to image...
-            // in
-            /*const void**/IntPtr pBufferBase,
-
-            /*void**/IntPtr pUserData
-            );
-
 }

@@ -27,7 +27,7 @@ namespace Evtetix.Cvb.Wpf
             var hBitmap = bmp.GetHbitmap();
             try
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     hBitmap,
                     IntPtr.Zero,
                     System.Windows.Int32Rect.Empty,
@@ -260,7 +260,7 @@ namespace Evtetix.Cvb.Wpf
         private static unsafe void WriteColor8Image(WriteableBitmap bm, Image img, Cvb.Rect sourceRect, System.Windows.Int32Rect targetRect)
         {
             // Map destination rectangle to WriteableBitmap
-            using (var imgTarget = WrappedImage.FromBgrPixels(bm.BackBuffer, bm.BackBufferStride * bm.PixelHeight, bm.PixelWidth, bm.PixelHeight, PixelDataType.UnsignedInteger, 8, bm.Format.BitsPerPixel / 8, bm.BackBufferStride, 1))
+            using (var imgTarget = WrappedImage.FromBgrPixels(bm.BackBuffer, bm.BackBufferStride * bm.PixelHeight, bm.PixelWidth, bm.PixelHeight, PixelDataType.UInt, 8, bm.Format.BitsPerPixel / 8, bm.BackBufferStride, 1))
                 img.CopyTo(imgTarget, sourceRect, new Point2D(targetRect.X, targetRect.Y));
 
             // Make all written pixels opaque, since the format of the bitmap is usually BGR32, not BGRA32

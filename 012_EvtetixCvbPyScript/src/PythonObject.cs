@@ -192,7 +192,7 @@ namespace Evtetix.Cvb.PyScript
 
             if (IsPrimitiveType(tType))
             {
-               return CreatePrimitive(value);
+               return CreatePrimitiveDynamic(value);
             }
 
             if (tType.IsValueType && !tType.IsPrimitive)

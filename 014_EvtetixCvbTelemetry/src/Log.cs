@@ -43,7 +43,7 @@ namespace Evtetix.Cvb.Telemetry
                 backend.CreateLog(module.Handle, level, out handle);
                 if (handle == IntPtr.Zero)
                 {
-                    Utilities.SystemInfo.ThrowLastError(throwOnCvbFailure: true);
+                    Utilities.SystemInfo.ThrowLastError(true);
                 }
             }
             else

@@ -72,7 +72,7 @@ namespace Evtetix.Cvb.Telemetry
             backend.GetModule(name, version.ToString(), out IntPtr ptr, out _config);
             if (ptr == IntPtr.Zero)
             {
-                Utilities.SystemInfo.ThrowLastError(throwOnCvbFailure: true);
+                Utilities.SystemInfo.ThrowLastError(true);
             }
             _backend = backend;
             _handle = new Runtime.InteropServices.SafeCvbObjectHandle(ptr);

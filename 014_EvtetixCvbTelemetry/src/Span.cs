@@ -27,7 +27,7 @@ namespace Evtetix.Cvb.Telemetry
                 backend.ModuleStartSpan(module.Handle, name, out handle);
                 if (handle == IntPtr.Zero)
                 {
-                    Utilities.SystemInfo.ThrowLastError(throwOnCvbFailure: true);
+                    Utilities.SystemInfo.ThrowLastError(true);
                 }
             }
             else

@@ -11,6 +11,7 @@
 #include <strings.h>
 #include <math.h>
 #include <errno.h>
+#include <dlfcn.h>
 #include "cvobject.h"
 #include "cvcimg.h"
 
@@ -382,6 +383,13 @@ static int loadFile(const char *name, void **image) {
   if (!name) {
     CvStubSetError(E_PARAMETER, "no file name");
     return 0;
+  }
+  const char *ext = strrchr(name, '.');
+  if (ext && !strcasecmp(ext, ".vin")) { /* a driver file: its device, from libCVCDriver (CVCDriver.c) */
+    void *lib = dlopen("libCVCDriver.so", RTLD_NOW);
+    int (*load)(const char *, void **) = lib ? (int (*)(const char *, void **))dlsym(lib, "LoadDeviceObject") : NULL;
+    if (!load) CvStubSetError(E_FILEIO, "no driver library for '%s'", name);
+    return load && load(name, image) >= 0;
   }
   FILE *fp = fopen(name, "rb");
   if (!fp) {

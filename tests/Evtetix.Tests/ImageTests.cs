@@ -16,6 +16,28 @@ namespace Evtetix.Tests
         public void Dispose() { Directory.Delete(_dir, true); }
 
         [Fact]
+        public unsafe void ImageSavedAsBitmapLoadsBackWithSamePixels()
+        {
+            string path = Path.Combine(_dir, "mono.bmp");
+            using (var image = new Image(13, 7, 1))
+            {
+                var access = image.Planes[0].GetLinearAccess();
+                for (int y = 0; y < 7; ++y)
+                    for (int x = 0; x < 13; ++x)
+                        *((byte*)access.BasePtr + x * (long)access.XInc + y * (long)access.YInc) = (byte)(x * 10 + y);
+                image.Save(path);
+            }
+            using (var loaded = Image.FromFile(path))
+            {
+                Assert.Equal(13, loaded.Width);
+                Assert.Equal(7, loaded.Height);
+                for (int y = 0; y < 7; ++y)
+                    for (int x = 0; x < 13; ++x)
+                        Assert.Equal(x * 10 + y, loaded.Planes[0].GetPixel(x, y));
+            }
+        }
+
+        [Fact]
         public void ColorImageKeepsItsPlanesThroughTheClassicApi()
         {
             string path = Path.Combine(_dir, "rgb.bmp");
@@ -41,9 +63,11 @@ namespace Evtetix.Tests
         [Fact]
         public void MissingOrForeignFilesFailToLoad()
         {
+            Assert.Throws<FileNotFoundException>(() => Image.FromFile(Path.Combine(_dir, "missing.bmp")));
             string text = Path.Combine(_dir, "text.bmp");
             File.WriteAllText(text, "not a bitmap");
             Assert.False(ClassicImage.LoadImageFile(text, out SharedImg img));
+            Assert.Throws<FileLoadException>(() => Image.FromFile(text));
         }
     }
 }

@@ -10,15 +10,15 @@ namespace Evtetix.Cvb.Extensions
     public static class DrawingExtensions
     {
         /// <summary>
-        /// Zero-width or zero-height rectangles draw nothing. Modes None and Auto use ImageToDCEx
-        /// with the mode passed on; every other mode uses ImageToDC, which takes no mode.
+        /// Zero-width or zero-height rectangles draw nothing. Default uses ImageToDC, which takes no
+        /// mode; every other mode uses ImageToDCEx with the mode passed on.
         /// </summary>
         public static void DrawImage(this Graphics dc, Image img, Rect sourceRect, Rect targetRect, PlaneConfiguration planes, double gain, int offset, HighBitScaleMode mode)
         {
             if (dc == null || img == null) { throw new ArgumentNullException(); }
             if (sourceRect.Width == 0 || sourceRect.Height == 0) { return; }
             if (targetRect.Width == 0 || targetRect.Height == 0) { return; }
-            if (mode != HighBitScaleMode.None && mode != HighBitScaleMode.Auto)
+            if (mode == HighBitScaleMode.Default)
             {
                 ImgLib.ImageToDC(img.Handle, dc.GetHdc(), targetRect.Left, targetRect.Top, sourceRect.Left, sourceRect.Top, sourceRect.Right, sourceRect.Bottom, targetRect.Width, targetRect.Height, planes.RedPlane, planes.GreenPlane, planes.BluePlane, gain, offset);
             }
@@ -106,7 +106,7 @@ namespace Evtetix.Cvb.Extensions
                 // applied.
                 case System.Drawing.Imaging.PixelFormat.Format8bppIndexed:
                     return new WrappedImage.PixelFormatInfo {
-                        DataType = PixelDataType.U8,
+                        DataType = PixelDataType.UInt,
                         BitsPerPixel = 8,
                         PixelStride = 1,
                         BaseOffset = 0,
@@ -116,7 +116,7 @@ namespace Evtetix.Cvb.Extensions
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     return new WrappedImage.PixelFormatInfo
                     {
-                        DataType = PixelDataType.U8,
+                        DataType = PixelDataType.UInt,
                         BitsPerPixel = 8,
                         PixelStride = 3,
                         BaseOffset = 0,
@@ -128,7 +128,7 @@ namespace Evtetix.Cvb.Extensions
                 case System.Drawing.Imaging.PixelFormat.Format32bppArgb:
                     return new WrappedImage.PixelFormatInfo
                     {
-                        DataType = PixelDataType.U8,
+                        DataType = PixelDataType.UInt,
                         BitsPerPixel = 8,
                         PixelStride = 4,
                         BaseOffset = 0,
@@ -137,7 +137,7 @@ namespace Evtetix.Cvb.Extensions
                 case System.Drawing.Imaging.PixelFormat.Format48bppRgb:
                     return new WrappedImage.PixelFormatInfo
                     {
-                        DataType = PixelDataType.U8,
+                        DataType = PixelDataType.UInt,
                         BitsPerPixel = 16,
                         PixelStride = 6,
                         BaseOffset = 0,
@@ -146,7 +146,7 @@ namespace Evtetix.Cvb.Extensions
                 case System.Drawing.Imaging.PixelFormat.Format64bppArgb:
                     return new WrappedImage.PixelFormatInfo
                     {
-                        DataType = PixelDataType.U8,
+                        DataType = PixelDataType.UInt,
                         BitsPerPixel = 16,
                         PixelStride = 8,
                         BaseOffset = 0,

@@ -71,7 +71,7 @@ namespace Evtetix.Cvb.Extensions
 
         public static Bitmap ToBitmap(this Image img)
         {
-            return img.ToBitmap(HighBitScaleMode.None);
+            return img.ToBitmap(HighBitScaleMode.Default);
         }
 
         public static PointF ToPointF(this Point2Dd pt)

@@ -480,7 +480,7 @@ namespace Evtetix.Cvb.Polimago
             // an exception.
             if (!(PolimagoLib.PMSearchResultToImage(Handle, sourceImage.Handle, res._res._g, out im)) || im == IntPtr.Zero)
                 return null;
-            return Image.FromHandle(im, ShareObject.True);
+            return Image.FromHandle(im, ShareObject.Yes);
         }
     }
 }

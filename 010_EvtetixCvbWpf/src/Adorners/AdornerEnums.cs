@@ -2,52 +2,6 @@ using System;
 
 namespace Evtetix.Cvb.Wpf.Adorners {
 	/// <summary>
-	/// Directions to which a resizer object can move in image space.
-	/// </summary>
-	public enum ResizerRole {
-		/// <summary>
-		/// Role is undefined.
-		/// </summary>
-		Undefined,
-		/// <summary>
-		/// Resizer can move in both directions.
-		/// </summary>
-		All,
-		/// <summary>
-		/// Resizer can move upwards and sideways.
-		/// </summary>
-		LeftTop,
-		/// <summary>
-		/// Resizer can move upwards.
-		/// </summary>
-		CenterTop,
-		/// <summary>
-		/// Resizer can move upwards and sideways.
-		/// </summary>
-		RightTop,
-		/// <summary>
-		/// Resizer can move sideways.
-		/// </summary>
-		LeftCenter,
-		/// <summary>
-		/// Resizer can move sideways.
-		/// </summary>
-		RightCenter,
-		/// <summary>
-		/// Resizer can move downwards and sideways.
-		/// </summary>
-		LeftBottom,
-		/// <summary>
-		/// Resizer can move downwards.
-		/// </summary>
-		CenterBottom,
-		/// <summary>
-		/// Resizer can move downwards and sideways.
-		/// </summary>
-		RightBottom
-	}
-
-	/// <summary>
 	/// The coordinate mode to use for converting device-independent coordinates
 	/// to image coordinates.
 	/// </summary>

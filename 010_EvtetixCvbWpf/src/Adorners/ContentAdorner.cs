@@ -8,6 +8,7 @@ using System.Windows.Media;
 //! The `.Adorners` namespace offers various adorners which can be used to customize the view of elements within the `.Controls.Display`.
 namespace Evtetix.Cvb.Wpf.Adorners
 {
+	using Rect = System.Windows.Rect; // Evtetix.Cvb.Rect is a type of the enclosing namespace
 	/// <summary>
 	/// A flexible adorner class that can contain any
 	/// <see cref="System.Windows.FrameworkElement"/> content.

@@ -7,6 +7,7 @@ using Evtetix.Cvb.Wpf.Controls;
 
 namespace Evtetix.Cvb.Wpf.Adorners
 {
+    using Geometry = System.Windows.Media.Geometry; // Evtetix.Cvb.Geometry is a namespace
     /// <summary>
     /// Adorner that measures the distance between two points.
     /// </summary>

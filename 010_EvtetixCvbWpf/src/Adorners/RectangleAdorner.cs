@@ -8,6 +8,7 @@ using Evtetix.Cvb.Wpf.Controls;
 
 namespace Evtetix.Cvb.Wpf.Adorners
 {
+    using Rect = System.Windows.Rect; // Evtetix.Cvb.Rect is a type of the enclosing namespace
     /// <summary>
     /// An adorner that draws a selection rectangle in a display.
     /// </summary>

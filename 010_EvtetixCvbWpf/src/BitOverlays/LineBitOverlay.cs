@@ -2,6 +2,7 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
 {
     using Adorners;
     using Overlays;
+    using Utility;
     using System;
     using System.Windows;
     using System.Windows.Input;
@@ -371,7 +372,7 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
                     // At one display pixel or less, a single segment is enough. Marking the figure
                     // closed only adds a return stroke over the same line.
                     context.BeginFigure(p0, isClosed: true, isFilled: false);
-                    context.LineTo(p1, isStroked: true, areSmoothJoints: false);
+                    context.LineTo(p1, isStroked: true, isSmoothJoin: false);
                 }
                 else
                 {
@@ -400,9 +401,9 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
                     var p11 = p00 + orthoLineVector;
 
                     context.BeginFigure(p00, isClosed: true, isFilled: true);
-                    context.LineTo(p01, isStroked: true, areSmoothJoints: true);
-                    context.LineTo(p10, isStroked: true, areSmoothJoints: true);
-                    context.LineTo(p11, isStroked: true, areSmoothJoints: true);
+                    context.LineTo(p01, isStroked: true, isSmoothJoin: true);
+                    context.LineTo(p10, isStroked: true, isSmoothJoin: true);
+                    context.LineTo(p11, isStroked: true, isSmoothJoin: true);
                 }
             }
 

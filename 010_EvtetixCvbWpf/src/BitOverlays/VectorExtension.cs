@@ -10,7 +10,7 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
         /// </summary>
         public static Vector GetOrthogonal(this Vector v, Direction direction)
         {
-            if (direction == Direction.CW)
+            if (direction == Direction.Clockwise)
             {
                 return new Vector(v.Y, -v.X);
             }

@@ -16,6 +16,7 @@ using Evtetix.Cvb.Wpf.Overlays;
 
 namespace Evtetix.Cvb.Wpf.Controls
 {
+    using Rect = System.Windows.Rect; // Evtetix.Cvb.Rect is a type of the enclosing namespace
     [TemplatePart(Name = PART_DisplayCanvas, Type = typeof(DisplayCanvas))]
     public class Display : ItemsControl, IDisplay
     {
@@ -376,7 +377,7 @@ namespace Evtetix.Cvb.Wpf.Controls
             if (display != null)
             {
                 if (display.Image != null)
-                    Clipboard.SetImage(display.Image);
+                    Clipboard.SetImage(display.Image.ToBitmapSource());
                 else
                     System.Windows.Clipboard.SetImage(display.ImageSource);
             }
@@ -1024,12 +1025,12 @@ namespace Evtetix.Cvb.Wpf.Controls
                 bool isEnabled = e.Property == IsMouseOverInfoEnabledProperty ? (bool)e.NewValue : display.IsMouseOverInfoEnabled;
                 var infoTypes = e.Property == MouseOverInfoTypesProperty ? (MouseOverInformation)e.NewValue : display.MouseOverInfoTypes;
 
-                if (isEnabled && (infoTypes & MouseOverInformation.MousePosition) > 0)
+                if (isEnabled && (infoTypes & MouseOverInformation.MouseCursor) > 0)
                     display._mouseOverInfoAdorner.AdornerVisibility = Visibility.Visible;
                 else
                     display._mouseOverInfoAdorner.AdornerVisibility = Visibility.Hidden;
 
-                if (isEnabled && (infoTypes & MouseOverInformation.ImageInformation) > 0)
+                if (isEnabled && (infoTypes & MouseOverInformation.ImageDimension) > 0)
                     display._imageInfoAdorner.AdornerVisibility = Visibility.Visible;
                 else
                     display._imageInfoAdorner.AdornerVisibility = Visibility.Hidden;

@@ -62,7 +62,7 @@ namespace Evtetix.Cvb.Wpf.Controls {
 
 					// Init customized settings
 					nativeGrid.PollingEnabled = IsPollingEnabled;
-					nativeGrid.MaxVisibility = MaxVisibility;
+					nativeGrid.MaxVisibility = (Forms.Controls.MaxVisibility)MaxVisibility;
 					// The node map is set after polling and visibility so that it loads under
 					// those settings.
 					nativeGrid.NodeMap = NodeMap;

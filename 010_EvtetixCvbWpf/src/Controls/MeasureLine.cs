@@ -10,8 +10,6 @@ namespace Evtetix.Cvb.Wpf.Controls
   /// Top and Bottom lay the line out horizontally, Left and Right vertically, as mapped by
   /// ToOrientation.
   /// </summary>
-  public enum MeasureLinePlacement { Top, Bottom, Left, Right }
-  public enum MeasureLineValueSource { ActualSize, Value }
 
   public static class MeasureLineExtensions
   {

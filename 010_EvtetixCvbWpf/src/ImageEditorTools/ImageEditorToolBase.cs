@@ -10,6 +10,7 @@ using ZoomEventArgs = Evtetix.Cvb.Wpf.Controls.DisplayZoomEventArgs;
 
 namespace Evtetix.Cvb.Wpf.ImageEditorTools
 {
+  using Rect = System.Windows.Rect; // Evtetix.Cvb.Rect is a type of the enclosing namespace
   /// <summary>
   /// Base for editor tools. It draws its own visuals over the editor and relays the editor's image,
   /// overlay canvas and zoom changes as plain events.

@@ -25,7 +25,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
         static BitmapSource()
         {
             HighBitScaleModeProperty = DependencyProperty.Register(
-                "HighBitScaleMode", typeof(HighBitScaleMode), typeof(BitmapSource), new PropertyMetadata(HighBitScaleMode.BitScaleMode_Undefined, OnPropertyChanged));
+                "HighBitScaleMode", typeof(HighBitScaleMode), typeof(BitmapSource), new PropertyMetadata(HighBitScaleMode.Default, OnPropertyChanged));
 
             MaxDecodePixelHeightProperty = DependencyProperty.Register(
                 "MaxDecodePixelHeight", typeof(int), typeof(BitmapSource), new PropertyMetadata(0, OnPropertyChanged));
@@ -54,7 +54,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
         /// <summary>
         /// All properties are set inside one init block, because their setters throw outside of it.
         /// </summary>
-        public BitmapSource(Image source, int maxDecodePixelWidth = 0, int maxDecodePixelHeight = 0, HighBitScaleMode highBitScaleMode = HighBitScaleMode.BitScaleMode_Undefined)
+        public BitmapSource(Image source, int maxDecodePixelWidth = 0, int maxDecodePixelHeight = 0, HighBitScaleMode highBitScaleMode = HighBitScaleMode.Default)
         {
             BeginInit();
             Source = source;

@@ -6,6 +6,7 @@ using Evtetix.Cvb.Wpf.Controls;
 
 namespace Evtetix.Cvb.Wpf.Overlays
 {
+	using Geometry = System.Windows.Media.Geometry; // Evtetix.Cvb.Geometry is a namespace
 	public class CrosshairOverlay : MovableImageOverlay
 	{
 		#region CrosshairSize

@@ -4,6 +4,7 @@ using System.Windows.Media;
 
 namespace Evtetix.Cvb.Wpf.Overlays
 {
+    using Geometry = System.Windows.Media.Geometry; // Evtetix.Cvb.Geometry is a namespace
     public partial class HorizontalRulerOverlay : ImageOverlay
     {
         private const double StrokeThicknessDefault = 1.0;

@@ -6,6 +6,7 @@ using System.Windows.Media;
 
 namespace Evtetix.Cvb.Wpf.Overlays
 {
+    using Rect = System.Windows.Rect; // Evtetix.Cvb.Rect is a type of the enclosing namespace
     /// <summary>
     /// Represents an <see cref="ImageOverlay"/> that displays a rectangle with a label.
     /// </summary>

@@ -486,7 +486,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     // later move in UpdateRect.
                     _imageDragStartPos =
                         pdc.TranslatePointToImage(e.GetPosition(pdc));
-                    if (Coordinates == Coordinates.LeftTopPixelCorners)
+                    if (PixelCoordinateSystem == PixelCoordinateSystem.Barycentric)
                     {
                         _imageDragStartPos = new Point(
                             _imageDragStartPos.X - 0.5,

@@ -5,6 +5,7 @@ using System.Windows.Media;
 
 namespace Evtetix.Cvb.Wpf.Overlays
 {
+    using Geometry = System.Windows.Media.Geometry; // Evtetix.Cvb.Geometry is a namespace
     /// <summary>
     /// An <see cref="ImageOverlay"/> that is not clipped to the boundaries of its parent.
     /// </summary>

@@ -235,7 +235,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     {
                         if (notRight == false)
                         {
-                            if (lu == LengthUnit.DisplayPixel)
+                            if (lu == LengthUnit.ImagePixel)
                             {
                                 childLocation.X = imageCanvasSize.Width;
                             }
@@ -265,7 +265,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     {
                         if (notBottom == false)
                         {
-                            if (lu == LengthUnit.DisplayPixel)
+                            if (lu == LengthUnit.ImagePixel)
                             {
                                 childLocation.Y = imageCanvasSize.Height;
                             }
@@ -287,7 +287,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     }
 
                     // Determine if translation is required for the ImageOverlay
-                    if (lu == LengthUnit.DisplayPixel)
+                    if (lu == LengthUnit.ImagePixel)
                     {
                         // Barycentric coordinates refer to pixel centres. A child from 10 to 20 is
                         // shifted to 10.5 and its width shrinks from 10 to 9, so it ends at 19.5.
@@ -309,7 +309,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                         // The location is always scaled by the zoom. The size is scaled either by
                         // a render transform or here, never both.
                         childLocation = TranslatePointFromImage(childLocation, zf);
-                        if (DisplayCanvas.GetAutoScaleContent(element) == AutoScaleContent.On)
+                        if (DisplayCanvas.GetAutoScaleContent(element) == AutoScaleContent.RenderTransform)
                         {
                             element.RenderTransform = new ScaleTransform(zf, zf);
                         }

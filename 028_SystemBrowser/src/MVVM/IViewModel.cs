@@ -1,6 +1,13 @@
 namespace SystemBrowser.MVVM
 {
     /// <summary>
+    /// Marks the view models that the views are chosen for by type.
+    /// </summary>
+    interface IViewModel
+    {
+    }
+
+    /// <summary>
     /// View model that shows a header text.
     /// </summary>
     interface IHeaderViewModel : IViewModel
