@@ -118,7 +118,7 @@ namespace EditBindings {
     /// The string containing the ID of the binding and the path to the XML file that should be exported.
     /// </value>
     [Option("exportbindingxml", Default = null, Required = false, Separator = ',',
-      HelpText = "Export the xml file from one or more bindings. The binding is specified via the ID. The ID can be checked by using --listbindings. Usage: --exportbinding \"2,path/to/file1.xml,5,path/to/file2.xml\"")]
+      HelpText = "Export the xml file from one or more bindings. The binding is specified via the ID. The ID can be checked by using --listbindings. Usage: --exportbindingxml \"2,path/to/file1.xml,5,path/to/file2.xml\"")]
     public IEnumerable<string> BindingsToExport { get; set; }
 
     /// <summary>
@@ -128,7 +128,7 @@ namespace EditBindings {
     /// The string containing the ID of the link and the path to the XML file that should be exported.
     /// </value>
     [Option("exportlinkxml", Default = null, Required = false, Separator = ',',
-      HelpText = "Export the xml file from one or more links. The link is specified via the ID. The ID can be checked by using --listlinks. Usage: --exportlink \"2,path/to/file1.xml,5,path/to/file2.xml\"")]
+      HelpText = "Export the xml file from one or more links. The link is specified via the ID. The ID can be checked by using --listlinks. Usage: --exportlinkxml \"2,path/to/file1.xml,5,path/to/file2.xml\"")]
     public IEnumerable<string> LinksToExport { get; set; }
   }
 }

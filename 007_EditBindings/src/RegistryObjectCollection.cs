@@ -21,7 +21,7 @@ namespace EditBindings
                 // Every read throws once the registry is disposed.
                 if (_registry.IsDisposed)
                     throw new ObjectDisposedException("Registry");
-                if (index < 0 || index > Count)
+                if (index < 0 || index >= Count)
                     throw new ArgumentOutOfRangeException(nameof(index), "Index must be > 0 and < Count");
                 return GetData(index);
             }
