@@ -1,7 +1,8 @@
 /* Stand-in, not the vendor runtime: libCVCUtilities.so stands in for the native utilities library
  * "CVCUtilities" behind the UtilitiesLib P/Invoke class, with only its VPAT analysis: linear access
  * (base pointer and increments) and the x/y VPAT layout of an image plane. It reads the VPAT that
- * libCVCImg hands out (GetImageVPA), so a changed table is seen as it is. */
+ * libCVCImg hands out (GetImageVPA), so a changed table is seen as it is. It also reports the
+ * system's default acquisition timeout (GetDefaultTimeout). */
 #include <stdint.h>
 #include "cvcimg.h"
 
@@ -52,5 +53,15 @@ int GetLinearAccess(void *img, int plane, void **baseAddress, intptr_t *xInc, in
   if (baseAddress) *baseAddress = base + v[0].x + v[0].y;
   if (xInc) *xInc = xi;
   if (yInc) *yInc = yi;
+  return 1;
+}
+
+/* the system-wide default acquisition timeout in ms; there is no settings store, so it stays at
+ * the runtime's default of 10 s (the simulated camera's own start value, CVCDriver.c) */
+static int defaultTimeout = 10000;
+
+int GetDefaultTimeout(int *ms) {
+  if (!ms) return 0;
+  *ms = defaultTimeout;
   return 1;
 }
