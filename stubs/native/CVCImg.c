@@ -2,7 +2,8 @@
  * "CVCImg" behind the ImgLib P/Invoke class. It keeps image objects (width, height, planes, a data
  * type per plane, pixel memory and a VPAT per plane), shares and releases every stand-in object
  * (cvobject.h), reads and writes pixels, and loads and saves Windows .bmp files (8-bit with palette,
- * 24 and 32 bit colour). It also holds the last error text that CVCore's CVCGetLastErrorW reports. */
+ * 24 and 32 bit colour), wraps caller memory, duplicates images and draws them into a GDI+ graphics
+ * (the "device context" Mono's Graphics.GetHdc hands out, drawn through libgdiplus). It also holds the last error text that CVCore's CVCGetLastErrorW reports. */
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -42,6 +43,8 @@ typedef struct {
   int width, height, nplanes, colorModel;
   uint8_t *mem;
   CvPlane *planes;
+  void (*release)(void *base, void *user); /* images over caller memory (CreateImageFromPointer) */
+  void *releaseBase, *releaseUser;
 } CvImage;
 
 enum { CM_RGBGUESS = -2, CM_MONOGUESS = -1, CM_UNKNOWN = 0, CM_MONO = 1, CM_RGB = 2 };
@@ -128,11 +131,13 @@ static void destroyImage(CvObject *o) {
   for (int i = 0; img->planes && i < img->nplanes; i++) free(img->planes[i].vpatAlloc);
   free(img->planes);
   free(img->mem);
+  if (img->release) img->release(img->releaseBase, img->releaseUser);
   free(img);
 }
 
-/* dts: one data type per plane */
-static CvImage *newImage(int nplanes, int width, int height, const int *dts, int colorModel) {
+/* dts: one data type per plane; with wrap set the planes point into wrap (no memory of their own) */
+static CvImage *newImageOver(int nplanes, int width, int height, const int *dts, int colorModel, uint8_t *wrap,
+                             intptr_t pitchX, intptr_t pitchY, intptr_t pitchPlane, const int *order) {
   if (nplanes < 1 || width < 1 || height < 1) {
     CvStubSetError(E_PARAMETER, "invalid image size %d x %d with %d planes", width, height, nplanes);
     return NULL;
@@ -149,10 +154,10 @@ static CvImage *newImage(int nplanes, int width, int height, const int *dts, int
   int n = (width > height ? width : height) + 2 * VPAT_FRINGE;
   if (img) {
     img->width = width, img->height = height, img->nplanes = nplanes, img->colorModel = colorModel;
-    img->mem = calloc(total, 1);
+    img->mem = wrap ? NULL : calloc(total, 1);
     img->planes = calloc(nplanes, sizeof(CvPlane));
   }
-  if (!img || !img->mem || !img->planes) {
+  if (!img || (!wrap && !img->mem) || !img->planes) {
     if (img) destroyImage(&img->obj);
     CvStubSetError(E_MEMORY, "out of memory for a %d x %d image with %d planes", width, height, nplanes);
     return NULL;
@@ -160,9 +165,9 @@ static CvImage *newImage(int nplanes, int width, int height, const int *dts, int
   uint8_t *base = img->mem;
   for (int i = 0; i < nplanes; i++) {
     CvPlane *pl = &img->planes[i];
-    intptr_t bpp = BytesPerPixel(dts[i]), line = bpp * width;
+    intptr_t bpp = wrap ? pitchX : BytesPerPixel(dts[i]), line = wrap ? pitchY : bpp * width;
     pl->dt = dts[i];
-    pl->base = base;
+    pl->base = wrap ? wrap + order[i] * pitchPlane : base;
     base += pixels * bpp;
     pl->vpatAlloc = malloc(n * sizeof(CvVpaEntry));
     if (!pl->vpatAlloc) {
@@ -177,6 +182,10 @@ static CvImage *newImage(int nplanes, int width, int height, const int *dts, int
     }
   }
   return img;
+}
+
+static CvImage *newImage(int nplanes, int width, int height, const int *dts, int colorModel) {
+  return newImageOver(nplanes, width, height, dts, colorModel, NULL, 0, 0, 0, NULL);
 }
 
 int CreateGenericImageDT(int planes, int width, int height, int datatype, void **image) {
@@ -328,6 +337,94 @@ int ScanPlaneUnary(void *image, int plane, Area2D area, int density, int useCS, 
   }
   UnaryCtx c = {pixelCallback, priv};
   return scanArea(image, plane, area, density, unaryVisit, &c, startLine, endLine, priv);
+}
+
+/* Returns 0 or a negative error code. The planes lie at mem + planeOrder[i] * pitchPlane; pixel
+ * (x, y) of a plane at x * pitchX + y * pitchY. release(mem, user) runs when the image goes. */
+int CreateImageFromPointer(void *mem, intptr_t memSize, int width, int height, int numPlanes, int dataType,
+                           intptr_t pitchX, intptr_t pitchY, intptr_t pitchPlane, const int *planeOrder,
+                           void (*release)(void *, void *), void *user, void **imageOut) {
+  if (!imageOut || !mem || !planeOrder || numPlanes < 1 || numPlanes > 64) {
+    CvStubSetError(E_PARAMETER, "invalid arguments for an image over memory");
+    return E_PARAMETER;
+  }
+  int dts[64];
+  for (int i = 0; i < numPlanes; i++) dts[i] = dataType;
+  CvImage *img = newImageOver(numPlanes, width, height, dts, numPlanes == 3 ? CM_RGBGUESS : CM_MONOGUESS,
+                              mem, pitchX, pitchY, pitchPlane, planeOrder);
+  *imageOut = img;
+  if (!img) return lastCode;
+  img->release = release, img->releaseBase = mem, img->releaseUser = user;
+  (void)memSize;
+  return 0;
+}
+
+int CreateDuplicateImageEx(void *in, void **out) {
+  CvImage *src = asImage(in);
+  if (!out || !src) return 0;
+  int dts[64] = {0}, n = src->nplanes < 64 ? src->nplanes : 64;
+  for (int i = 0; i < n; i++) dts[i] = src->planes[i].dt;
+  CvImage *img = newImage(n, src->width, src->height, dts, src->colorModel);
+  for (int i = 0; img && i < n; i++) {
+    CvPlane *s = &src->planes[i], *d = &img->planes[i];
+    int bpp = BytesPerPixel(s->dt);
+    for (int y = 0; y < src->height; y++)
+      for (int x = 0; x < src->width; x++)
+        memcpy(d->base + d->vpat[x].x + d->vpat[y].y, s->base + s->vpat[x].x + s->vpat[y].y, bpp);
+  }
+  *out = img;
+  return img != NULL;
+}
+
+/* ---- drawing into a GDI+ graphics (libgdiplus) ---- */
+
+/* Draws the source rectangle (corners included) scaled to width x height at (left, top). Each
+ * channel is value * gain + offset, integer types above 8 bit first scaled down to 8 bit, clamped
+ * to 0..255; a plane index outside the image gives 0. */
+void ImageToDCEx(void *image, void *dc, int left, int top, int srcLeft, int srcTop, int srcRight, int srcBottom,
+                 int width, int height, int red, int green, int blue, double gain, int offset, int mode) {
+  (void)mode;
+  CvImage *img = asImage(image);
+  void *gdi = dlopen("libgdiplus.so.0", RTLD_NOW);
+  int (*fromScan0)(int, int, int, int, void *, void **) = gdi ? dlsym(gdi, "GdipCreateBitmapFromScan0") : NULL;
+  int (*draw)(void *, void *, int, int, int, int) = gdi ? dlsym(gdi, "GdipDrawImageRectI") : NULL;
+  int (*dispose)(void *) = gdi ? dlsym(gdi, "GdipDisposeImage") : NULL;
+  int (*releaseDC)(void *, void *) = gdi ? dlsym(gdi, "GdipReleaseDC") : NULL;
+  int (*getDC)(void *, void **) = gdi ? dlsym(gdi, "GdipGetDC") : NULL;
+  uint32_t *px = width > 0 && height > 0 ? calloc((size_t)width * height, 4) : NULL;
+  if (!img || !dc || !fromScan0 || !draw || !dispose || !releaseDC || !getDC || !px) {
+    CvStubSetError(E_PARAMETER, "cannot draw the image into %p", dc);
+    free(px);
+    return;
+  }
+  int planes[3] = {red, green, blue}, sw = srcRight - srcLeft + 1, sh = srcBottom - srcTop + 1;
+  for (int ty = 0; ty < height; ty++)
+    for (int tx = 0; tx < width; tx++) {
+      int x = srcLeft + (int)((long long)tx * sw / width), y = srcTop + (int)((long long)ty * sh / height);
+      uint32_t argb = 0xFF000000u;
+      for (int c = 0; c < 3; c++) {
+        if (planes[c] < 0 || planes[c] >= img->nplanes || x < 0 || y < 0 || x >= img->width || y >= img->height) continue;
+        CvPlane *pl = &img->planes[planes[c]];
+        double v = readPixel(pl->base + pl->vpat[x].x + pl->vpat[y].y, pl->dt);
+        if (!(pl->dt & CVDT_FLOAT) && BitsPerPixel(pl->dt) > 8) v = ldexp(v, 8 - BitsPerPixel(pl->dt));
+        v = v * gain + offset;
+        argb |= (uint32_t)(v < 0 ? 0 : v > 255 ? 255 : floor(v + 0.5)) << (16 - 8 * c);
+      }
+      px[(size_t)ty * width + tx] = argb;
+    }
+  void *bmp = NULL, *hdc;
+  if (fromScan0(width, height, width * 4, 0x00022009 /* PixelFormat32bppRGB */, px, &bmp) == 0) {
+    releaseDC(dc, dc); /* the graphics is locked while its "DC" is out: unlock to draw, then lock again */
+    draw(dc, bmp, left, top, width, height);
+    getDC(dc, &hdc);
+    dispose(bmp);
+  }
+  free(px);
+}
+
+void ImageToDC(void *image, void *dc, int left, int top, int srcLeft, int srcTop, int srcRight, int srcBottom,
+               int width, int height, int red, int green, int blue, double gain, int offset) {
+  ImageToDCEx(image, dc, left, top, srcLeft, srcTop, srcRight, srcBottom, width, height, red, green, blue, gain, offset, -1);
 }
 
 /* ---- .bmp files ---- */

@@ -1,6 +1,7 @@
 /* Stand-in, not the vendor runtime: libCVCore.so stands in for the native core library "CVCore"
- * behind the CVCoreLib P/Invoke class, with only the last-error text (CVCGetLastErrorW). The error
- * itself is recorded per thread by the stand-ins in libCVCImg (CvStubSetError). */
+ * behind the CVCoreLib P/Invoke class, with only the last-error text (CVCGetLastErrorW) and the
+ * composite view of a plain image: a composite of purpose Image whose one element is the image
+ * itself. The error itself is recorded per thread by the stand-ins in libCVCImg (CvStubSetError). */
 #include <stdint.h>
 #include <stdlib.h>
 #include "cvcimg.h"
@@ -37,5 +38,31 @@ int CVCGetLastErrorW(int *result, uint16_t *message, int64_t *messageSize) {
     message[toUtf16(text, message, (size_t)*messageSize - 1)] = 0;
   }
   *messageSize = (int64_t)need;
+  return 0;
+}
+
+/* ---- composites: a stand-in image is the composite of purpose Image holding itself ---- */
+
+enum { PURPOSE_IMAGE = 0 };
+
+int CVCIsComposite(void *handle) { return IsImage(handle); }
+
+int CVCCompositeGetPurpose(void *composite, int *purpose) {
+  if (!IsImage(composite) || !purpose) return CvStubSetError(E_PARAMETER, "%p is no composite", composite), E_PARAMETER;
+  *purpose = PURPOSE_IMAGE;
+  return 0;
+}
+
+int CVCCompositeGetCount(void *composite, int *count) {
+  if (!IsImage(composite) || !count) return CvStubSetError(E_PARAMETER, "%p is no composite", composite), E_PARAMETER;
+  *count = 1;
+  return 0;
+}
+
+/* the element is not shared: the caller takes its own reference if it keeps it */
+int CVCCompositeGetAt(void *composite, int index, void **element) {
+  if (!IsImage(composite) || !element || index != 0)
+    return CvStubSetError(E_PARAMETER, "no element %d in composite %p", index, composite), E_PARAMETER;
+  *element = composite;
   return 0;
 }

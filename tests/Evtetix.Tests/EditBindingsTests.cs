@@ -9,7 +9,7 @@ namespace Evtetix.Tests
     /// Runs EditBindings' Main with its switches against the registry and camera stand-ins, in a
     /// registry folder of the test's own.
     /// </summary>
-    [Collection("Console")]
+    [Collection("SimCam")]
     public class EditBindingsTests : IDisposable
     {
         private static readonly MethodInfo Main = Assembly.Load("EditBindings")

@@ -204,7 +204,7 @@ namespace Evtetix.Cvb.Driver
 		private class HandleImage : Image
 		{
 			internal HandleImage(IntPtr handle)
-				: base(handle, ShareObject.No, UseMemoryPressure.No) { }
+				: base(handle, ShareObject.Yes, UseMemoryPressure.No) { }
 
 			/// <summary>
 			/// Releases the image.

@@ -11,7 +11,7 @@ namespace Evtetix.Cvb.Driver
         /// Binds the image to the device handle and keeps the device as its parent.
         /// </summary>
         protected DeviceImage(Device device)
-            : base(device.Handle, ShareObject.No, UseMemoryPressure.No)
+            : base(device.Handle, ShareObject.Yes, UseMemoryPressure.No)
         {
             Parent = device;
         }

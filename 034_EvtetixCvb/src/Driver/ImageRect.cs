@@ -102,13 +102,13 @@ namespace Evtetix.Cvb.Driver
 
             // Sized to the ring buffer length and handed to ResetBufferImageCache after the handle
             // changes.
-            var bufferImages = new WeakReference[_ringBuffer.Count];
+            var bufferImages = new WeakReference[_ringBuffer?.Count ?? 0];
             int dummy = 0;
 
             // A reset returns a new native image handle, which the device must take over in the
             // given update mode.
             Parent.ChangeHandle(Processing.StandardProcessing<IntPtr>((out IntPtr newHandle) => DriverLib.IRImageSize(Parent.Handle, (int)Command.Reset, ref dummy, ref dummy, out newHandle)), mode);
-            _ringBuffer.ResetBufferImageCache(bufferImages);
+            _ringBuffer?.ResetBufferImageCache(bufferImages);
         }
 
         public void ChangeSize(Size2D newSize, DeviceUpdateMode mode)
@@ -116,7 +116,7 @@ namespace Evtetix.Cvb.Driver
             if (Parent.IsDisposed)
                 throw new ObjectDisposedException(Parent.GetType().Name);
 
-            var bufferImages = new WeakReference[_ringBuffer.Count];
+            var bufferImages = new WeakReference[_ringBuffer?.Count ?? 0];
             int width = newSize.Width;
             int height = newSize.Height;
             IntPtr dummy;
@@ -126,7 +126,7 @@ namespace Evtetix.Cvb.Driver
             Processing.StandardProcessing(() => DriverLib.IRImageSize(Parent.Handle, (int)Command.Validate, ref width, ref height,
                 out dummy));
             Parent.ChangeHandle(Processing.StandardProcessing<IntPtr>((out IntPtr newHandle) => DriverLib.IRImageSize(Parent.Handle, (int)Command.Set, ref width, ref height, out newHandle)), mode);
-            _ringBuffer.ResetBufferImageCache(bufferImages);
+            _ringBuffer?.ResetBufferImageCache(bufferImages);
         }
     }
 }

@@ -18,6 +18,6 @@ namespace Evtetix.Cvb.Driver
 		/// NaN marks that no timestamp has been set. Subclasses set RawTimestamp when one is known.
 		/// </summary>
 		protected internal StreamImage(IntPtr handle)
-			: base(handle, ShareObject.No, UseMemoryPressure.No) { this.RawTimestamp = Double.NaN; }
+			: base(handle, ShareObject.Yes, UseMemoryPressure.No) { this.RawTimestamp = Double.NaN; }
 	}
 }
