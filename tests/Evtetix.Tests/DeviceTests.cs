@@ -65,6 +65,28 @@ namespace Evtetix.Tests
         }
 
         [Fact]
+        public void MultiCamAcquisitionHandlerCountsFramesUntilEnded()
+        {
+            Assert.True(ClassicImage.LoadImageFile(SimCamVin, out SharedImg image));
+            using (image)
+            {
+                var handler = new CSMultiCam.AsyncAcquisitionHandler(image);
+                int frames = 0;
+                var threeFrames = new System.Threading.ManualResetEventSlim();
+                var terminated = false;
+                handler.ImageSnapped += (s, e) => { if (System.Threading.Interlocked.Increment(ref frames) == 3) threeFrames.Set(); };
+                handler.AcquisitionTerminated += (s, e) => terminated = true;
+                Assert.True(handler.Begin());
+                Assert.False(handler.Begin());
+                Assert.True(threeFrames.Wait(5000));
+                Assert.True(handler.End());
+                Assert.True(terminated);
+                Assert.Equal(CSMultiCam.AcquisitionState.Idle, handler.State);
+                Assert.EndsWith("Ticks", handler.GetTimestamp());
+            }
+        }
+
+        [Fact]
         public void ClassicGrabLoopAndNodeMap()
         {
             Assert.True(ClassicImage.LoadImageFile(SimCamVin, out SharedImg image));
