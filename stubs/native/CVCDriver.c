@@ -301,23 +301,6 @@ static int open_device(const char *file, const char *devid, const char *token, v
 
 /* ---- strings ---- */
 
-static char *from_w(const uint16_t *s) {
-  size_t n = 0;
-  while (s && s[n]) n++;
-  char *out = s ? malloc(3 * n + 1) : NULL, *o = out;
-  for (size_t i = 0; out && i < n; i++) {
-    uint32_t c = s[i];
-    if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-      c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-    if (c < 0x80) *o++ = (char)c;
-    else if (c < 0x800) *o++ = (char)(0xC0 | c >> 6), *o++ = (char)(0x80 | (c & 63));
-    else if (c < 0x10000) *o++ = (char)(0xE0 | c >> 12), *o++ = (char)(0x80 | (c >> 6 & 63)), *o++ = (char)(0x80 | (c & 63));
-    else *o++ = (char)(0xF0 | c >> 18), *o++ = (char)(0x80 | (c >> 12 & 63)), *o++ = (char)(0x80 | (c >> 6 & 63)), *o++ = (char)(0x80 | (c & 63));
-  }
-  if (out) *o = 0;
-  return out;
-}
-
 /* size-then-fill: a NULL buffer only reports the size (characters including the zero) */
 static int put_a(const char *s, char *buf, intptr_t *size) {
   intptr_t k = (intptr_t)strlen(s);
@@ -332,25 +315,8 @@ static int put_a(const char *s, char *buf, intptr_t *size) {
 }
 
 static int put_w(const char *s, uint16_t *buf, intptr_t *size) {
-  const unsigned char *p = (const unsigned char *)s;
-  intptr_t k = 0, cap = buf && size ? *size : 0;
   if (!size) return E_PARAMETER;
-  while (*p) {
-    uint32_t c = *p++;
-    int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-    if (extra) c &= 0x3F >> extra;
-    while (extra-- > 0 && (*p & 0xC0) == 0x80) c = c << 6 | (*p++ & 0x3F);
-    if (c >= 0x10000) {
-      c -= 0x10000;
-      if (k + 1 < cap) buf[k] = (uint16_t)(0xD800 | c >> 10);
-      k++;
-      c = 0xDC00 | (c & 0x3FF);
-    }
-    if (k + 1 < cap) buf[k] = (uint16_t)c;
-    k++;
-  }
-  if (cap > 0) buf[k < cap ? k : cap - 1] = 0;
-  *size = k + 1;
+  *size = (intptr_t)CvStubUtf8ToUtf16(s, buf, *size > 0 ? (size_t)*size : 0) + 1;
   return 0;
 }
 
@@ -384,7 +350,7 @@ static int load_device(const char *token, void **device) {
 int LoadDeviceObject(const char *token, void **device) { return load_device(token, device); }
 
 int LoadDeviceObjectW(const uint16_t *token, void **device) {
-  char *s = from_w(token);
+  char *s = CvStubUtf16ToUtf8(token);
   int r = load_device(s, device);
   free(s);
   return r;
@@ -508,7 +474,7 @@ int DODiscover(const char *seed, int64_t flags, int64_t reserved, void **list, i
 }
 
 int DODiscoverW(const uint16_t *seed, int64_t flags, int64_t reserved, void **list, intptr_t timeout) {
-  char *s = from_w(seed);
+  char *s = CvStubUtf16ToUtf8(seed);
   int r = discover(s, flags, list);
   free(s);
   return r;

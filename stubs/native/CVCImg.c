@@ -559,11 +559,13 @@ static int saveFile(void *image, const char *name) {
   return ok;
 }
 
-/* UTF-16 (2-byte units) to UTF-8; the caller frees the result */
-static char *utf16ToUtf8(const uint16_t *s) {
+/* ---- strings of all stand-ins (cvcimg.h) ---- */
+
+/* UTF-16 (2-byte units) to UTF-8; NULL gives NULL; the caller frees the result */
+char *CvStubUtf16ToUtf8(const uint16_t *s) {
   size_t n = 0;
-  while (s[n]) n++;
-  char *out = malloc(3 * n + 1), *o = out;
+  while (s && s[n]) n++;
+  char *out = s ? malloc(3 * n + 1) : NULL, *o = out;
   for (size_t i = 0; out && i < n; i++) {
     uint32_t c = s[i];
     if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
@@ -577,10 +579,29 @@ static char *utf16ToUtf8(const uint16_t *s) {
   return out;
 }
 
+/* UTF-8 to UTF-16 units; with out and cap > 0 writes the text cut to cap - 1 units and a zero;
+ * returns the units of the whole text without the zero */
+size_t CvStubUtf8ToUtf16(const char *s, uint16_t *out, size_t cap) {
+  const unsigned char *p = (const unsigned char *)s;
+  size_t k = 0;
+  if (!out) cap = 0;
+  while (*p) {
+    uint32_t c = *p++;
+    int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+    if (extra) c &= 0x3F >> extra;
+    while (extra-- > 0 && (*p & 0xC0) == 0x80) c = c << 6 | (*p++ & 0x3F);
+    if (c >= 0x10000) { c -= 0x10000; if (k + 1 < cap) out[k] = (uint16_t)(0xD800 | c >> 10); k++; c = 0xDC00 | (c & 0x3FF); }
+    if (k + 1 < cap) out[k] = (uint16_t)c;
+    k++;
+  }
+  if (cap > 0) out[k < cap ? k : cap - 1] = 0;
+  return k;
+}
+
 int LoadImageFile(const char *fileName, void **image) { return loadFile(fileName, image); }
 
 int LoadImageFileW(const uint16_t *fileName, void **image) {
-  char *name = fileName ? utf16ToUtf8(fileName) : NULL;
+  char *name = CvStubUtf16ToUtf8(fileName);
   int ok = loadFile(name, image);
   free(name);
   return ok;
@@ -589,7 +610,7 @@ int LoadImageFileW(const uint16_t *fileName, void **image) {
 int WriteImageFile(void *image, const char *fileName) { return saveFile(image, fileName); }
 
 int WriteImageFileW(void *image, const uint16_t *fileName) {
-  char *name = fileName ? utf16ToUtf8(fileName) : NULL;
+  char *name = CvStubUtf16ToUtf8(fileName);
   int ok = saveFile(image, name);
   free(name);
   return ok;

@@ -375,38 +375,9 @@ static int put_a(const char *s, char *buf, intptr_t *size) {
   return 0;
 }
 static int put_w(const char *s, uint16_t *buf, intptr_t *size) {
-  const unsigned char *p = (const unsigned char *)s;
-  intptr_t k = 0, cap;
   if (!size) return E_PARAM;
-  cap = buf ? *size : 0;
-  while (*p) {
-    uint32_t c = *p++;
-    int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-    if (extra) c &= 0x3F >> extra;
-    while (extra-- > 0 && (*p & 0xC0) == 0x80) c = c << 6 | (*p++ & 0x3F);
-    if (c >= 0x10000) { c -= 0x10000; if (k + 1 < cap) buf[k] = 0xD800 | c >> 10; k++; c = 0xDC00 | (c & 0x3FF); }
-    if (k + 1 < cap) buf[k] = (uint16_t)c;
-    k++;
-  }
-  if (cap > 0) buf[k < cap ? k : cap - 1] = 0;
-  *size = k + 1;
+  *size = (intptr_t)CvStubUtf8ToUtf16(s, buf, *size > 0 ? (size_t)*size : 0) + 1;
   return 0;
-}
-static char *from_w(const uint16_t *w) {
-  size_t n = 0;
-  while (w && w[n]) n++;
-  char *o = malloc(n * 3 + 1), *p = o;
-  for (size_t i = 0; i < n; i++) {
-    uint32_t c = w[i];
-    if (c >= 0xD800 && c < 0xDC00 && i + 1 < n && w[i + 1] >= 0xDC00 && w[i + 1] < 0xE000)
-      c = 0x10000 + ((c - 0xD800) << 10) + (w[++i] - 0xDC00);
-    if (c < 0x80) *p++ = c;
-    else if (c < 0x800) { *p++ = 0xC0 | c >> 6; *p++ = 0x80 | (c & 63); }
-    else if (c < 0x10000) { *p++ = 0xE0 | c >> 12; *p++ = 0x80 | (c >> 6 & 63); *p++ = 0x80 | (c & 63); }
-    else { *p++ = 0xF0 | c >> 18; *p++ = 0x80 | (c >> 12 & 63); *p++ = 0x80 | (c >> 6 & 63); *p++ = 0x80 | (c & 63); }
-  }
-  *p = 0;
-  return o;
 }
 
 /* ---- loading ---- */
@@ -582,7 +553,7 @@ int NMGetNode(void *nodeMap, const char *name, void **node) {
   return 0;
 }
 int NMGetNodeW(void *nodeMap, const uint16_t *name, void **node) {
-  char *s = name ? from_w(name) : NULL;
+  char *s = CvStubUtf16ToUtf8(name);
   int r = NMGetNode(nodeMap, s, node);
   free(s);
   return r;
@@ -747,7 +718,7 @@ int NSetAsString(void *node, const char *value) {
 }
 int NSetAsStringW(void *node, const uint16_t *value) {
   if (!value) return E_PARAM;
-  char *s = from_w(value);
+  char *s = CvStubUtf16ToUtf8(value);
   int r = NSetAsString(node, s);
   free(s);
   return r;

@@ -4,6 +4,7 @@
 #ifndef CVCIMG_H
 #define CVCIMG_H
 
+#include <stddef.h>
 #include <stdint.h>
 
 /* Data type descriptor: bits per pixel in the low byte, flags ORed on top. */
@@ -28,5 +29,11 @@ int ReleaseObject(void **handle);
 /* last error of the calling thread, read back through CVCore's CVCGetLastErrorW */
 void CvStubSetError(int code, const char *format, ...);
 int CvStubGetError(const char **text); /* returns the code, 0 if none */
+
+/* UTF-16 (2-byte units) to UTF-8, NULL gives NULL; the caller frees the result */
+char *CvStubUtf16ToUtf8(const uint16_t *s);
+/* UTF-8 to UTF-16: with out and cap > 0 writes the text cut to cap - 1 units and a zero; returns
+ * the units of the whole text without the zero (size-then-fill: a size of that + 1) */
+size_t CvStubUtf8ToUtf16(const char *s, uint16_t *out, size_t cap);
 
 #endif
