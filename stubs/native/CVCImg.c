@@ -3,7 +3,8 @@
  * type per plane, pixel memory and a VPAT per plane), shares and releases every stand-in object
  * (cvobject.h), reads and writes pixels, and loads and saves Windows .bmp files (8-bit with palette,
  * 24 and 32 bit colour), wraps caller memory, duplicates images and draws them into a GDI+ graphics
- * (the "device context" Mono's Graphics.GetHdc hands out, drawn through libgdiplus). It also holds the last error text that CVCore's CVCGetLastErrorW reports. */
+ * (the "device context" Mono's Graphics.GetHdc hands out, drawn through libgdiplus). It also holds
+ * the last error text that CVCore's CVCGetLastErrorW reports. */
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
