@@ -222,9 +222,9 @@ namespace Evtetix.Cvb
         /// <summary>
         /// Initializes a new instance of the <see cref="Image"/> class.
         /// </summary>
-        /// <param name="handle">The handle of the unmanaged image instance.</param>
+        /// <param name="handle">The handle of the unmanaged image instance, whose reference the image takes over.</param>
         protected Image(IntPtr handle)
-            : this(handle, ShareObject.No, UseMemoryPressure.Yes)
+            : this(handle, ShareObject.Yes, UseMemoryPressure.Yes)
         { }
 
         /// <summary>

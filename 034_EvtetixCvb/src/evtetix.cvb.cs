@@ -885,7 +885,7 @@ namespace Evtetix.Cvb {
         /// </summary>
         public RectD BoundingRectangle {
             get {
-                RectD bb = new RectD(P0, Size2Dd.Empty);
+                RectD bb = new RectD(P0.X, P0.Y, P0.X, P0.Y);
                 ExpandBBByPoint(ref bb, P1);
                 ExpandBBByPoint(ref bb, P2);
                 // P3 is P1 + P2 - P0, the fourth corner of the parallelogram. It has to be

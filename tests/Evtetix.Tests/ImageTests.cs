@@ -21,6 +21,7 @@ namespace Evtetix.Tests
             string path = Path.Combine(_dir, "mono.bmp");
             using (var image = new Image(13, 7, 1))
             {
+                Assert.Equal(1, ClassicImage.RefCount(image.Handle));
                 var access = image.Planes[0].GetLinearAccess();
                 for (int y = 0; y < 7; ++y)
                     for (int x = 0; x < 13; ++x)
