@@ -12,8 +12,6 @@ namespace CSMultiCam {
 
 		public MainForm() {
 			Text = "CSMultiCam";
-			_openDialog.Filter = "Image and driver files|*.bmp;*.vin;*.emu;*.avi|All files|*.*";
-			_openDialog.Multiselect = true;
 			Button btnOpen = new Button();
 			btnOpen.Text = "Open image or driver...";
 			btnOpen.Dock = DockStyle.Fill;
@@ -32,12 +30,7 @@ namespace CSMultiCam {
 			if(_openDialog.ShowDialog(this) != DialogResult.OK) {
 				return;
 			}
-			foreach(string path in _openDialog.FileNames) {
-				OpenImageForm(path);
-			}
-		}
-
-		private void OpenImageForm(string path) {
+			string path = _openDialog.FileName;
 			SharedImg img;
 			if(!Cvb.Image.LoadImageFile(path, out img)) {
 				MessageBox.Show(this, "Error loading " + path, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);

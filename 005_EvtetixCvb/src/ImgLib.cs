@@ -48,8 +48,6 @@ namespace Evtetix.Cvb
         [DllImport(IMGLIB)]
         public static extern void SetRectArea(double left, double top, double right, double bottom, out TArea area);
         [DllImport(IMGLIB)]
-        public static extern void SetRectArea(TDRect rect, out TArea area);
-        [DllImport(IMGLIB)]
         public static extern void ComposeCoordinateMaps(TCoordinateMap coordinateSystem1, TCoordinateMap coordinateSystem2, out TCoordinateMap coordinateSystemOut);
         [DllImport(IMGLIB)]
         [return: MarshalAs(UnmanagedType.U1)]

@@ -564,7 +564,7 @@ namespace AxCVGenApiGridLib
             this.ocx.SetAsString(nodeName, value);
         }
         
-        public virtual bool GetInfoAsBoolean(string nodeName, CVGenApiGridLib.TNodeInfo info)
+        public virtual bool GetInfoAsBoolean(string nodeName, Cvb.GenApi.TNodeInfo info)
         {
             if ((this.ocx == null))
             {
@@ -576,7 +576,7 @@ namespace AxCVGenApiGridLib
             return returnValue;
         }
         
-        public virtual double GetInfoAsFloat(string nodeName, CVGenApiGridLib.TNodeInfo info)
+        public virtual double GetInfoAsFloat(string nodeName, Cvb.GenApi.TNodeInfo info)
         {
             if ((this.ocx == null))
             {
@@ -587,7 +587,7 @@ namespace AxCVGenApiGridLib
             return returnValue;
         }
         
-        public virtual long GetInfoAsInteger(string nodeName, CVGenApiGridLib.TNodeInfo info)
+        public virtual long GetInfoAsInteger(string nodeName, Cvb.GenApi.TNodeInfo info)
         {
             if ((this.ocx == null))
             {
@@ -597,7 +597,7 @@ namespace AxCVGenApiGridLib
             return returnValue;
         }
         
-        public virtual string GetInfoAsString(string nodeName, CVGenApiGridLib.TNodeInfo info)
+        public virtual string GetInfoAsString(string nodeName, Cvb.GenApi.TNodeInfo info)
         {
             if ((this.ocx == null))
             {
@@ -698,7 +698,7 @@ namespace AxCVGenApiGridLib
         /// <summary>
         /// Error code reported by the control, passed on unchanged.
         /// </summary>
-        public CVGenApiGridLib.ErrorCode errorNumber;
+        public CVIMAGELib.ErrorCode errorNumber;
         
         /// <summary>
         /// Error text reported by the control, passed on unchanged.
@@ -711,7 +711,7 @@ namespace AxCVGenApiGridLib
         /// </summary>
         public bool @continue;
         
-        public _DCVGenApiGridEvents_CVCErrorEvent(CVGenApiGridLib.ErrorCode errorNumber, string errorString, bool @continue)
+        public _DCVGenApiGridEvents_CVCErrorEvent(CVIMAGELib.ErrorCode errorNumber, string errorString, bool @continue)
         {
             // The constructor only copies the three values, with no validation.
             this.errorNumber = errorNumber;
@@ -762,7 +762,7 @@ namespace AxCVGenApiGridLib
         /// <summary>
         ///CVCError
         ///</summary>
-        public virtual void CVCError(CVGenApiGridLib.ErrorCode errorNumber, string errorString, ref bool @continue)
+        public virtual void CVCError(CVIMAGELib.ErrorCode errorNumber, string errorString, ref bool @continue)
         {
             // Every CVCError callback builds a fresh event object holding the incoming flag, so
             // handlers see the control's current value and one call's edits never carry over into

@@ -15,7 +15,7 @@ namespace Evtetix.Cvb.Wpf
 		/// </summary>
 		public static T LoadByDialog<T>(Func<string, T> loader, string filter)
 		{
-			var dialog = new OpenFileDialog { Filter = filter, CheckFileExists = true };
+			var dialog = new OpenFileDialog { Filter = filter };
 			return dialog.ShowDialog() == true ? loader(dialog.FileName) : default(T);
 		}
 	}

@@ -14,9 +14,6 @@ namespace Evtetix.Cvb.Wpf
 
         public PropertyChangeNotifier(DependencyObject propertySource, DependencyProperty property)
         {
-            if (propertySource == null) throw new ArgumentNullException("propertySource");
-            if (property == null) throw new ArgumentNullException("property");
-
             _propertySource = new WeakReference(propertySource);
             var binding = new Binding { Path = new PropertyPath(property), Mode = BindingMode.OneWay, Source = propertySource };
             BindingOperations.SetBinding(this, ValueProperty, binding);
@@ -30,17 +27,8 @@ namespace Evtetix.Cvb.Wpf
             get { return _propertySource.Target as DependencyObject; }
         }
 
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value",
+        private static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value",
             typeof(object), typeof(PropertyChangeNotifier), new FrameworkPropertyMetadata(null, OnValueChanged));
-
-        /// <summary>
-        /// Gets or sets the value of the watched property.
-        /// </summary>
-        public object Value
-        {
-            get { return GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
-        }
 
         public event EventHandler<PropertyValueChangedEventArgs<object>> ValueChanged;
 

@@ -15,7 +15,7 @@ namespace Evtetix.Cvb.Wpf
 		/// </summary>
 		public static T FindVisualParent<T>(this DependencyObject element) where T : DependencyObject
 		{
-			var parent = element == null ? null : VisualTreeHelper.GetParent(element);
+			var parent = VisualTreeHelper.GetParent(element);
 			while (parent != null && !(parent is T))
 				parent = VisualTreeHelper.GetParent(parent);
 			return parent as T;
@@ -26,7 +26,7 @@ namespace Evtetix.Cvb.Wpf
 		/// </summary>
 		public static object GetDefaultValue(this Type type)
 		{
-			return type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
+			return type.IsValueType ? Activator.CreateInstance(type) : null;
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Evtetix.Cvb.Wpf
 		public static RectPos GetRectPos(this System.Windows.Rect rect, Point pt, double tolerance)
 		{
 			var result = RectPos.None;
-			if (rect.IsEmpty || pt.X < rect.Left - tolerance || pt.X > rect.Right + tolerance
+			if (pt.X < rect.Left - tolerance || pt.X > rect.Right + tolerance
 				|| pt.Y < rect.Top - tolerance || pt.Y > rect.Bottom + tolerance)
 				return result;
 

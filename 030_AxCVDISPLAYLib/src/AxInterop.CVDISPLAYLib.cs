@@ -249,7 +249,7 @@ namespace AxCVDISPLAYLib
     /// </summary>
     public class _DCVdisplayEvents_CVCErrorEvent
     {
-        public CVDISPLAYLib.ErrorCode errorCode;
+        public CVIMAGELib.ErrorCode errorCode;
         public string errorString;
         /// <summary>
         /// The keyword name needs the @ prefix to be usable as a field. Handlers assign this field
@@ -259,7 +259,7 @@ namespace AxCVDISPLAYLib
 
         #region _DCVdisplayEvents_CVCErrorEvent Constructor
 
-        public _DCVdisplayEvents_CVCErrorEvent(CVDISPLAYLib.ErrorCode errorCode, string errorString, bool @continue)
+        public _DCVdisplayEvents_CVCErrorEvent(CVIMAGELib.ErrorCode errorCode, string errorString, bool @continue)
         {
             this.errorCode = errorCode;
             this.errorString = errorString;
@@ -564,7 +564,7 @@ namespace AxCVDISPLAYLib
         /// The value comes in through the ref parameter and is written back after all handlers have
         /// run.
         /// </summary>
-        public virtual void CVCError(CVDISPLAYLib.ErrorCode errorCode, string errorString, ref bool @continue)
+        public virtual void CVCError(CVIMAGELib.ErrorCode errorCode, string errorString, ref bool @continue)
         {
             _DCVdisplayEvents_CVCErrorEvent e = new _DCVdisplayEvents_CVCErrorEvent(errorCode, errorString, @continue);
             parent.RaiseOnCVCError(this.parent, e);

@@ -9,7 +9,7 @@ namespace Evtetix.Cvb.Foundation
   internal class BlobAnalyzer : IDisposable
   {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private readonly SafeFoundationHandle _handle;
+    private readonly SafeCvbObjectHandle _handle;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly ImagePlane _plane;
 
@@ -34,7 +34,7 @@ namespace Evtetix.Cvb.Foundation
         throw CvbException.FromCvbResult(-2147483620);
       // Holding the plane keeps its parent image reachable for as long as this analyzer is.
       this._plane = plane;
-      this._handle = new SafeFoundationHandle(num);
+      this._handle = new SafeCvbObjectHandle(num);
     }
 
     ~BlobAnalyzer()

@@ -12,10 +12,10 @@ namespace Evtetix.Cvb.Foundation
     public class ImageMoments : INativeHandle
     {
         /// <summary>
-        /// Represents the <see cref="SafeFoundationHandle"/>.
+        /// Represents the <see cref="SafeCvbObjectHandle"/>.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly SafeFoundationHandle _handle;
+        private readonly SafeCvbObjectHandle _handle;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly MomentsCalculation _calculationPreference;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -100,7 +100,7 @@ namespace Evtetix.Cvb.Foundation
             {
                 throw CvbException.FromCvbResult(-2147483643);
             }
-            _handle = new SafeFoundationHandle(hndl);
+            _handle = new SafeCvbObjectHandle(hndl);
         }
         public MomentsCalculation CalculationPreference
         {

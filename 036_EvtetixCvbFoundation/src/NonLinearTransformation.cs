@@ -13,7 +13,7 @@ namespace Evtetix.Cvb.Foundation
 		#region Native Handle
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private readonly Runtime.InteropServices.SafeFoundationHandle _handle;
+		private readonly Runtime.InteropServices.SafeCvbObjectHandle _handle;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private readonly System.Collections.ObjectModel.ReadOnlyCollection<double> _coefficientsTransX;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -136,7 +136,7 @@ namespace Evtetix.Cvb.Foundation
 		{
 			// The handle is wrapped before any further native call, so if sizing or copying the
 			// coefficients throws, the finalizer still releases it through Dispose(false).
-			_handle = new Runtime.InteropServices.SafeFoundationHandle(handle);
+			_handle = new Runtime.InteropServices.SafeCvbObjectHandle(handle);
 
 			// All four coefficient arrays share this one count, and the native call below fills
 			// each of them.

@@ -937,7 +937,7 @@ namespace Evtetix.Cvb.Minos
          /// </summary>
          protected override SharpImg CreateImageRepresentation()
          {
-            return SharpImg.FromHandle(MinosLib.GetImageFromImage(nativeHandle_), ShareObject.Yes);
+            return SharpImg.FromHandle(MinosLib.GetImageFromImage(nativeHandle_), ShareObject.No);
          }
 
          #region == and != operator overloads
@@ -1089,7 +1089,7 @@ namespace Evtetix.Cvb.Minos
          /// </summary>
          protected override SharpImg CreateImageRepresentation()
          {
-            return SharpImg.FromHandle(MinosLib.CreateImageFromInstance(nativeHandle_), ShareObject.No);
+            return SharpImg.FromHandle(MinosLib.CreateImageFromInstance(nativeHandle_), ShareObject.Yes);
          }
 
          /// <summary>
@@ -1296,7 +1296,7 @@ namespace Evtetix.Cvb.Minos
          /// </summary>
          protected override SharpImg CreateImageRepresentation()
          {
-            return SharpImg.FromHandle(MinosLib.GetImageFromModel(nativeHandle_), ShareObject.Yes);
+            return SharpImg.FromHandle(MinosLib.GetImageFromModel(nativeHandle_), ShareObject.No);
          }
 
          /// <summary>

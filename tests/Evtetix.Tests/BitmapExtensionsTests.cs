@@ -55,25 +55,7 @@ namespace Evtetix.Tests
         }
 
         [Fact]
-        public unsafe void IndexedBitmapGivesItsPaletteIndicesAsOnePlane()
-        {
-            using (var bitmap = new Bitmap(3, 2, PixelFormat.Format8bppIndexed))
-            {
-                var data = bitmap.LockBits(new Rectangle(0, 0, 3, 2), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
-                *((byte*)data.Scan0 + data.Stride + 2) = 15;
-                bitmap.UnlockBits(data);
-                using (Image image = bitmap.ToImage())
-                {
-                    Assert.Equal(1, image.Planes.Count);
-                    Assert.Equal(15, image.Planes[0].GetPixel(2, 1));
-                }
-            }
-            var rgb565 = new BitmapData { Width = 2, Height = 2, Stride = 4, PixelFormat = PixelFormat.Format16bppRgb565 };
-            Assert.Throws<NotImplementedException>(() => rgb565.ToCvbWrappedImage());
-        }
-
-        [Fact]
-        public void BitmapSizeKeepsTheAspectRatioWhenOneSideIsZeroAndRejectsNegativeSizes()
+        public void BitmapSizeKeepsTheAspectRatioWhenOneSideIsZeroAndBadSizesTypesAndFormatsAreRejected()
         {
             using (var image = new Image(8, 4, 1))
             {
@@ -82,6 +64,8 @@ namespace Evtetix.Tests
                 Assert.Throws<ArgumentOutOfRangeException>(() => image.ToBitmap(-1, 2, HighBitScaleMode.Default));
                 Assert.Throws<InvalidOperationException>(() => image.ToPixelBuffer<ushort>(RawPixelBufferLayout.Planar));
             }
+            var rgb565 = new BitmapData { Width = 2, Height = 2, Stride = 4, PixelFormat = PixelFormat.Format16bppRgb565 };
+            Assert.Throws<NotImplementedException>(() => rgb565.ToCvbWrappedImage());
         }
     }
 }

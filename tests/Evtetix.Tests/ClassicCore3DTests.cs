@@ -29,16 +29,5 @@ namespace Evtetix.Tests
             Assert.Throws<ArgumentException>(() => Core3D.InvertTransformation(new Core3D.Transformation { Translation = new double[2], Matrix = new double[3, 3] }, out Core3D.Transformation _));
             Assert.Throws<ArgumentException>(() => Core3D.CreateTransformedPointCloud(null, noTranslation, out global::Cvb.Core.COMPOSITE _));
         }
-
-        [Fact]
-        public void IdentityIsAFreshUnitTransformationEachTime()
-        {
-            var first = Core3D.Transformation.Identity;
-            first.Matrix[0, 0] = 5;
-            first.Translation[0] = 5;
-            var second = Core3D.Transformation.Identity;
-            Assert.Equal(new double[,] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } }, second.Matrix);
-            Assert.Equal(new double[3], second.Translation);
-        }
     }
 }

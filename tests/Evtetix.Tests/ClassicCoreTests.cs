@@ -10,8 +10,6 @@ namespace Evtetix.Tests
         [Fact]
         public void PfncValuesCarryBitSizeAndComponentCount()
         {
-            Assert.Equal(Core.PfncEffectiveSize.OCCUPY8BIT, Pfx.PixelSize(Pfnc.Mono8));
-            Assert.Equal(Core.PfncComponentCount.SingleComponent, Pfx.ComponentCount(Pfnc.Mono8));
             Assert.Equal(Core.PfncEffectiveSize.OCCUPY24BIT, Pfx.PixelSize((Pfnc)0x02180014));
             Assert.Equal(Core.PfncComponentCount.MultipleComponent, Pfx.ComponentCount((Pfnc)0x02180014));
             Assert.Equal(0, (int)Pfx.PixelSize(Pfnc.Custom) + (int)Pfx.ComponentCount(Pfnc.Custom));

@@ -60,7 +60,7 @@ namespace Evtetix.Tests
         [Fact]
         public void ImageOverCallerMemoryNeedsOnePlaneOrderPerPlane()
         {
-            Assert.Equal(Error(2), Img.CreateImageFromPointer(IntPtr.Zero, 12, 2, 2, 3, 8, 3, 6, 1, new[] { 0, 1 }, null, IntPtr.Zero, out SharedImg none));
+            Assert.Equal(global::Cvb.Error.CVC_ERROR(2), Img.CreateImageFromPointer(IntPtr.Zero, 12, 2, 2, 3, 8, 3, 6, 1, new[] { 0, 1 }, null, IntPtr.Zero, out SharedImg none));
             Assert.Null(none);
 
             byte[] bgr = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
@@ -77,7 +77,5 @@ namespace Evtetix.Tests
             }
             finally { pin.Free(); }
         }
-
-        private static int Error(int code) => global::Cvb.Error.CVC_ERROR(code);
     }
 }

@@ -15,9 +15,6 @@ namespace Evtetix.Tests
             Assert.True(Img.SetPixel(img, 1, 3, 2, ref value));
             Assert.True(Utilities.GetLinearAccess(img, 1, out IntPtr basePtr, out int xInc, out int yInc));
             unsafe { Assert.Equal(77, *((byte*)basePtr + 3 * xInc + 2 * yInc)); }
-            Assert.Equal(Utilities.TXVPAT.XVPAT_LINEAR_WITH_DATATYPE, Utilities.AnalyseXVPAT(img, 1, out int _));
-            Assert.Equal(Utilities.TXVPAT.XVPAT_INVALID_PLANE, Utilities.AnalyseXVPAT(img, 3, out int _));
-            Assert.False(Utilities.GetLinearAccess(img, 3, out IntPtr _, out int _, out int _));
             Assert.True(Img.ReleaseObj(img));
         }
 

@@ -9,7 +9,7 @@ namespace Evtetix.Tests
     {
         // No code reader library here: a stand-in image is the decoder's object, so only rules
         // checked before native calls are reached.
-        private static Decoder NewDecoder() => Decoder.FromHandle(ClassicImageTests.NewImage().ToIntPtr());
+        internal static Decoder NewDecoder() => Decoder.FromHandle(ClassicImageTests.NewImage().ToIntPtr());
 
         [Fact]
         public void ConfigurationsAreMadeOncePerTypeAndOnlyForConcreteTypes()

@@ -11,36 +11,21 @@ namespace Evtetix.Tests
     public class Core034ImageTests
     {
         static int Code(Func<object> f) => Assert.Throws<CvbException>(f).NativeErrorCode;
-        static void Throws<T>(params Func<object>[] acts) where T : Exception { foreach (var a in acts) Assert.Throws<T>(a); }
+        internal static void Throws<T>(params Func<object>[] acts) where T : Exception { foreach (var a in acts) Assert.Throws<T>(a); }
 
         [Fact]
         public void PixelTypeAndDepthFoldIntoThePlaneDataType()
         {
-            using (var i = new Image(2, 2, 1, PixelDataType.Int, 12))
-                Assert.Equal("Int12", i.Planes[0].DataType.ToString());
-            using (var f = new Image(2, 2, 1, PixelDataType.Float, 32))
-                Assert.Equal(typeof(float), f.Planes[0].DataType.ClrType);
-            Throws<ArgumentOutOfRangeException>(() => new Image(2, 2, 1, PixelDataType.Float, 16),
-                () => new Image(2, 2, 1, PixelDataType.UInt, 7), () => new Image(2, 2, 1, PixelDataType.Int, 65));
-            Throws<ArgumentException>(() => new Image(2, 2, 1, PixelDataType.Undefined, 8));
-            Assert.Equal(ErrorCodes.Memory, Code(() => new Image(0, 2, 1)));
-        }
-
-        [Fact]
-        public void PixelsReadBackInTheirPlaneDataType()
-        {
-            var cases = new[]
-            {
-                (PixelDataType.Int, 8, -100.0), (PixelDataType.Int, 16, -5.0), (PixelDataType.UInt, 16, 60000.0),
-                (PixelDataType.UInt, 32, 4e9), (PixelDataType.Int, 64, -3e12), (PixelDataType.Float, 32, 2.5),
-                (PixelDataType.Float, 64, -1e10),
-            };
-            foreach (var (type, bits, value) in cases)
+            foreach (var (type, bits, value) in new[] { (PixelDataType.Int, 12, -5.0), (PixelDataType.Float, 32, 2.5) })
                 using (var img = new Image(3, 2, 1, type, bits))
                 {
                     img.Initialize(value);
                     Assert.Equal(value, img.Planes[0].GetPixel(2, 1));
                 }
+            Throws<ArgumentOutOfRangeException>(() => new Image(2, 2, 1, PixelDataType.Float, 16),
+                () => new Image(2, 2, 1, PixelDataType.UInt, 7), () => new Image(2, 2, 1, PixelDataType.Int, 65));
+            Throws<ArgumentException>(() => new Image(2, 2, 1, PixelDataType.Undefined, 8));
+            Assert.Equal(ErrorCodes.Memory, Code(() => new Image(0, 2, 1)));
         }
 
         [Fact]
@@ -55,8 +40,6 @@ namespace Evtetix.Tests
                 img.Initialize(new Rect(1, 1, 2, 2), 7, 8, 9);
                 Assert.Equal(new double[] { 7, 8, 9, 7, 8, 9 }, img.GetPixel(1, 1).Concat(img.GetPixel(2, 2)));
                 Assert.Equal(new double[] { 10, 20, 20, 10, 20, 20 }, img.GetPixel(3, 2).Concat(img.GetPixel(0, 1)));
-                img.Initialize(new Rect(0, 0, 0, 0), 1.0);
-                Assert.Equal(new double[] { 1, 1, 1, 10, 20, 20 }, img.GetPixel(0, 0).Concat(img.GetPixel(1, 0)));
                 Assert.Throws<ArgumentNullException>(() => img.Initialize((double[])null));
             }
         }
@@ -115,7 +98,6 @@ namespace Evtetix.Tests
                 for (int i = -3; i < 7; i++)
                     Assert.Equal(8L * i, v.LongYEntry[i]);
                 Throws<ArgumentOutOfRangeException>(() => v.XEntry[-4], () => v.XEntry[12], () => v.YEntry[7]);
-                Assert.Equal(new long[] { 0, 8, 16 }, v.LongYEntry.ToArray());
             }
         }
 

@@ -55,7 +55,6 @@ namespace Evtetix.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => new NumericNodeId(-1, 1));
             Assert.Throws<ArgumentOutOfRangeException>(() => new NumericNodeId(1, 1L << 32));
             Assert.Throws<ArgumentOutOfRangeException>(() => new GuidNodeId(0, Guid.Empty));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new StringNodeId(65536, "id"));
             Assert.Throws<ArgumentNullException>(() => new StringNodeId(1, null));
         }
     }

@@ -9,7 +9,7 @@ namespace Evtetix.Tests
     public class GevServerTests
     {
         [Fact]
-        public void ImageBufferDescriptionRejectsEmptySizesUnknownFormatsAndNegativeOffsets()
+        public void DescriptionsAndServersRejectEmptySizesUnknownFormatsAndNegativeOffsets()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => new ImageBufferDescription(new Size2D(0, 4), PfncFormat.Mono8));
             Assert.Throws<ArgumentException>(() => new ImageBufferDescription(new Size2D(4, 4), PfncFormat.InvalidPixelFormat));
@@ -18,6 +18,8 @@ namespace Evtetix.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => description.Offset = new Point2D(0, -1));
             Assert.Throws<ArgumentOutOfRangeException>(() => description.LinePadding = -1);
             Assert.Throws<ArgumentException>(() => description.PixelFormat = PfncFormat.InvalidPixelFormat);
+            Assert.Throws<ArgumentOutOfRangeException>(() => GevServer.CreateWithConstSize(new Size2D(8, 0), PfncFormat.Mono8));
+            Assert.Throws<ArgumentException>(() => GevServer.CreateWithVariableSize(new Size2D(8, 8), PfncFormat.InvalidPixelFormat));
         }
 
         [Fact]
@@ -28,13 +30,6 @@ namespace Evtetix.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => chunk.TotalPayloadSize = 3);
             Assert.Throws<ArgumentOutOfRangeException>(() => chunk.LayoutId = -1);
             Assert.Equal(GevServerLib.PayloadType.ChunkImage, chunk.ChunkImageDataBlock.BaseInfo.PayloadType);
-        }
-
-        [Fact]
-        public void ServerSizeAndFormatAreCheckedBeforeAnyServerIsMade()
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => GevServer.CreateWithConstSize(new Size2D(8, 0), PfncFormat.Mono8));
-            Assert.Throws<ArgumentException>(() => GevServer.CreateWithVariableSize(new Size2D(8, 8), PfncFormat.InvalidPixelFormat));
         }
 
         [Fact]

@@ -14,7 +14,6 @@ namespace Evtetix.Tests
         public void FrameRateMustBePositive()
         {
             var settings = new RawVideoSettings();
-            Assert.Equal(25.0, settings.FrameRate);
             Assert.Throws<ArgumentOutOfRangeException>(() => settings.FrameRate = 0);
             Assert.Equal(25.0, settings.FrameRate);
         }

@@ -11,7 +11,7 @@ namespace Evtetix.Tests
         {
             Assert.Throws<NotSupportedException>(() => PythonObject.Create(Guid.Empty));
             Assert.Throws<NotSupportedException>(() => PythonObject.Create<object>(5));
-            using (var decoder = Evtetix.Cvb.CodeReader.Decoder.FromHandle(ClassicImageTests.NewImage().ToIntPtr()))
+            using (var decoder = CodeReaderTests.NewDecoder())
                 Assert.Throws<NotSupportedException>(() => PythonObject.Create(decoder));
             Assert.Throws<ArgumentOutOfRangeException>(() => PythonObject.MakeVoidTuple(-1));
         }

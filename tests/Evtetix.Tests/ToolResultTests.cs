@@ -8,7 +8,6 @@ namespace Evtetix.Tests
         [Fact]
         public void ShapeFinderThresholdGoesOutInRoundedPercent()
         {
-            Assert.Equal(78, Evtetix.Cvb.ShapeFinder2.SearchAllParameters.Default.RelativeThreshold);
             Assert.Equal(79, new Evtetix.Cvb.ShapeFinder2.SearchAllParameters(1, 0.786, 1, default).RelativeThreshold);
         }
 

@@ -10,15 +10,15 @@ namespace Evtetix.Cvb.Extensions
     public static class DrawingExtensions
     {
         /// <summary>
-        /// Zero-width or zero-height rectangles draw nothing. Default uses ImageToDC, which takes no
-        /// mode; every other mode uses ImageToDCEx with the mode passed on.
+        /// Zero-width or zero-height rectangles draw nothing. Mode Default uses ImageToDCEx
+        /// with the mode passed on; every other mode uses ImageToDC, which takes no mode.
         /// </summary>
         public static void DrawImage(this Graphics dc, Image img, Rect sourceRect, Rect targetRect, PlaneConfiguration planes, double gain, int offset, HighBitScaleMode mode)
         {
             if (dc == null || img == null) { throw new ArgumentNullException(); }
             if (sourceRect.Width == 0 || sourceRect.Height == 0) { return; }
             if (targetRect.Width == 0 || targetRect.Height == 0) { return; }
-            if (mode == HighBitScaleMode.Default)
+            if (mode != HighBitScaleMode.Default)
             {
                 ImgLib.ImageToDC(img.Handle, dc.GetHdc(), targetRect.Left, targetRect.Top, sourceRect.Left, sourceRect.Top, sourceRect.Right, sourceRect.Bottom, targetRect.Width, targetRect.Height, planes.RedPlane, planes.GreenPlane, planes.BluePlane, gain, offset);
             }

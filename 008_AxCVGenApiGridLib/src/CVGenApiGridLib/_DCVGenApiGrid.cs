@@ -115,20 +115,20 @@ namespace CVGenApiGridLib
         
         [DispId(26)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        bool GetInfoAsBoolean([MarshalAs(UnmanagedType.BStr)] string nodeName, TNodeInfo info);
+        bool GetInfoAsBoolean([MarshalAs(UnmanagedType.BStr)] string nodeName, Cvb.GenApi.TNodeInfo info);
         
         [DispId(27)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        double GetInfoAsFloat([MarshalAs(UnmanagedType.BStr)] string nodeName, TNodeInfo info);
+        double GetInfoAsFloat([MarshalAs(UnmanagedType.BStr)] string nodeName, Cvb.GenApi.TNodeInfo info);
         
         [DispId(28)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-        long GetInfoAsInteger([MarshalAs(UnmanagedType.BStr)] string nodeName, TNodeInfo info);
+        long GetInfoAsInteger([MarshalAs(UnmanagedType.BStr)] string nodeName, Cvb.GenApi.TNodeInfo info);
         
         [DispId(29)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.BStr)]
-        string GetInfoAsString([MarshalAs(UnmanagedType.BStr)] string nodeName, TNodeInfo info);
+        string GetInfoAsString([MarshalAs(UnmanagedType.BStr)] string nodeName, Cvb.GenApi.TNodeInfo info);
         
         [DispId(30)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]

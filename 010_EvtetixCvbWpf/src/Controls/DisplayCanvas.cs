@@ -50,17 +50,14 @@ namespace Evtetix.Cvb.Wpf.Controls
         public static readonly DependencyProperty LengthUnitProperty = DependencyProperty.RegisterAttached("LengthUnit",
             typeof(LengthUnit), typeof(DisplayCanvas), new FrameworkPropertyMetadata(LengthUnit.DeviceIndependentPixel, FrameworkPropertyMetadataOptions.AffectsParentArrange));
         public static LengthUnit GetLengthUnit(UIElement element) => (LengthUnit)element.GetValue(LengthUnitProperty);
-        public static void SetLengthUnit(UIElement element, LengthUnit value) => element.SetValue(LengthUnitProperty, value);
 
         public static readonly DependencyProperty PixelCoordinateSystemProperty = DependencyProperty.RegisterAttached("PixelCoordinateSystem",
             typeof(PixelCoordinateSystem), typeof(DisplayCanvas), new FrameworkPropertyMetadata(PixelCoordinateSystem.LeftTop, FrameworkPropertyMetadataOptions.AffectsParentArrange));
         public static PixelCoordinateSystem GetPixelCoordinateSystem(UIElement element) => (PixelCoordinateSystem)element.GetValue(PixelCoordinateSystemProperty);
-        public static void SetPixelCoordinateSystem(UIElement element, PixelCoordinateSystem value) => element.SetValue(PixelCoordinateSystemProperty, value);
 
         public static readonly DependencyProperty AutoScaleContentProperty = DependencyProperty.RegisterAttached("AutoScaleContent",
             typeof(AutoScaleContent), typeof(DisplayCanvas), new FrameworkPropertyMetadata(AutoScaleContent.Off, FrameworkPropertyMetadataOptions.AffectsParentArrange));
         public static AutoScaleContent GetAutoScaleContent(UIElement element) => (AutoScaleContent)element.GetValue(AutoScaleContentProperty);
-        public static void SetAutoScaleContent(UIElement element, AutoScaleContent value) => element.SetValue(AutoScaleContentProperty, value);
 
         #endregion
 

@@ -7,17 +7,12 @@ namespace Evtetix.Cvb.Wpf.MathParser
 {
 	/// <summary>
 	/// Evaluates arithmetic expressions such as "v0*2+max(v1, 3)": numbers, variables added with
-	/// <see cref="AddVariable"/>, the constants pi and e, + - * / % ^ (power, right-associative),
-	/// signs, parentheses and the functions of <see cref="Math"/> that take and return doubles
-	/// (names are case-insensitive).
+	/// <see cref="AddVariable"/>, + - * /, a leading minus, parentheses and the functions of
+	/// <see cref="Math"/> that take and return doubles (names are case-insensitive).
 	/// </summary>
 	internal class Parser
 	{
-		private readonly Dictionary<string, double> _variables = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase)
-		{
-			{ "pi", Math.PI },
-			{ "e", Math.E },
-		};
+		private readonly Dictionary<string, double> _variables = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
 		private string _text;
 		private int _pos;
 
@@ -28,8 +23,6 @@ namespace Evtetix.Cvb.Wpf.MathParser
 
 		public double Parse(string expression)
 		{
-			if (expression == null)
-				throw new CouldNotParseExpressionException();
 			_text = expression;
 			_pos = 0;
 			var value = ParseSum();
@@ -69,27 +62,18 @@ namespace Evtetix.Cvb.Wpf.MathParser
 
 		private double ParseProduct()
 		{
-			var value = ParsePower();
+			var value = ParseUnary();
 			while (true)
 			{
-				if (Accept('*')) value *= ParsePower();
-				else if (Accept('/')) value /= ParsePower();
-				else if (Accept('%')) value %= ParsePower();
+				if (Accept('*')) value *= ParseUnary();
+				else if (Accept('/')) value /= ParseUnary();
 				else return value;
 			}
 		}
 
-		private double ParsePower()
-		{
-			var value = ParseUnary();
-			return Accept('^') ? Math.Pow(value, ParsePower()) : value;
-		}
-
 		private double ParseUnary()
 		{
-			if (Accept('-')) return -ParseUnary();
-			if (Accept('+')) return ParseUnary();
-			return ParsePrimary();
+			return Accept('-') ? -ParseUnary() : ParsePrimary();
 		}
 
 		private double ParsePrimary()

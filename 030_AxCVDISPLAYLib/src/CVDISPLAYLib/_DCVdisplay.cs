@@ -4,8 +4,9 @@ using System.Runtime.InteropServices;
 namespace CVDISPLAYLib
 {
     /// <summary>
-    /// Dispatch interface of the display control, with the members AxCVdisplay forwards to. Calls
-    /// bind by DispId; Refresh has the standard DISPID_REFRESH (-550).
+    /// Dispatch interface of the display control, with the members AxCVdisplay forwards to. The
+    /// properties take the DispIds AxCVdisplay gives, Refresh the standard DISPID_REFRESH (-550);
+    /// the other methods have none and bind by name.
     /// </summary>
     [ComImport]
     [Guid("123EAE29-6E1C-492B-A9DE-5332A335DA21")]
@@ -25,11 +26,9 @@ namespace CVDISPLAYLib
         [DispId(2)]
         string StatusUserText { get; set; }
 
-        [DispId(3)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         bool SaveImageByDialog();
 
-        [DispId(4)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         bool CopyImageToClipboard();
 

@@ -5,9 +5,5 @@ namespace Evtetix.Cvb.Foundation.OpcUa
     /// </summary>
     public interface IServerNode : INode
     {
-        /// <summary>
-        /// Server that owns this node; null until the node is added.
-        /// </summary>
-        OpcUaServer Server { get; }
     }
 }

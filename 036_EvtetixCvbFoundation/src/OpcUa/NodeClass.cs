@@ -13,9 +13,6 @@ namespace Evtetix.Cvb.Foundation.OpcUa
         Variable = 2,
         Method = 4,
         ObjectType = 8,
-        VariableType = 16,
-        ReferenceType = 32,
-        DataType = 64,
-        View = 128
+        VariableType = 16
     }
 }

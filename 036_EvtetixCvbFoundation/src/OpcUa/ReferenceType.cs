@@ -5,14 +5,6 @@ namespace Evtetix.Cvb.Foundation.OpcUa
     /// </summary>
     public enum ReferenceType
     {
-        References = 31,
-        NonHierarchical = 32,
-        Hierarchical = 33,
-        HasChild = 34,
-        Organizes = 35,
-        HasTypeDefinition = 40,
-        HasSubtype = 45,
-        HasProperty = 46,
-        HasComponent = 47
+        Hierarchical = 33
     }
 }
