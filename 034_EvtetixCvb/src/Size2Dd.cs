@@ -9,11 +9,6 @@ namespace Evtetix.Cvb
     public struct Size2Dd
     {
         /// <summary>
-        /// Defines empty size.
-        /// </summary>
-        public static readonly Size2Dd Empty = new Size2Dd();
-
-        /// <summary>
         /// Defines the size with given width and height.
         /// </summary>
         public Size2Dd(double width, double height) : this()

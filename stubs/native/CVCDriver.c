@@ -28,17 +28,6 @@
 #include "cvobject.h"
 #include "cvcimg.h"
 
-#define E_PARAMETER ((int)0x80000002)
-#define E_FILEIO ((int)0x80000003)
-#define E_TIMEOUT ((int)0x80000004)
-#define E_MEMORY ((int)0x80000005)
-#define E_CAMERAPORT ((int)0x80000008)
-#define E_NOINTERFACE ((int)0x80000011)
-#define E_BUSY ((int)0x80000012)
-#define E_NOTSUPPORTED ((int)0x80000013)
-#define E_ABORTED ((int)0x80000014)
-#define E_NOTPRESENT ((int)0x8000002E)
-
 enum { WAIT_OK, WAIT_TIMEOUT, WAIT_ABORT }; /* Driver.WaitStatus */
 
 /* libCVGenApi */
@@ -250,7 +239,16 @@ static void *dev_image(Dev *d) {
   return img;
 }
 
-static const char *json_field(const char *p, const char *field, char *out, size_t n);
+/* the string value of the first `field` after `p` in JSON, unescaped; the position after it */
+static const char *json_field(const char *p, const char *field, char *out, size_t n) {
+  size_t k = 0;
+  if (!p || !(p = strstr(p, field)) || !(p = strchr(p + strlen(field), '"'))) return NULL;
+  for (p++; *p && *p != '"'; p++)
+    if (k + 1 < n) out[k++] = *p == '\\' && p[1] ? *++p : *p;
+    else if (*p == '\\' && p[1]) p++;
+  out[k] = 0;
+  return p;
+}
 
 /* sets the GenApi features of an access token that are meant for the "Device" node map */
 static void set_features(Dev *d, const char *token) {
@@ -269,9 +267,9 @@ static int open_device(const char *file, const char *devid, const char *token, v
   Dev *d;
   if (!image) return E_PARAMETER;
   *image = NULL;
-  if (!file || !realpath(file, vin)) return CvStubSetError(E_FILEIO, "cannot find driver '%s'", file ? file : ""), E_FILEIO;
+  if (!file || !realpath(file, vin)) return CvStubSetError(E_FILEIO, "cannot find driver '%s'", file ? file : "");
   if (devid && (!ini_get(vin, "DeviceTransportLayerID", id, sizeof id) || strcmp(id, devid)))
-    return CvStubSetError(E_NOTPRESENT, "no device '%s' in %s", devid, vin), E_NOTPRESENT;
+    return CvStubSetError(E_NOTPRESENT, "no device '%s' in %s", devid, vin);
   pthread_mutex_lock(&reg);
   for (d = devs; d && strcmp(d->vin, vin); d = d->link) {}
   if (d) d->refs++;
@@ -280,7 +278,7 @@ static int open_device(const char *file, const char *devid, const char *token, v
     void *nm = load_nodemap(vin);
     if (!nm || !(d = calloc(1, sizeof *d))) {
       cvobj_release(nm);
-      return CvStubSetError(E_FILEIO, "%s is no simulated camera driver", vin), E_FILEIO;
+      return CvStubSetError(E_FILEIO, "%s is no simulated camera driver", vin);
     }
     pthread_condattr_t ca;
     pthread_condattr_init(&ca);
@@ -299,37 +297,7 @@ static int open_device(const char *file, const char *devid, const char *token, v
   return *image ? 0 : E_MEMORY;
 }
 
-/* ---- strings ---- */
-
-/* size-then-fill: a NULL buffer only reports the size (characters including the zero) */
-static int put_a(const char *s, char *buf, intptr_t *size) {
-  intptr_t k = (intptr_t)strlen(s);
-  if (!size) return E_PARAMETER;
-  if (buf && *size > 0) {
-    intptr_t c = k < *size ? k : *size - 1;
-    memcpy(buf, s, c);
-    buf[c] = 0;
-  }
-  *size = k + 1;
-  return 0;
-}
-
-static int put_w(const char *s, uint16_t *buf, intptr_t *size) {
-  if (!size) return E_PARAMETER;
-  *size = (intptr_t)CvStubUtf8ToUtf16(s, buf, *size > 0 ? (size_t)*size : 0) + 1;
-  return 0;
-}
-
-/* the string value of the first `field` after `p` in JSON, unescaped; the position after it */
-static const char *json_field(const char *p, const char *field, char *out, size_t n) {
-  size_t k = 0;
-  if (!p || !(p = strstr(p, field)) || !(p = strchr(p + strlen(field), '"'))) return NULL;
-  for (p++; *p && *p != '"'; p++)
-    if (k + 1 < n) out[k++] = *p == '\\' && p[1] ? *++p : *p;
-    else if (*p == '\\' && p[1]) p++;
-  out[k] = 0;
-  return p;
-}
+/* ---- access tokens ---- */
 
 /* the "id" of the first node after `key` in an access token */
 static int json_id(const char *json, const char *key, char *out, size_t n) {
@@ -337,26 +305,21 @@ static int json_id(const char *json, const char *key, char *out, size_t n) {
 }
 
 /* access token (JSON) or driver file name */
-static int load_device(const char *token, void **device) {
+int LoadDeviceObject(const char *token, void **device) {
   char file[PATH_MAX], id[256];
   if (!token || token[strspn(token, " \t\r\n")] != '{') return open_device(token, NULL, NULL, device);
   if (json_id(token, "\"tls\"", file, sizeof file))
     return open_device(file, json_id(token, "\"devices\"", id, sizeof id) ? id : NULL, token, device);
   if (json_id(token, "\"vins\"", file, sizeof file)) return open_device(file, NULL, token, device);
   if (device) *device = NULL;
-  return CvStubSetError(E_PARAMETER, "access token names no device"), E_PARAMETER;
+  return CvStubSetError(E_PARAMETER, "access token names no device");
 }
-
-int LoadDeviceObject(const char *token, void **device) { return load_device(token, device); }
 
 int LoadDeviceObjectW(const uint16_t *token, void **device) {
-  char *s = CvStubUtf16ToUtf8(token);
-  int r = load_device(s, device);
-  free(s);
-  return r;
+  return CVSTUB_UTF8(s, token, LoadDeviceObject(s, device));
 }
 
-int CVDCreateOrGetDeviceObject(const char *token, void **device) { return load_device(token, device); }
+int CVDCreateOrGetDeviceObject(const char *token, void **device) { return LoadDeviceObject(token, device); }
 
 int CVDCreateOrGetDeviceObjectW(const uint16_t *token, void **device) { return LoadDeviceObjectW(token, device); }
 
@@ -474,10 +437,7 @@ int DODiscover(const char *seed, int64_t flags, int64_t reserved, void **list, i
 }
 
 int DODiscoverW(const uint16_t *seed, int64_t flags, int64_t reserved, void **list, intptr_t timeout) {
-  char *s = CvStubUtf16ToUtf8(seed);
-  int r = discover(s, flags, list);
-  free(s);
-  return r;
+  return CVSTUB_UTF8(s, seed, discover(s, flags, list));
 }
 
 int DOGetNumEntries(void *list, intptr_t *n) {
@@ -502,13 +462,13 @@ static const char *entry_info(void *list, intptr_t index, int cmd, int *r) {
 int DOEntryGetInfo(void *list, intptr_t index, int cmd, char *buf, intptr_t *size) {
   int r;
   const char *s = entry_info(list, index, cmd, &r);
-  return s ? put_a(s, buf, size) : r;
+  return s ? CvStubPutA(s, buf, size) : r;
 }
 
 int DOEntryGetInfoW(void *list, intptr_t index, int cmd, uint16_t *buf, intptr_t *size) {
   int r;
   const char *s = entry_info(list, index, cmd, &r);
-  return s ? put_w(s, buf, size) : r;
+  return s ? CvStubPutW(s, buf, size) : r;
 }
 
 /* appends {"nodemap":..,"name":..,"value":..} (no node map: a parameter) to the entry's token */
@@ -662,7 +622,7 @@ int GetDriverID(void *img, void *guid) {
 /* the interfaces a device handle has, and those the simulated camera has not */
 #define CAN(name, yes) int name(void *img) { return (yes) && dev_of(img) != NULL; }
 CAN(CanGrabber, 1) CAN(CanGrab2, 1) CAN(CanNodeMapHandle, 1) CAN(CanNodeMapHandle2, 1)
-CAN(CanImageRect, 1) CAN(CanCameraSelect2, 1) CAN(CVDCanStreamEnum, 1)
+CAN(CanImageRect, 1) CAN(CanCameraSelect2, 1)
 CAN(CanRingBuffer, 0) CAN(CanNotify, 0) CAN(CanBoardSelect, 0) CAN(CanBoardSelect2, 0)
 CAN(CanCameraSelect, 0) CAN(CanTrigger, 0) CAN(CanSoftwareTrigger, 0) CAN(CanDeviceControl, 0)
 CAN(CanBasicDIO, 0) CAN(CanRegPort, 0) CAN(CanPingPong, 0) CAN(CanLineScan, 0) CAN(CanPropertyChange, 0)
@@ -685,12 +645,12 @@ int NMH2GetNum(void *img, intptr_t *n) {
 
 int NMH2GetID(void *img, intptr_t index, char *buf, intptr_t *size) {
   if (!dev_of(img)) return E_NOINTERFACE;
-  return index == 0 ? put_a("Device", buf, size) : E_PARAMETER;
+  return index == 0 ? CvStubPutA("Device", buf, size) : E_PARAMETER;
 }
 
 int NMH2GetDescription(void *img, const char *id, char *buf, intptr_t *size) {
   if (!dev_of(img)) return E_NOINTERFACE;
-  return id && !strcmp(id, "Device") ? put_a("Node map of the simulated camera", buf, size) : E_NOTPRESENT;
+  return id && !strcmp(id, "Device") ? CvStubPutA("Node map of the simulated camera", buf, size) : E_NOTPRESENT;
 }
 
 int NMH2GetNodeMap(void *img, const char *id, void **nodeMap) {
@@ -777,7 +737,7 @@ int CS2SetCamPort(void *img, int port, int imgToWait, void **imgNew) {
 /* ---- stream model: one stream, a new image per frame ---- */
 
 int CVDDeviceGetStreamCount(void *img, int64_t *count) {
-  if (!dev_of(img)) return CvStubSetError(E_NOINTERFACE, "no device"), E_NOINTERFACE;
+  if (!dev_of(img)) return CvStubSetError(E_NOINTERFACE, "no device");
   *count = 1;
   return 0;
 }
@@ -785,7 +745,7 @@ int CVDDeviceGetStreamCount(void *img, int64_t *count) {
 int CVDDeviceGetStreamAt(void *img, int64_t index, void **stream) {
   Dev *d = dev_of(img);
   *stream = NULL;
-  if (!d || index != 0) return CvStubSetError(E_PARAMETER, "no stream %lld", (long long)index), E_PARAMETER;
+  if (!d || index != 0) return CvStubSetError(E_PARAMETER, "no stream %lld", (long long)index);
   pthread_mutex_lock(&d->mu);
   Stream *s = d->stream;
   if (s) cvobj_share(s);
@@ -800,13 +760,10 @@ int CVDDeviceGetStreamAt(void *img, int64_t index, void **stream) {
   return s ? 0 : E_MEMORY;
 }
 
-int CVDCanStreamControl(void *stream) { return stream_dev(stream) != NULL; }
-int CVDCanAcquisitionEngine(void *stream) { return stream_dev(stream) != NULL; }
-
 /* start/stop of the camera (StreamControl) and of taking its frames (AcquisitionEngine) */
 static int stream_do(void *stream, int what, int64_t count) {
   Dev *d = stream_dev(stream);
-  if (!d) return CvStubSetError(E_PARAMETER, "no stream"), E_PARAMETER;
+  if (!d) return CvStubSetError(E_PARAMETER, "no stream");
   pthread_mutex_lock(&d->mu);
   switch (what) {
   case 0: acq_start(d, count); break;                  /* camera start */
@@ -830,26 +787,26 @@ int CVDStreamAcquisitionEngineWaitForNextComposite(void *stream, int64_t timeout
   Dev *d = stream_dev(stream);
   int64_t frame;
   *composite = NULL;
-  if (!d) return CvStubSetError(E_PARAMETER, "no stream"), E_PARAMETER;
+  if (!d) return CvStubSetError(E_PARAMETER, "no stream");
   pthread_mutex_lock(&d->mu);
   int r = acq_wait(d, timeout, 1, &frame);
   if (r == 0 && !CreateGenericImageDT(d->f.planes, d->f.width, d->f.height, d->f.bits, composite)) r = E_MEMORY;
   if (r == 0) render(*composite, frame, d->f.reverse);
   pthread_mutex_unlock(&d->mu);
   *status = r == 0 ? WAIT_OK : r == E_TIMEOUT ? WAIT_TIMEOUT : WAIT_ABORT;
-  return r == E_MEMORY ? CvStubSetError(r, "out of memory for a frame"), r : 0;
+  return r == E_MEMORY ? CvStubSetError(r, "out of memory for a frame") : 0;
 }
 
 int CVDStreamRegisterManagedFlowSetPool(void *stream, size_t count) {
   Dev *d = stream_dev(stream);
-  if (!d || count < 1) return CvStubSetError(E_PARAMETER, "invalid flow set pool"), E_PARAMETER;
+  if (!d || count < 1) return CvStubSetError(E_PARAMETER, "invalid flow set pool");
   d->flowsets = (int64_t)count;
   return 0;
 }
 
 int CVDStreamUnregisterFlowSetPool(void *stream) {
   Dev *d = stream_dev(stream);
-  if (!d) return CvStubSetError(E_PARAMETER, "no stream"), E_PARAMETER;
+  if (!d) return CvStubSetError(E_PARAMETER, "no stream");
   d->flowsets = 0;
   return 0;
 }

@@ -4,7 +4,7 @@
  * (cvobject.h), reads and writes pixels, and loads and saves Windows .bmp files (8-bit with palette,
  * 24 and 32 bit colour), wraps caller memory, duplicates images and draws them into a GDI+ graphics
  * (the "device context" Mono's Graphics.GetHdc hands out, drawn through libgdiplus). It also holds
- * the last error text that CVCore's CVCGetLastErrorW reports. */
+ * the last error text that CVCore's CVCGetLastErrorW reports and the string output of all stand-ins. */
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -16,14 +16,6 @@
 #include <dlfcn.h>
 #include "cvobject.h"
 #include "cvcimg.h"
-
-#define E_PARAMETER ((int)0x80000002)
-#define E_FILEIO ((int)0x80000003)
-#define E_MEMORY ((int)0x80000005)
-#define E_INVALIDPLANE ((int)0x80000006)
-#define E_DATATYPE ((int)0x80000007)
-#define E_NOIMAGE ((int)0x80000010)
-#define E_NOTSUPPORTED ((int)0x80000013)
 
 #define VPAT_FRINGE 4 /* entries before index 0 and after the last pixel (C# Vpat.VpatFringe) */
 
@@ -55,12 +47,12 @@ enum { CM_RGBGUESS = -2, CM_MONOGUESS = -1, CM_UNKNOWN = 0, CM_MONO = 1, CM_RGB 
 static __thread int lastCode;
 static __thread char lastText[512];
 
-void CvStubSetError(int code, const char *format, ...) {
+int CvStubSetError(int code, const char *format, ...) {
   va_list ap;
   va_start(ap, format);
   vsnprintf(lastText, sizeof lastText, format, ap);
   va_end(ap);
-  lastCode = code;
+  return lastCode = code;
 }
 
 int CvStubGetError(const char **text) {
@@ -332,10 +324,7 @@ static int unaryVisit(void *ctx, uint8_t *p, int x, int y, int dt) {
 int ScanPlaneUnary(void *image, int plane, Area2D area, int density, int useCS, PixelUnaryCallback pixelCallback,
                    LineCallback startLine, LineCallback endLine, void *priv) {
   (void)useCS;
-  if (!pixelCallback) {
-    CvStubSetError(E_PARAMETER, "no pixel callback");
-    return E_PARAMETER;
-  }
+  if (!pixelCallback) return CvStubSetError(E_PARAMETER, "no pixel callback");
   UnaryCtx c = {pixelCallback, priv};
   return scanArea(image, plane, area, density, unaryVisit, &c, startLine, endLine, priv);
 }
@@ -345,10 +334,8 @@ int ScanPlaneUnary(void *image, int plane, Area2D area, int density, int useCS, 
 int CreateImageFromPointer(void *mem, intptr_t memSize, int width, int height, int numPlanes, int dataType,
                            intptr_t pitchX, intptr_t pitchY, intptr_t pitchPlane, const int *planeOrder,
                            void (*release)(void *, void *), void *user, void **imageOut) {
-  if (!imageOut || !mem || !planeOrder || numPlanes < 1 || numPlanes > 64) {
-    CvStubSetError(E_PARAMETER, "invalid arguments for an image over memory");
-    return E_PARAMETER;
-  }
+  if (!imageOut || !mem || !planeOrder || numPlanes < 1 || numPlanes > 64)
+    return CvStubSetError(E_PARAMETER, "invalid arguments for an image over memory");
   int dts[64];
   for (int i = 0; i < numPlanes; i++) dts[i] = dataType;
   CvImage *img = newImageOver(numPlanes, width, height, dts, numPlanes == 3 ? CM_RGBGUESS : CM_MONOGUESS,
@@ -475,7 +462,7 @@ static CvImage *readBmp(const char *name, const uint8_t *f, size_t size) {
   return img;
 }
 
-static int loadFile(const char *name, void **image) {
+int LoadImageFile(const char *name, void **image) {
   if (!image) return 0;
   *image = NULL;
   if (!name) {
@@ -514,7 +501,7 @@ static int loadFile(const char *name, void **image) {
   return *image != NULL;
 }
 
-static int saveFile(void *image, const char *name) {
+int WriteImageFile(void *image, const char *name) {
   CvImage *img = asImage(image);
   if (!img) return 0;
   const char *dot = name ? strrchr(name, '.') : NULL;
@@ -599,20 +586,30 @@ size_t CvStubUtf8ToUtf16(const char *s, uint16_t *out, size_t cap) {
   return k;
 }
 
-int LoadImageFile(const char *fileName, void **image) { return loadFile(fileName, image); }
-
-int LoadImageFileW(const uint16_t *fileName, void **image) {
-  char *name = CvStubUtf16ToUtf8(fileName);
-  int ok = loadFile(name, image);
-  free(name);
-  return ok;
+int CvStubPutA(const char *s, char *buf, intptr_t *size) {
+  intptr_t k = (intptr_t)strlen(s);
+  if (!size) return E_PARAMETER;
+  if (buf && *size > 0) {
+    intptr_t c = k < *size ? k : *size - 1;
+    memcpy(buf, s, c);
+    buf[c] = 0;
+  }
+  *size = k + 1;
+  return 0;
 }
 
-int WriteImageFile(void *image, const char *fileName) { return saveFile(image, fileName); }
+int CvStubPutW(const char *s, uint16_t *buf, intptr_t *size) {
+  if (!size) return E_PARAMETER;
+  *size = (intptr_t)CvStubUtf8ToUtf16(s, buf, *size > 0 ? (size_t)*size : 0) + 1;
+  return 0;
+}
+
+/* ---- image files ---- */
+
+int LoadImageFileW(const uint16_t *fileName, void **image) {
+  return CVSTUB_UTF8(name, fileName, LoadImageFile(name, image));
+}
 
 int WriteImageFileW(void *image, const uint16_t *fileName) {
-  char *name = CvStubUtf16ToUtf8(fileName);
-  int ok = saveFile(image, name);
-  free(name);
-  return ok;
+  return CVSTUB_UTF8(name, fileName, WriteImageFile(image, name));
 }

@@ -3,11 +3,7 @@
  * (base pointer and increments) and the x/y VPAT layout of an image plane. It reads the VPAT that
  * libCVCImg hands out (GetImageVPA), so a changed table is seen as it is. It also reports the
  * system's default acquisition timeout (GetDefaultTimeout). */
-#include <stdint.h>
 #include "cvcimg.h"
-
-#define E_NOIMAGE ((int)0x80000010)
-#define E_INVALIDPLANE ((int)0x80000006)
 
 /* 0 and the plane's table, -1 for no image, -2 for an invalid plane */
 static int planeVpat(void *img, int plane, uint8_t **base, CvVpaEntry **vpat, int *bpp) {
@@ -56,12 +52,10 @@ int GetLinearAccess(void *img, int plane, void **baseAddress, intptr_t *xInc, in
   return 1;
 }
 
-/* the system-wide default acquisition timeout in ms; there is no settings store, so it stays at
- * the runtime's default of 10 s (the simulated camera's own start value, CVCDriver.c) */
-static int defaultTimeout = 10000;
-
+/* the system-wide default acquisition timeout in ms; there is no settings store, so it is the
+ * runtime's default of 10 s (the simulated camera's own start value, CVCDriver.c) */
 int GetDefaultTimeout(int *ms) {
   if (!ms) return 0;
-  *ms = defaultTimeout;
+  *ms = 10000;
   return 1;
 }

@@ -2,21 +2,16 @@
  * behind the CVCoreLib P/Invoke class, with only the last-error text (CVCGetLastErrorW) and the
  * composite view of a plain image: a composite of purpose Image whose one element is the image
  * itself. The error itself is recorded per thread by the stand-ins in libCVCImg (CvStubSetError). */
-#include <stdint.h>
-#include <stdlib.h>
 #include "cvcimg.h"
-
-#define E_PARAMETER ((int)0x80000002)
 
 /* result: the last error code (0 if none). message NULL: *messageSize gets the size in UTF-16 units
  * including the terminator; else *messageSize is the buffer's size in units and the text is copied
  * (cut to fit, always terminated). Returns 0, or an error code for missing arguments. */
-int CVCGetLastErrorW(int *result, uint16_t *message, int64_t *messageSize) {
+int CVCGetLastErrorW(int *result, uint16_t *message, intptr_t *messageSize) {
   if (!result || !messageSize) return E_PARAMETER;
   const char *text;
   *result = CvStubGetError(&text);
-  *messageSize = (int64_t)CvStubUtf8ToUtf16(text, message, *messageSize > 0 ? (size_t)*messageSize : 0) + 1;
-  return 0;
+  return CvStubPutW(text, message, messageSize);
 }
 
 /* ---- composites: a stand-in image is the composite of purpose Image holding itself ---- */
@@ -26,13 +21,13 @@ enum { PURPOSE_IMAGE = 0 };
 int CVCIsComposite(void *handle) { return IsImage(handle); }
 
 int CVCCompositeGetPurpose(void *composite, int *purpose) {
-  if (!IsImage(composite) || !purpose) return CvStubSetError(E_PARAMETER, "%p is no composite", composite), E_PARAMETER;
+  if (!IsImage(composite) || !purpose) return CvStubSetError(E_PARAMETER, "%p is no composite", composite);
   *purpose = PURPOSE_IMAGE;
   return 0;
 }
 
 int CVCCompositeGetCount(void *composite, int *count) {
-  if (!IsImage(composite) || !count) return CvStubSetError(E_PARAMETER, "%p is no composite", composite), E_PARAMETER;
+  if (!IsImage(composite) || !count) return CvStubSetError(E_PARAMETER, "%p is no composite", composite);
   *count = 1;
   return 0;
 }
@@ -40,7 +35,7 @@ int CVCCompositeGetCount(void *composite, int *count) {
 /* the element is not shared: the caller takes its own reference if it keeps it */
 int CVCCompositeGetAt(void *composite, int index, void **element) {
   if (!IsImage(composite) || !element || index != 0)
-    return CvStubSetError(E_PARAMETER, "no element %d in composite %p", index, composite), E_PARAMETER;
+    return CvStubSetError(E_PARAMETER, "no element %d in composite %p", index, composite);
   *element = composite;
   return 0;
 }

@@ -15,14 +15,6 @@
 #include "cvobject.h"
 #include "cvcimg.h"
 
-#define E_ERROR    ((int)0x80000001)
-#define E_PARAM    ((int)0x80000002)
-#define E_FILEIO   ((int)0x80000003)
-#define E_NOTSUP   ((int)0x80000013)
-#define E_WRONGOBJ ((int)0x8000001D)
-#define E_ACCESS   ((int)0x8000002D)
-#define E_NOTFOUND ((int)0x8000002E)
-
 enum { NT_Boolean = 1, NT_Category, NT_Command, NT_Enumeration, NT_EnumEntry, NT_Float, NT_Integer,
        NT_String, NT_Port, NT_Node };
 enum { AM_NI, AM_NA, AM_RO, AM_WO, AM_RW };
@@ -75,15 +67,15 @@ static Node *cell(Node *n) {
 
 static int parse_int(const char *s, int64_t *o) {
   char *e;
-  if (!s || !*s) return E_PARAM;
+  if (!s || !*s) return E_PARAMETER;
   *o = strtoll(s, &e, 0);
-  return *e ? E_PARAM : 0;
+  return *e ? E_PARAMETER : 0;
 }
 static int parse_flt(const char *s, double *o) {
   char *e;
-  if (!s || !*s) return E_PARAM;
+  if (!s || !*s) return E_PARAMETER;
   *o = strtod(s, &e);
-  return *e ? E_PARAM : 0;
+  return *e ? E_PARAMETER : 0;
 }
 static int parse_bool(const char *s, int64_t *o) {
   static const char *t[] = {"1", "true", "yes", "on"}, *f[] = {"0", "false", "no", "off"};
@@ -146,7 +138,7 @@ static int lim_flt(Node *n, const char *k, double def, double *o) {
   if ((t = link_(n, pk))) return *o = cell_flt(cell(t)), 0;
   if (!parse_flt(NPROP(n, k), o)) return 0;
   *o = def;
-  return E_NOTSUP;
+  return E_NOTSUPPORTED;
 }
 
 static Node *entry_at(Node *e, int idx, int *count) {
@@ -177,11 +169,11 @@ static int read_value(Node *n, Var *v) {
     v->t = 'b'; v->i = cell_int(c) == on; return 0;
   }
   case NT_String:
-    if (c->type != NT_String) return E_NOTSUP;
+    if (c->type != NT_String) return E_NOTSUPPORTED;
     v->t = 's'; v->s = c->sval ? c->sval : ""; return 0;
   case NT_Command: v->t = 'b'; v->i = 1; return 0; /* executes at once, so always done */
   }
-  return E_NOTSUP;
+  return E_NOTSUPPORTED;
 }
 static int var_int(Var *v, int64_t *o) {
   if (v->t == 's') return parse_int(v->s, o);
@@ -196,6 +188,16 @@ static int var_flt(Var *v, double *o) {
 static int var_bool(Var *v, int64_t *o) {
   if (v->t == 's') return parse_bool(v->s, o);
   *o = v->t == 'f' ? v->f != 0 : v->i != 0;
+  return 0;
+}
+/* the result r of a read into v, else v as the output's type into o */
+static int out_int(int r, Var *v, int64_t *o) { return r < 0 ? r : var_int(v, o) ? E_NOTSUPPORTED : 0; }
+static int out_flt(int r, Var *v, double *o) { return r < 0 ? r : var_flt(v, o) ? E_NOTSUPPORTED : 0; }
+static int out_bool(int r, Var *v, int *o) { /* a 32-bit 0/1 */
+  int64_t b;
+  if (r < 0) return r;
+  if (var_bool(v, &b)) return E_NOTSUPPORTED;
+  *o = b != 0;
   return 0;
 }
 static const char *var_str(Var *v, char *t) {
@@ -234,12 +236,12 @@ static int write_value(Node *n, Var *v) {
   case NT_Integer:
     if ((r = var_int(v, &i))) return r;
     int64_t mn = lim_int(n, "Min", INT64_MIN), inc = lim_int(n, "Inc", 1);
-    if (i < mn || i > lim_int(n, "Max", INT64_MAX) || (inc > 1 && (i - mn) % inc)) return E_PARAM;
+    if (i < mn || i > lim_int(n, "Max", INT64_MAX) || (inc > 1 && (i - mn) % inc)) return E_PARAMETER;
     cell_put(c, i, 0, 0); break;
   case NT_Float:
     if ((r = var_flt(v, &f))) return r;
     lim_flt(n, "Min", -DBL_MAX, &lo); lim_flt(n, "Max", DBL_MAX, &hi);
-    if (f < lo || f > hi) return E_PARAM;
+    if (f < lo || f > hi) return E_PARAMETER;
     cell_put(c, 0, f, 1); break;
   case NT_Boolean:
     if ((r = var_bool(v, &i))) return r;
@@ -251,21 +253,21 @@ static int write_value(Node *n, Var *v) {
     }
     break;
   case NT_String:
-    if (c->type != NT_String) return E_NOTSUP;
+    if (c->type != NT_String) return E_NOTSUPPORTED;
     { char t[64]; const char *s = var_str(v, t); free(c->sval); c->sval = strdup(s); }
     break;
   case NT_Enumeration:
     if (v->t == 's') e = entry_by(n, v->s, 0);
     else if ((r = var_int(v, &i))) return r;
     else e = entry_by(n, NULL, i);
-    if (!e || access_mode(e, 0) < AM_RO) return E_PARAM;
+    if (!e || access_mode(e, 0) < AM_RO) return E_PARAMETER;
     cell_put(c, e->ival, 0, 0); break;
   case NT_Command:
     if ((r = var_bool(v, &i))) return r;
     if (!i) return 0;
     if (c != n) { int64_t cv = 1; parse_int(NPROP(n, "CommandValue"), &cv); cell_put(c, cv, 0, 0); }
     break;
-  default: return E_NOTSUP;
+  default: return E_NOTSUPPORTED;
   }
   notify(n);
   return 0;
@@ -273,16 +275,16 @@ static int write_value(Node *n, Var *v) {
 
 static int get_value(void *h, Var *v) {
   Node *n = h;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
   int am = n->type == NT_Command ? AM_RO : access_mode(n, 0);
   if (am != AM_RO && am != AM_RW) return E_ACCESS;
   return read_value(n, v);
 }
 static int set_value(void *h, Var v) {
   Node *n = h;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
   int am = access_mode(n, 0);
-  if (am != AM_WO && am != AM_RW) return CvStubSetError(E_ACCESS, "%s is not writable", n->name), E_ACCESS;
+  if (am != AM_WO && am != AM_RW) return CvStubSetError(E_ACCESS, "%s is not writable", n->name);
   int r = write_value(n, &v);
   if (r < 0) CvStubSetError(r, "%s: value not accepted", n->name);
   return r;
@@ -293,7 +295,7 @@ static int get_text(void *h, const char **s, char *t) {
   int r = get_value(h, &v);
   if (r < 0) return r;
   if (n->type == NT_EnumEntry) return *s = n->sym, 0;
-  if (n->type == NT_Enumeration) return (e = entry_by(n, NULL, v.i)) ? (*s = e->sym, 0) : E_NOTSUP;
+  if (n->type == NT_Enumeration) return (e = entry_by(n, NULL, v.i)) ? (*s = e->sym, 0) : E_NOTSUPPORTED;
   *s = var_str(&v, t);
   return 0;
 }
@@ -303,7 +305,7 @@ static int info(void *h, int cmd, Var *v) {
   static const char *vis[] = {"Beginner", "Expert", "Guru"}, *cache[] = {"NoCache", "WriteThrough", "WriteAround"},
                     *rep[] = {"Linear", "Logarithmic", "Boolean", "PureNumber", "HexNumber", "IPV4Address", "MACAddress"};
   Node *n = h; const char *s; int c;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
   v->t = 'i'; v->i = 0;
   switch (cmd) {
   case 0: v->t = 's'; v->s = n->name; return 0;
@@ -313,11 +315,11 @@ static int info(void *h, int cmd, Var *v) {
     static const char *k[] = {"Max", "Min", "Inc"};
     static const int64_t d[] = {INT64_MAX, INT64_MIN, 1};
     if (n->type == NT_Integer) { v->i = lim_int(n, k[cmd - 3], d[cmd - 3]); return 0; }
-    if (n->type != NT_Float) return E_NOTSUP;
+    if (n->type != NT_Float) return E_NOTSUPPORTED;
     v->t = 'f';
-    return lim_flt(n, k[cmd - 3], cmd == 3 ? DBL_MAX : -DBL_MAX, &v->f) && cmd == 5 ? E_NOTSUP : 0;
+    return lim_flt(n, k[cmd - 3], cmd == 3 ? DBL_MAX : -DBL_MAX, &v->f) && cmd == 5 ? E_NOTSUPPORTED : 0;
   }
-  case 6: if (n->type != NT_Enumeration) return E_NOTSUP;
+  case 6: if (n->type != NT_Enumeration) return E_NOTSUPPORTED;
     entry_at(n, -1, &c); v->i = c; return 0;
   case 7: v->t = 'b'; v->i = (s = NPROP(n, "Streamable")) && !strcmp(s, "Yes"); return 0;
   case 8: v->i = word(NPROP(n, "Cachable"), cache, 3, 0, 1); return 0;
@@ -340,14 +342,14 @@ static int info(void *h, int cmd, Var *v) {
     }
     return 0;
   }
-  return E_PARAM;
+  return E_PARAMETER;
 }
 
 /* ---- node lists: 0 children of a category, 1 selected, 2 enum entries, 3 selecting ---- */
 static int list_item(void *h, int list, int idx, const char **name, int *count) {
   static const char *key[] = {"pFeature", "pSelected", "EnumEntry"};
   Node *n = h; int c = 0;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE) || list < 0 || list > 3) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE) || list < 0 || list > 3) return E_PARAMETER;
   *name = NULL;
   if ((list == 0 && n->type != NT_Category) || (list == 2 && n->type != NT_Enumeration)) {
     if (count) *count = 0;
@@ -363,21 +365,7 @@ static int list_item(void *h, int list, int idx, const char **name, int *count) 
     }
   }
   if (count) *count = c;
-  return count || *name ? 0 : E_PARAM;
-}
-
-/* ---- strings in and out ---- */
-static int put_a(const char *s, char *buf, intptr_t *size) {
-  intptr_t k = strlen(s);
-  if (!size) return E_PARAM;
-  if (buf && *size > 0) { intptr_t c = k < *size ? k : *size - 1; memcpy(buf, s, c); buf[c] = 0; }
-  *size = k + 1;
-  return 0;
-}
-static int put_w(const char *s, uint16_t *buf, intptr_t *size) {
-  if (!size) return E_PARAM;
-  *size = (intptr_t)CvStubUtf8ToUtf16(s, buf, *size > 0 ? (size_t)*size : 0) + 1;
-  return 0;
+  return count || *name ? 0 : E_PARAMETER;
 }
 
 /* ---- loading ---- */
@@ -431,10 +419,8 @@ static int load_node(NodeMap *m, xmlNode *e, const char *owner) {
   n->map = m; n->type = node_type(el); n->idx = m->n;
   if (m->n == m->cap) m->nodes = realloc(m->nodes, (m->cap = m->cap * 2 + 64) * sizeof(Node *));
   m->nodes[m->n++] = n;
-  if (xmlHashAddEntry(m->byname, (const xmlChar *)n->name, n)) {
-    CvStubSetError(E_ERROR, "node %s is defined twice", n->name);
-    return E_ERROR;
-  }
+  if (xmlHashAddEntry(m->byname, (const xmlChar *)n->name, n))
+    return CvStubSetError(E_ERROR, "node %s is defined twice", n->name);
   for (xmlNode *c = e->children; c; c = c->next) {
     if (c->type != XML_ELEMENT_NODE) continue;
     if (!strcmp((const char *)c->name, "EnumEntry")) {
@@ -466,10 +452,9 @@ static int load_doc(NodeMap *m, xmlDoc *doc) {
   xmlNode *root = doc ? xmlDocGetRootElement(doc) : NULL;
   if (!root || strcmp((const char *)root->name, "RegisterDescription")) {
     xmlError *x = xmlGetLastError();
-    if (doc) CvStubSetError(E_ERROR, "the root element is not RegisterDescription");
-    else if (x && x->message) CvStubSetError(E_ERROR, "line %d: %.*s", x->line, (int)strcspn(x->message, "\n"), x->message);
-    else CvStubSetError(E_ERROR, "not XML");
-    return E_ERROR;
+    if (doc) return CvStubSetError(E_ERROR, "the root element is not RegisterDescription");
+    if (x && x->message) return CvStubSetError(E_ERROR, "line %d: %.*s", x->line, (int)strcspn(x->message, "\n"), x->message);
+    return CvStubSetError(E_ERROR, "not XML");
   }
   map_clear(m);
   m->byname = xmlHashCreate(256);
@@ -484,10 +469,9 @@ static int load_doc(NodeMap *m, xmlDoc *doc) {
   for (int j = 0; j < m->n; j++) {
     Node *x = m->nodes[j];
     for (int i = 0; i < x->np; i++)
-      if (x->p[i].k[0] == 'p' && isupper((unsigned char)x->p[i].k[1]) && !find(m, x->p[i].v)) {
-        CvStubSetError(E_ERROR, "node %s: %s refers to the unknown node '%s'", x->name, x->p[i].k, x->p[i].v);
-        return map_clear(m), E_ERROR;
-      }
+      if (x->p[i].k[0] == 'p' && isupper((unsigned char)x->p[i].k[1]) && !find(m, x->p[i].v))
+        return CvStubSetError(E_ERROR, "node %s: %s refers to the unknown node '%s'", x->name, x->p[i].k,
+                              x->p[i].v), map_clear(m), E_ERROR;
   }
   return 0;
 }
@@ -501,15 +485,15 @@ int GetGenApiVersion(int *major, int *minor, int *subMinor) {
 }
 
 int CreateNodeMap(void **nodeMap) {
-  if (!nodeMap) return E_PARAM;
+  if (!nodeMap) return E_PARAMETER;
   *nodeMap = cvobj_alloc(sizeof(NodeMap), CVOBJ_KIND_NODEMAP, map_destroy);
   return *nodeMap ? 0 : E_ERROR;
 }
 
 int NMLoadXMLFile(void *nodeMap, const char *fileName) {
-  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !fileName) return E_PARAM;
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !fileName) return E_PARAMETER;
   FILE *f = fopen(fileName, "rb");
-  if (!f) return CvStubSetError(E_FILEIO, "cannot open %s", fileName), E_FILEIO;
+  if (!f) return CvStubSetError(E_FILEIO, "cannot open %s", fileName);
   fclose(f);
   xmlResetLastError();
   xmlDoc *doc = xmlReadFile(fileName, NULL, XML_PARSE_NONET | XML_PARSE_NOERROR | XML_PARSE_NOWARNING);
@@ -522,41 +506,38 @@ int IsNodeMap(void *nodeMap) { return cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP); }
 int IsNode(void *node) { return cvobj_is(node, CVOBJ_KIND_NODE); }
 
 int NMNodeCount(void *nodeMap, int *count) {
-  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP)) return E_PARAM;
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP)) return E_PARAMETER;
   *count = ((NodeMap *)nodeMap)->n;
   return 0;
 }
 
 static int nm_list(void *nodeMap, int index, const char **s) {
   NodeMap *m = nodeMap;
-  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || index < 0 || index >= m->n) return E_PARAM;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || index < 0 || index >= m->n) return E_PARAMETER;
   *s = m->nodes[index]->name;
   return 0;
 }
 int NMListNode(void *nodeMap, int index, char *name, intptr_t *size) {
   const char *s; int r = nm_list(nodeMap, index, &s);
-  return r < 0 ? r : put_a(s, name, size);
+  return r < 0 ? r : CvStubPutA(s, name, size);
 }
 int NMListNodeW(void *nodeMap, int index, uint16_t *name, intptr_t *size) {
   const char *s; int r = nm_list(nodeMap, index, &s);
-  return r < 0 ? r : put_w(s, name, size);
+  return r < 0 ? r : CvStubPutW(s, name, size);
 }
 
 /* hands out a shared reference: the caller releases it with ReleaseObject */
 int NMGetNode(void *nodeMap, const char *name, void **node) {
   Node *n;
   if (node) *node = NULL;
-  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !name || !node) return E_PARAM;
-  if (!(n = find(nodeMap, name))) return E_NOTFOUND;
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !name || !node) return E_PARAMETER;
+  if (!(n = find(nodeMap, name))) return E_NOTPRESENT;
   cvobj_share(n);
   *node = n;
   return 0;
 }
 int NMGetNodeW(void *nodeMap, const uint16_t *name, void **node) {
-  char *s = CvStubUtf16ToUtf8(name);
-  int r = NMGetNode(nodeMap, s, node);
-  free(s);
-  return r;
+  return CVSTUB_UTF8(s, name, NMGetNode(nodeMap, s, node));
 }
 
 /* node map info: 0 vendor, 1 model, 2-4 schema version, 5-7 device version, 8 namespace,
@@ -566,41 +547,29 @@ static int nm_info(void *nodeMap, int cmd, Var *v) {
     "SchemaSubMinorVersion", "MajorVersion", "MinorVersion", "SubMinorVersion", "StandardNameSpace",
     "ProductGuid", "VersionGuid", "ToolTip"};
   NodeMap *m = nodeMap;
-  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || cmd < 0 || cmd > 11) return E_PARAM;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || cmd < 0 || cmd > 11) return E_PARAMETER;
   const char *s = prop(m->attrs, m->nattrs, attr[cmd]);
   v->t = 's'; v->s = s ? s : "";
   if (cmd >= 2 && cmd <= 7) { v->t = 'i'; v->i = 0; parse_int(s, &v->i); }
   return 0;
 }
-int NMInfoAsInteger(void *nodeMap, int cmd, int64_t *info) {
-  Var v; int r = nm_info(nodeMap, cmd, &v);
-  return r < 0 ? r : var_int(&v, info) ? E_NOTSUP : 0;
-}
-int NMInfoAsFloat(void *nodeMap, int cmd, double *info) {
-  Var v; int r = nm_info(nodeMap, cmd, &v);
-  return r < 0 ? r : var_flt(&v, info) ? E_NOTSUP : 0;
-}
-int NMInfoAsBoolean(void *nodeMap, int cmd, int *info) {
-  Var v; int64_t b; int r = nm_info(nodeMap, cmd, &v);
-  if (r < 0) return r;
-  if (var_bool(&v, &b)) return E_NOTSUP;
-  *info = b != 0;
-  return 0;
-}
+int NMInfoAsInteger(void *nodeMap, int cmd, int64_t *info) { Var v; return out_int(nm_info(nodeMap, cmd, &v), &v, info); }
+int NMInfoAsFloat(void *nodeMap, int cmd, double *info) { Var v; return out_flt(nm_info(nodeMap, cmd, &v), &v, info); }
+int NMInfoAsBoolean(void *nodeMap, int cmd, int *info) { Var v; return out_bool(nm_info(nodeMap, cmd, &v), &v, info); }
 int NMInfoAsString(void *nodeMap, int cmd, char *info, intptr_t *size) {
   Var v; char t[64]; int r = nm_info(nodeMap, cmd, &v);
-  return r < 0 ? r : put_a(var_str(&v, t), info, size);
+  return r < 0 ? r : CvStubPutA(var_str(&v, t), info, size);
 }
 int NMInfoAsStringW(void *nodeMap, int cmd, uint16_t *info, intptr_t *size) {
   Var v; char t[64]; int r = nm_info(nodeMap, cmd, &v);
-  return r < 0 ? r : put_w(var_str(&v, t), info, size);
+  return r < 0 ? r : CvStubPutW(var_str(&v, t), info, size);
 }
 
 /* nodes with a PollingTime get their update callbacks once that time has passed */
 int NMPollNodes(void *nodeMap, int deltaMs) {
   NodeMap *m = nodeMap;
   int64_t pt;
-  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP)) return E_PARAM;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP)) return E_PARAMETER;
   for (int j = 0; j < m->n; j++) {
     Node *n = m->nodes[j];
     if (parse_int(NPROP(n, "PollingTime"), &pt) || pt <= 0) continue;
@@ -610,17 +579,17 @@ int NMPollNodes(void *nodeMap, int deltaMs) {
 }
 
 int NType(void *node, int *type) {
-  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAMETER;
   *type = ((Node *)node)->type;
   return 0;
 }
 
 /* nothing is cached, so there is nothing to invalidate */
-int NInvalidate(void *node) { return cvobj_is(node, CVOBJ_KIND_NODE) ? 0 : E_PARAM; }
+int NInvalidate(void *node) { return cvobj_is(node, CVOBJ_KIND_NODE) ? 0 : E_PARAMETER; }
 
 int NRegisterUpdate(void *node, void (*callback)(void *, void *), void *priv, void **handle) {
   Node *n = node;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE) || !callback || !handle) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE) || !callback || !handle) return E_PARAMETER;
   Reg *r = calloc(1, sizeof(Reg));
   r->cb = callback; r->priv = priv; r->next = n->regs; n->regs = r;
   *handle = r;
@@ -628,110 +597,82 @@ int NRegisterUpdate(void *node, void (*callback)(void *, void *), void *priv, vo
 }
 int NDeregisterUpdate(void *node, void *handle) {
   Node *n = node;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
   for (Reg **pp = &n->regs; *pp; pp = &(*pp)->next)
     if (*pp == handle) { Reg *r = *pp; *pp = r->next; free(r); return 0; }
-  return E_PARAM;
+  return E_PARAMETER;
 }
 
-int NInfoAsInteger(void *node, int cmd, int64_t *out) {
-  Var v; int r = info(node, cmd, &v);
-  return r < 0 ? r : var_int(&v, out) ? E_NOTSUP : 0;
-}
-int NInfoAsFloat(void *node, int cmd, double *out) {
-  Var v; int r = info(node, cmd, &v);
-  return r < 0 ? r : var_flt(&v, out) ? E_NOTSUP : 0;
-}
-int NInfoAsBoolean(void *node, int cmd, int *out) {
-  Var v; int64_t b; int r = info(node, cmd, &v);
-  if (r < 0) return r;
-  if (var_bool(&v, &b)) return E_NOTSUP;
-  *out = b != 0;
-  return 0;
-}
+int NInfoAsInteger(void *node, int cmd, int64_t *out) { Var v; return out_int(info(node, cmd, &v), &v, out); }
+int NInfoAsFloat(void *node, int cmd, double *out) { Var v; return out_flt(info(node, cmd, &v), &v, out); }
+int NInfoAsBoolean(void *node, int cmd, int *out) { Var v; return out_bool(info(node, cmd, &v), &v, out); }
 int NInfoAsString(void *node, int cmd, char *out, intptr_t *size) {
   Var v; char t[64]; int r = info(node, cmd, &v);
-  return r < 0 ? r : put_a(var_str(&v, t), out, size);
+  return r < 0 ? r : CvStubPutA(var_str(&v, t), out, size);
 }
 int NInfoAsStringW(void *node, int cmd, uint16_t *out, intptr_t *size) {
   Var v; char t[64]; int r = info(node, cmd, &v);
-  return r < 0 ? r : put_w(var_str(&v, t), out, size);
+  return r < 0 ? r : CvStubPutW(var_str(&v, t), out, size);
 }
 
 /* the index-th entry of an enumeration: its value and symbolic name */
 static int info_enum(void *node, int index, int64_t *value, Node **e) {
   Node *n = node;
-  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAM;
-  if (n->type != NT_Enumeration) return E_NOTSUP;
-  if (!(*e = entry_at(n, index, NULL))) return E_PARAM;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
+  if (n->type != NT_Enumeration) return E_NOTSUPPORTED;
+  if (!(*e = entry_at(n, index, NULL))) return E_PARAMETER;
   *value = (*e)->ival;
   return 0;
 }
 int NInfoEnumW(void *node, int index, int64_t *value, uint16_t *s, intptr_t *size) {
   Node *e; int r = info_enum(node, index, value, &e);
-  return r < 0 ? r : put_w(e->sym, s, size);
+  return r < 0 ? r : CvStubPutW(e->sym, s, size);
 }
 
 int NListCount(void *node, int list, int *count) {
   const char *s;
-  if (!count) return E_PARAM;
+  if (!count) return E_PARAMETER;
   return list_item(node, list, -1, &s, count);
 }
 int NList(void *node, int list, int index, char *entry, intptr_t *size) {
   const char *s; int r = list_item(node, list, index, &s, NULL);
-  return r < 0 ? r : put_a(s, entry, size);
+  return r < 0 ? r : CvStubPutA(s, entry, size);
 }
 int NListW(void *node, int list, int index, uint16_t *entry, intptr_t *size) {
   const char *s; int r = list_item(node, list, index, &s, NULL);
-  return r < 0 ? r : put_w(s, entry, size);
+  return r < 0 ? r : CvStubPutW(s, entry, size);
 }
 
-int NGetAsInteger(void *node, int64_t *value) {
-  Var v; int r = get_value(node, &v);
-  return r < 0 ? r : var_int(&v, value) ? E_NOTSUP : 0;
-}
-int NGetAsFloat(void *node, double *value) {
-  Var v; int r = get_value(node, &v);
-  return r < 0 ? r : var_flt(&v, value) ? E_NOTSUP : 0;
-}
-int NGetAsBoolean(void *node, int *value) {
-  Var v; int64_t b; int r = get_value(node, &v);
-  if (r < 0) return r;
-  if (var_bool(&v, &b)) return E_NOTSUP;
-  *value = b != 0;
-  return 0;
-}
+int NGetAsInteger(void *node, int64_t *value) { Var v; return out_int(get_value(node, &v), &v, value); }
+int NGetAsFloat(void *node, double *value) { Var v; return out_flt(get_value(node, &v), &v, value); }
+int NGetAsBoolean(void *node, int *value) { Var v; return out_bool(get_value(node, &v), &v, value); }
 int NGetAsString(void *node, char *value, intptr_t *size) {
   const char *s; char t[64]; int r = get_text(node, &s, t);
-  return r < 0 ? r : put_a(s, value, size);
+  return r < 0 ? r : CvStubPutA(s, value, size);
 }
 int NGetAsStringW(void *node, uint16_t *value, intptr_t *size) {
   const char *s; char t[64]; int r = get_text(node, &s, t);
-  return r < 0 ? r : put_w(s, value, size);
+  return r < 0 ? r : CvStubPutW(s, value, size);
 }
 
 int NSetAsInteger(void *node, int64_t value) { return set_value(node, (Var){'i', value, 0, NULL}); }
 int NSetAsFloat(void *node, double value) { return set_value(node, (Var){'f', 0, value, NULL}); }
 int NSetAsBoolean(void *node, int value) { return set_value(node, (Var){'b', value != 0, 0, NULL}); }
 int NSetAsString(void *node, const char *value) {
-  return value ? set_value(node, (Var){'s', 0, 0, value}) : E_PARAM;
+  return value ? set_value(node, (Var){'s', 0, 0, value}) : E_PARAMETER;
 }
 int NSetAsStringW(void *node, const uint16_t *value) {
-  if (!value) return E_PARAM;
-  char *s = CvStubUtf16ToUtf8(value);
-  int r = NSetAsString(node, s);
-  free(s);
-  return r;
+  return CVSTUB_UTF8(s, value, NSetAsString(node, s));
 }
 
 /* verify modes 0 none .. 3 read and write; kept with the node */
 int NGetVerifyMode(void *node, int *mode) {
-  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAMETER;
   *mode = ((Node *)node)->verify;
   return 0;
 }
 int NSetVerifyMode(void *node, int mode) {
-  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAM;
+  if (!cvobj_is(node, CVOBJ_KIND_NODE)) return E_PARAMETER;
   ((Node *)node)->verify = mode;
   return 0;
 }

@@ -22,12 +22,6 @@
 #include "cvobject.h"
 #include "cvcimg.h"
 
-#define E_PARAM    ((int)0x80000002)
-#define E_FILEIO   ((int)0x80000003)
-#define E_WRONGOBJ ((int)0x8000001D)
-#define E_NOTFOUND ((int)0x8000002E)
-#define E_INDEX    ((int)0x80000030)
-
 /* the fields of a binding (BindingParam) and of a link (LinkParam), in their order */
 enum { NFIELD = 6, FIELD_FILEID = 4 };
 static const char *const fieldNames[2][NFIELD] = {
@@ -65,21 +59,19 @@ static void *as(void *h, void (*destroy)(CvObject *)) {
   return NULL;
 }
 
+/* CvStubPutA, but a buffer too small is an error (as CVRegistryLib documents) */
 static int put(const char *s, char *buf, intptr_t *size) {
   intptr_t k = (intptr_t)strlen(s) + 1;
-  if (!size) return CvStubSetError(E_PARAM, "no size given"), E_PARAM;
-  if (buf && *size < k) {
-    CvStubSetError(E_PARAM, "buffer too small: %ld characters needed", (long)k);
-    return *size = k, E_PARAM;
-  }
-  if (buf) memcpy(buf, s, k);
-  *size = k;
-  return 0;
+  if (!size) return CvStubSetError(E_PARAMETER, "no size given");
+  if (buf && *size < k)
+    return *size = k, CvStubSetError(E_PARAMETER, "buffer too small: %ld characters needed", (long)k);
+  return CvStubPutA(s, buf, size);
 }
 
-static char *indexPath(Db *db) {
-  char *p = malloc(strlen(db->dir) + 16);
-  return sprintf(p, "%s/registry.index", db->dir), p;
+/* <dir>/<name><ext>; the caller frees it */
+static char *dbPath(Db *db, const char *name, const char *ext) {
+  char *p = malloc(strlen(db->dir) + strlen(name) + strlen(ext) + 2);
+  return sprintf(p, "%s/%s%s", db->dir, name, ext), p;
 }
 
 static int save(Db *db) {
@@ -91,7 +83,7 @@ static int save(Db *db) {
     xmlNode *c = xmlNewChild(root, NULL, (const xmlChar *)(r->link ? "link" : "binding"), NULL);
     for (int j = 0; j < NFIELD; j++) xmlSetProp(c, (const xmlChar *)fieldNames[r->link][j], (const xmlChar *)r->f[j]);
   }
-  char *p = indexPath(db);
+  char *p = dbPath(db, "registry", ".index");
   int ok = xmlSaveFormatFileEnc(p, doc, "UTF-8", 1) >= 0;
   if (!ok) CvStubSetError(E_FILEIO, "cannot write %s", p);
   xmlFreeDoc(doc); free(p);
@@ -99,7 +91,7 @@ static int save(Db *db) {
 }
 
 static void load(Db *db) {
-  char *p = indexPath(db);
+  char *p = dbPath(db, "registry", ".index");
   xmlDoc *doc = xmlReadFile(p, NULL, XML_PARSE_NONET | XML_PARSE_NOERROR | XML_PARSE_NOWARNING);
   xmlNode *root = doc ? xmlDocGetRootElement(doc) : NULL;
   for (xmlNode *c = root ? root->children : NULL; c; c = c->next) {
@@ -175,7 +167,7 @@ static void *create(void *hDB, int link, const char *tlType, const char *moduleT
   File *f = db ? as(fileHandle, fileDestroy) : NULL;
   if (!f) return NULL;
   if (!tlType || !moduleType || !vendor || !model || !last) {
-    CvStubSetError(E_PARAM, "a %s needs TL type, module, vendor, model and %s", link ? "link" : "binding",
+    CvStubSetError(E_PARAMETER, "a %s needs TL type, module, vendor, model and %s", link ? "link" : "binding",
                    link ? "device version" : "device UID");
     return NULL;
   }
@@ -216,8 +208,7 @@ static int del(void *h, int link) {
     freeRec(&old);
     return 0;
   }
-  CvStubSetError(E_NOTFOUND, "the %s is no longer in the registry", link ? "link" : "binding");
-  return E_NOTFOUND;
+  return CvStubSetError(E_NOTPRESENT, "the %s is no longer in the registry", link ? "link" : "binding");
 }
 int CVRBindingDelete(void *hBinding) { return del(hBinding, 0); }
 int CVRLinkDelete(void *hLink) { return del(hLink, 1); }
@@ -226,7 +217,7 @@ static int entryParam(void *h, int link, int param, char *value, intptr_t *value
   Entry *e = as(h, entryDestroy);
   if (!e) return E_WRONGOBJ;
   if (e->rec.link != link || param < 0 || param >= NFIELD)
-    return CvStubSetError(E_PARAM, "no %s parameter %d", link ? "link" : "binding", param), E_PARAM;
+    return CvStubSetError(E_PARAMETER, "no %s parameter %d", link ? "link" : "binding", param);
   return put(e->rec.f[param], value, valueLength);
 }
 int CVRBindingGetParamAsString(void *hBinding, int param, char *value, intptr_t *valueLength) {
@@ -245,7 +236,7 @@ static int readHeader(const char *path, char **v) {
     {F_VMINOR, "MinorVersion", "0"}, {F_VSUB, "SubMinorVersion", "0"}, {F_NAMESPACE, "StandardNameSpace", ""},
     {F_SMAJOR, "SchemaMajorVersion", "0"}, {F_SMINOR, "SchemaMinorVersion", "0"}};
   FILE *fp = fopen(path, "rb");
-  if (!fp) return CvStubSetError(E_FILEIO, "cannot open %s: %s", path, strerror(errno)), E_FILEIO;
+  if (!fp) return CvStubSetError(E_FILEIO, "cannot open %s: %s", path, strerror(errno));
   fclose(fp);
   xmlResetLastError();
   xmlDoc *doc = xmlReadFile(path, NULL, XML_PARSE_NONET | XML_PARSE_NOERROR | XML_PARSE_NOWARNING);
@@ -272,8 +263,7 @@ static File *openFile(Db *db, const char *uid) {
   File *f = cvobj_alloc(sizeof(File), CVOBJ_KIND_REGISTRY, fileDestroy);
   cvobj_share(db);
   f->db = db;
-  f->path = malloc(strlen(db->dir) + strlen(uid) + 6);
-  sprintf(f->path, "%s/%s.xml", db->dir, uid);
+  f->path = dbPath(db, uid, ".xml");
   if (readHeader(f->path, f->v) < 0) {
     ReleaseObject((void **)&f);
     return NULL;
@@ -288,13 +278,12 @@ static File *openFile(Db *db, const char *uid) {
 void *CVRFindFileForID(void *hDB, const char *fileID, intptr_t fileIDLength) {
   Db *db = as(hDB, dbDestroy);
   if (!db) return NULL;
-  if (!fileID || !*fileID) return CvStubSetError(E_PARAM, "no file ID"), NULL;
-  char *p = malloc(strlen(db->dir) + strlen(fileID) + 6);
-  sprintf(p, "%s/%s.xml", db->dir, fileID);
+  if (!fileID || !*fileID) return CvStubSetError(E_PARAMETER, "no file ID"), NULL;
+  char *p = dbPath(db, fileID, ".xml");
   struct stat st;
   int there = !stat(p, &st);
   free(p);
-  if (!there) return CvStubSetError(E_NOTFOUND, "no file with ID %s in the registry", fileID), NULL;
+  if (!there) return CvStubSetError(E_NOTPRESENT, "no file with ID %s in the registry", fileID), NULL;
   return openFile(db, fileID);
 }
 
@@ -303,13 +292,12 @@ void *CVRCreateOrOpenGenApiXMLFileFromFile(void *hDB, const char *filepath, intp
   Db *db = as(hDB, dbDestroy);
   char *v[F_COUNT] = {0}, uid[512], *dest;
   if (!db) return NULL;
-  if (!filepath) return CvStubSetError(E_PARAM, "no file path"), NULL;
+  if (!filepath) return CvStubSetError(E_PARAMETER, "no file path"), NULL;
   if (readHeader(filepath, v) < 0) return NULL;
   snprintf(uid, sizeof uid, "%s_%s_%s_%s_%s", v[F_VENDOR], v[F_MODEL], v[F_VMAJOR], v[F_VMINOR], v[F_VSUB]);
   for (int i = 0; i < F_COUNT; i++) free(v[i]);
   for (char *s = uid; *s; s++) if (!isalnum((unsigned char)*s)) *s = '_';
-  dest = malloc(strlen(db->dir) + strlen(uid) + 6);
-  sprintf(dest, "%s/%s.xml", db->dir, uid);
+  dest = dbPath(db, uid, ".xml");
   FILE *in, *out = NULL;
   struct stat st;
   int ok = !stat(dest, &st);
@@ -332,7 +320,7 @@ void *CVRCreateOrOpenGenApiXMLFileFromFile(void *hDB, const char *filepath, intp
 int CVRFileGetParamAsString(void *hFile, int param, char *value, intptr_t *valueLength) {
   File *f = as(hFile, fileDestroy);
   if (!f) return E_WRONGOBJ;
-  if (param < 0 || param >= F_COUNT) return CvStubSetError(E_PARAM, "no file parameter %d", param), E_PARAM;
+  if (param < 0 || param >= F_COUNT) return CvStubSetError(E_PARAMETER, "no file parameter %d", param);
   if (param != F_INUSE) return put(f->v[param], value, valueLength);
   int used = 0;
   for (int i = 0; i < f->db->n; i++) used |= !strcmp(f->db->recs[i].f[FIELD_FILEID], f->v[F_UID]);
@@ -345,7 +333,7 @@ int CVRFileGetParamAsInt(void *hFile, int param, int *value) {
   int r = CVRFileGetParamAsString(hFile, param, s, &size);
   if (r < 0) return r;
   long v = strtol(s, &end, 10);
-  if (!*s || *end) return CvStubSetError(E_PARAM, "file parameter %d is no number: '%s'", param, s), E_PARAM;
+  if (!*s || *end) return CvStubSetError(E_PARAMETER, "file parameter %d is no number: '%s'", param, s);
   *value = (int)v;
   return 0;
 }

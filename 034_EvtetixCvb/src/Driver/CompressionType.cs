@@ -6,11 +6,6 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public enum CompressionType
     {
-        Unknown = 0,
-
-        /// <summary>
-        /// Packed pixel data such as Mono12p or BayerRG10p.
-        /// </summary>
-        Packed = 1
+        Unknown = 0
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Evtetix.Cvb.Driver
 {
     /// <summary>
@@ -7,10 +5,5 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface IBuffer : INativeHandle
     {
-        IntPtr BasePtr { get; }
-
-        long Size { get; }
-
-        long Capacity { get; }
     }
 }

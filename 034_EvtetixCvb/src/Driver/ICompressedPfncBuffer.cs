@@ -5,6 +5,5 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface ICompressedPfncBuffer : IPfncBuffer
     {
-        CompressionType CompressionType { get; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Evtetix.Cvb.Driver
 {
     /// <summary>
@@ -12,11 +10,5 @@ namespace Evtetix.Cvb.Driver
         void SendCommand<Tin, Tout>(DeviceControlCommand command, Tin value, out Tout result)
             where Tin : struct
             where Tout : struct;
-
-        void SendCommand(DeviceControlCommand command, IntPtr inputBuffer, int inputBufferSize,
-            IntPtr outputBuffer, ref int outputBufferSize);
-
-        void SendCommand(DeviceControlCommand command, IntPtr inputBuffer, long inputBufferSize,
-            IntPtr outputBuffer, ref long outputBufferSize);
     }
 }

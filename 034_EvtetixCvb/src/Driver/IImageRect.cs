@@ -5,14 +5,6 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface IImageRect : IDeviceInterface
     {
-        Size2D SensorSize { get; }
-
-        Point2D Offset { get; set; }
-
-        Size2D Size { get; }
-
         void Update(DeviceUpdateMode mode);
-
-        void ChangeSize(Size2D newSize, DeviceUpdateMode mode);
     }
 }

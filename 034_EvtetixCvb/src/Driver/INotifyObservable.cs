@@ -7,12 +7,6 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface INotifyObservable : IDeviceInterface, IDisposable
     {
-        string Description { get; }
-
-        bool IsAvailable { get; }
-
-        int ID { get; }
-
         event EventHandler<NotifyEventArgs> Event;
     }
 }

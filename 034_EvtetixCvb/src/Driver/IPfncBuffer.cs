@@ -1,5 +1,3 @@
-using System;
-
 namespace Evtetix.Cvb.Driver
 {
     /// <summary>
@@ -7,12 +5,5 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface IPfncBuffer : IBuffer
     {
-        PfncFormat PfncFormat { get; }
-
-        int Rank { get; }
-
-        IntPtr GetIncrement(int dimension);
-
-        long GetLength(int dimension);
     }
 }

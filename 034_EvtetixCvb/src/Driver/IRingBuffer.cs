@@ -8,14 +8,8 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface IRingBuffer : IDeviceInterface, IEnumerable<RingBufferImage>, IDisposable
     {
-        int Count { get; }
-
         RingBufferImage this[int bufferIndex] { get; }
 
-        int[] GetAcquisitionSequence();
-
         RingBufferLockMode LockMode { get; set; }
-
-        void ChangeCount(int numBuffers, DeviceUpdateMode mode);
     }
 }

@@ -5,8 +5,5 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface ISoftwareTrigger : IDeviceInterface
     {
-        void Send();
-
-        void Send(int id);
     }
 }

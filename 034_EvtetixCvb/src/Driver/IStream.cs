@@ -5,14 +5,5 @@ namespace Evtetix.Cvb.Driver
     /// </summary>
     public interface IStream
     {
-        /// <summary>
-        /// Gets the interface the stream acquires through.
-        /// </summary>
-        AcquisitionInterface AcquisitionInterface { get; }
-
-        /// <summary>
-        /// Gets whether the stream is addressed by an image index.
-        /// </summary>
-        bool IsIndexed { get; }
     }
 }

@@ -5,9 +5,5 @@ namespace Evtetix.Cvb.GenApi
     /// </summary>
     public interface IBooleanNode : IValueNode
     {
-        /// <summary>
-        /// Gets or sets the value of the node.
-        /// </summary>
-        bool Value { get; set; }
     }
 }

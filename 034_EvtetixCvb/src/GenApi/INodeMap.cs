@@ -11,10 +11,5 @@ namespace Evtetix.Cvb.GenApi
         /// Gets the node with the given name.
         /// </summary>
         new INode this[string name] { get; }
-
-        /// <summary>
-        /// Gets the version of the node map's xml description.
-        /// </summary>
-        GenApiVersion XmlFileVersion { get; }
     }
 }

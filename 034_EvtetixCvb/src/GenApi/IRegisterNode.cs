@@ -5,14 +5,5 @@ namespace Evtetix.Cvb.GenApi
     /// </summary>
     public interface IRegisterNode : IValueNode
     {
-        /// <summary>
-        /// Gets the address of the register.
-        /// </summary>
-        long Address { get; }
-
-        /// <summary>
-        /// Gets the length of the register in bytes.
-        /// </summary>
-        long Length { get; }
     }
 }

@@ -5,9 +5,5 @@ namespace Evtetix.Cvb.GenApi
     /// </summary>
     public interface IStringNode : IValueNode
     {
-        /// <summary>
-        /// Gets or sets the value of the node.
-        /// </summary>
-        string Value { get; set; }
     }
 }

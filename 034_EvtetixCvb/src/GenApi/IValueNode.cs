@@ -1,5 +1,3 @@
-using System;
-
 namespace Evtetix.Cvb.GenApi
 {
     /// <summary>
@@ -7,14 +5,5 @@ namespace Evtetix.Cvb.GenApi
     /// </summary>
     public interface IValueNode : INode
     {
-        /// <summary>
-        /// Gets whether the node's value can be streamed.
-        /// </summary>
-        bool IsStreamable { get; }
-
-        /// <summary>
-        /// Gets the polling time of the node.
-        /// </summary>
-        TimeSpan PollingTime { get; }
     }
 }
