@@ -42,6 +42,7 @@ namespace Evtetix.Cvb
         [DllImport(IMGLIB)]
         public static extern void BoundingRectangle(TArea area, TCoordinateMap coordinateSystem, out TDRect rectangle);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool MaxImageArea(System.IntPtr img, out TArea area);
         [DllImport(IMGLIB)]
         public static extern void SetArea(double x0, double y0, double x1, double y1, double x2, double y2, out TArea area);
@@ -68,18 +69,23 @@ namespace Evtetix.Cvb
         [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool InverseCoordinateMap(TCoordinateMap coordinateSystemIn, out TCoordinateMap coordinateSystemOut);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool GetImageCoordinates(System.IntPtr image, out TCoordinateMap coordinateSystem);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool SetImageCoordinates(System.IntPtr image, TCoordinateMap coordinateSystem);
         [DllImport(IMGLIB)]
         public static extern void ImageAreaToPixel(System.IntPtr image, TArea imageArea, out TArea pixelArea);
         [DllImport(IMGLIB)]
         public static extern void PixelAreaToImage(System.IntPtr image, TArea pixelArea, out TArea imageArea);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool CopyImageArea(System.IntPtr sourceImage, System.IntPtr destinationImage, int sourcePlane, int destinationPlane, TArea area, int targetX, int targetY);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool InitializeImageArea(System.IntPtr image, int plane, TArea area, int value);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool InitializeImageAreaEx(System.IntPtr image, int plane, TArea area, double value);
         [DllImport(IMGLIB)]
         [return: MarshalAs(UnmanagedType.U1)]
@@ -93,6 +99,7 @@ namespace Evtetix.Cvb
         [DllImport(IMGLIB)]
         public static extern int ScanImageBinary(System.IntPtr image1, System.IntPtr image2, TArea area, int density, int dX, int dY, bool useCS, TFPixelBinary pixelCallback, TFLine startLineCallback, TFLine endLineCallback, System.IntPtr pPrivate);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool CreateAreaSubImage(System.IntPtr imageIn, TArea area, out System.IntPtr imageOut);
         [DllImport(IMGLIB)]
         public static extern int CreateImageFromPointer(System.IntPtr pImageMem, System.IntPtr memSize, int width, int height, int numPlanes, int dataType, System.IntPtr pitchX, System.IntPtr pitchY, System.IntPtr pitchPlane, [MarshalAs(UnmanagedType.LPArray)] int[] planeOrder, PFFINALRELEASE releaseCallback, System.IntPtr pUserData, out System.IntPtr imageOut);
@@ -115,10 +122,13 @@ namespace Evtetix.Cvb
         [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool CreateTransformedImage(System.IntPtr inImage, int targetWidth, int targetHeight, TFNonlinear transformationCallback, System.IntPtr pPrivate, out System.IntPtr outImage);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool CalculateWhiteBalance(System.IntPtr image, TArea area, out double gainRed, out double gainGreen, out double gainBlue);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool TransformPixelListCoordinates(System.IntPtr pixelList, TCoordinateMap coordinateSystem);
         [DllImport(IMGLIB)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool TransformPixelListMatrix(System.IntPtr pixelList, TMatrix matrix, double offsetX, double offsetY);
         [DllImport(IMGLIB)]
         public static extern int DrawAreaInImage(System.IntPtr image, int index, TArea area, double intensity, int thickness, int drawMode, int antiAliasMode);

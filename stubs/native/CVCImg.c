@@ -117,6 +117,10 @@ static void writePixel(uint8_t *p, int dt, double v) {
   for (int i = 0; i < n; i++, u >>= 8) p[i] = (uint8_t)u;
 }
 
+double CvStubReadPixel(const void *p, int datatype) { return readPixel(p, datatype); }
+
+void CvStubWritePixel(void *p, int datatype, double value) { writePixel(p, datatype, value); }
+
 /* ---- images ---- */
 
 static void destroyImage(CvObject *o) {
@@ -241,6 +245,13 @@ static uint8_t *pixelAt(void *image, int plane, int x, int y, int *dt) {
   }
   *dt = pl->dt;
   return pl->base + pl->vpat[x].x + pl->vpat[y].y;
+}
+
+void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype) {
+  int dt;
+  uint8_t *p = pixelAt(image, plane, x, y, &dt);
+  if (p && datatype) *datatype = dt;
+  return p;
 }
 
 int GetPixel(void *image, int plane, int x, int y, int *value) {

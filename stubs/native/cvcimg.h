@@ -35,6 +35,11 @@ int BitsPerPixel(int datatype);
 int BytesPerPixel(int datatype);
 /* pixel (x, y) of a plane is at base + vpat[x].x + vpat[y].y */
 int GetImageVPA(void *image, int plane, void **base, void **vpat);
+/* address of pixel (x, y) of a plane with its data type, NULL (error set) outside the image */
+void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype);
+/* a pixel of any data type as double; writing rounds and clamps integer types to their range */
+double CvStubReadPixel(const void *p, int datatype);
+void CvStubWritePixel(void *p, int datatype, double value);
 int ShareObject(void *handle);
 int ReleaseObject(void **handle);
 
