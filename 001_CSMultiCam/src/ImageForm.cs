@@ -261,8 +261,8 @@ namespace CSMultiCam {
                 debugText = "Lost images: " + numLostImages +
                     "\r\nLost images caused by locked buffers: " + numLostImagesBecauseBufferUnderrun +
                     "\r\nLost Triggers: " + numLostTriggers +
-                    "\r\nCorrupt Buffers: " + numCorruptlyDelBuf +
-                    "\r\nCorruptly Delivered Buffer: " + numCorruptBuffers + "\r\n";
+                    "\r\nCorrupt Buffers: " + numCorruptBuffers +
+                    "\r\nCorruptly Delivered Buffer: " + numCorruptlyDelBuf + "\r\n";
                 debugText += "\r\n";
             }
 

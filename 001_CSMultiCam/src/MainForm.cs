@@ -40,7 +40,7 @@ namespace CSMultiCam {
 				ImageForm form = new ImageForm(img);
 				form.Text = path;
 				form.FormClosed += (s, args) => img.Dispose();
-				form.Show();
+				form.Show(this);
 			} catch(Exception ex) {
 				img.Dispose();
 				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -22,7 +22,7 @@ namespace Evtetix.Cvb.SampleDatabase {
       // Accepts only 1 to RegressionDimensionMax, so 0 and 17 are both rejected.
       if (regressionDimension <= 0 || regressionDimension > RegressionDimensionMax)
         throw new ArgumentOutOfRangeException(string.Format(Messages.ValueOutOfRange,
-          "regressionDimension", "0", RegressionDimensionMax.ToString()));
+          "0", "regressionDimension", RegressionDimensionMax.ToString()));
 
       // A zero pointer from the native create calls is reported as out of memory.
       var createType = SilLib.SilCreateLabelTypeFloatVector(regressionDimension);

@@ -261,7 +261,7 @@ namespace Evtetix.Cvb.Collections.Generic {
     public static IEnumerable<TObject> SeparateByQuality<TObject>(this IEnumerable<TObject> coll, double locality) where TObject : IPosition, IQualified {
       // Locality must be positive; zero or negative throws before the source is touched.
       if (locality <= 0) {
-        throw new ArgumentException(string.Format(Messages.ValueOutOfRange, nameof(locality), ">0", double.PositiveInfinity));
+        throw new ArgumentException(string.Format(Messages.ValueOutOfRange, ">0", locality, double.PositiveInfinity));
       }
       // Count() enumerates the source once; with zero or one element the source itself is returned
       // unchanged. Otherwise it is enumerated again for sorting.
@@ -317,7 +317,7 @@ namespace Evtetix.Cvb.Collections.Generic {
     /// </summary>
     public static IEnumerable<TObject> SeparateBySize<TObject>(this IEnumerable<TObject> coll, double locality) where TObject : IPosition, ISized {
       if (locality <= 0) {
-        throw new ArgumentException(string.Format(Messages.ValueOutOfRange, nameof(locality), ">0", double.PositiveInfinity));
+        throw new ArgumentException(string.Format(Messages.ValueOutOfRange, ">0", locality, double.PositiveInfinity));
       }
       if (coll.Count() <= 1) {
         return coll;
