@@ -199,7 +199,7 @@ namespace Evtetix.Cvb {
 
             // Planes takes its own shared reference to the same native object. It is disposed
             // together with _handle.
-            Planes = PlaneEnumerator.FromHandle(handle, ShareObject.Yes);
+            Planes = PlaneEnumerator.FromHandle(handle, ShareObject.No);
         }
 
         public event NativeHandleEventDelegate ObjectDisposing;

@@ -1,7 +1,10 @@
 /* Stand-in, not the vendor runtime: libCVCore.so stands in for the native core library "CVCore"
  * behind the CVCoreLib P/Invoke class, with only the last-error text (CVCGetLastErrorW) and the
  * composite view of a plain image: a composite of purpose Image whose one element is the image
- * itself. The error itself is recorded per thread by the stand-ins in libCVCImg (CvStubSetError). */
+ * itself, and the plane enum test for point clouds (asked of libCVCore3D). The error itself is
+ * recorded per thread by the stand-ins in libCVCImg (CvStubSetError). */
+#include <dlfcn.h>
+#include "cvobject.h"
 #include "cvcimg.h"
 
 /* result: the last error code (0 if none). message NULL: *messageSize gets the size in UTF-16 units
@@ -38,4 +41,16 @@ int CVCCompositeGetAt(void *composite, int index, void **element) {
     return CvStubSetError(E_PARAMETER, "no element %d in composite %p", index, composite);
   *element = composite;
   return 0;
+}
+
+/* ---- plane enums: a point cloud of the 3D core (libCVCore3D, CVCore3D.c) is one ---- */
+
+int CVCIsPlaneEnum(void *handle) {
+  static int (*numPoints)(void *, int64_t *);
+  if (!numPoints) {
+    void *lib = dlopen("libCVCore3D.so", RTLD_NOW);
+    numPoints = lib ? (int (*)(void *, int64_t *))dlsym(lib, "CVC3DPointCloudGetNumPoints") : NULL;
+  }
+  int64_t n;
+  return cvobj_is(handle, CVOBJ_KIND_OTHER) && numPoints && numPoints(handle, &n) >= 0;
 }
