@@ -39,3 +39,27 @@ int CVCCompositeGetAt(void *composite, int index, void **element) {
   *element = composite;
   return 0;
 }
+
+/* ---- PFNC value names: the formats 034 PfncFormatValue.From gives for a colour model and data
+ * type; other values are unknown here (E_PARAMETER). Size-then-fill, as CVCGetLastErrorW. ---- */
+
+static const struct { uint32_t value; const char *name; } pfncNames[] = {
+  {0x01080001, "Mono8"}, {0x01080002, "Mono8s"}, {0x01100003, "Mono10"}, {0x01100005, "Mono12"},
+  {0x01100025, "Mono14"}, {0x01100007, "Mono16"}, {0x02180014, "RGB8"}, {0x02300018, "RGB10"},
+  {0x0230001a, "RGB12"}, {0x0230005e, "RGB14"}, {0x02300033, "RGB16"}, {0x02180020, "YUV8_UYV"},
+  {0x0218005b, "YCbCr8"}};
+
+static const char *pfncName(uint32_t value) {
+  for (size_t i = 0; i < sizeof pfncNames / sizeof *pfncNames; i++)
+    if (pfncNames[i].value == value) return pfncNames[i].name;
+  CvStubSetError(E_PARAMETER, "no name known for PFNC value 0x%08x", value);
+  return NULL;
+}
+int CVCGetPFNCValueName(uint32_t value, char *name, intptr_t *size) {
+  const char *s = pfncName(value);
+  return s ? CvStubPutA(s, name, size) : E_PARAMETER;
+}
+int CVCGetPFNCValueNameW(uint32_t value, uint16_t *name, intptr_t *size) {
+  const char *s = pfncName(value);
+  return s ? CvStubPutW(s, name, size) : E_PARAMETER;
+}
