@@ -70,7 +70,7 @@ namespace Evtetix.Cvb.Minos {
 
             // The filtered output is a new Image built from the handle returned by the native
             // filter.
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Evtetix.Cvb.Minos {
             IntPtr resultImage = IntPtr.Zero;
             MinosLib.FilterSharpen(image.Handle, out resultImage);
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Evtetix.Cvb.Minos {
             IntPtr resultImage = IntPtr.Zero;
             MinosLib.FilterDilate(image.Handle, out resultImage);
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Evtetix.Cvb.Minos {
             IntPtr resultImage = IntPtr.Zero;
             MinosLib.FilterErode(image.Handle, out resultImage);
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Evtetix.Cvb.Minos {
             // enum is passed as its integer value, 1 or 2.
             MinosLib.ButterWorth(image.Handle, 1, gain, offset, (int)order, cutOff, out resultImage);
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Evtetix.Cvb.Minos {
             // Filter type 0 is used for low pass, with a fixed gain of 1.0 and an offset of 0.
             MinosLib.ButterWorth(image.Handle, 0, 1.0, 0, (int)order, cutOff, out resultImage);
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace Evtetix.Cvb.Minos {
                     throw new ArgumentException(String.Format(Evtetix.Cvb.Minos.Properties.Messages.InvalidKernelSize, kernelSize.ToString()));
             }
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Evtetix.Cvb.Minos {
                     throw new ArgumentException(String.Format(Evtetix.Cvb.Minos.Properties.Messages.InvalidKernelSize, kernelSize.ToString()));
             }
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Evtetix.Cvb.Minos {
                     throw new ArgumentException(String.Format(Evtetix.Cvb.Minos.Properties.Messages.InvalidKernelSize, kernelSize.ToString()));
             }
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace Evtetix.Cvb.Minos {
                     throw new ArgumentException(String.Format(Evtetix.Cvb.Minos.Properties.Messages.InvalidKernelSize, kernelSize.ToString()));
             }
 
-            return Image.FromHandle(resultImage, ShareObject.No, UseMemoryPressure.No);
+            return Image.FromHandle(resultImage, ShareObject.Yes, UseMemoryPressure.No);
         }
 
         /// <summary>
