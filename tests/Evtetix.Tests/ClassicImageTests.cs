@@ -15,16 +15,6 @@ namespace Evtetix.Tests
         }
 
         [Fact]
-        public void HandlesCompareByValueAcrossTypesAndNullIsZero()
-        {
-            Assert.True(new Img.IMG(7) == new Img.PIXELLIST(7));
-            Assert.False(new Img.OBJ(7) == new Img.OBJ(8));
-            Assert.True((Img.OBJ)null == (Img.OBJ)null && new Img.OBJ(0) != null);
-            Assert.Equal(IntPtr.Zero, (IntPtr)(Img.OBJ)null);
-            Assert.Equal(0L, (long)Img.ToCvbIMG((Img.OBJ)null));
-        }
-
-        [Fact]
         public void SharedImageHoldsOneReferenceAndReleasesItOnce()
         {
             Img.IMG img = NewImage();

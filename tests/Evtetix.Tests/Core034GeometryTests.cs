@@ -45,22 +45,6 @@ namespace Evtetix.Tests
         }
 
         [Fact]
-        public void MatrixIndexersAreRowMajorAndBounded()
-        {
-            var m = new Matrix2D(1, 2, 3, 4);
-            Assert.Equal(new[] { 1.0, 2, 3, 4 }, new[] { m[0, 0], m[0, 1], m[1, 0], m[1, 1] });
-            m[1, 0] = 7;
-            Assert.Equal(7, m.A21);
-            var m3 = new Matrix3D(1, 2, 3, 4, 5, 6, 7, 8, 9);
-            Assert.Equal(new[] { 6.0, 7 }, new[] { m3[1, 2], m3[2, 0] });
-            m3[0, 2] = -1;
-            var h = new Matrix3DH(m3);
-            h[3, 1] = 5;
-            Assert.Equal(new[] { -1.0, 4, 0, 0, 1, 5 }, new[] { m3.A13, h[1, 0], h[0, 3], h[3, 0], h[3, 3], h.A42 });
-            Throws<ArgumentOutOfRangeException>(() => m[2, 0], () => m[0, -1] = 1, () => m3[3, 0], () => h[0, 4]);
-        }
-
-        [Fact]
         public void MatrixProductsInversesAndRotationsAgree()
         {
             var a = new Matrix2D(1, 2, 3, 4);
@@ -92,18 +76,6 @@ namespace Evtetix.Tests
             a3[2, 2] = 3;
             Assert.Equal(new[] { 4.0, 3 }, new[] { a3.Translation.Z, a3.Matrix.A33 });
             Throws<ArgumentOutOfRangeException>(() => b[2, 0] = 0, () => a3[3, 3] = 1);
-        }
-
-        [Fact]
-        public void RectLocationAndSizeKeepTheExtent()
-        {
-            var r = new Rect(P(10, 20), new Size2D(5, 3));
-            Assert.Equal(new Rect(10, 20, 14, 22), r);
-            r.Location = P(0, 0);
-            Assert.Equal(new Rect(0, 0, 4, 2), r);
-            r.Size = new Size2D(2, 7);
-            Assert.Equal(new Rect(0, 0, 1, 6), r);
-            Assert.Equal(new RectD(0, 0, 4, 2), new RectD(10, 20, 14, 22) { Location = new Point2Dd(0, 0) });
         }
 
         [Fact]

@@ -136,7 +136,7 @@ namespace Evtetix.Cvb.Extensions
             }
             // The element count is the native byte size divided by bytes per pixel, e.g. 1200
             // bytes of 2-byte pixels gives 600 elements.
-            long size = ImgLib.ImageToMemorySize(image.Handle).ToInt64();
+            long size = ImgLib.ImageToMemoryRawSize(image.Handle).ToInt64();
             TPixel[] pixels = new TPixel[size / dt.BytesPerPixel];
             // The array is pinned so the native copy writes to a fixed address; it is freed before
             // the result is checked, so a failed copy does not leave it pinned.
