@@ -1466,7 +1466,8 @@ namespace Evtetix.Cvb
 
         /// <summary>
         /// The descriptor is the bit depth with the type flags ORed on top. For example, Int 16
-        /// gives 16 | 256 = 272, Float 32 gives 32 | 512 = 544, and UInt 8 stays 8.
+        /// gives 16 | 256 = 272, Float 32 gives 32 | 256 | 512 = 800 (floats carry the signed flag
+        /// too), and UInt 8 stays 8.
         /// </summary>
         internal static DataType CreateDataType(PixelDataType dataType, int bitDepth)
         {
@@ -1485,7 +1486,7 @@ namespace Evtetix.Cvb
                     {
                         case 32:
                         case 64:
-                            typeDescriptor |= FloatTypeFlag;
+                            typeDescriptor |= SignedTypeFlag | FloatTypeFlag;
                             break;
                         default:
                             throw new ArgumentOutOfRangeException(string.Format(Messages.UnsupportedValue, bitDepth, "32 or 64 bits"));
