@@ -51,7 +51,7 @@ namespace Evtetix.Cvb
         public static extern int NInfoAsString(IntPtr node, int cmd, IntPtr Info, out IntPtr infoSize);
         [DllImport(GENAPILIB, EntryPoint = "NListW", CharSet = CharSet.Unicode)]
         public static extern int NList(IntPtr node, int list, int index, IntPtr Entry, out IntPtr entrySize);
-        [DllImport(GENAPILIB, EntryPoint = "NGetAsStringW", CharSet = CharSet.Unicode)]
+        [DllImport(GENAPILIB, EntryPoint = "NGetAsString", CharSet = CharSet.Ansi)]
         public static extern int NGetAsString(IntPtr node, IntPtr value, out IntPtr entrySize);
 
         #endregion

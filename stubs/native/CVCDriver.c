@@ -4,14 +4,20 @@
  * SimCam.vin) found beside the out/ folder of this library. The camera's node map is its GenICam
  * XML loaded through libCVGenApi (CreateNodeMap, NMLoadXMLFile); each frame is computed: a
  * diagonal gradient that moves with the frame number, in the Width, Height, PixelFormat (Mono...,
- * RGB..., BGR...) and ReverseX the node map says; frames come every ExposureTime microseconds.
+ * RGB..., BGR...) and ReverseX the node map says; frames come every ExposureTime microseconds, or
+ * one per software trigger in trigger mode.
  *
  * Device handles are images of libCVCImg (CreateGenericImageDT; cvcimg.h) that this library
  * tracks: their CvObject destroy is chained (cvobject.h) so the device state goes with the last
- * reference. Grab2/Snap render into the device image itself; its size is fixed, so a new
- * Width/Height/PixelFormat reaches the Vin model through a new device image (IRImageSize Reset or
- * Set, CS2SetCamPort); the stream model (CVDStream*) makes a new image per frame in the format read
- * when the stream starts.
+ * reference. Grab2/Snap/ping-pong render into the device image itself, Grab2 also into a ring
+ * buffer (NumBuffers of the driver file; lock modes as RingBufferLockMode), line scan block by
+ * block on a thread; the image's size is fixed, so a new Width/Height/PixelFormat reaches the Vin
+ * model through a new device image (IRImageSize Reset or Set, CS2SetCamPort, BS2SetBoard,
+ * RBNumBuffer), which property change callbacks see and a notify event tells if the geometry
+ * changed; the stream model (CVDStream*) makes a new image per frame in the format read when the
+ * stream starts. One board, one camera port; DigitalIO (driver file) outputs are looped back to
+ * the inputs; the register port is the memory of the node map's port Device; device control keeps
+ * what is set; there is no dialog and no driver module.
  * libCVCImg's LoadImageFile(W) hands *.vin files over to LoadDeviceObject of this library. */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -39,12 +45,26 @@ int NGetAsFloat(void *node, double *value);
 int NGetAsBoolean(void *node, int *value);
 int NGetAsString(void *node, char *value, intptr_t *size);
 int NSetAsInteger(void *node, int64_t value);
+int NSetAsFloat(void *node, double value);
 int NSetAsString(void *node, const char *value);
 int NInfoAsInteger(void *node, int cmd, int64_t *info);
+int NInfoAsFloat(void *node, int cmd, double *info);
+int NInfoAsString(void *node, int cmd, char *info, intptr_t *size);
+int NType(void *node, int *type);
+int NGetAsMemory(void *node, int64_t address, void *buffer, intptr_t size);
+int NSetAsMemory(void *node, int64_t address, const void *buffer, intptr_t size);
 
 /* ---- devices ---- */
 
 typedef struct { int width, height, planes, bits, reverse; int64_t period; } Format;
+
+typedef struct { void *img; int locked; int64_t frame; double stamp; } Slot; /* a ring buffer */
+typedef struct Cb { struct Cb *next; int kind, id; void *fn, *priv; } Cb;  /* a registered callback */
+typedef struct DcItem { struct DcItem *next; int param; size_t n; char data[]; } DcItem;
+typedef int (*LsBlock)(int pending, int startLine, int lines, int last, void *priv);
+typedef int (*LsImage)(int pending, int lines, void *priv);
+typedef int (*LsError)(int code, int data, void *priv);
+enum { LS_RATE, LS_EXSYNC, LS_PRIN, LS_BLOCKS, LS_TRIG, LS_N }; /* kept line scan settings */
 
 typedef struct Dev {
   struct Dev *link;          /* open devices, one per driver file */
@@ -61,6 +81,24 @@ typedef struct Dev {
   int64_t delivered, lost, flowsets, taken; /* taken: frames the stream engine may still take (-1) */
   double stamp;              /* time of the last frame delivered, us */
   Format f;                  /* format and frame time, read at start */
+  Format shown;              /* format of the newest device image */
+  int trigger;               /* trigger mode: frames come on software triggers */
+  int64_t triggers, triggers_lost; /* triggers not yet taken, triggers that came outside it */
+  int64_t pp_ready;          /* ping-pong: the frame waited for, not yet shown (-1) */
+  Slot *ring;                /* ring buffers in the format of `shown` */
+  int nbuf, newest, lockmode; /* newest: buffer of the newest frame (-1) */
+  int64_t lost_locked;       /* frames lost because every buffer was locked */
+  int nio;                   /* digital outputs, looped back to as many inputs */
+  uint32_t dout[8];
+  DcItem *dc;                /* values set through device control */
+  Cb *cbs;                   /* property change and notify callbacks */
+  int64_t fired;             /* notify events fired */
+  struct {                   /* line scan */
+    int set[LS_N], run, active;
+    int64_t frames;
+    LsBlock block; LsImage image; LsError error; void *priv, *img;
+    pthread_t th;
+  } ls;
 } Dev;
 
 typedef struct DevImg {      /* a device handle: an image of libCVCImg */
@@ -94,6 +132,10 @@ static void dev_release(Dev *d) {
     if (*p == d) { *p = d->link; break; }
   pthread_mutex_unlock(&reg);
   if (left) return;
+  for (int i = 0; i < d->nbuf; i++) cvobj_release(d->ring[i].img);
+  for (DcItem *x = d->dc, *nx; x; x = nx) nx = x->next, free(x);
+  for (Cb *c = d->cbs, *nx; c; c = nx) nx = c->next, free(c);
+  free(d->ring);
   cvobj_release(d->nodemap);
   pthread_mutex_destroy(&d->mu);
   pthread_cond_destroy(&d->cv);
@@ -181,6 +223,18 @@ static int nm_str(void *nm, const char *name, char *buf, intptr_t size) {
   return ok;
 }
 
+static int has(void *nm, const char *name) {
+  void *n = node(nm, name);
+  return cvobj_release(n) >= 0;
+}
+
+static int set_int(void *nm, const char *name, int64_t v) {
+  void *n = node(nm, name);
+  int r = n ? NSetAsInteger(n, v) : E_NOTSUPPORTED;
+  cvobj_release(n);
+  return r;
+}
+
 /* Width, Height, PixelFormat (planes and bits), ReverseX and the frame time from ExposureTime */
 static void read_format(Dev *d, Format *f) {
   int64_t w = 640, h = 480;
@@ -200,15 +254,16 @@ static void read_format(Dev *d, Format *f) {
   f->period = exposure < 1000 ? 1000 : (int64_t)exposure;
 }
 
-/* the frame `frame`: v = x + y + 4 * frame (+ 85 per plane), as many bits as the plane has */
-static void render(void *img, int64_t frame, int reverse) {
-  int w = ImageWidth(img), h = ImageHeight(img);
+/* lines y0..y1 of the frame `frame`: v = x + y + 4 * frame (+ 85 per plane), as many bits as the
+ * plane has */
+static void render_lines(void *img, int64_t frame, int reverse, int y0, int y1) {
+  int w = ImageWidth(img), h = ImageHeight(img) < y1 ? ImageHeight(img) : y1;
   for (int p = 0; p < ImageDimension(img); p++) {
     int bits = ImageDatatype(img, p) & CVDT_BITS;
     uint8_t *base;
     CvVpaEntry *vpat;
     if (!GetImageVPA(img, p, (void **)&base, (void **)&vpat)) continue;
-    for (int y = 0; y < h; y++)
+    for (int y = y0; y < h; y++)
       for (int x = 0; x < w; x++) {
         uint8_t v = (uint8_t)((reverse ? w - 1 - x : x) + y + 4 * frame + 85 * p);
         uint8_t *px = base + vpat[x].x + vpat[y].y;
@@ -217,8 +272,41 @@ static void render(void *img, int64_t frame, int reverse) {
   }
 }
 
-/* a new device handle of `d` in the format its node map says now */
-static void *dev_image(Dev *d) {
+static void render(void *img, int64_t frame, int reverse) { render_lines(img, frame, reverse, 0, INT_MAX); }
+
+enum { LOCK_NORMAL, LOCK_OFF, LOCK_ON }; /* RingBufferLockMode */
+#define MAXBUF 256
+
+/* (d->mu held) n ring buffers in the format of the newest device image; the old ones stay with
+ * whoever still holds them */
+static void ring_alloc(Dev *d, int n) {
+  Slot *r = calloc(n, sizeof *r);
+  int k = 0;
+  while (r && k < n && CreateGenericImageDT(d->shown.planes, d->shown.width, d->shown.height, d->shown.bits, &r[k].img))
+    r[k++].frame = -1;
+  for (int i = 0; i < d->nbuf; i++) cvobj_release(d->ring[i].img);
+  free(d->ring);
+  d->ring = r, d->nbuf = k, d->newest = -1;
+}
+
+/* (d->mu held) the frame goes into the next ring buffer that is not locked, -1 if all are: in
+ * lock mode Normal the buffer of the frame before is released now, in On every buffer stays
+ * locked until RBUnlock */
+static int ring_put(Dev *d, int64_t frame) {
+  for (int i = 0; d->lockmode == LOCK_NORMAL && i < d->nbuf; i++) d->ring[i].locked = 0;
+  for (int k = 1; k <= d->nbuf; k++) {
+    Slot *s = &d->ring[(d->newest + k) % d->nbuf];
+    if (s->locked) continue;
+    render(s->img, frame, d->f.reverse);
+    s->frame = frame, s->stamp = d->stamp, s->locked = d->lockmode != LOCK_OFF;
+    return d->newest = (int)(s - d->ring);
+  }
+  d->lost_locked++;
+  return -1;
+}
+
+/* a new device handle of `d` in the format its node map says now; nbuf > 0: with new ring buffers */
+static void *dev_image(Dev *d, int nbuf) {
   void *img = NULL;
   DevImg *r = malloc(sizeof *r);
   Format f;
@@ -226,6 +314,8 @@ static void *dev_image(Dev *d) {
   read_format(d, &f);
   if (r && CreateGenericImageDT(f.planes, f.width, f.height, f.bits, &img)) {
     render(img, d->frame, f.reverse);
+    d->shown = f;
+    if (nbuf > 0) ring_alloc(d, nbuf);
     r->img = img, r->dev = d, r->destroy = r->img->destroy;
     r->img->destroy = devimg_destroy;
     pthread_mutex_lock(&reg);
@@ -260,10 +350,20 @@ static void set_features(Dev *d, const char *token) {
   }
 }
 
+/* line scan: lines at the rate that makes a frame take one frame time, one block per frame */
+static void ls_defaults(Dev *d) {
+  Format f;
+  read_format(d, &f);
+  int64_t rate = (int64_t)f.height * 1000000 / f.period;
+  d->ls.set[LS_RATE] = rate < 1 ? 1 : rate > INT32_MAX ? INT32_MAX : (int)rate;
+  d->ls.set[LS_BLOCKS] = 1;
+}
+
 /* opens the camera of a driver file (one device per file: an open one is shared); its device id
  * must be `devid` if that is given; `token` may carry features to set first */
 static int open_device(const char *file, const char *devid, const char *token, void **image) {
   char vin[PATH_MAX], id[256];
+  int nbuf = 0;
   Dev *d;
   if (!image) return E_PARAMETER;
   *image = NULL;
@@ -286,13 +386,18 @@ static int open_device(const char *file, const char *devid, const char *token, v
     pthread_cond_init(&d->cv, &ca);
     pthread_mutex_init(&d->mu, NULL);
     snprintf(d->vin, sizeof d->vin, "%s", vin);
-    d->nodemap = nm, d->timeout = 10000, d->refs = 1, d->left = -1;
+    d->nodemap = nm, d->timeout = 10000, d->refs = 1, d->left = -1, d->pp_ready = -1;
+    nbuf = ini_get(vin, "NumBuffers", id, sizeof id) ? atoi(id) : 1;
+    nbuf = nbuf < 1 ? 1 : nbuf > MAXBUF ? MAXBUF : nbuf;
+    d->nio = ini_get(vin, "DigitalIO", id, sizeof id) ? atoi(id) : 0;
+    d->nio = d->nio < 0 ? 0 : d->nio > 32 * 8 ? 32 * 8 : d->nio;
+    ls_defaults(d);
     pthread_mutex_lock(&reg);
     d->link = devs, devs = d;
     pthread_mutex_unlock(&reg);
   }
   set_features(d, token);
-  *image = dev_image(d);
+  *image = dev_image(d, nbuf);
   dev_release(d);
   return *image ? 0 : E_MEMORY;
 }
@@ -495,6 +600,83 @@ int DOSetFeature(void *list, intptr_t index, const char *nodeMapID, const char *
   return nodeMapID ? entry_add(list, index, nodeMapID, name, value) : E_PARAMETER;
 }
 
+int DOSetParameterW(void *list, intptr_t index, const uint16_t *name, const uint16_t *value) {
+  return CVSTUB_UTF8(n, name, CVSTUB_UTF8(v, value, DOSetParameter(list, index, n, v)));
+}
+
+int DOSetFeatureW(void *list, intptr_t index, const uint16_t *nodeMapID, const uint16_t *name, const uint16_t *value) {
+  return CVSTUB_UTF8(m, nodeMapID, CVSTUB_UTF8(n, name, CVSTUB_UTF8(v, value, DOSetFeature(list, index, m, n, v))));
+}
+
+/* ---- callbacks: property change (PC...) and notify (NO...) ---- */
+
+enum { CB_PC, CB_NO };
+enum { PC_BEFORE, PC_AFTER, PC_NEWSIZE, PC_TIMEOUT };    /* TImagePropChangeReason */
+enum { EV_GEOMETRY = 4 };                                /* the one notify event: CVNotifyEventID */
+typedef int (*PcFn)(int reason, int *answer, void *priv, int reserved1, int reserved2);
+typedef void (*NoFn)(int event, void *buffer, intptr_t size, int type, void *priv);
+
+/* calls the callbacks of an event outside the device lock; 1 if one answered cancel */
+static int fire(Dev *d, int kind, int what) {
+  Cb *copy = NULL;
+  int n = 0, cancel = 0;
+  pthread_mutex_lock(&d->mu);
+  for (Cb *c = d->cbs; c; c = c->next) n += c->kind == kind && (kind == CB_PC || c->id == what);
+  if (n && (copy = malloc(n * sizeof *copy))) {
+    n = 0;
+    for (Cb *c = d->cbs; c; c = c->next)
+      if (c->kind == kind && (kind == CB_PC || c->id == what)) copy[n++] = *c;
+  } else n = 0;
+  if (kind == CB_NO) d->fired++;
+  pthread_mutex_unlock(&d->mu);
+  for (int i = 0; i < n; i++) {
+    int answer = 0; /* IMAGEPROPCHANGE_ANSWER_OK; 1 is CANCEL */
+    if (kind == CB_PC) ((PcFn)copy[i].fn)(what, &answer, copy[i].priv, 0, 0), cancel |= answer == 1;
+    else ((NoFn)copy[i].fn)(what, NULL, 0, -1, copy[i].priv); /* no data (VOID) */
+  }
+  free(copy);
+  return cancel;
+}
+
+static Cb *cb_add(Dev *d, int kind, int id, void *fn, void *priv) {
+  Cb *c = fn ? calloc(1, sizeof *c) : NULL;
+  if (!c) return NULL;
+  c->kind = kind, c->id = id, c->fn = fn, c->priv = priv;
+  pthread_mutex_lock(&d->mu);
+  c->next = d->cbs, d->cbs = c;
+  pthread_mutex_unlock(&d->mu);
+  return c;
+}
+
+/* removes a notify registration by its cookie, a property change one by its function */
+static int cb_remove(Dev *d, int kind, void *key) {
+  Cb *c = NULL;
+  pthread_mutex_lock(&d->mu);
+  for (Cb **p = &d->cbs; *p && !c; p = &(*p)->next)
+    if ((*p)->kind == kind && (kind == CB_NO ? (void *)*p : (*p)->fn) == key) c = *p, *p = c->next;
+  pthread_mutex_unlock(&d->mu);
+  free(c);
+  return c ? 0 : CvStubSetError(E_PARAMETER, "no such callback registered");
+}
+
+/* replaces the device image: the property change callbacks are asked first (they may cancel), the
+ * size (if given) is set, then a new device image with nbuf new ring buffers is made; a new
+ * geometry is notified */
+static int new_image(Dev *d, int nbuf, const int *size, void **imgNew) {
+  int r;
+  Format old = d->shown;
+  if (fire(d, CB_PC, PC_BEFORE)) return CvStubSetError(E_ABORTED, "a property change callback kept the image");
+  if (size && ((r = set_int(d->nodemap, "Width", size[0])) < 0 || (r = set_int(d->nodemap, "Height", size[1])) < 0))
+    return r;
+  if (!(*imgNew = dev_image(d, nbuf))) return E_MEMORY;
+  fire(d, CB_PC, PC_AFTER);
+  if (old.width != d->shown.width || old.height != d->shown.height) fire(d, CB_PC, PC_NEWSIZE);
+  if (old.width != d->shown.width || old.height != d->shown.height || old.planes != d->shown.planes ||
+      old.bits != d->shown.bits)
+    fire(d, CB_NO, EV_GEOMETRY);
+  return 0;
+}
+
 /* ---- acquisition ---- */
 
 static void acq_start(Dev *d, int64_t frames) {
@@ -502,7 +684,7 @@ static void acq_start(Dev *d, int64_t frames) {
   read_format(d, &d->f);
   nm_str(d->nodemap, "AcquisitionMode", mode, sizeof mode);
   d->left = !strcmp(mode, "SingleFrame") ? 1 : frames;
-  d->running = d->left != 0, d->t0 = now_us(), d->next = 1;
+  d->running = d->left != 0, d->t0 = now_us(), d->next = 1, d->triggers = 0;
 }
 
 static void acq_stop(Dev *d) {
@@ -510,47 +692,70 @@ static void acq_stop(Dev *d) {
   pthread_cond_broadcast(&d->cv);
 }
 
-/* Waits (d->mu held) for the next frame and gives its number; frames not taken in time are lost.
- * An acquisition ends when it is stopped (for the stream model: when its engine is). */
-static int acq_wait(Dev *d, int64_t timeout_ms, int stream, int64_t *frame) {
-  int64_t deadline = timeout_ms < 0 ? INT64_MAX : now_us() + timeout_ms * 1000;
+static int64_t deadline(uint32_t ms) { return ms == ~0u ? INT64_MAX : now_us() + (int64_t)ms * 1000; }
+
+/* Waits (d->mu held) until `end` (us) for the next frame and gives its number: in free run frames
+ * come every frame time and those not taken in time are lost; in trigger mode each software
+ * trigger releases one. An acquisition ends when it is stopped (for the stream model: when its
+ * engine is). */
+static int acq_wait(Dev *d, int64_t end, int stream, int64_t *frame) {
   for (;;) {
-    int64_t now = now_us(), due = d->running ? d->t0 + d->next * d->f.period : INT64_MAX, until;
+    int64_t now = now_us(), until,
+            due = !d->running ? INT64_MAX : d->trigger ? (d->triggers ? now : INT64_MAX) : d->t0 + d->next * d->f.period;
     if (stream ? !d->engine : !d->running) return E_ABORTED;
     if (now >= due) {
-      int64_t newest = (now - d->t0) / d->f.period;
-      d->lost += newest - d->next, d->frame += newest - d->next;
+      if (d->trigger) {
+        d->triggers--, d->stamp = (double)now;
+      } else {
+        int64_t newest = (now - d->t0) / d->f.period;
+        d->lost += newest - d->next, d->frame += newest - d->next;
+        d->next = newest + 1, d->stamp = (double)(d->t0 + newest * d->f.period);
+      }
       *frame = d->frame++;
-      d->next = newest + 1, d->delivered++, d->stamp = (double)(d->t0 + newest * d->f.period);
+      d->delivered++;
       if (d->left > 0 && --d->left == 0) d->running = 0;
       if (stream && d->taken > 0 && --d->taken == 0) d->engine = 0;
       return 0;
     }
-    if (now >= deadline) return E_TIMEOUT;
-    until = due < deadline ? due : deadline;
+    if (now >= end) return E_TIMEOUT;
+    until = due < end ? due : end;
     struct timespec ts = {until / 1000000, until % 1000000 * 1000};
     pthread_cond_timedwait(&d->cv, &d->mu, &ts);
   }
+}
+
+/* unlocks after a wait; one that timed out calls the property change callbacks (TIMEOUT) */
+static int waited(Dev *d, int r) {
+  pthread_mutex_unlock(&d->mu);
+  if (r == E_TIMEOUT) fire(d, CB_PC, PC_TIMEOUT);
+  return r;
 }
 
 int G2Grab(void *img) {
   Dev *d = dev_of(img);
   if (!d) return E_NOINTERFACE;
   pthread_mutex_lock(&d->mu);
-  if (!d->running) acq_start(d, -1);
+  int busy = d->ls.active;
+  if (!d->running && !busy) acq_start(d, -1);
   pthread_mutex_unlock(&d->mu);
-  return 0;
+  return busy ? E_BUSY : 0;
 }
 
+/* IGrabber's continuous acquisition is the one of IGrab2 */
+int Grab(void *img) { return G2Grab(img); }
+
+/* the frame goes into the device image and into a ring buffer; while every buffer is locked the
+ * frames are lost */
 int G2Wait(void *img) {
   Dev *d = dev_of(img);
-  int64_t frame;
+  int64_t frame, end;
+  int r;
   if (!d) return E_NOINTERFACE;
   pthread_mutex_lock(&d->mu);
-  int r = acq_wait(d, d->timeout == ~0u ? -1 : (int64_t)d->timeout, 0, &frame);
+  end = deadline(d->timeout);
+  while ((r = acq_wait(d, end, 0, &frame)) == 0 && ring_put(d, frame) < 0) {}
   if (r == 0) render(img, frame, d->f.reverse);
-  pthread_mutex_unlock(&d->mu);
-  return r;
+  return waited(d, r);
 }
 
 int G2Freeze(void *img, int kill) {
@@ -567,12 +772,17 @@ int G2GetGrabStatus(void *img, int request, double *answer) {
   Dev *d = dev_of(img);
   if (!d || !answer) return d ? E_PARAMETER : E_NOINTERFACE;
   pthread_mutex_lock(&d->mu);
-  int64_t pending = d->running ? (now_us() - d->t0) / d->f.period - d->next + 1 : 0;
+  int64_t pending = !d->running ? 0 : d->trigger ? d->triggers : (now_us() - d->t0) / d->f.period - d->next + 1;
+  int locked = 0;
+  for (int i = 0; i < d->nbuf; i++) locked += d->ring[i].locked;
   double v;
   switch (request) {
   case 0: case 11: case 16: v = (double)d->delivered; break;
   case 1: case 14: v = (double)d->lost; break;
-  case 2: case 3: case 7: case 12: case 13: case 15: case 19: case 21: case 22: v = 0; break;
+  case 2: case 15: v = (double)d->lost_locked; break;
+  case 3: case 22: v = locked; break;
+  case 7: v = (double)d->triggers_lost; break;
+  case 12: case 13: case 19: case 21: v = 0; break;
   case 4: case 10: v = (double)(pending > 0 ? pending : 0); break;
   case 5: v = d->running; break;
   case 6: v = d->stamp; break;
@@ -585,23 +795,18 @@ int G2GetGrabStatus(void *img, int request, double *answer) {
   return 0;
 }
 
-/* one frame while no acquisition runs: it takes one frame time */
+/* one frame while no acquisition runs: it takes one frame time (or waits for a trigger) */
 int Snap(void *img) {
   Dev *d = dev_of(img);
-  Format f;
+  int64_t frame;
+  int r;
   if (!d) return E_NOINTERFACE;
   pthread_mutex_lock(&d->mu);
-  if (d->running) return pthread_mutex_unlock(&d->mu), E_BUSY;
-  read_format(d, &f);
-  int64_t wait = d->timeout == ~0u || (int64_t)d->timeout * 1000 >= f.period ? f.period : (int64_t)d->timeout * 1000;
-  pthread_mutex_unlock(&d->mu);
-  nanosleep(&(struct timespec){wait / 1000000, wait % 1000000 * 1000}, NULL);
-  if (wait < f.period) return E_TIMEOUT;
-  pthread_mutex_lock(&d->mu);
-  d->stamp = (double)now_us(), d->delivered++;
-  render(img, d->frame++, f.reverse);
-  pthread_mutex_unlock(&d->mu);
-  return 0;
+  if (d->running || d->ls.active) return pthread_mutex_unlock(&d->mu), E_BUSY;
+  acq_start(d, 1);
+  if ((r = acq_wait(d, deadline(d->timeout), 0, &frame)) == 0) render(img, frame, d->f.reverse);
+  d->running = 0;
+  return waited(d, r);
 }
 
 int SetTimeout(void *img, uint32_t timeout) {
@@ -611,21 +816,45 @@ int SetTimeout(void *img, uint32_t timeout) {
   return 0;
 }
 
+static const uint8_t driver_id[16] = {0x3c, 0x1a, 0x4d, 0x5e, 0x7f, 0x0b, 0x2e, 0x4c, 0x9a, 0x61,
+                                      0x53, 0x49, 0x4d, 0x43, 0x41, 0x4d}; /* {5E4D1A3C-0B7F-4C2E-9A61-53494D43414D} */
+
 int GetDriverID(void *img, void *guid) {
-  static const uint8_t id[16] = {0x3c, 0x1a, 0x4d, 0x5e, 0x7f, 0x0b, 0x2e, 0x4c,
-                                 0x9a, 0x61, 0x53, 0x49, 0x4d, 0x43, 0x41, 0x4d}; /* {5E4D1A3C-0B7F-4C2E-9A61-53494D43414D} */
   if (!dev_of(img)) return E_NOINTERFACE;
-  memcpy(guid, id, sizeof id);
+  memcpy(guid, driver_id, sizeof driver_id);
   return 0;
 }
 
-/* the interfaces a device handle has, and those the simulated camera has not */
-#define CAN(name, yes) int name(void *img) { return (yes) && dev_of(img) != NULL; }
-CAN(CanGrabber, 1) CAN(CanGrab2, 1) CAN(CanNodeMapHandle, 1) CAN(CanNodeMapHandle2, 1)
-CAN(CanImageRect, 1) CAN(CanCameraSelect2, 1)
-CAN(CanRingBuffer, 0) CAN(CanNotify, 0) CAN(CanBoardSelect, 0) CAN(CanBoardSelect2, 0)
-CAN(CanCameraSelect, 0) CAN(CanTrigger, 0) CAN(CanSoftwareTrigger, 0) CAN(CanDeviceControl, 0)
-CAN(CanBasicDIO, 0) CAN(CanRegPort, 0) CAN(CanPingPong, 0) CAN(CanLineScan, 0) CAN(CanPropertyChange, 0)
+/* the name of the driver of an id (a GUID passed by value); the buffer holds 255 characters */
+typedef struct { uint8_t bytes[16]; } Guid;
+int FindDriverName(Guid guid, char *name) {
+  if (!name) return E_PARAMETER;
+  if (memcmp(guid.bytes, driver_id, sizeof driver_id)) return CvStubSetError(E_NOTPRESENT, "no driver with this id");
+  snprintf(name, 255, "SimCam");
+  return 0;
+}
+
+/* there is no window and no driver module behind a simulated camera */
+int ShowDialog(void *img) {
+  return dev_of(img) ? CvStubSetError(E_NOTSUPPORTED, "the simulated camera has no dialog") : E_NOINTERFACE;
+}
+
+int GetModule(void *img, void **a, void **b, void **c) {
+  *a = *b = *c = NULL;
+  return dev_of(img) ? CvStubSetError(E_NOTSUPPORTED, "the simulated camera has no driver modules") : E_NOINTERFACE;
+}
+
+/* the interfaces a device handle has: all that this file implements */
+#define CAN(name) int name(void *img) { return dev_of(img) != NULL; }
+CAN(CanGrabber) CAN(CanGrab2) CAN(CanNodeMapHandle) CAN(CanNodeMapHandle2) CAN(CanImageRect)
+CAN(CanCameraSelect) CAN(CanCameraSelect2) CAN(CanBoardSelect) CAN(CanBoardSelect2) CAN(CanRingBuffer)
+CAN(CanNotify) CAN(CanTrigger) CAN(CanSoftwareTrigger) CAN(CanDeviceControl) CAN(CanPingPong)
+CAN(CanLineScan) CAN(CanPropertyChange)
+
+int CanBasicDIO(void *img) {
+  Dev *d = dev_of(img);
+  return d && d->nio > 0;
+}
 
 /* ---- node maps: the camera has one, "Device" ---- */
 
@@ -672,32 +901,15 @@ static void clamp(void *nm, const char *name, int *v) {
   if (inc > 1) *v -= (int)((*v - min) % inc);
 }
 
-static int has(void *nm, const char *name) {
-  void *n = node(nm, name);
-  return cvobj_release(n) >= 0;
-}
-
-static int set_int(void *nm, const char *name, int64_t v) {
-  void *n = node(nm, name);
-  int r = n ? NSetAsInteger(n, v) : E_NOTSUPPORTED;
-  cvobj_release(n);
-  return r;
-}
-
 int IRImageSize(void *img, int action, int *width, int *height, void **imgNew) {
   Dev *d = dev_of(img);
-  int r = 0;
   if (imgNew) *imgNew = NULL;
   if (!d || !width || !height) return d ? E_PARAMETER : E_NOINTERFACE;
   switch (action) {
   case IR_GET: *width = ImageWidth(img), *height = ImageHeight(img); return 0;
   case IR_VALIDATE: clamp(d->nodemap, "Width", width), clamp(d->nodemap, "Height", height); return 0;
-  case IR_SET:
-    if ((r = set_int(d->nodemap, "Width", *width)) < 0 || (r = set_int(d->nodemap, "Height", *height)) < 0) return r;
-    /* fall through */
-  case IR_RESET:
-    if (!imgNew) return E_PARAMETER;
-    return (*imgNew = dev_image(d)) ? 0 : E_MEMORY;
+  case IR_SET: case IR_RESET:
+    return imgNew ? new_image(d, d->nbuf, action == IR_SET ? (int[]){*width, *height} : NULL, imgNew) : E_PARAMETER;
   }
   return E_NOTSUPPORTED;
 }
@@ -714,25 +926,35 @@ int IRImageOffset(void *img, int action, int *x, int *y) {
   return r < 0 ? r : *y || has(d->nodemap, "OffsetY") ? set_int(d->nodemap, "OffsetY", *y) : 0;
 }
 
-int CS2GetNumPorts(void *img, int *n) {
+/* one board with one camera port; selecting it makes a new device image (the ...2 interfaces) */
+static int put_int(void *img, int *out, int value) {
   if (!dev_of(img)) return E_NOINTERFACE;
-  *n = 1;
+  if (!out) return E_PARAMETER;
+  *out = value;
   return 0;
 }
 
-int CS2GetCamPort(void *img, int *port) {
-  if (!dev_of(img)) return E_NOINTERFACE;
-  *port = 0;
-  return 0;
-}
-
-int CS2SetCamPort(void *img, int port, int imgToWait, void **imgNew) {
+static int select_one(void *img, int which, int code, const char *what, void **imgNew) {
   Dev *d = dev_of(img);
-  *imgNew = NULL;
+  if (imgNew) *imgNew = NULL;
   if (!d) return E_NOINTERFACE;
-  if (port != 0) return E_CAMERAPORT;
-  return (*imgNew = dev_image(d)) ? 0 : E_MEMORY;
+  if (which != 0) return CvStubSetError(code, "the simulated camera has no %s %d", what, which);
+  return imgNew ? new_image(d, d->nbuf, NULL, imgNew) : 0;
 }
+
+int GetNumPorts(void *img, int *n) { return put_int(img, n, 1); }
+int GetCamPort(void *img, int *port) { return put_int(img, port, 0); }
+int SetCamPort(void *img, int port, int imgToWait) { return select_one(img, port, E_CAMERAPORT, "port", NULL); }
+int CS2GetNumPorts(void *img, int *n) { return put_int(img, n, 1); }
+int CS2GetCamPort(void *img, int *port) { return put_int(img, port, 0); }
+int CS2SetCamPort(void *img, int port, int imgToWait, void **imgNew) {
+  return select_one(img, port, E_CAMERAPORT, "port", imgNew);
+}
+int GetBoard(void *img, int *board) { return put_int(img, board, 0); }
+int SetBoard(void *img, int board) { return select_one(img, board, E_PARAMETER, "board", NULL); }
+int BS2GetNumBoards(void *img, int *n) { return put_int(img, n, 1); }
+int BS2GetBoard(void *img, int *board) { return put_int(img, board, 0); }
+int BS2SetBoard(void *img, int board, void **imgNew) { return select_one(img, board, E_PARAMETER, "board", imgNew); }
 
 /* ---- stream model: one stream, a new image per frame ---- */
 
@@ -789,7 +1011,7 @@ int CVDStreamAcquisitionEngineWaitForNextComposite(void *stream, int64_t timeout
   *composite = NULL;
   if (!d) return CvStubSetError(E_PARAMETER, "no stream");
   pthread_mutex_lock(&d->mu);
-  int r = acq_wait(d, timeout, 1, &frame);
+  int r = acq_wait(d, timeout < 0 ? INT64_MAX : now_us() + timeout * 1000, 1, &frame);
   if (r == 0 && !CreateGenericImageDT(d->f.planes, d->f.width, d->f.height, d->f.bits, composite)) r = E_MEMORY;
   if (r == 0) render(*composite, frame, d->f.reverse);
   pthread_mutex_unlock(&d->mu);
@@ -822,4 +1044,547 @@ int CVDStreamFlowSetInfoGetFlowSetMinCount(void *stream, size_t *count) {
   if (!stream_dev(stream)) return E_PARAMETER;
   *count = 1;
   return 0;
+}
+
+/* ---- trigger and ping-pong ---- */
+
+/* modes 1 and 2 (field, asynchronous) both wait for the software trigger */
+int SetTriggerMode(void *img, int mode) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  if (mode < 0 || mode > 2) return CvStubSetError(E_PARAMETER, "no trigger mode %d", mode);
+  pthread_mutex_lock(&d->mu);
+  d->trigger = mode != 0, d->triggers = 0;
+  if (!d->trigger) d->t0 = now_us(), d->next = 1; /* free run goes on from now */
+  pthread_cond_broadcast(&d->cv);
+  pthread_mutex_unlock(&d->mu);
+  return 0;
+}
+
+/* the one software trigger (id 0) releases a frame in trigger mode, a line in line trigger mode;
+ * at any other time it is lost */
+int STTrigger(void *img, int id) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  if (id != 0) return CvStubSetError(E_PARAMETER, "no software trigger %d", id);
+  pthread_mutex_lock(&d->mu);
+  if ((d->trigger && d->running) || (d->ls.active && d->ls.set[LS_TRIG])) d->triggers++;
+  else d->triggers_lost++;
+  pthread_cond_broadcast(&d->cv);
+  pthread_mutex_unlock(&d->mu);
+  return 0;
+}
+
+/* ping-pong: Start asks for one frame, Wait waits for it, Update shows it in the device image, so
+ * a frame can be taken while the one before is shown */
+int StartPingPong(void *img) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  int busy = d->running || d->ls.active;
+  if (!busy) acq_start(d, 1);
+  pthread_mutex_unlock(&d->mu);
+  return busy ? E_BUSY : 0;
+}
+
+int WaitPingPong(void *img, uint32_t timeout) {
+  Dev *d = dev_of(img);
+  int64_t frame;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  int r = acq_wait(d, deadline(timeout), 0, &frame);
+  if (r == 0) d->pp_ready = frame;
+  return waited(d, r);
+}
+
+int UpdatePingPong(void *img) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  int64_t frame = d->pp_ready;
+  if (frame >= 0) render(img, frame, d->f.reverse), d->pp_ready = -1;
+  pthread_mutex_unlock(&d->mu);
+  return frame >= 0 ? 0 : CvStubSetError(E_NOIMAGE, "no frame waited for");
+}
+
+/* the next frame, shown at once; one is asked for if no acquisition runs */
+int NextImage(void *img, uint32_t timeout) {
+  Dev *d = dev_of(img);
+  int64_t frame;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  if (!d->running && !d->ls.active) acq_start(d, 1);
+  int r = acq_wait(d, deadline(timeout), 0, &frame);
+  if (r == 0) render(img, frame, d->f.reverse);
+  return waited(d, r);
+}
+
+/* ---- ring buffer (see ring_put) ---- */
+
+enum { RB_GET, RB_SET, RB_VALIDATE }; /* numbers and lock modes */
+enum { RBI_TIMESTAMP, RBI_TAG, RBI_LOCKED };
+
+/* a new count makes a new device image with new buffers */
+int RBNumBuffer(void *img, int action, int *num, void **imgNew) {
+  Dev *d = dev_of(img);
+  if (imgNew) *imgNew = NULL;
+  if (!d || !num) return d ? E_PARAMETER : E_NOINTERFACE;
+  if (action == RB_GET) return *num = d->nbuf, 0;
+  if (action == RB_VALIDATE) return *num = *num < 1 ? 1 : *num > MAXBUF ? MAXBUF : *num, 0;
+  if (action != RB_SET || !imgNew || *num < 1 || *num > MAXBUF)
+    return CvStubSetError(E_PARAMETER, "no ring buffer count %d (1..%d)", *num, MAXBUF);
+  if (d->running) return CvStubSetError(E_BUSY, "acquisition runs");
+  return new_image(d, *num, NULL, imgNew);
+}
+
+int RBLockMode(void *img, int cmd, int *mode) {
+  Dev *d = dev_of(img);
+  if (!d || !mode) return d ? E_PARAMETER : E_NOINTERFACE;
+  if (cmd == RB_GET) return *mode = d->lockmode, 0;
+  if (cmd != RB_SET && cmd != RB_VALIDATE) return E_PARAMETER;
+  if (*mode < LOCK_NORMAL || *mode > LOCK_ON) return CvStubSetError(E_PARAMETER, "no lock mode %d", *mode);
+  if (cmd == RB_VALIDATE) return 0;
+  pthread_mutex_lock(&d->mu);
+  int busy = d->running;
+  if (!busy) {
+    d->lockmode = *mode;
+    for (int i = 0; i < d->nbuf; i++) d->ring[i].locked = 0;
+  }
+  pthread_mutex_unlock(&d->mu);
+  return busy ? CvStubSetError(E_BUSY, "acquisition runs") : 0;
+}
+
+/* (d->mu held) */
+static Slot *slot(Dev *d, int index) { return index >= 0 && index < d->nbuf ? &d->ring[index] : NULL; }
+
+int RBUnlock(void *img, int index) {
+  Dev *d = dev_of(img);
+  Slot *s;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  if ((s = slot(d, index))) s->locked = 0;
+  pthread_mutex_unlock(&d->mu);
+  return s ? 0 : CvStubSetError(E_PARAMETER, "no ring buffer %d", index);
+}
+
+/* a new reference to the buffer's image, the caller releases it */
+int RBGetBufferImage(void *img, int index, void **image) {
+  Dev *d = dev_of(img);
+  Slot *s;
+  *image = NULL;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  if ((s = slot(d, index))) cvobj_share(*image = s->img);
+  pthread_mutex_unlock(&d->mu);
+  return s ? 0 : CvStubSetError(E_PARAMETER, "no ring buffer %d", index);
+}
+
+/* the buffer of the index-th newest frame (0: the newest) */
+int RBBufferSeq(void *img, int seq, int *index) {
+  Dev *d = dev_of(img);
+  int found = -1;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  for (int i = 0; seq >= 0 && i < d->nbuf && found < 0; i++) {
+    int newer = 0;
+    for (int k = 0; k < d->nbuf; k++) newer += d->ring[k].frame > d->ring[i].frame;
+    if (d->ring[i].frame >= 0 && newer == seq) found = i;
+  }
+  pthread_mutex_unlock(&d->mu);
+  if (found >= 0) *index = found;
+  return found >= 0 ? 0 : CvStubSetError(E_PARAMETER, "no frame %d back in the ring buffer", seq);
+}
+
+/* time stamp (us), tag (the frame number) and lock state of a buffer */
+int RBGetRingBufferInfo(void *img, int index, int request, double *info) {
+  Dev *d = dev_of(img);
+  Slot *s;
+  int r = 0;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  if (!(s = slot(d, index))) r = CvStubSetError(E_PARAMETER, "no ring buffer %d", index);
+  else if (request == RBI_TIMESTAMP) *info = s->stamp;
+  else if (request == RBI_TAG) *info = (double)s->frame;
+  else if (request == RBI_LOCKED) *info = s->locked;
+  else r = E_NOTSUPPORTED;
+  pthread_mutex_unlock(&d->mu);
+  return r;
+}
+
+int RBIsLocked(void *img, int index, int *locked) {
+  double v;
+  int r = RBGetRingBufferInfo(img, index, RBI_LOCKED, &v);
+  if (r == 0) *locked = v != 0;
+  return r;
+}
+
+/* ---- digital I/O: the outputs are looped back to the inputs of the same numbers ---- */
+
+/* the word and bits of line `num`, or of group `num` (32 lines) */
+static int dio_at(void *img, int num, int group, uint32_t **word, uint32_t *bits) {
+  Dev *d = dev_of(img);
+  int first = group ? num * 32 : num;
+  if (!d || !d->nio) return d ? CvStubSetError(E_NOINTERFACE, "no digital I/O") : E_NOINTERFACE;
+  if (num < 0 || first >= d->nio) return CvStubSetError(E_PARAMETER, "no digital I/O %s %d", group ? "group" : "line", num);
+  *word = &d->dout[first / 32];
+  *bits = !group ? 1u << first % 32 : d->nio - first >= 32 ? ~0u : (1u << (d->nio - first)) - 1;
+  return 0;
+}
+
+int BDIOGetNumInputs(void *img, int *n) { Dev *d = dev_of(img); return put_int(img, n, d ? d->nio : 0); }
+int BDIOGetNumOutputs(void *img, int *n) { Dev *d = dev_of(img); return put_int(img, n, d ? d->nio : 0); }
+
+int BDIOGetOutBit(void *img, int num, int *bit) {
+  uint32_t *w = NULL, m = 0;
+  int r = dio_at(img, num, 0, &w, &m);
+  if (r == 0) *bit = (*w & m) != 0;
+  return r;
+}
+
+int BDIOGetOutDword(void *img, int num, uint32_t *value) {
+  uint32_t *w = NULL, m = 0;
+  int r = dio_at(img, num, 1, &w, &m);
+  if (r == 0) *value = *w & m;
+  return r;
+}
+
+int BDIOGetInBit(void *img, int num, int *bit) { return BDIOGetOutBit(img, num, bit); }
+int BDIOGetInDword(void *img, int num, uint32_t *value) { return BDIOGetOutDword(img, num, value); }
+
+int BDIOSetOutBit(void *img, int num, int value) {
+  uint32_t *w = NULL, m = 0;
+  int r = dio_at(img, num, 0, &w, &m);
+  if (r == 0) *w = value ? *w | m : *w & ~m;
+  return r;
+}
+
+/* only the bits set in mask are written */
+int BDIOSetOutDword(void *img, int num, uint32_t value, uint32_t mask) {
+  uint32_t *w = NULL, m = 0;
+  int r = dio_at(img, num, 1, &w, &m);
+  if (r == 0) m &= mask, *w = (*w & ~m) | (value & m);
+  return r;
+}
+
+/* ---- device control: SET keeps a parameter's value, GET gives it back (SET too, once kept) ---- */
+
+enum { DC_GET = 0, DC_SET = 0x10000000 };
+
+static int device_control(void *img, int cmd, const void *in, size_t inSize, int text, void *out, intptr_t *outSize) {
+  Dev *d = dev_of(img);
+  unsigned op = (unsigned)cmd & 0xF0000000u;
+  int param = cmd & 0x0FFFFFFF, r;
+  DcItem **p, *it;
+  if (!d) return E_NOINTERFACE;
+  if (!outSize || (inSize && !in)) return E_PARAMETER;
+  if (op != DC_GET && op != DC_SET) return CvStubSetError(E_NOTSUPPORTED, "no device control operation 0x%X", op);
+  pthread_mutex_lock(&d->mu);
+  for (p = &d->dc; *p && (*p)->param != param; p = &(*p)->next) {}
+  if (op == DC_SET && (it = malloc(sizeof *it + inSize + 1))) {
+    it->param = param, it->n = inSize, it->next = *p ? (*p)->next : NULL;
+    memcpy(it->data, in, inSize), it->data[inSize] = 0;
+    free(*p), *p = it;
+  }
+  if (!(it = *p)) {
+    r = CvStubSetError(E_NOTSUPPORTED, "device control parameter 0x%X was never set", param);
+  } else if (text) {
+    r = CvStubPutA(it->data, out, outSize);
+  } else {
+    r = out && *outSize < (intptr_t)it->n ? CvStubSetError(E_PARAMETER, "the value has %zu bytes", it->n) : 0;
+    if (out && !r) memcpy(out, it->data, it->n);
+    *outSize = (intptr_t)it->n;
+  }
+  pthread_mutex_unlock(&d->mu);
+  return r;
+}
+
+/* the input's length is that of the zero-terminated text */
+int DCStrCommand(void *img, int cmd, const char *in, intptr_t inSize, char *out, intptr_t *outSize) {
+  return device_control(img, cmd, in, in ? strlen(in) : 0, 1, out, outSize);
+}
+
+int DCBinaryCommand(void *img, int cmd, const void *in, intptr_t inSize, void *out, intptr_t *outSize) {
+  return device_control(img, cmd, in, inSize > 0 ? (size_t)inSize : 0, 0, out, outSize);
+}
+
+/* ---- register port: the memory of the node map's port Device (libCVGenApi); registers are 32 bits
+ * in the host's byte order; the info is the port node's (NodeInfo ids) ---- */
+
+static void *reg_port(void *img) {
+  Dev *d = dev_of(img);
+  void *n = d ? node(d->nodemap, "Device") : NULL;
+  int type = 0;
+  if (n && (NType(n, &type) < 0 || type != 9)) cvobj_release(n), n = NULL; /* 9: a Port node */
+  return n;
+}
+
+#define WITH_PORT(expr) \
+  ({ void *port = reg_port(img); int r_ = port ? (expr) : CvStubSetError(E_NOINTERFACE, "no register port"); \
+     cvobj_release(port); r_; })
+
+int CanRegPort(void *img) {
+  void *port = reg_port(img);
+  return cvobj_release(port) >= 0;
+}
+int RPReadMem(void *img, int64_t address, void *buffer, intptr_t size) {
+  return WITH_PORT(NGetAsMemory(port, address, buffer, size));
+}
+int RPWriteMem(void *img, int64_t address, const void *buffer, intptr_t size) {
+  return WITH_PORT(NSetAsMemory(port, address, buffer, size));
+}
+int RPReadReg(void *img, int64_t address, uint32_t *value) { return RPReadMem(img, address, value, 4); }
+int RPWriteReg(void *img, int64_t address, uint32_t value) { return RPWriteMem(img, address, &value, 4); }
+int RPGetInfoAsInteger(void *img, int cmd, int64_t *info) { return WITH_PORT(NInfoAsInteger(port, cmd, info)); }
+int RPGetInfoAsFloat(void *img, int cmd, double *info) { return WITH_PORT(NInfoAsFloat(port, cmd, info)); }
+int RPGetInfoAsString(void *img, int cmd, char *info, intptr_t *size) {
+  return WITH_PORT(NInfoAsString(port, cmd, info, size));
+}
+
+/* ---- notify: the event of a new device image geometry (see new_image) ---- */
+
+enum { NO_REGISTERED, NO_FIRED, NO_AVAILABLE };
+
+int NOGetNumSupported(void *img, intptr_t *n) {
+  if (!dev_of(img)) return E_NOINTERFACE;
+  *n = 1;
+  return 0;
+}
+
+int NOGetDescription(void *img, intptr_t index, char *name, intptr_t *size, int *id) {
+  if (!dev_of(img)) return E_NOINTERFACE;
+  if (index != 0) return CvStubSetError(E_PARAMETER, "no event %lld", (long long)index);
+  *id = EV_GEOMETRY;
+  return CvStubPutA("Device image geometry changed", name, size);
+}
+
+int NORegister(void *img, int id, NoFn callback, void *priv, void **cookie) {
+  Dev *d = dev_of(img);
+  *cookie = NULL;
+  if (!d) return E_NOINTERFACE;
+  if (id != EV_GEOMETRY) return CvStubSetError(E_NOTSUPPORTED, "no event %d", id);
+  return (*cookie = cb_add(d, CB_NO, id, (void *)callback, priv)) ? 0 : E_PARAMETER;
+}
+
+int NOUnregister(void *img, void *cookie) {
+  Dev *d = dev_of(img);
+  return d ? cb_remove(d, CB_NO, cookie) : E_NOINTERFACE;
+}
+
+int NOGetStatus(void *img, int id, int cmd, int64_t *info) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  if (id != EV_GEOMETRY) return CvStubSetError(E_NOTSUPPORTED, "no event %d", id);
+  pthread_mutex_lock(&d->mu);
+  int64_t n = 0;
+  for (Cb *c = d->cbs; c; c = c->next) n += c->kind == CB_NO;
+  int r = cmd == NO_REGISTERED ? (*info = n, 0) : cmd == NO_FIRED ? (*info = d->fired, 0)
+        : cmd == NO_AVAILABLE ? (*info = 1, 0) : E_PARAMETER;
+  pthread_mutex_unlock(&d->mu);
+  return r;
+}
+
+int NOIsCookieValid(void *img, void *cookie, int *valid) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  Cb *c = d->cbs;
+  while (c && !(c == cookie && c->kind == CB_NO)) c = c->next;
+  pthread_mutex_unlock(&d->mu);
+  *valid = c != NULL;
+  return 0;
+}
+
+/* ---- property change: before and after a new device image, a new size, a wait that timed out ---- */
+
+int PCRegisterCallBack(void *img, PcFn callback, void *priv) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  return cb_add(d, CB_PC, 0, (void *)callback, priv) ? 0 : E_PARAMETER;
+}
+
+int PCUnRegisterCallBack(void *img, PcFn callback) {
+  Dev *d = dev_of(img);
+  return d ? cb_remove(d, CB_PC, (void *)callback) : E_NOINTERFACE;
+}
+
+/* ---- line scan: a frame comes into the device image block by block, its lines at the line rate
+ * (or one per software trigger in line trigger mode), on a thread of its own; width, height and
+ * exposure time are the node map's Width, Height and ExposureTime ---- */
+
+enum { LS_OVERRUN = 1 };
+
+static void *ls_thread(void *arg) {
+  Dev *d = arg;
+  void *img = d->ls.img;
+  int h = ImageHeight(img), ok = 1;
+  pthread_mutex_lock(&d->mu);
+  int64_t t0 = now_us(), line = 0; /* lines clocked since t0 */
+  for (int64_t f = 0; ok && d->ls.run && f != d->ls.frames; f++) {
+    int64_t frame = d->frame++;
+    int blocks = d->ls.set[LS_BLOCKS] < h ? d->ls.set[LS_BLOCKS] : h, y = 0, rate = d->ls.set[LS_RATE];
+    for (int b = 0; ok && d->ls.run && b < blocks; b++) {
+      int n = b < blocks - 1 ? h / blocks : h - y, trig = d->ls.set[LS_TRIG];
+      int64_t late = (now_us() - t0) * rate / 1000000 - line;
+      if (!trig && late > h) { /* more than a frame behind: those lines are lost */
+        line += late;
+        pthread_mutex_unlock(&d->mu);
+        ok = !d->ls.error || d->ls.error(LS_OVERRUN, (int)late, d->ls.priv);
+        pthread_mutex_lock(&d->mu);
+      }
+      int64_t due = t0 + (line + n) * 1000000 / rate;
+      while (ok && d->ls.run && (trig ? d->triggers < n : now_us() < due)) {
+        struct timespec ts = {due / 1000000, due % 1000000 * 1000};
+        if (trig) pthread_cond_wait(&d->cv, &d->mu);
+        else pthread_cond_timedwait(&d->cv, &d->mu, &ts);
+      }
+      if (!ok || !d->ls.run) break;
+      if (trig) d->triggers -= n;
+      render_lines(img, frame, d->f.reverse, y, y + n);
+      line += n, y += n;
+      pthread_mutex_unlock(&d->mu);
+      ok = !d->ls.block || d->ls.block(blocks - b - 1, y - n, n, y == h, d->ls.priv);
+      pthread_mutex_lock(&d->mu);
+    }
+    if (y == h) {
+      d->delivered++;
+      pthread_mutex_unlock(&d->mu);
+      ok = ok && (!d->ls.image || d->ls.image(0, h, d->ls.priv));
+      pthread_mutex_lock(&d->mu);
+    }
+  }
+  d->ls.active = 0;
+  pthread_cond_broadcast(&d->cv);
+  pthread_mutex_unlock(&d->mu);
+  cvobj_release(img);
+  return NULL;
+}
+
+/* callbacks answer false to stop the acquisition */
+static int ls_start(void *img, int64_t frames, LsBlock block, LsImage image, LsError error, void *priv) {
+  Dev *d = dev_of(img);
+  pthread_attr_t a;
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  if (d->running || d->ls.active) return pthread_mutex_unlock(&d->mu), E_BUSY;
+  read_format(d, &d->f);
+  d->ls.frames = frames, d->ls.block = block, d->ls.image = image, d->ls.error = error, d->ls.priv = priv;
+  d->ls.img = img, d->ls.run = d->ls.active = 1, d->triggers = 0;
+  cvobj_share(img);
+  pthread_attr_init(&a);
+  pthread_attr_setdetachstate(&a, PTHREAD_CREATE_DETACHED);
+  int r = pthread_create(&d->ls.th, &a, ls_thread, d) ? CvStubSetError(E_ERROR, "no line scan thread") : 0;
+  pthread_attr_destroy(&a);
+  if (r) d->ls.run = d->ls.active = 0, cvobj_release(img);
+  pthread_mutex_unlock(&d->mu);
+  return r;
+}
+
+int LSSnap(void *img, LsBlock block, LsImage image, LsError error, void *priv) {
+  return ls_start(img, 1, block, image, error, priv);
+}
+int LSGrab(void *img, LsBlock block, LsImage image, LsError error, void *priv) {
+  return ls_start(img, -1, block, image, error, priv);
+}
+
+/* stops after the block under way and waits for that, unless called from a callback */
+int LSFreeze(void *img) {
+  Dev *d = dev_of(img);
+  if (!d) return E_NOINTERFACE;
+  pthread_mutex_lock(&d->mu);
+  d->ls.run = 0;
+  pthread_cond_broadcast(&d->cv);
+  while (d->ls.active && !pthread_equal(pthread_self(), d->ls.th)) pthread_cond_wait(&d->cv, &d->mu);
+  pthread_mutex_unlock(&d->mu);
+  return 0;
+}
+
+int LSStatus(void *img, int *status) { Dev *d = dev_of(img); return put_int(img, status, d && d->ls.active); }
+
+/* the kept settings and their ranges: line rate 1..1e6 / ExposureTime's minimum (Hz), blocks
+ * 1..Height, polarities and line trigger mode 0 or 1 */
+static int ls_range(void *img, int which, int *min, int *max) {
+  Dev *d = dev_of(img);
+  double e = 1;
+  int64_t h = 1;
+  void *n;
+  if (!d) return E_NOINTERFACE;
+  if ((n = node(d->nodemap, "ExposureTime"))) NInfoAsFloat(n, 4, &e), cvobj_release(n);
+  nm_int(d->nodemap, "Height", &h);
+  *min = which == LS_RATE || which == LS_BLOCKS;
+  *max = which == LS_RATE ? (int)(1e6 / (e < 1 ? 1 : e)) : which == LS_BLOCKS ? (int)h : 1;
+  return 0;
+}
+
+static int ls_get(void *img, int which, int *v) { Dev *d = dev_of(img); return put_int(img, v, d ? d->ls.set[which] : 0); }
+
+static int ls_set(void *img, int which, int v) {
+  int min, max, r = ls_range(img, which, &min, &max);
+  if (r == 0 && (v < min || v > max)) r = CvStubSetError(E_PARAMETER, "%d is outside %d..%d", v, min, max);
+  if (r == 0) dev_of(img)->ls.set[which] = v;
+  return r;
+}
+
+int LSGetLineRateRange(void *img, int *min, int *max) { return ls_range(img, LS_RATE, min, max); }
+int LSGetLineRate(void *img, int *rate) { return ls_get(img, LS_RATE, rate); }
+int LSSetLineRate(void *img, int rate) { return ls_set(img, LS_RATE, rate); }
+int LSGetExSyncPol(void *img, int *pol) { return ls_get(img, LS_EXSYNC, pol); }
+int LSSetExSyncPol(void *img, int pol) { return ls_set(img, LS_EXSYNC, pol); }
+int LSGetPrinPol(void *img, int *pol) { return ls_get(img, LS_PRIN, pol); }
+int LSSetPrinPol(void *img, int pol) { return ls_set(img, LS_PRIN, pol); }
+int LSGetBlocksPerFrameRange(void *img, int *min, int *max) { return ls_range(img, LS_BLOCKS, min, max); }
+int LSGetBlocksPerFrame(void *img, int *n) { return ls_get(img, LS_BLOCKS, n); }
+int LSSetBlocksPerFrame(void *img, int n) { return ls_set(img, LS_BLOCKS, n); }
+int LSGetLineTriggerMode(void *img, int *mode) { return ls_get(img, LS_TRIG, mode); }
+int LSSetLineTriggerMode(void *img, int mode) { return ls_set(img, LS_TRIG, mode); }
+
+/* node map values as int, their range (Min and Max info) */
+static int nm_get(void *img, const char *name, int *v) {
+  Dev *d = dev_of(img);
+  void *n = d ? node(d->nodemap, name) : NULL;
+  double x = 0;
+  int r = !d ? E_NOINTERFACE : n ? NGetAsFloat(n, &x) : CvStubSetError(E_NOTSUPPORTED, "no %s", name);
+  cvobj_release(n);
+  if (r == 0) *v = (int)x;
+  return r;
+}
+
+static int nm_set(void *img, const char *name, int v) {
+  Dev *d = dev_of(img);
+  void *n = d ? node(d->nodemap, name) : NULL;
+  int r = !d ? E_NOINTERFACE : n ? NSetAsFloat(n, v) : CvStubSetError(E_NOTSUPPORTED, "no %s", name);
+  cvobj_release(n);
+  return r;
+}
+
+static int nm_range(void *img, const char *name, int *min, int *max) {
+  Dev *d = dev_of(img);
+  void *n = d ? node(d->nodemap, name) : NULL;
+  double lo = 0, hi = 0;
+  int r = !d ? E_NOINTERFACE : n ? NInfoAsFloat(n, 4, &lo) : CvStubSetError(E_NOTSUPPORTED, "no %s", name);
+  if (r == 0) r = NInfoAsFloat(n, 3, &hi);
+  cvobj_release(n);
+  if (r == 0) *min = (int)lo, *max = hi > INT32_MAX ? INT32_MAX : (int)hi;
+  return r;
+}
+
+int LSGetExposureTimeRange(void *img, int *min, int *max) { return nm_range(img, "ExposureTime", min, max); }
+int LSGetExposureTime(void *img, int *us) { return nm_get(img, "ExposureTime", us); }
+int LSSetExposureTime(void *img, int us) { return nm_set(img, "ExposureTime", us); }
+int LSGetImageWidthRange(void *img, int *min, int *max) { return nm_range(img, "Width", min, max); }
+int LSGetImageHeight(void *img, int *lines) { return nm_get(img, "Height", lines); }
+int LSSetImageHeight(void *img, int lines) { return nm_set(img, "Height", lines); }
+
+/* start is OffsetX: 0 if the node map has none */
+int LSGetImageWidth(void *img, int *start, int *width) {
+  Dev *d = dev_of(img);
+  int r = nm_get(img, "Width", width);
+  if (r == 0) *start = 0, r = has(d->nodemap, "OffsetX") ? nm_get(img, "OffsetX", start) : 0;
+  return r;
+}
+
+int LSSetImageWidth(void *img, int start, int width) {
+  Dev *d = dev_of(img);
+  int r = d ? 0 : E_NOINTERFACE;
+  if (r == 0 && (start || has(d->nodemap, "OffsetX"))) r = nm_set(img, "OffsetX", start);
+  return r < 0 ? r : nm_set(img, "Width", width);
 }

@@ -1,7 +1,9 @@
 /* Stand-in, not the vendor runtime: libCVGenApi, the GenICam node maps behind the wrappers' GenApiLib
  * and EditBindings' CVGenApiLib. A node map is really loaded from a GenICam XML file (libxml2);
  * nodes are CvObjects (cvobject.h, freed by libCVCImg's ReleaseObject). There is no device behind
- * it: values live in the nodes themselves (pValue/pMin/pMax/pInc/pIs* links are followed).
+ * it: values live in the nodes themselves (pValue/pMin/pMax/pInc/pIs* links are followed), a Port
+ * holds the memory of the registers on it, each FileSelector entry a file's bytes. Feature sets
+ * are saved and loaded as text (the streamable values), node map streams dump values as JSON.
  * Ansi entry points take UTF-8 char*, the ...W ones UTF-16. String outputs use size-then-fill: a
  * NULL buffer only reports the size (characters including the terminating zero). */
 #include <ctype.h>
@@ -31,6 +33,7 @@ typedef struct Node {
   int64_t ival; double fval; char *sval;
   long polled;
   Reg *regs;
+  unsigned char *mem; int64_t memlen; /* a Port's memory, a FileSelector entry's file */
 } Node;
 struct NodeMap {
   CvObject obj;
@@ -229,46 +232,44 @@ static void notify(Node *n) {
   free(hit);
 }
 
-static int write_value(Node *n, Var *v) {
+/* checks v for n and, unless dry, stores it and calls the update callbacks */
+static int write_value(Node *n, Var *v, int dry) {
   Node *c = cell(n), *e;
-  int64_t i; double f, lo, hi; int r;
+  int64_t i = 0, on = 1, off = 0; double f = 0, lo, hi; int r, isf = 0;
+  char t[64]; const char *s = NULL;
   switch (n->type) {
   case NT_Integer:
     if ((r = var_int(v, &i))) return r;
     int64_t mn = lim_int(n, "Min", INT64_MIN), inc = lim_int(n, "Inc", 1);
     if (i < mn || i > lim_int(n, "Max", INT64_MAX) || (inc > 1 && (i - mn) % inc)) return E_PARAMETER;
-    cell_put(c, i, 0, 0); break;
+    break;
   case NT_Float:
     if ((r = var_flt(v, &f))) return r;
     lim_flt(n, "Min", -DBL_MAX, &lo); lim_flt(n, "Max", DBL_MAX, &hi);
     if (f < lo || f > hi) return E_PARAMETER;
-    cell_put(c, 0, f, 1); break;
+    isf = 1; break;
   case NT_Boolean:
     if ((r = var_bool(v, &i))) return r;
-    if (c == n) n->ival = i != 0;
-    else {
-      int64_t on = 1, off = 0;
-      parse_int(NPROP(n, "OnValue"), &on); parse_int(NPROP(n, "OffValue"), &off);
-      cell_put(c, i ? on : off, 0, 0);
-    }
-    break;
+    parse_int(NPROP(n, "OnValue"), &on); parse_int(NPROP(n, "OffValue"), &off);
+    i = c == n ? i != 0 : i ? on : off; break;
   case NT_String:
     if (c->type != NT_String) return E_NOTSUPPORTED;
-    { char t[64]; const char *s = var_str(v, t); free(c->sval); c->sval = strdup(s); }
-    break;
+    s = var_str(v, t); break;
   case NT_Enumeration:
     if (v->t == 's') e = entry_by(n, v->s, 0);
     else if ((r = var_int(v, &i))) return r;
     else e = entry_by(n, NULL, i);
     if (!e || access_mode(e, 0) < AM_RO) return E_PARAMETER;
-    cell_put(c, e->ival, 0, 0); break;
+    i = e->ival; break;
   case NT_Command:
     if ((r = var_bool(v, &i))) return r;
     if (!i) return 0;
-    if (c != n) { int64_t cv = 1; parse_int(NPROP(n, "CommandValue"), &cv); cell_put(c, cv, 0, 0); }
-    break;
+    i = 1; parse_int(NPROP(n, "CommandValue"), &i); break;
   default: return E_NOTSUPPORTED;
   }
+  if (dry) return 0;
+  if (s) { char *d = strdup(s); free(c->sval); c->sval = d; }
+  else if (n->type != NT_Command || c != n) cell_put(c, i, f, isf);
   notify(n);
   return 0;
 }
@@ -280,15 +281,17 @@ static int get_value(void *h, Var *v) {
   if (am != AM_RO && am != AM_RW) return E_ACCESS;
   return read_value(n, v);
 }
-static int set_value(void *h, Var v) {
+/* dry: only checks that the value would be taken */
+static int assign(void *h, Var v, int dry) {
   Node *n = h;
   if (!cvobj_is(n, CVOBJ_KIND_NODE)) return E_PARAMETER;
   int am = access_mode(n, 0);
   if (am != AM_WO && am != AM_RW) return CvStubSetError(E_ACCESS, "%s is not writable", n->name);
-  int r = write_value(n, &v);
+  int r = write_value(n, &v, dry);
   if (r < 0) CvStubSetError(r, "%s: value not accepted", n->name);
   return r;
 }
+static int set_value(void *h, Var v) { return assign(h, v, 0); }
 /* value as text: enumerations and entries give their symbolic name */
 static int get_text(void *h, const char **s, char *t) {
   Var v; Node *n = h, *e;
@@ -330,7 +333,7 @@ static int info(void *h, int cmd, Var *v) {
   case 11: v->i = (s = NPROP(n, "Visibility")) && !strcmp(s, "Invisible") ? -1 : word(s, vis, 3, 0, 0); return 0;
   case 12: v->i = -1; parse_int(NPROP(n, "PollingTime"), &v->i); return 0;
   case 14: parse_int(NPROP(n, "Address"), &v->i); return 0;
-  case 15: parse_int(NPROP(n, "Length"), &v->i); return 0;
+  case 15: if (n->type == NT_Port) v->i = n->memlen; else parse_int(NPROP(n, "Length"), &v->i); return 0;
   case 16: v->i = word(NPROP(n, "Representation"), rep, 7, 0, 3); return 0;
   case 18: v->t = 's'; v->s = (s = NPROP(n, "pAlias")) ? s : ""; return 0;
   case 19: v->t = 'b'; v->i = (s = NPROP(n, "IsDeprecated")) && !strcmp(s, "Yes"); return 0;
@@ -373,7 +376,7 @@ static void node_destroy(CvObject *o) {
   Node *n = (Node *)o;
   for (Reg *r = n->regs, *nx; r; r = nx) { nx = r->next; free(r); }
   free_props(n->p, n->np);
-  free(n->name); free(n->sym); free(n->sval); free(n);
+  free(n->name); free(n->sym); free(n->sval); free(n->mem); free(n);
 }
 static void map_clear(NodeMap *m) {
   for (int i = 0; i < m->n; i++) { m->nodes[i]->map = NULL; cvobj_release(m->nodes[i]); }
@@ -472,6 +475,14 @@ static int load_doc(NodeMap *m, xmlDoc *doc) {
       if (x->p[i].k[0] == 'p' && isupper((unsigned char)x->p[i].k[1]) && !find(m, x->p[i].v))
         return CvStubSetError(E_ERROR, "node %s: %s refers to the unknown node '%s'", x->name, x->p[i].k,
                               x->p[i].v), map_clear(m), E_ERROR;
+  }
+  /* a port's memory reaches to the end of the registers on it (pPort, Address, Length) */
+  for (int j = 0; j < m->n; j++) {
+    Node *x = m->nodes[j], *port = link_(x, "pPort");
+    int64_t a, l;
+    if (port && port->type == NT_Port && !parse_int(NPROP(x, "Address"), &a) && !parse_int(NPROP(x, "Length"), &l)
+        && a >= 0 && l > 0 && a + l > port->memlen)
+      port->memlen = a + l;
   }
   return 0;
 }
@@ -676,3 +687,302 @@ int NSetVerifyMode(void *node, int mode) {
   ((Node *)node)->verify = mode;
   return 0;
 }
+
+/* ---- memory: a port's bytes, or a register's part of them (Address, Length on its pPort) ---- */
+static int mem_at(void *h, int64_t addr, intptr_t len, const void *buf, int write, unsigned char **p) {
+  Node *n = h, *port;
+  int64_t base = 0, size;
+  if (!cvobj_is(n, CVOBJ_KIND_NODE) || len < 0 || (len > 0 && !buf)) return E_PARAMETER;
+  int am = access_mode(n, 0);
+  if (write ? am != AM_WO && am != AM_RW : am != AM_RO && am != AM_RW)
+    return CvStubSetError(E_ACCESS, "%s is not %s", n->name, write ? "writable" : "readable");
+  port = n->type == NT_Port ? n : link_(n, "pPort");
+  if (!port || port->type != NT_Port) return CvStubSetError(E_NOTSUPPORTED, "%s has no memory", n->name);
+  size = port->memlen;
+  if (port != n && (parse_int(NPROP(n, "Address"), &base) || parse_int(NPROP(n, "Length"), &size)))
+    return CvStubSetError(E_NOTSUPPORTED, "%s has no fixed Address and Length", n->name);
+  if (addr < 0 || addr > size - len)
+    return CvStubSetError(E_PARAMETER, "%s: %lld bytes at %lld are outside its %lld bytes", n->name, (long long)len,
+                          (long long)addr, (long long)size);
+  if (!port->mem && !(port->mem = calloc(port->memlen > 0 ? port->memlen : 1, 1))) return E_MEMORY;
+  *p = port->mem + base + addr;
+  return 0;
+}
+int NGetAsMemory(void *node, int64_t address, void *buffer, intptr_t size) {
+  unsigned char *p;
+  int r = mem_at(node, address, size, buffer, 0, &p);
+  if (r == 0 && size > 0) memcpy(buffer, p, size);
+  return r;
+}
+int NSetAsMemory(void *node, int64_t address, const void *buffer, intptr_t size) {
+  unsigned char *p;
+  int r = mem_at(node, address, size, buffer, 1, &p);
+  if (r == 0 && size > 0) memcpy(p, buffer, size), notify(node);
+  return r;
+}
+
+/* ---- host files and text buffers ---- */
+typedef struct { char *p; size_t n, cap; } Buf;
+static void bput(Buf *b, const char *s, size_t k) {
+  if (b->n + k + 1 > b->cap) {
+    size_t c = (b->n + k + 1) * 2;
+    char *q = realloc(b->p, c);
+    if (!q) return;
+    b->p = q, b->cap = c;
+  }
+  memcpy(b->p + b->n, s, k);
+  b->p[b->n += k] = 0;
+}
+static void bstr(Buf *b, const char *s) { bput(b, s, strlen(s)); }
+
+/* the whole file with a zero after it; NULL (error set) if it cannot be read */
+static char *slurp(const char *path, int64_t *n) {
+  FILE *f = path ? fopen(path, "rb") : NULL;
+  char *b = NULL;
+  long k = -1;
+  if (f && !fseek(f, 0, SEEK_END) && (k = ftell(f)) >= 0 && !fseek(f, 0, SEEK_SET) && (b = malloc(k + 1)) &&
+      fread(b, 1, k, f) == (size_t)k)
+    b[*n = k] = 0;
+  else
+    free(b), b = NULL, CvStubSetError(E_FILEIO, "cannot read %s", path ? path : "");
+  if (f) fclose(f);
+  return b;
+}
+static int spill(const char *path, const void *data, int64_t n) {
+  FILE *f = path ? fopen(path, "wb") : NULL;
+  int ok = f && fwrite(data, 1, n, f) == (size_t)n;
+  if (f && fclose(f)) ok = 0;
+  return ok ? 0 : CvStubSetError(E_FILEIO, "cannot write %s", path ? path : "");
+}
+
+/* ---- files of the device: each entry of the FileSelector holds its file's bytes. Upload goes from
+ * the host to the device, download from the device to the host. ---- */
+static int file_entry(void *nodeMap, const char *name, Node **e) {
+  Node *sel = cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) ? find(nodeMap, "FileSelector") : NULL;
+  if (!sel || sel->type != NT_Enumeration) return CvStubSetError(E_NOTSUPPORTED, "the node map has no FileSelector");
+  if (!name || !(*e = entry_by(sel, name, 0)) || access_mode(*e, 0) < AM_RO)
+    return CvStubSetError(E_NOTPRESENT, "the FileSelector has no file '%s'", name ? name : "");
+  return 0;
+}
+static int file_put(void *nodeMap, const char *name, const void *data, int64_t n) {
+  Node *e;
+  int r = file_entry(nodeMap, name, &e);
+  unsigned char *copy = r < 0 ? NULL : malloc(n > 0 ? n : 1);
+  if (!copy) return r < 0 ? r : E_MEMORY;
+  if (n > 0) memcpy(copy, data, n);
+  free(e->mem);
+  e->mem = copy, e->memlen = n;
+  return 0;
+}
+int NMUploadFile(void *nodeMap, const char *entry, const char *fileName) {
+  int64_t n;
+  char *b = slurp(fileName, &n);
+  int r = b ? file_put(nodeMap, entry, b, n) : E_FILEIO;
+  free(b);
+  return r;
+}
+int NMUploadFileW(void *nodeMap, const uint16_t *entry, const uint16_t *fileName) {
+  return CVSTUB_UTF8(e, entry, CVSTUB_UTF8(f, fileName, NMUploadFile(nodeMap, e, f)));
+}
+int NMUploadFileMemoryW(void *nodeMap, const uint16_t *entry, const void *buffer, intptr_t size) {
+  if (size < 0 || (size > 0 && !buffer)) return E_PARAMETER;
+  return CVSTUB_UTF8(e, entry, file_put(nodeMap, e, buffer, size));
+}
+int NMDownloadFile(void *nodeMap, const char *entry, const char *fileName) {
+  Node *e;
+  int r = file_entry(nodeMap, entry, &e);
+  return r < 0 ? r : spill(fileName, e->mem, e->memlen);
+}
+int NMDownloadFileW(void *nodeMap, const uint16_t *entry, const uint16_t *fileName) {
+  return CVSTUB_UTF8(e, entry, CVSTUB_UTF8(f, fileName, NMDownloadFile(nodeMap, e, f)));
+}
+/* size-then-fill: a NULL buffer only reports the file's size */
+static int download_mem(void *nodeMap, const char *entry, void *buffer, intptr_t *size) {
+  Node *e;
+  int r = file_entry(nodeMap, entry, &e);
+  if (r < 0 || !size) return r < 0 ? r : E_PARAMETER;
+  int small = buffer && *size < e->memlen;
+  if (buffer && !small && e->memlen > 0) memcpy(buffer, e->mem, e->memlen);
+  *size = e->memlen;
+  return small ? CvStubSetError(E_PARAMETER, "%s has %lld bytes, more than the buffer", entry, (long long)e->memlen) : 0;
+}
+int NMDownloadFileMemoryW(void *nodeMap, const uint16_t *entry, void *buffer, intptr_t *size) {
+  return CVSTUB_UTF8(e, entry, download_mem(nodeMap, e, buffer, size));
+}
+
+/* ---- feature sets: a "Name<TAB>Value" line per node (the value as NGetAsString gives it, with
+ * \ tab newline return escaped as \\ \t \n \r); lines starting with # are comments ---- */
+typedef int (*NodeProc)(void *node, int reason, void *priv);
+static const char plain[] = "\\\t\n\r", escaped[] = "\\tnr";
+
+static void put_escaped(Buf *b, const char *s) {
+  for (const char *k; *s; s++)
+    if ((k = strchr(plain, *s))) bput(b, (char[]){'\\', escaped[k - plain]}, 2);
+    else bput(b, s, 1);
+}
+static void unescape(char *s) {
+  char *o = s, *k;
+  for (; *s; s++) *o++ = *s == '\\' && s[1] ? ((k = strchr(escaped, *++s)) ? plain[k - escaped] : *s) : *s;
+  *o = 0;
+}
+/* the next name of a node list, "A|B" or "A;B"; NULL at its end */
+static const char *next_name(const char *p, char *name, size_t cap) {
+  p += strspn(p, "|; \t");
+  size_t k = strcspn(p, "|; \t");
+  if (!k) return NULL;
+  snprintf(name, cap, "%.*s", (int)k, p);
+  return p + k;
+}
+/* a node failed: the set goes on if the callback says so, else it stops with r */
+static int go_on(NodeProc cb, void *priv, Node *n, int r) { return cb && cb(n, r, priv) ? 0 : r; }
+
+/* the listed nodes, or else every streamable read/write one */
+static int save_set(NodeMap *m, const char *list, NodeProc cb, void *priv, Buf *b) {
+  char name[256], t[64];
+  const char *s, *p = list, *vendor, *model;
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP)) return E_PARAMETER;
+  vendor = prop(m->attrs, m->nattrs, "VendorName"), model = prop(m->attrs, m->nattrs, "ModelName");
+  bstr(b, "# GenICam feature set of "), bstr(b, vendor ? vendor : "?"), bstr(b, " "), bstr(b, model ? model : "?");
+  bstr(b, "\n");
+  for (int j = 0; list ? (p = next_name(p, name, sizeof name)) != NULL : j < m->n; j++) {
+    Node *n = list ? find(m, name) : m->nodes[j];
+    if (!list && (!(s = NPROP(n, "Streamable")) || strcmp(s, "Yes") || access_mode(n, 0) != AM_RW)) continue;
+    int r = !n ? E_NOTPRESENT : n->type == NT_Command ? E_NOTSUPPORTED : get_text(n, &s, t);
+    if (r < 0) {
+      if ((r = go_on(cb, priv, n, r))) return CvStubSetError(r, "feature set: %s cannot be saved", n ? n->name : name);
+      continue;
+    }
+    bstr(b, n->name), bstr(b, "\t"), put_escaped(b, s), bstr(b, "\n");
+  }
+  return 0;
+}
+/* sets the values in the set's order; validate: all are checked before any is set */
+static int load_set(NodeMap *m, const char *text, int validate, NodeProc cb, void *priv) {
+  if (!cvobj_is(m, CVOBJ_KIND_NODEMAP) || !text) return E_PARAMETER;
+  for (int dry = validate != 0; dry >= 0; dry--)
+    for (const char *p = text + strspn(text, "\r\n"); *p; p += strspn(p, "\r\n")) {
+      size_t k = strcspn(p, "\r\n");
+      char *line = strndup(p, k), *v = line + strcspn(line, "\t");
+      p += k;
+      if (*v) *v++ = 0;
+      unescape(v);
+      Node *n = find(m, line);
+      int r = *line == '#' ? 0 : n ? assign(n, (Var){'s', 0, 0, v}, dry)
+                                   : CvStubSetError(E_NOTPRESENT, "feature set: no node %s", line);
+      free(line);
+      if (r < 0 && (dry || (r = go_on(cb, priv, n, r)))) return r;
+    }
+  return 0;
+}
+static int save_file(void *nodeMap, const char *fileName, const char *list, NodeProc cb, void *priv) {
+  Buf b = {0};
+  int r = save_set(nodeMap, list, cb, priv, &b);
+  if (r == 0) r = spill(fileName, b.p, b.n);
+  free(b.p);
+  return r;
+}
+static int save_string(void *nodeMap, const char *list, uint16_t *buf, intptr_t *size, NodeProc cb, void *priv) {
+  Buf b = {0};
+  int r = save_set(nodeMap, list, cb, priv, &b);
+  if (r == 0) r = CvStubPutW(b.p ? b.p : "", buf, size);
+  free(b.p);
+  return r;
+}
+static int load_file(void *nodeMap, const char *fileName, int validate, NodeProc cb, void *priv) {
+  int64_t n;
+  char *text = slurp(fileName, &n);
+  int r = text ? load_set(nodeMap, text, validate, cb, priv) : E_FILEIO;
+  free(text);
+  return r;
+}
+int NMSaveSet(void *nodeMap, const char *fileName, NodeProc cb, void *priv) {
+  return save_file(nodeMap, fileName, NULL, cb, priv);
+}
+int NMSaveSetW(void *nodeMap, const uint16_t *fileName, NodeProc cb, void *priv) {
+  return CVSTUB_UTF8(f, fileName, save_file(nodeMap, f, NULL, cb, priv));
+}
+int NMSaveSetEx(void *nodeMap, const char *fileName, const char *nodeList, NodeProc cb, void *priv) {
+  return nodeList ? save_file(nodeMap, fileName, nodeList, cb, priv) : E_PARAMETER;
+}
+int NMSaveSetExW(void *nodeMap, const uint16_t *fileName, const uint16_t *nodeList, NodeProc cb, void *priv) {
+  return CVSTUB_UTF8(f, fileName, CVSTUB_UTF8(l, nodeList, NMSaveSetEx(nodeMap, f, l, cb, priv)));
+}
+int NMSaveSetStringW(void *nodeMap, uint16_t *settings, intptr_t *size, NodeProc cb, void *priv) {
+  return save_string(nodeMap, NULL, settings, size, cb, priv);
+}
+int NMSaveSetStringExW(void *nodeMap, uint16_t *settings, intptr_t *size, const uint16_t *nodeList, NodeProc cb, void *priv) {
+  return nodeList ? CVSTUB_UTF8(l, nodeList, save_string(nodeMap, l, settings, size, cb, priv)) : E_PARAMETER;
+}
+int NMLoadSet(void *nodeMap, const char *fileName, NodeProc cb, void *priv) {
+  return load_file(nodeMap, fileName, 0, cb, priv);
+}
+int NMLoadSetW(void *nodeMap, const uint16_t *fileName, NodeProc cb, void *priv) {
+  return CVSTUB_UTF8(f, fileName, load_file(nodeMap, f, 0, cb, priv));
+}
+int NMLoadSetExW(void *nodeMap, const uint16_t *fileName, int validate, NodeProc cb, void *priv) {
+  return CVSTUB_UTF8(f, fileName, load_file(nodeMap, f, validate, cb, priv));
+}
+int NMLoadSetStringW(void *nodeMap, const uint16_t *settings, int validate, NodeProc cb, void *priv) {
+  return CVSTUB_UTF8(s, settings, load_set(nodeMap, s, validate, cb, priv));
+}
+
+/* ---- node map streams: the pushed nodes with their values then, dumped as one JSON object ---- */
+typedef struct { CvObject obj; NodeMap *map; Buf json; } NMStream;
+
+static void nmstream_destroy(CvObject *o) {
+  NMStream *s = (NMStream *)o;
+  cvobj_release(s->map);
+  free(s->json.p);
+  free(s);
+}
+static NMStream *nmstream(void *h) {
+  return cvobj_is(h, CVOBJ_KIND_OTHER) && ((CvObject *)h)->destroy == nmstream_destroy ? h : NULL;
+}
+static void put_json(Buf *b, const char *s) {
+  char u[8];
+  bstr(b, "\"");
+  for (; *s; s++)
+    if (*s == '"' || *s == '\\') bput(b, (char[]){'\\', *s}, 2);
+    else if ((unsigned char)*s < 0x20) snprintf(u, sizeof u, "\\u%04x", *s), bstr(b, u);
+    else bput(b, s, 1);
+  bstr(b, "\"");
+}
+
+/* the only stream type (0) */
+int NMCreateStream(void *nodeMap, int type, void **stream) {
+  NMStream *s;
+  if (stream) *stream = NULL;
+  if (!cvobj_is(nodeMap, CVOBJ_KIND_NODEMAP) || !stream) return E_PARAMETER;
+  if (type != 0) return CvStubSetError(E_NOTSUPPORTED, "no node map stream of type %d", type);
+  if (!(s = cvobj_alloc(sizeof *s, CVOBJ_KIND_OTHER, nmstream_destroy))) return E_MEMORY;
+  cvobj_share(nodeMap);
+  s->map = nodeMap;
+  *stream = s;
+  return 0;
+}
+/* numbers stay numbers, booleans become true/false, other values strings */
+int NMStreamPush(void *stream, void *node) {
+  NMStream *s = nmstream(stream);
+  Node *n = node;
+  const char *v;
+  char t[64];
+  if (!s || !cvobj_is(n, CVOBJ_KIND_NODE) || n->map != s->map) return E_PARAMETER;
+  int r = n->type == NT_Command ? E_NOTSUPPORTED : get_text(n, &v, t);
+  if (r < 0) return CvStubSetError(r, "%s has no value to stream", n->name);
+  bstr(&s->json, s->json.n ? "," : ""), put_json(&s->json, n->name), bstr(&s->json, ":");
+  if (n->type == NT_Integer || n->type == NT_Float) bstr(&s->json, v);
+  else if (n->type == NT_Boolean) bstr(&s->json, strcmp(v, "0") ? "true" : "false");
+  else put_json(&s->json, v);
+  return 0;
+}
+static int stream_dump(void *stream, int wide, void *buf, intptr_t *size) {
+  NMStream *s = nmstream(stream);
+  Buf b = {0};
+  if (!s) return E_PARAMETER;
+  bstr(&b, "{"), bstr(&b, s->json.n ? s->json.p : ""), bstr(&b, "}");
+  int r = wide ? CvStubPutW(b.p, buf, size) : CvStubPutA(b.p, buf, size);
+  free(b.p);
+  return r;
+}
+int NMStreamDump(void *stream, char *settings, intptr_t *size) { return stream_dump(stream, 0, settings, size); }
+int NMStreamDumpW(void *stream, uint16_t *settings, intptr_t *size) { return stream_dump(stream, 1, settings, size); }
