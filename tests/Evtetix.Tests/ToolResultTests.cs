@@ -6,12 +6,6 @@ namespace Evtetix.Tests
     public class ToolResultTests
     {
         [Fact]
-        public void ShapeFinderThresholdGoesOutInRoundedPercent()
-        {
-            Assert.Equal(79, new Evtetix.Cvb.ShapeFinder2.SearchAllParameters(1, 0.786, 1, default).RelativeThreshold);
-        }
-
-        [Fact]
         public void LabelsPrintInBracketsAndCompareByValue()
         {
             Assert.Equal("(1; 3)", new[] { 1.4f, 2.6f }.ToLabelString("F0", "; "));

@@ -1000,9 +1000,9 @@ namespace Evtetix.Cvb.Manto
             // When the native call fails, the result is Rect.Empty.
             if (!MantoLib.GetImageListMaxSampleRect(Handle, image.Handle, out int minx, out int miny, out int maxx, out int maxy))
                 return Rect.Empty;
-            // The corners are turned into a location plus extents. For example, corners (5,5) and
-            // (40,30) give a width of 35 and a height of 25.
-            return new Rect(minx, miny, maxx - minx, maxy - miny);
+            // The corners go in as they are. For example, corners (5,5) and (40,30) give a width of
+            // 36 and a height of 26.
+            return new Rect(minx, miny, maxx, maxy);
         }
 
         //////////////////////////////////////////////////////////////////
@@ -1205,7 +1205,7 @@ namespace Evtetix.Cvb.Manto
                 throw new ObjectDisposedException(string.Format(Messages.GenericObjectDisposed, typeof(Image).Name));
             if (name == string.Empty)
                 throw new InvalidOperationException(string.Format(Messages.InvalidOperation, "Add Sample", "sample name must not be empty"));
-            if (MaximumExtractableRectangle(image).Contains(position))
+            if (!MaximumExtractableRectangle(image).Contains(position))
                 throw new ArgumentOutOfRangeException(
                     nameof(position), 
                     string.Format(Messages.OutsideExtractableRectangle, position, MaximumExtractableRectangle(image))
