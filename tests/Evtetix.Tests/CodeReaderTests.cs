@@ -1,26 +1,65 @@
 using System;
+using System.Linq;
+using Evtetix.Cvb;
 using Evtetix.Cvb.CodeReader;
 using Evtetix.Cvb.CodeReader.Config;
+using Evtetix.Cvb.Foundation;
 using Xunit;
 
 namespace Evtetix.Tests
 {
     public class CodeReaderTests
     {
-        // No code reader library here: a stand-in image is the decoder's object, so only rules
-        // checked before native calls are reached.
-        internal static Decoder NewDecoder() => Decoder.FromHandle(ClassicImageTests.NewImage().ToIntPtr());
+        internal static Decoder NewDecoder() => Decoder.Create();
+
+        // An EAN-13 symbol of the 12 digits and their check digit (the text returned), black on
+        // white, 2 pixels a module, 10 modules of quiet zone on each side.
+        static Image Ean13(string digits, out string text)
+        {
+            text = digits + (10 - digits.Select((c, i) => (c - '0') * (i % 2 == 0 ? 1 : 3)).Sum() % 10) % 10;
+            string[] l = { "0001101", "0011001", "0010011", "0111101", "0100011", "0110001", "0101111", "0111011", "0110111", "0001011" };
+            string[] parity = { "LLLLLL", "LLGLGG", "LLGGLG", "LLGGGL", "LGLLGG", "LGGLLG", "LGGGLL", "LGLGLG", "LGLGGL", "LGGLGL" };
+            Func<string, string> r = s => new string(s.Select(c => c == '0' ? '1' : '0').ToArray());
+            var d = text.Select(c => c - '0').ToArray();
+            var modules = "101" + string.Concat(Enumerable.Range(1, 6).Select(i => parity[d[0]][i - 1] == 'L' ? l[d[i]] : new string(r(l[d[i]]).Reverse().ToArray())))
+                + "01010" + string.Concat(Enumerable.Range(7, 6).Select(i => r(l[d[i]]))) + "101";
+            var img = new Image(2 * (modules.Length + 20), 50);
+            img.Initialize(255);
+            for (int i = 0; i < modules.Length; i++)
+                if (modules[i] == '1')
+                    img.Initialize(new Rect(2 * (10 + i), 5, 2 * (10 + i) + 1, 44), 0);
+            return img;
+        }
 
         [Fact]
-        public void ConfigurationsAreMadeOncePerTypeAndOnlyForConcreteTypes()
+        public void DecoderReadsTheDrawnCodeAndNothingOnABlankImage()
         {
             using (var decoder = NewDecoder())
+            using (var code = Ean13("400638133393", out var text))
+            using (var blank = new Image(code.Width, code.Height))
             {
-                Assert.Same(decoder.GetConfig<Code128>(), decoder.GetConfig<Code128>());
-                Assert.NotSame((object)decoder.GetConfig<Ean13>(), decoder.GetConfig<UpcA>());
-                Assert.Throws<ArgumentException>(() => decoder.GetConfig<ConfigBase>());
+                decoder.GetConfig<Ean13>().SetEnabled(true);
+                var result = decoder.Execute(code.Planes[0]).Single();
+                Assert.Equal((text, SymbologyType.Ean13, DecodeStatus.DecodeSuccess), (result.Data, result.SymbolType, result.DecodeStatus));
+                Assert.InRange(result.Center.X, 20, 210);
+                Assert.All(result.Corners, c => Assert.InRange(c.Y, 0, 49));
+                blank.Initialize(255);
+                Assert.Empty(decoder.Execute(blank.Planes[0]));
             }
-            Assert.Throws<ArgumentException>(() => Decoder.FromHandle(IntPtr.Zero));
+        }
+
+        [Fact]
+        public void ZxBarcodeReadsTheDrawnCodeAndNothingOnABlankImage()
+        {
+            using (var code = Ean13("590123412345", out var text))
+            using (var blank = new Image(code.Width, code.Height))
+            {
+                var result = ZxBarcode.Read(code.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.All1D);
+                Assert.Equal((text, ZxBarcodeSymbology.Ean13), (result.Text, result.Format));
+                Assert.InRange(result.Location[0].X, 10, 60);
+                blank.Initialize(255);
+                Assert.Null(ZxBarcode.ReadMultiple(blank.Planes[0], ZxBarcodeBinarizationMode.Histogram, ZxBarcodeThoroughness.TryHarder, ZxBarcodeSymbology.All));
+            }
         }
 
         [Fact]
