@@ -52,7 +52,7 @@ namespace Evtetix.Cvb.Foundation
         /// <summary>PDF 417</summary>
         Pdf417 = 524288,
         /// <summary>QR-Code</summary>
-        Qr = 104865576,
+        Qr = 1048576,
         /// <summary>2D Barcodes</summary>
         All2D = -All1D,
         /// <summary>All Codes</summary>

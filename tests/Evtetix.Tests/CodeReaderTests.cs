@@ -10,7 +10,6 @@ namespace Evtetix.Tests
 {
     public class CodeReaderTests
     {
-        internal static Decoder NewDecoder() => Decoder.Create();
 
         // An EAN-13 symbol of the 12 digits and their check digit (the text returned), black on
         // white, 2 pixels a module, 10 modules of quiet zone on each side.
@@ -34,7 +33,7 @@ namespace Evtetix.Tests
         [Fact]
         public void DecoderReadsTheDrawnCodeAndNothingOnABlankImage()
         {
-            using (var decoder = NewDecoder())
+            using (var decoder = Decoder.Create())
             using (var code = Ean13("400638133393", out var text))
             using (var blank = new Image(code.Width, code.Height))
             {
@@ -57,6 +56,7 @@ namespace Evtetix.Tests
                 var result = ZxBarcode.Read(code.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.All1D);
                 Assert.Equal((text, ZxBarcodeSymbology.Ean13), (result.Text, result.Format));
                 Assert.InRange(result.Location[0].X, 10, 60);
+                Assert.Null(ZxBarcode.ReadMultiple(code.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.Qr));
                 blank.Initialize(255);
                 Assert.Null(ZxBarcode.ReadMultiple(blank.Planes[0], ZxBarcodeBinarizationMode.Histogram, ZxBarcodeThoroughness.TryHarder, ZxBarcodeSymbology.All));
             }
@@ -65,7 +65,7 @@ namespace Evtetix.Tests
         [Fact]
         public void SettingsOutOfRangeAreRefusedBeforeTheDecoderIsTouched()
         {
-            using (var decoder = NewDecoder())
+            using (var decoder = Decoder.Create())
             {
                 Assert.Throws<ArgumentOutOfRangeException>(() => decoder.DetectorDensity = 0);
                 Assert.Throws<ArgumentOutOfRangeException>(() => decoder.DetectorDensity = 5);
