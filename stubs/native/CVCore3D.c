@@ -13,10 +13,13 @@
  *   duplicate, convert, shrink, dense <-> sparse; bounding box, centre of gravity, covariance
  *   (divided by n), least-squares planes (normal with z >= 0, n.p = distance).
  * - calibrators mapping range map pixel (column u, line l, value r) to x, y, z: factors
- *   (u fx, l fy, r fz), matrix H ((x, y, z, w) = H (u, l, r, 1), divided by w) and pinhole
- *   (z = r / sz, x = (u - cx) z / fx, y = (l - cy) z / fy); then the laser plane correction
- *   and the extrinsic matrix; pixels equal to the ignore value give NaN points. Calibrators load
- *   from a plain text file of "key values..." lines (see loadCalibrator); nothing saves them.
+ *   (u fx, l fy, r fz), matrix H ((x, y, z, w) = H (u, l, r, 1), divided by w), pinhole
+ *   (z = r / sz, x = (u - cx) z / fx, y = (l - cy) z / fy) and laser plane homography ((x, z, w)
+ *   = H (u, r, 1), divided by w; y = l step; made by libCVMetric through
+ *   CVC3DStubCreateLaserPlaneCalibrator); then the laser plane correction and the extrinsic
+ *   matrix; pixels equal to the ignore value give NaN points. Calibrators are saved (by
+ *   libCVMetric, through CVC3DStubWriteCalibrator) and loaded as a plain text file of
+ *   "key values..." lines (see loadCalibrator).
  * - range maps (images of the image core stand-in) from point clouds (highest z per cell),
  *   difference maps, linear gap filling, meshes rastered into dense clouds (nearest z).
  * - point cloud files and memory in one text form, ASCII PLY (written and read back); other
@@ -36,7 +39,7 @@ enum { PCF_DOUBLE = 0x1, PCF_W = 0x20, PCF_CONF = 0x40, PCF_WITHCONF = 0x1000, P
        PCF_NOMESH = 0x02000000 };
 enum { EXTRA_NONE, EXTRA_W, EXTRA_C };
 enum { LAYOUT_LINEAR = 1, LAYOUT_SEPARATEPLANAR, LAYOUT_PLANAR, LAYOUT_INTERLEAVED };
-enum { CAL_FACTORS = 1, CAL_MATRIXH = 6, CAL_PINHOLE = 7 };
+enum { CAL_FACTORS = 1, CAL_LASERPLANE = 2, CAL_MATRIXH = 6, CAL_PINHOLE = 7 };
 enum { FMT_PLY = 1 };
 #define CLOUD_TAG 0x33445043u /* "CPD3" */
 #define CAL_TAG 0x33444c43u   /* "CLD3" */
@@ -76,7 +79,7 @@ typedef struct {
   CvObject obj;
   unsigned tag;
   int type;
-  double p[16];      /* factors fx fy fz | H row-major | fx fy sz cx cy */
+  double p[16];      /* factors fx fy fz | H row-major | fx fy sz cx cy | laser plane H (3 x 3) step */
   Affine extrinsic, correction;
   int hasCorrection, hasParams;
   AffineParams params;
@@ -880,6 +883,14 @@ int CVC3DCreatePinholeCameraCalibrator(double fx, double fy, double sz, double c
   return putOut(newCal(CAL_PINHOLE, (double[]){fx, fy, sz, cx, cy}, 5), calibrator);
 }
 
+/* for libCVMetric's AQS-12 calibration: h maps (column, range, 1) to (x, z, w), step is y per line */
+int CVC3DStubCreateLaserPlaneCalibrator(const double *h, double step, void **calibrator) {
+  double p[10];
+  if (!h) return CvStubSetError(E_PARAMETER, "no homography");
+  memcpy(p, h, 9 * sizeof(double)), p[9] = step;
+  return putOut(newCal(CAL_LASERPLANE, p, 10), calibrator);
+}
+
 int CVC3DGetCalibratorType(void *calibrator, int *type) {
   Calibrator *c = asCal(calibrator);
   if (!c || !type) return c ? CvStubSetError(E_PARAMETER, "no output address") : E_WRONGOBJ;
@@ -947,7 +958,7 @@ static const SensorSettings DEFAULT_SETTINGS = {sizeof(SensorSettings), 1, 0, 0,
 int CVC3DCalibratorGetSettings(void *calibrator, SensorSettings *settings, double *encoderStep) {
   Calibrator *c = asCal(calibrator);
   if (!c || !settings || !encoderStep) return c ? CvStubSetError(E_PARAMETER, "no output address") : E_WRONGOBJ;
-  *settings = DEFAULT_SETTINGS, *encoderStep = c->type == CAL_FACTORS ? c->p[1] : 1;
+  *settings = DEFAULT_SETTINGS, *encoderStep = c->type == CAL_FACTORS ? c->p[1] : c->type == CAL_LASERPLANE ? c->p[9] : 1;
   return 0;
 }
 
@@ -960,6 +971,9 @@ static void calMap(const Calibrator *c, double u, double l, double r, double *p)
     double v[4] = {u, l, r, 1}, q[4];
     for (int i = 0; i < 4; i++) q[i] = k[4 * i] * v[0] + k[4 * i + 1] * v[1] + k[4 * i + 2] * v[2] + k[4 * i + 3];
     for (int i = 0; i < 3; i++) p[i] = q[i] / q[3];
+  } else if (c->type == CAL_LASERPLANE) {
+    double w = k[6] * u + k[7] * r + k[8];
+    p[0] = (k[0] * u + k[1] * r + k[2]) / w, p[1] = l * k[9], p[2] = (k[3] * u + k[4] * r + k[5]) / w;
   } else {
     p[2] = r / k[2], p[0] = (u - k[3]) * p[2] / k[0], p[1] = (l - k[4]) * p[2] / k[1];
   }
@@ -1009,14 +1023,17 @@ int CVC3DCreateCalibratedPointCloudFromRangeMapWithSettings(void *image, void *c
 }
 
 /* Text lines "key values...", '#' starts a comment:
- *   factors fx fy fz | matrixh h11 ... h44 | pinhole fx fy sz cx cy   (one of them, first)
+ *   factors fx fy fz | matrixh h11 ... h44 | pinhole fx fy sz cx cy
+ *     | laserplane h11 ... h33 step                                    (one of them, first)
  *   extrinsic tx ty tz a11 ... a33 | correction tx ty tz a11 ... a33 | ignore value */
+static const struct { const char *key; int type, n; } calKeys[] = {
+  {"factors", CAL_FACTORS, 3}, {"matrixh", CAL_MATRIXH, 16}, {"pinhole", CAL_PINHOLE, 5}, {"laserplane", CAL_LASERPLANE, 10},
+  {"extrinsic", -1, 12}, {"correction", -2, 12}, {"ignore", -3, 1}};
+enum { NKEYS = sizeof calKeys / sizeof calKeys[0] };
+
 static int loadCalibrator(const char *name, void **calibrator) {
   FILE *f = name ? fopen(name, "r") : NULL;
   if (!f) return CvStubSetError(E_FILEIO, "cannot open calibrator file '%s'", name ? name : "");
-  static const struct { const char *key; int type, n; } keys[] = {
-    {"factors", CAL_FACTORS, 3}, {"matrixh", CAL_MATRIXH, 16}, {"pinhole", CAL_PINHOLE, 5},
-    {"extrinsic", -1, 12}, {"correction", -2, 12}, {"ignore", -3, 1}};
   Calibrator *c = NULL;
   char line[1024];
   int r = 0;
@@ -1025,21 +1042,21 @@ static int loadCalibrator(const char *name, void **calibrator) {
     char *s = line + strspn(line, " \t"), *e;
     size_t kl = strcspn(s, " \t\r\n#"), i = 0;
     if (!kl) continue;
-    while (i < 6 && (strlen(keys[i].key) != kl || strncasecmp(s, keys[i].key, kl))) i++;
+    while (i < NKEYS && (strlen(calKeys[i].key) != kl || strncasecmp(s, calKeys[i].key, kl))) i++;
     double v[16];
     int n = 0;
-    for (s += kl; i < 6 && n < keys[i].n; n++, s = e)
+    for (s += kl; i < NKEYS && n < calKeys[i].n; n++, s = e)
       if (v[n] = strtod(s, &e), e == s) break;
-    if (i == 6 || n < keys[i].n || (keys[i].type > 0) == (c != NULL)) {
+    if (i == NKEYS || n < calKeys[i].n || (calKeys[i].type > 0) == (c != NULL)) {
       r = CvStubSetError(E_FILEIO, "'%s': unexpected line '%.*s'", name, (int)kl, line + strspn(line, " \t"));
-    } else if (keys[i].type > 0) {
-      if (!(c = newCal(keys[i].type, v, n))) r = E_MEMORY;
-    } else if (keys[i].type == -3) {
+    } else if (calKeys[i].type > 0) {
+      if (!(c = newCal(calKeys[i].type, v, n))) r = E_MEMORY;
+    } else if (calKeys[i].type == -3) {
       c->ignore = v[0];
     } else {
-      Affine *a = keys[i].type == -1 ? &c->extrinsic : &c->correction;
+      Affine *a = calKeys[i].type == -1 ? &c->extrinsic : &c->correction;
       memcpy(a->t, v, 3 * sizeof(double)), memcpy(a->m, v + 3, 9 * sizeof(double));
-      c->hasCorrection |= keys[i].type == -2;
+      c->hasCorrection |= calKeys[i].type == -2;
     }
   }
   uselocale(old);
@@ -1053,6 +1070,28 @@ int CVC3DLoadCalibrator(const char *fileName, void **calibrator) { return loadCa
 
 int CVC3DLoadCalibratorW(const uint16_t *fileName, void **calibrator) {
   return CVSTUB_UTF8(name, fileName, loadCalibrator(name, calibrator));
+}
+
+static void putLine(FILE *f, const char *key, const double *v, int n) {
+  fputs(key, f);
+  for (int i = 0; i < n; i++) fprintf(f, " %.17g", v[i]);
+  fputc('\n', f);
+}
+
+/* for libCVMetric's CVMWrite3DCalibrator: the file that loadCalibrator reads */
+int CVC3DStubWriteCalibrator(void *calibrator, const char *name) {
+  Calibrator *c = asCal(calibrator);
+  if (!c) return E_WRONGOBJ;
+  FILE *f = name ? fopen(name, "w") : NULL;
+  if (!f) return CvStubSetError(E_FILEIO, "cannot write '%s'", name ? name : "");
+  locale_t old = uselocale(cNumbers());
+  for (int i = 0; i < NKEYS; i++)
+    if (calKeys[i].type == c->type) putLine(f, calKeys[i].key, c->p, calKeys[i].n);
+  putLine(f, "extrinsic", (const double *)&c->extrinsic, 12);
+  if (c->hasCorrection) putLine(f, "correction", (const double *)&c->correction, 12);
+  if (!isnan(c->ignore)) putLine(f, "ignore", &c->ignore, 1);
+  uselocale(old);
+  return fclose(f) == 0 ? 0 : CvStubSetError(E_FILEIO, "cannot write '%s'", name);
 }
 
 /* ---- range maps ---- */

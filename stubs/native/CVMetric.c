@@ -4,16 +4,18 @@
  * result fitted from the points it is given by least squares:
  *   affine transformation: the 3 x 4 matrix taking the measured to the reference points;
  *   faces of the AQS-12 piece in a range map or a dense point cloud (lattice z; clouds are read
- *     through libCVCore3D's entry points): whatever segmentation method is asked, a face is a
- *     4-connected run of planar pixels (second differences over half the window size within 0.1 %
- *     of the height range, at least one range unit for integer maps) of like slope; the label
- *     image (8 bit, size of the input) numbers them by size, 1 the largest. The projected points
- *     are the centroids (x or column, y or row, z) of the 12 largest faces, ordered by x;
+ *     through the entry points of libCVCore3D, which this library is linked with): whatever
+ *     segmentation method is asked, a face is a 4-connected run of planar pixels (second
+ *     differences over half the window size within 0.1 % of the height range, at least one range
+ *     unit for integer maps) of like slope; the label image (8 bit, size of the input) numbers
+ *     them by size, 1 the largest. The projected points are the centroids (x or column, y or row,
+ *     z) of the 12 largest faces, ordered by x;
  *   reference points are given from the top plane: their z is raised by the top-base distance;
- *   intrinsic calibrator (a laser plane homography calibrator of this library: LaserPlaneMatrixH):
+ *   intrinsic calibrator (a laser plane homography calibrator of libCVCore3D: LaserPlaneMatrixH):
  *     a homography (or, without CalculateHomography, an affine map) from (column, range) to the
  *     references' (x, z), the encoder step y per row (if asked, else 1), and unless the model is
- *     None an affine extrinsic matrix on top; residuals are calibrated minus reference points;
+ *     None an affine correction of laser plane inclination on top (with its parameters for the
+ *     model SpecificTransformationParameters); residuals are calibrated minus reference points;
  *   laser plane inclination: the affine fit; for the model SpecificTransformationParameters its
  *     parameters from M = R diag(scale) K, K = [1 Syx InclinationX; 0 1 0; 0 Syz 1] (Gram-Schmidt
  *     on the columns x, z, y; R as Euler angles in degrees, R = Rz Ry Rx; so InclinationZ is 0),
@@ -22,31 +24,36 @@
  *   laser line: per column the row of the brightest pixel (ArgMax) or the centre of gravity of the
  *     pixels at or above the threshold (CoG), after a moving mean (FIRFilter Mean) of WindowSize;
  *     columns without such a pixel get range 0;
- *   calibrator files: a text file of the calibrator's type and numbers. */
+ *   calibrator files: libCVCore3D writes them, in the form its CVC3DLoadCalibrator reads. */
 #define _GNU_SOURCE
-#include <dlfcn.h>
 #include <math.h>
-#include <stdio.h>
 #include <string.h>
 #include "cvobject.h"
 #include "cvcimg.h"
 
 enum { NPOINTS = 12 };
 enum { MODEL_NONE = 0, MODEL_AFFINE = 1, MODEL_PARAMETERS = 2 };
-enum { LASERPLANE_MATRIXH = 2 }; /* calibrator type, as CVCore3D numbers them */
 
 typedef struct { double x, y, z; } P3;                               /* C# Point3Dd */
 typedef struct { P3 t; double m[9]; } Affine;                        /* C# AffineMatrix3D */
 typedef struct { P3 rot, scale; double syx, syz, incX, incZ; } Params; /* C# AffineTransformationParameters */
 typedef struct { int peak; double threshold; int filter, window; } LineParams;
 
-static const char CONFIG_TAG[] = "calibration configuration", SEGMENTOR_TAG[] = "segmentor",
-                  CALIBRATOR_TAG[] = "calibrator";
+static const char CONFIG_TAG[] = "calibration configuration", SEGMENTOR_TAG[] = "segmentor";
 
 typedef struct { CvObject obj; const char *tag; } Tagged;
 typedef struct { Tagged t; P3 ref[NPOINTS]; int homography, model, encoder; } Config;
 typedef struct { Tagged t; int cloud, method, window; double ignore; } Segmentor;
-typedef struct { Tagged t; int type; double h[9], step; Affine ext; } Calibrator;
+
+/* libCVCore3D: its point clouds and calibrators */
+int CVC3DPointCloudGetLatticeSize(void *pointCloud, int *width, int *height);
+int CVC3DPointCloudGetDatatype(void *pointCloud, int *datatype);
+int CVC3DPointCloudGetPointComponentsPointers(void *pointCloud, void **xs, intptr_t *xInc, void **ys, intptr_t *yInc,
+                                              void **zs, intptr_t *zInc, void **ws, intptr_t *wInc, size_t *numPoints);
+int CVC3DStubCreateLaserPlaneCalibrator(const double *h, double step, void **calibrator);
+int CVC3DCalibratorSetCorrectionOfLaserPlaneInclination(void *calibrator, Affine a);
+int CVC3DCalibratorSetCorrectionOfLaserPlaneInclinationParameters(void *calibrator, Affine a, Params params);
+int CVC3DStubWriteCalibrator(void *calibrator, const char *name);
 
 static void *newTagged(size_t size, const char *tag) {
   Tagged *t = cvobj_alloc(size, CVOBJ_KIND_OTHER, NULL);
@@ -295,20 +302,15 @@ static int fromRangeMap(void *img, int plane, int l, int t, int r, int b, const 
   return aoi(s, l, t, r, b);
 }
 
-/* a dense cloud through libCVCore3D (CVCore3DLib's entry points) */
+/* a dense cloud of libCVCore3D */
 static int fromCloud(void *cloud, int l, int t, int r, int b, Surface *s) {
-  void *lib = dlopen("libCVCore3D.so", RTLD_NOW);
-  int (*lattice)(void *, int *, int *) = lib ? dlsym(lib, "CVC3DPointCloudGetLatticeSize") : NULL;
-  int (*dtype)(void *, int *) = lib ? dlsym(lib, "CVC3DPointCloudGetDatatype") : NULL;
-  int (*comps)(void *, char **, intptr_t *, char **, intptr_t *, char **, intptr_t *, char **, intptr_t *, size_t *) =
-      lib ? dlsym(lib, "CVC3DPointCloudGetPointComponentsPointers") : NULL;
   char *px[4];
   intptr_t inc[4];
   size_t n;
   int dt;
-  if (!lattice || !dtype || !comps) return CvStubSetError(E_NOTSUPPORTED, "no 3D core library to read point cloud %p", cloud);
-  if (lattice(cloud, &s->w, &s->h) < 0 || dtype(cloud, &dt) < 0 ||
-      comps(cloud, &px[0], &inc[0], &px[1], &inc[1], &px[2], &inc[2], &px[3], &inc[3], &n) < 0)
+  if (CVC3DPointCloudGetLatticeSize(cloud, &s->w, &s->h) < 0 || CVC3DPointCloudGetDatatype(cloud, &dt) < 0 ||
+      CVC3DPointCloudGetPointComponentsPointers(cloud, (void **)&px[0], &inc[0], (void **)&px[1], &inc[1], (void **)&px[2],
+                                                &inc[2], (void **)&px[3], &inc[3], &n) < 0)
     return CvStubSetError(E_PARAMETER, "%p is no dense point cloud", cloud);
   if (s->w < 1 || s->h < 1 || n < (size_t)s->w * s->h) return CvStubSetError(E_PARAMETER, "%p has no lattice", cloud);
   if (!(s->p = malloc(n * sizeof(P3)))) return CvStubSetError(E_MEMORY, "out of memory");
@@ -482,24 +484,26 @@ int CVMAQS12CreateIntrinsicCalibratorFromPieceRect(void *img, int plane, int l, 
     lsqAdd(&lx, (double[]){0, 0, 0, u, v, 1, -Z * u, -Z * v}, Z);
   }
   if (!solve(lx.n, lx.r, k)) return CvStubSetError(E_ERROR, "the faces give no homography");
-  Calibrator *cb = newTagged(sizeof(Calibrator), CALIBRATOR_TAG);
-  if (!cb) return E_MEMORY;
-  cb->type = LASERPLANE_MATRIXH;
-  memcpy(cb->h, lx.r, k * sizeof(double));
-  cb->h[8] = 1;
-  double sry = 0, srr = 0;
+  double h[9] = {0}, sry = 0, srr = 0;
+  memcpy(h, lx.r, k * sizeof(double));
+  h[8] = 1;
   for (int i = 0; i < NPOINTS; i++) sry += m[i].y * c->ref[i].y, srr += m[i].y * m[i].y;
-  cb->step = c->encoder && srr > 0 ? sry / srr : 1;
+  double step = c->encoder && srr > 0 ? sry / srr : 1;
   for (int i = 0; i < NPOINTS; i++) {
-    homography(cb->h, m[i].x, m[i].z, &cal[i].x, &cal[i].z);
-    cal[i].y = cb->step * m[i].y;
+    homography(h, m[i].x, m[i].z, &cal[i].x, &cal[i].z);
+    cal[i].y = step * m[i].y;
   }
-  cb->ext = (Affine){{0}, {1, 0, 0, 0, 1, 0, 0, 0, 1}};
-  if (c->model != MODEL_NONE && !fitAffine(c->ref, cal, NPOINTS, &cb->ext)) {
-    cvobj_release(cb);
-    return E_PARAMETER;
+  Affine corr = {{0}, {1, 0, 0, 0, 1, 0, 0, 0, 1}};
+  if (c->model != MODEL_NONE && !fitAffine(c->ref, cal, NPOINTS, &corr)) return E_PARAMETER;
+  void *cb;
+  if ((e = CVC3DStubCreateLaserPlaneCalibrator(h, step, &cb))) return e;
+  if (c->model == MODEL_PARAMETERS) e = CVC3DCalibratorSetCorrectionOfLaserPlaneInclinationParameters(cb, corr, decompose(corr.m));
+  else if (c->model != MODEL_NONE) e = CVC3DCalibratorSetCorrectionOfLaserPlaneInclination(cb, corr);
+  if (e) {
+    ReleaseObject(&cb);
+    return e;
   }
-  residuals(&cb->ext, cal, c->ref, NPOINTS, res);
+  residuals(&corr, cal, c->ref, NPOINTS, res);
   *out = cb;
   return 0;
 }
@@ -572,21 +576,10 @@ int CVMExtractLaserLineFromMonoImage(void *mono, LineParams lp, int line, void *
   return 0;
 }
 
-/* ---- calibrator files ---- */
+/* ---- calibrator files: libCVCore3D's ---- */
 
-int CVMWrite3DCalibrator(void *calibrator, const char *fileName) {
-  Calibrator *c = asTagged(calibrator, CALIBRATOR_TAG);
-  if (!c) return E_PARAMETER;
-  FILE *f = fileName ? fopen(fileName, "w") : NULL;
-  if (!f) return CvStubSetError(E_FILEIO, "cannot write '%s'", fileName ? fileName : "");
-  fprintf(f, "calibrator type %d\nhomography", c->type);
-  for (int i = 0; i < 9; i++) fprintf(f, " %.17g", c->h[i]);
-  fprintf(f, "\nencoder step %.17g\nextrinsic %.17g %.17g %.17g", c->step, c->ext.t.x, c->ext.t.y, c->ext.t.z);
-  for (int i = 0; i < 9; i++) fprintf(f, " %.17g", c->ext.m[i]);
-  fprintf(f, "\n");
-  return fclose(f) == 0 ? 0 : CvStubSetError(E_FILEIO, "cannot write '%s'", fileName);
-}
+int CVMWrite3DCalibrator(void *calibrator, const char *fileName) { return CVC3DStubWriteCalibrator(calibrator, fileName); }
 
 int CVMWrite3DCalibratorW(void *calibrator, const uint16_t *fileName) {
-  return CVSTUB_UTF8(name, fileName, CVMWrite3DCalibrator(calibrator, name));
+  return CVSTUB_UTF8(name, fileName, CVC3DStubWriteCalibrator(calibrator, name));
 }
