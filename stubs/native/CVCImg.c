@@ -375,6 +375,30 @@ void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype) {
   return p;
 }
 
+double *CvStubPlanesToDoubles(void *image, int plane, int count) {
+  CvImage *img = asImage(image);
+  if (!img) return NULL;
+  if (plane < 0 || count < 1 || plane + count > img->nplanes) {
+    CvStubSetError(E_INVALIDPLANE, "planes %d..%d are not in 0..%d", plane, plane + count - 1, img->nplanes - 1);
+    return NULL;
+  }
+  double *v = malloc(sizeof(double) * img->width * img->height * count), *o = v;
+  if (!v) CvStubSetError(E_MEMORY, "out of memory for %d planes of %d x %d", count, img->width, img->height);
+  for (int k = plane; v && k < plane + count; k++) {
+    CvPlane *pl = &img->planes[k];
+    for (int y = 0; y < img->height; y++)
+      for (int x = 0; x < img->width; x++) *o++ = readPixel(pl->base + pl->vpat[x].x + pl->vpat[y].y, pl->dt);
+  }
+  return v;
+}
+
+void CvStubDoublesToPlane(void *image, int plane, const double *values) {
+  CvPlane *pl = asPlane(image, plane);
+  CvImage *img = (CvImage *)image;
+  for (int y = 0; pl && y < img->height; y++)
+    for (int x = 0; x < img->width; x++) writePixel(pl->base + pl->vpat[x].x + pl->vpat[y].y, pl->dt, *values++);
+}
+
 int GetPixel(void *image, int plane, int x, int y, int *value) {
   int dt;
   uint8_t *p = pixelAt(image, plane, x, y, &dt);

@@ -67,29 +67,6 @@ static int start(void *in, void **out) {
   return isImg(in) ? 0 : E_NOIMAGE;
 }
 
-/* a plane as w * h doubles, line by line; NULL with the error set */
-static double *readPlane(void *img, int plane) {
-  uint8_t *base;
-  CvVpaEntry *vpat;
-  if (!GetImageVPA(img, plane, (void **)&base, (void **)&vpat)) return NULL;
-  int w = ImageWidth(img), h = ImageHeight(img), dt = ImageDatatype(img, plane);
-  double *v = malloc(sizeof(double) * w * h);
-  if (!v) { oom(); return NULL; }
-  for (int y = 0; y < h; y++)
-    for (int x = 0; x < w; x++) v[y * w + x] = CvStubReadPixel(base + vpat[x].x + vpat[y].y, dt);
-  return v;
-}
-
-/* writes w * h doubles into a plane; integer types round and clamp */
-static void writePlane(void *img, int plane, const double *v) {
-  uint8_t *base;
-  CvVpaEntry *vpat;
-  if (!GetImageVPA(img, plane, (void **)&base, (void **)&vpat)) return;
-  int w = ImageWidth(img), h = ImageHeight(img), dt = ImageDatatype(img, plane);
-  for (int y = 0; y < h; y++)
-    for (int x = 0; x < w; x++) CvStubWritePixel(base + vpat[x].x + vpat[y].y, dt, v[y * w + x]);
-}
-
 static void *newImg(int planes, int w, int h, int dt) {
   void *img = NULL;
   CreateGenericImageDT(planes, w, h, dt, &img);
@@ -100,7 +77,7 @@ static void *newImg(int planes, int w, int h, int dt) {
 static int emit(void **out, int nplanes, int w, int h, int dt, double **planes) {
   void *img = newImg(nplanes, w, h, dt);
   for (int i = 0; i < nplanes; i++) {
-    if (img) writePlane(img, i, planes[i]);
+    if (img) CvStubDoublesToPlane(img, i, planes[i]);
     free(planes[i]);
   }
   *out = img;
@@ -138,10 +115,10 @@ static int perPlane(void *in, int plane, int ow, int oh, int odt, PlaneFn fn, vo
   rc = img ? 0 : lastError();
   for (int i = 0; !rc && i < count; i++) {
     j.plane = first + i, j.dt = ImageDatatype(in, j.plane);
-    double *src = readPlane(in, j.plane), *dst = calloc((size_t)j.ow * j.oh, sizeof(double));
+    double *src = CvStubPlanesToDoubles(in, j.plane, 1), *dst = calloc((size_t)j.ow * j.oh, sizeof(double));
     j.src = src, j.dst = dst;
     rc = !src ? lastError() : !dst ? oom() : fn(&j, ctx);
-    if (!rc) writePlane(img, i, dst);
+    if (!rc) CvStubDoublesToPlane(img, i, dst);
     free(src);
     free(dst);
   }
@@ -559,7 +536,7 @@ static int morphology(void *in, int type, int mw, int mh, int ox, int oy, void *
   if (type != 0 && type != 2 && type != 3 && type != 5)
     return CvStubSetError(E_PARAMETER, "unknown mask type %d", type);
   Morph m = {malloc((size_t)mw * mh), mw, mh, ox, oy, {op1, op2}};
-  double *cm = type == 0 ? readPlane(custom, 0) : NULL;
+  double *cm = type == 0 ? CvStubPlanesToDoubles(custom, 0, 1) : NULL;
   if (!m.on || (type == 0 && !cm)) { free(m.on), free(cm); return oom(); }
   for (int j = 0; j < mh; j++)
     for (int i = 0; i < mw; i++) {
@@ -633,7 +610,7 @@ typedef struct { const double *t, *values; void *timg; int cmp; } Thr;
 /* 255 where a pixel passes its plane's threshold (values: it keeps or takes values[plane]) */
 static int thresholdFn(Job *j, void *ctx) {
   Thr *c = ctx;
-  double *ti = c->timg ? readPlane(c->timg, j->plane) : NULL;
+  double *ti = c->timg ? CvStubPlanesToDoubles(c->timg, j->plane, 1) : NULL;
   if (c->timg && !ti) return lastError();
   for (int i = 0; i < j->w * j->h; i++) {
     int pass = compare(j->src[i], ti ? ti[i] : c->t[j->plane], c->cmp);
@@ -708,7 +685,7 @@ int FBlobBinariseImage(void *in, RectD *rect, int index, int low, int high, void
     return CvStubSetError(E_INVALIDPLANE, "plane %d is not in the image", index);
   int l = (int)ceil(rect->left), t = (int)ceil(rect->top), r = (int)floor(rect->right), b = (int)floor(rect->bottom);
   int w = ImageWidth(in), ow = ImageWidth(out), oh = ImageHeight(out);
-  double *v = readPlane(in, index);
+  double *v = CvStubPlanesToDoubles(in, index, 1);
   if (!v) return lastError();
   if (clipRect(&l, &t, &r, &b, w, ImageHeight(in)))
     for (int y = t; y <= b; y++)
@@ -809,7 +786,7 @@ static int bitFn(Job *j, void *ctx) {
   int64_t k = c->values ? c->values[j->plane] : 0;
   if ((c->op == OP_SHL || c->op == OP_SHR) && (k < 0 || k > 63))
     return CvStubSetError(E_PARAMETER, "shift %lld is not in 0..63", (long long)k);
-  double *o = c->other ? readPlane(c->other, j->plane) : NULL;
+  double *o = c->other ? CvStubPlanesToDoubles(c->other, j->plane, 1) : NULL;
   if (c->other && !o) return lastError();
   for (int i = 0; i < j->w * j->h; i++) j->dst[i] = bitOp(c->op, j->src[i], o ? (int64_t)o[i] : k, j->dt);
   free(o);
@@ -850,7 +827,7 @@ static int color(void *in, int nout, int odt, int stretch, ColorFn fn, const dou
     return CvStubSetError(E_INVALIDCOLORMODEL, "a colour conversion needs 3 planes, not %d", ImageDimension(in));
   int w = ImageWidth(in), h = ImageHeight(in), idt = ImageDatatype(in, 0), n = w * h;
   odt = stretch ? DT_U8 : odt ? odt : idt;
-  double *p[3] = {readPlane(in, 0), readPlane(in, 1), readPlane(in, 2)}, *o[3] = {NULL, NULL, NULL};
+  double *p[3] = {CvStubPlanesToDoubles(in, 0, 1), CvStubPlanesToDoubles(in, 1, 1), CvStubPlanesToDoubles(in, 2, 1)}, *o[3] = {NULL, NULL, NULL};
   double si = stretch ? 1 : fullOf(idt), so = stretch ? 1 : fullOf(odt), lo = HUGE_VAL, hi = -HUGE_VAL;
   for (int c = 0; c < nout; c++)
     if (!(o[c] = malloc(sizeof(double) * n))) rc = oom();
@@ -994,7 +971,7 @@ int SwapRGBChannels(void *in, const int *order, void **out) {
   double *p[64] = {NULL};
   for (int i = 0; i < n; i++) {
     if (order[i] < 0 || order[i] >= n) rc = CvStubSetError(E_INVALIDPLANE, "plane %d is not in 0..%d", order[i], n - 1);
-    if (!rc && !(p[i] = readPlane(in, order[i]))) rc = lastError();
+    if (!rc && !(p[i] = CvStubPlanesToDoubles(in, order[i], 1))) rc = lastError();
   }
   if (!rc) return emit(out, n, ImageWidth(in), ImageHeight(in), ImageDatatype(in, 0), p);
   for (int i = 0; i < 64; i++) free(p[i]);
@@ -1022,7 +999,7 @@ int CreateFilterTestImage(int width, int height, int dimension, int bitsPerPixel
       double s = sin(M_PI * ((x - cx) * (x - cx) + (y - cy) * (y - cy)) / (2 * rm));
       v[y * width + x] = (dt & CVDT_SIGNED) ? hi * s : hi * (1 + s) / 2;
     }
-  for (int p = 0; p < dimension; p++) writePlane(*out, p, v);
+  for (int p = 0; p < dimension; p++) CvStubDoublesToPlane(*out, p, v);
   free(v);
   return 0;
 }
@@ -1037,7 +1014,7 @@ int CreateGreyRamp(int width, int height, int dimension, int bitsPerPixel, int i
   for (int y = 0; y < height; y++)
     for (int x = 0; x < width; x++)
       v[y * width + x] = offset + slope * ((axisHorizontal ? x : 0) + (axisVertical ? y : 0));
-  for (int p = 0; p < dimension; p++) writePlane(*out, p, v);
+  for (int p = 0; p < dimension; p++) CvStubDoublesToPlane(*out, p, v);
   free(v);
   return 0;
 }
@@ -1064,7 +1041,7 @@ static int pattern(int w, int h, int bx, int by, int cols, int rows, int style, 
       }
       v[y * w + x] = dot == (contrast == 0) ? 0 : 255;
     }
-  writePlane(*out, 0, v);
+  CvStubDoublesToPlane(*out, 0, v);
   free(v);
   return 0;
 }
@@ -1104,7 +1081,7 @@ int CalculateMoments(void *in, int index, int left, int top, int right, int bott
   if (!m) return lastError();
   if (!isImg(in)) return E_NOIMAGE;
   int w = ImageWidth(in);
-  double *v = readPlane(in, index);
+  double *v = CvStubPlanesToDoubles(in, index, 1);
   if (!v) return lastError();
   memset(m->m, 0, sizeof m->m);
   m->left = left, m->top = top, m->valid = 1;
@@ -1178,7 +1155,7 @@ static int imageNorm(void *in, int index, int l, int t, int r, int b, int normal
   int w = ImageWidth(in);
   if (!clipRect(&l, &t, &r, &b, w, ImageHeight(in)))
     return CvStubSetError(E_PARAMETER, "the rectangle is outside the image");
-  double *v = readPlane(in, index), s = 0, n = (double)(r - l + 1) * (b - t + 1);
+  double *v = CvStubPlanesToDoubles(in, index, 1), s = 0, n = (double)(r - l + 1) * (b - t + 1);
   if (!v) return lastError();
   for (int y = t; y <= b; y++)
     for (int x = l; x <= r; x++) {
@@ -1235,7 +1212,7 @@ static int fftPlanes(void *img, double **re, double **im) {
   if (!isImg(img)) return E_NOIMAGE;
   if (ImageDimension(img) != 2 || !(ImageDatatype(img, 0) & CVDT_FLOAT) || !(ImageDatatype(img, 1) & CVDT_FLOAT))
     return CvStubSetError(E_DATATYPE, "%p is no FFT image (two float planes)", img);
-  *re = readPlane(img, 0), *im = readPlane(img, 1);
+  *re = CvStubPlanesToDoubles(img, 0, 1), *im = CvStubPlanesToDoubles(img, 1, 1);
   if (*re && *im) return 0;
   free(*re), free(*im);
   *re = *im = NULL;
@@ -1259,7 +1236,7 @@ int FFTFwd(void *in, int left, int top, int right, int bottom, int index, int no
   if (!clipRect(&left, &top, &right, &bottom, W, ImageHeight(in)))
     return CvStubSetError(E_PARAMETER, "the area is outside the image");
   int w = right - left + 1, h = bottom - top + 1, n = w * h;
-  double *v = readPlane(in, index), *p[2] = {malloc(sizeof(double) * n), calloc(n, sizeof(double))};
+  double *v = CvStubPlanesToDoubles(in, index, 1), *p[2] = {malloc(sizeof(double) * n), calloc(n, sizeof(double))};
   rc = !v ? lastError() : !p[0] || !p[1] ? oom() : 0;
   for (int y = 0; !rc && y < h; y++)
     for (int x = 0; x < w; x++) p[0][y * w + x] = v[(top + y) * W + left + x] * fftWindow(windowing, x, y, w, h);
@@ -1307,7 +1284,7 @@ int CVBImageToFFTImage(void *in, void **out) {
   int rc = start(in, out);
   if (rc) return rc;
   int w = ImageWidth(in), h = ImageHeight(in);
-  double *p[2] = {readPlane(in, 0), ImageDimension(in) > 1 ? readPlane(in, 1) : calloc((size_t)w * h, sizeof(double))};
+  double *p[2] = {CvStubPlanesToDoubles(in, 0, 1), ImageDimension(in) > 1 ? CvStubPlanesToDoubles(in, 1, 1) : calloc((size_t)w * h, sizeof(double))};
   if (p[0] && p[1]) return emit(out, 2, w, h, DT_F64, p);
   free(p[0]), free(p[1]);
   return oom();
@@ -1406,7 +1383,7 @@ static int corrMap(void *in, int ii, void *tpl, int it, int l, int t, int r, int
   int mw = r - l + 1, mh = b - t + 1;
   if (mw < 1 || mh < 1) return CvStubSetError(E_PARAMETER, "the area is empty");
   if (tw > w || th > h) return CvStubSetError(E_PARAMETER, "the template is larger than the image");
-  double *I = readPlane(in, ii), *T = readPlane(tpl, it), *m = malloc(sizeof(double) * mw * mh);
+  double *I = CvStubPlanesToDoubles(in, ii, 1), *T = CvStubPlanesToDoubles(tpl, it, 1), *m = malloc(sizeof(double) * mw * mh);
   unsigned char *f = fits ? malloc((size_t)mw * mh) : NULL;
   int rc = !I || !T ? lastError() : !m || (fits && !f) ? oom() : 0;
   for (int v = 0; !rc && v < mh; v++)
@@ -1628,7 +1605,7 @@ int FBlobExec(void *h) {
   b->res = NULL, b->count = 0;
   if (!clipRect(&l, &t, &r, &bt, W, ImageHeight(b->image))) return 0;
   int w = r - l + 1, hh = bt - t + 1, n;
-  double *v = readPlane(b->image, b->plane);
+  double *v = CvStubPlanesToDoubles(b->image, b->plane, 1);
   unsigned char *fg = malloc((size_t)w * hh);
   int *lab = malloc(sizeof(int) * w * hh);
   Stat *st = NULL;
@@ -1916,7 +1893,7 @@ static int findDots(void *img, int plane, Area2D aoi, int contrast, int minContr
   if (!areaBox(aoi, W, ImageHeight(img), &l, &t, &r, &b))
     return CvStubSetError(E_PARAMETER, "the area is outside the image");
   int w = r - l + 1, h = b - t + 1, *lab = malloc(sizeof(int) * w * h);
-  double *v = readPlane(img, plane), lo = HUGE_VAL, hi = -HUGE_VAL;
+  double *v = CvStubPlanesToDoubles(img, plane, 1), lo = HUGE_VAL, hi = -HUGE_VAL;
   unsigned char *fg = malloc((size_t)w * h);
   Stat *st = NULL;
   if (!v || !lab || !fg) { free(v), free(lab), free(fg); return v ? oom() : lastError(); }

@@ -627,11 +627,8 @@ static int mapOf(const MC *c, void *image, int l, int t, int r, int b, int step,
     return fail(E_PARAMETER, "the feature window fits nowhere in the area of interest");
   m->nx = (m->x1 - m->x0) / m->step + 1, m->ny = (m->y1 - m->y0) / m->step + 1;
   m->q = malloc(sizeof(double) * m->nx * m->ny), m->k = malloc(sizeof(int) * m->nx * m->ny);
-  double *img = malloc(sizeof(double) * W * H * c->planes), v[mcArea(c)];
+  double *img = CvStubPlanesToDoubles(image, 0, c->planes), v[mcArea(c)];
   if (!m->q || !m->k || !img) return free(img), free(m->q), free(m->k), fail(E_MEMORY, "out of memory");
-  for (int k = 0, dt; k < c->planes; k++)
-    for (int y = 0; y < H; y++)
-      for (int x = 0; x < W; x++) img[((size_t)k * H + y) * W + x] = CvStubReadPixel(CvStubPixelAt(image, k, x, y, &dt), dt);
   for (int j = 0; j < m->ny; j++)
     for (int i = 0; i < m->nx; i++) {
       int x = m->x0 + i * m->step - c->ox, y = m->y0 + j * m->step - c->oy, at = j * m->nx + i;

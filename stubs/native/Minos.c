@@ -82,24 +82,14 @@ static int newPlane(Plane *p, int w, int h) {
 
 /* a plane of an image as doubles */
 static int toPlane(void *image, int plane, Plane *p) {
-  int dt;
-  if (!CvStubPixelAt(image, plane, 0, 0, &dt) || !newPlane(p, ImageWidth(image), ImageHeight(image))) return 0;
-  for (int y = 0; y < p->h; y++)
-    for (int x = 0; x < p->w; x++) *at(p, x, y) = CvStubReadPixel(CvStubPixelAt(image, plane, x, y, &dt), dt);
-  return 1;
-}
-
-/* writes p into a plane of an image (rounded and clamped to its data type) */
-static void fromPlane(const Plane *p, void *image, int plane) {
-  int dt;
-  for (int y = 0; y < p->h; y++)
-    for (int x = 0; x < p->w; x++) CvStubWritePixel(CvStubPixelAt(image, plane, x, y, &dt), dt, *at(p, x, y));
+  p->w = ImageWidth(image), p->h = ImageHeight(image);
+  return (p->v = CvStubPlanesToDoubles(image, plane, 1)) != NULL;
 }
 
 /* a new one-plane image of p with data type dt */
 static void *imageOf(const Plane *p, int dt) {
   void *img = NULL;
-  if (CreateGenericImageDT(1, p->w, p->h, dt, &img)) fromPlane(p, img, 0);
+  if (CreateGenericImageDT(1, p->w, p->h, dt, &img)) CvStubDoublesToPlane(img, 0, p->v);
   return img;
 }
 
@@ -1626,7 +1616,7 @@ static int filter(void *image, void **result, void (*fn)(const Plane *, Plane *,
   for (int p = 0; ok && p < n; p++) {
     Plane in, out;
     ok = toPlane(image, p, &in) && newPlane(&out, w, h);
-    if (ok) fn(&in, &out, &f), fromPlane(&out, *result, p), free(out.v);
+    if (ok) fn(&in, &out, &f), CvStubDoublesToPlane(*result, p, out.v), free(out.v);
     free(in.v);
   }
   if (!ok) ReleaseObject(result);

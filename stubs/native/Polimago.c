@@ -94,12 +94,7 @@ static int pixOf(void *image, int planes, Pix *p) {
   if (!IsImage(image) || ImageDimension(image) < planes)
     return CvStubSetError(E_PARAMETER, "no image with %d planes", planes), 0;
   p->w = ImageWidth(image), p->h = ImageHeight(image), p->planes = planes;
-  if (!(p->v = malloc(sizeof(double) * p->w * p->h * planes))) return CvStubSetError(E_MEMORY, "out of memory"), 0;
-  double *o = p->v;
-  for (int k = 0, dt; k < planes; k++)
-    for (int y = 0; y < p->h; y++)
-      for (int x = 0; x < p->w; x++) *o++ = CvStubReadPixel(CvStubPixelAt(image, k, x, y, &dt), dt);
-  return 1;
+  return (p->v = CvStubPlanesToDoubles(image, 0, planes)) != NULL;
 }
 
 /* the w x h window of all planes at top left (x, y) into out; 0 if it leaves the image */

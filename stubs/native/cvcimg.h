@@ -40,6 +40,11 @@ void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype);
 /* a pixel of any data type as double; writing rounds and clamps integer types to their range */
 double CvStubReadPixel(const void *p, int datatype);
 void CvStubWritePixel(void *p, int datatype, double value);
+/* planes plane .. plane + count - 1 as width * height doubles each, plane after plane, line by line
+ * (the caller frees them); NULL with the error set */
+double *CvStubPlanesToDoubles(void *image, int plane, int count);
+/* writes width * height doubles, line by line, into a plane (rounded and clamped to its type) */
+void CvStubDoublesToPlane(void *image, int plane, const double *values);
 int ShareObject(void *handle);
 int ReleaseObject(void **handle);
 
