@@ -1220,6 +1220,21 @@ static int writeFile(const char *name, Buf *b) {
   return ok;
 }
 
+/* the size of the bytes b (0 if they could not be made); frees them */
+static intptr_t bufSize(Buf b) {
+  free(b.p);
+  return b.bad ? 0 : (intptr_t)b.n;
+}
+
+/* copies the bytes b into a buffer of size bytes, if they fit; frees them */
+static int bufToMemory(Buf b, void *buffer, intptr_t size) {
+  int ok = !b.bad && buffer && (size_t)size >= b.n;
+  if (ok) memcpy(buffer, b.p, b.n);
+  else if (!b.bad) CvStubSetError(E_PARAMETER, "the buffer needs %zu bytes", b.n);
+  free(b.p);
+  return ok;
+}
+
 static int readFile(const char *name, Buf *b) {
   FILE *f = name ? fopen(name, "rb") : NULL;
   long size = f && !fseek(f, 0, SEEK_END) ? ftell(f) : -1;
@@ -1348,19 +1363,12 @@ int WriteMTSFileW(void *mts, const uint16_t *name) { return CVSTUB_UTF8(u, name,
 
 intptr_t GetMTSSize(void *mts) {
   Mts *m = AS_MTS(mts);
-  Buf b = m ? mtsBytes(m) : (Buf){.bad = 1};
-  free(b.p);
-  return b.bad ? 0 : (intptr_t)b.n;
+  return bufSize(m ? mtsBytes(m) : (Buf){.bad = 1});
 }
 
 int MTSToMemory(void *mts, void *buffer, intptr_t size) {
   Mts *m = AS_MTS(mts);
-  Buf b = m ? mtsBytes(m) : (Buf){.bad = 1};
-  int ok = !b.bad && buffer && (size_t)size >= b.n;
-  if (ok) memcpy(buffer, b.p, b.n);
-  else if (!b.bad) CvStubSetError(E_PARAMETER, "the buffer needs %zu bytes", b.n);
-  free(b.p);
-  return ok;
+  return bufToMemory(m ? mtsBytes(m) : (Buf){.bad = 1}, buffer, size);
 }
 
 int MemoryToMTS(const void *buffer, intptr_t size, void **mts) { return (*mts = mtsFrom(buffer, size > 0 ? size : 0)) != NULL; }
@@ -1382,19 +1390,12 @@ int WriteCLFFileW(void *clf, const uint16_t *name) { return CVSTUB_UTF8(u, name,
 
 intptr_t GetCLFSize(void *clf) {
   Clf *c = AS_CLF(clf);
-  Buf b = c ? clfBytes(c) : (Buf){.bad = 1};
-  free(b.p);
-  return b.bad ? 0 : (intptr_t)b.n;
+  return bufSize(c ? clfBytes(c) : (Buf){.bad = 1});
 }
 
 int CLFToMemory(void *clf, void *buffer, intptr_t size) {
   Clf *c = AS_CLF(clf);
-  Buf b = c ? clfBytes(c) : (Buf){.bad = 1};
-  int ok = !b.bad && buffer && (size_t)size >= b.n;
-  if (ok) memcpy(buffer, b.p, b.n);
-  else if (!b.bad) CvStubSetError(E_PARAMETER, "the buffer needs %zu bytes", b.n);
-  free(b.p);
-  return ok;
+  return bufToMemory(c ? clfBytes(c) : (Buf){.bad = 1}, buffer, size);
 }
 
 int MemoryToCLF(const void *buffer, intptr_t size, void **clf) { return (*clf = clfFrom(buffer, size > 0 ? size : 0)) != NULL; }
