@@ -14,7 +14,6 @@
  * - cancellation tokens cancelled by their source; transformations (a kind and its coefficients),
  *   made by the other stand-ins through CvStubNewTransformation (CVCore2D's undistortion filters);
  *   the PFNC value names. */
-#include <dlfcn.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <string.h>
@@ -188,17 +187,8 @@ static PlaneSet *planesOf(void *img) {
   return CvStubSetError(E_MEMORY, "out of memory for planes"), NULL;
 }
 
-/* a point cloud of the 3D core (libCVCore3D, CVCore3D.c, opened at run time) is one too */
-int CVCIsPlaneEnum(void *handle) {
-  static int (*numPoints)(void *, int64_t *);
-  if (IsImage(handle)) return 1;
-  if (!numPoints) {
-    void *lib = dlopen("libCVCore3D.so", RTLD_NOW);
-    numPoints = lib ? (int (*)(void *, int64_t *))dlsym(lib, "CVC3DPointCloudGetNumPoints") : NULL;
-  }
-  int64_t n;
-  return cvobj_is(handle, CVOBJ_KIND_OTHER) && numPoints && numPoints(handle, &n) >= 0;
-}
+/* a point cloud of the 3D core (CVCore3D.c) is one too */
+int CVCIsPlaneEnum(void *handle) { return IsImage(handle) || cvobj_is(handle, CVOBJ_KIND_POINTCLOUD); }
 
 int CVCPlaneEnumGetCount(void *handle, int *count) {
   if (!IsImage(handle) || !count) return CvStubSetError(E_WRONGOBJ, "%p is no plane enumeration", handle);

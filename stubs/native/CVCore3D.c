@@ -41,7 +41,6 @@ enum { EXTRA_NONE, EXTRA_W, EXTRA_C };
 enum { LAYOUT_LINEAR = 1, LAYOUT_SEPARATEPLANAR, LAYOUT_PLANAR, LAYOUT_INTERLEAVED };
 enum { CAL_FACTORS = 1, CAL_LASERPLANE = 2, CAL_MATRIXH = 6, CAL_PINHOLE = 7 };
 enum { FMT_PLY = 1 };
-#define CLOUD_TAG 0x33445043u /* "CPD3" */
 #define CAL_TAG 0x33444c43u   /* "CLD3" */
 #define MAX_LATTICE (1 << 26)
 
@@ -62,7 +61,6 @@ typedef struct { double background; int maxWidth, maxHeight, method; } GapOption
 
 typedef struct Cloud {
   CvObject obj;
-  unsigned tag;
   int dt, extra;     /* DT_F32/DT_F64; EXTRA_* fourth value */
   int width, height; /* lattice of a dense cloud, 0 x 0 for a sparse one */
   size_t n;
@@ -106,7 +104,7 @@ static void destroyCloud(CvObject *o) {
 }
 
 static Cloud *asCloud(void *h) {
-  if (cvobj_is(h, CVOBJ_KIND_OTHER) && ((Cloud *)h)->tag == CLOUD_TAG) return h;
+  if (cvobj_is(h, CVOBJ_KIND_POINTCLOUD)) return h;
   CvStubSetError(E_WRONGOBJ, "%p is no point cloud", h);
   return NULL;
 }
@@ -128,14 +126,14 @@ static Cloud *newCloud(int dt, int extra, int width, int height, size_t n) {
     return NULL;
   }
   int es = dt == DT_F64 ? 8 : 4, nc = extra ? 4 : 3;
-  Cloud *c = cvobj_alloc(sizeof(Cloud), CVOBJ_KIND_OTHER, destroyCloud);
+  Cloud *c = cvobj_alloc(sizeof(Cloud), CVOBJ_KIND_POINTCLOUD, destroyCloud);
   if (c) c->mem = calloc(n ? n : 1, (size_t)es * nc);
   if (!c || !c->mem) {
     free(c);
     CvStubSetError(E_MEMORY, "out of memory for %zu points", n);
     return NULL;
   }
-  c->tag = CLOUD_TAG, c->dt = dt, c->extra = extra, c->width = width, c->height = height, c->n = n;
+  c->dt = dt, c->extra = extra, c->width = width, c->height = height, c->n = n;
   for (int k = 0; k < nc; k++) c->base[k] = c->mem + k * es, c->inc[k] = es * nc;
   return c;
 }
@@ -208,9 +206,9 @@ int CVC3DCreateSparsePointCloudFromPointer(void **planes, int numPlanes, int dat
   int dt = datatype & 0xFFFF;
   if (!planes || !incs || (numPlanes != 3 && numPlanes != 4) || (dt != DT_F32 && dt != DT_F64) || numPoints < 0)
     return CvStubSetError(E_PARAMETER, "unsupported planes (%d planes of type %d)", numPlanes, dt);
-  Cloud *c = cvobj_alloc(sizeof(Cloud), CVOBJ_KIND_OTHER, destroyCloud);
+  Cloud *c = cvobj_alloc(sizeof(Cloud), CVOBJ_KIND_POINTCLOUD, destroyCloud);
   if (!c) return CvStubSetError(E_MEMORY, "out of memory");
-  c->tag = CLOUD_TAG, c->dt = dt, c->extra = numPlanes == 4 ? EXTRA_W : EXTRA_NONE, c->n = (size_t)numPoints;
+  c->dt = dt, c->extra = numPlanes == 4 ? EXTRA_W : EXTRA_NONE, c->n = (size_t)numPoints;
   for (int k = 0; k < numPlanes; k++) c->base[k] = planes[k], c->inc[k] = incs[k];
   c->release = release, c->releaseUser = priv;
   return putOut(c, pointCloud);

@@ -23,7 +23,8 @@ enum {
   CVOBJ_KIND_NODEMAP,
   CVOBJ_KIND_NODE,
   CVOBJ_KIND_REGISTRY,
-  CVOBJ_KIND_OTHER
+  CVOBJ_KIND_OTHER,
+  CVOBJ_KIND_POINTCLOUD /* of the 3D core (CVCore3D.c); CVCore counts them as plane enums */
 };
 
 static inline void *cvobj_alloc(size_t size, int kind, void (*destroy)(CvObject *)) {
