@@ -176,7 +176,7 @@ namespace Evtetix.Cvb.Minos
 
 			int inX, inY, inWidth, inHeight;
 			MinosLib.GetCLFExtent(Handle, out inX, out inY, out inWidth, out inHeight);
-			clfExtent_ = new Rect(inX, inY, inWidth, inHeight);
+			clfExtent_ = new Rect(inX, inY, inX + inWidth - 1, inY + inHeight - 1);
 		}
 
 		/// <summary>

@@ -181,7 +181,7 @@ int CVOPCIdType(void *nodeId, int *type) {
 static NodeId *idOf(void *nodeId, int type) {
   NodeId *id = asId(nodeId);
   if (id && id->type != type)
-    return FAILNULL(E_NOTSUPPORTED, "node id is no %s id", type == ID_NUMERIC ? "numeric" : "string");
+    return FAILNULL(E_NOTSUPPORTED, "node id is no %s id", (const char *[]){"numeric", "string", "GUID", "byte string"}[type]);
   return id;
 }
 
@@ -198,6 +198,21 @@ int CVOPCNodeIdAsString(void *nodeId, char *identifier, intptr_t *length) {
 int CVOPCNodeIdAsStringW(void *nodeId, uint16_t *identifier, intptr_t *length) {
   NodeId *id = idOf(nodeId, ID_STRING);
   return id ? CvStubPutW((char *)id->bytes, identifier, length) : -1;
+}
+
+int CVOPCNodeIdAsGUID(void *nodeId, Guid *identifier) {
+  NodeId *id = idOf(nodeId, ID_GUID);
+  return id ? (memcpy(identifier, id->bytes, sizeof *identifier), 0) : -1;
+}
+
+/* a null buffer asks for the length; else the buffer of *length bytes gets the identifier */
+int CVOPCNodeIdAsByteString(void *nodeId, uint8_t *identifier, size_t *length) {
+  NodeId *id = idOf(nodeId, ID_BYTES);
+  if (!id) return -1;
+  if (identifier && *length < id->len) return fail(E_PARAMETER, "buffer of %zu bytes too small", *length);
+  if (identifier) memcpy(identifier, id->bytes, id->len);
+  *length = id->len;
+  return 0;
 }
 
 int CVOPCGetNodeIdExpandedText(void *nodeId, char *text, intptr_t *length) {

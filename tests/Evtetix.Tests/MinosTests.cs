@@ -60,6 +60,7 @@ namespace Evtetix.Tests
             using (var scene = Scene((35, 40, Box), (80, 15, Cross)))
             {
                 Assert.Equal(new[] { "cross", "box" }, classifier.Models.Select(m => m.Name));
+                Assert.Equal(new Rect(-6, -6, 6, 6), classifier.Extent);
                 var best = classifier.Search(scene.Planes[0], SearchMode.FindBest, new Area2D(new Rect(20, 25, 50, 55)), 1.0);
                 Assert.Equal("box", best.Name);
                 Assert.Equal(new Point2Dd(35, 40), best.Position);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Evtetix.Cvb;
 using Evtetix.Cvb.Foundation.OpcUa;
@@ -86,6 +87,20 @@ namespace Evtetix.Tests
                     Assert.Equal(ClientState.Faulted, client.State);
                     Assert.Throws<CvbException>(() => value.Value);
                 }
+            }
+        }
+
+        [Fact]
+        public void GuidAndOpaqueNodeIdsReadBackWhatTheyWereCreatedWith()
+        {
+            var guid = Guid.Parse("0f1e2d3c-4b5a-6978-8796-a5b4c3d2e1f0");
+            using (var id = new GuidNodeId(2, guid))
+            using (var same = new GuidNodeId(2, guid))
+            using (var opaque = new OpaqueNodeId(2, new byte[] { 1, 2, 3 }))
+            {
+                Assert.Equal(guid, id.Identifier);
+                Assert.True(id.Equals(same));
+                Assert.Equal(new byte[] { 1, 2, 3 }, opaque.Identifier);
             }
         }
 

@@ -169,7 +169,7 @@ namespace Evtetix.Cvb.Foundation.PInvoke
         /// </summary>
         /// <param name="nodeId">Identifier for node</param>
         /// <param name="id">GUID for node</param>
-        [DllImport(OPCUALIB, EntryPoint = "CreateCVOPCNodeIdGUID")]
+        [DllImport(OPCUALIB, EntryPoint = "CVOPCNodeIdAsGUID")]
         public static extern int GetId(IntPtr nodeId, out Guid id);
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Evtetix.Cvb.Foundation.PInvoke
         /// <param name="nodeId">Node Identifier</param>
         /// <param name="identifier">byte array identifier</param>
         /// <param name="length">length of the byte array in bytes.</param>
-        [DllImport(OPCUALIB, EntryPoint = "CreateCVOPCNodeIdByteString")]
+        [DllImport(OPCUALIB, EntryPoint = "CVOPCNodeIdAsByteString")]
         public static extern int GetOpaqueId(IntPtr nodeId, IntPtr identifier, ref UIntPtr length);
 
         /// <summary>
