@@ -198,16 +198,17 @@ namespace CSMultiCam {
 			}
 			_fpsCamera.Step();
 			
-			string statusText = PrepareStatusText(_fpsCamera.AverageStepsPerSecond);
-			string debugText = "No information available";
-			// Update Debug Information
-			if(!splitContainer.Panel2Collapsed) {
-				debugText = PrepareDebugText(_fpsCamera.AverageStepsPerSecond);
-			}
-			// Both texts are built on the acquisition thread and then handed to the UI thread.
-			// Only the label assignment runs there.
+			double fps = _fpsCamera.AverageStepsPerSecond;
+			string statusText = PrepareStatusText(fps);
+			// The status text is built on the acquisition thread and then handed to the UI thread.
+			// The debug text reads controls, so it is built on the UI thread.
 			this.BeginInvoke(new MethodInvoker(() => {
 				lblStatus.Text = statusText;
+				string debugText = "No information available";
+				// Update Debug Information
+				if(!splitContainer.Panel2Collapsed) {
+					debugText = PrepareDebugText(fps);
+				}
 				lblDebug.Text = debugText;
 			}));
 
@@ -223,15 +224,15 @@ namespace CSMultiCam {
 
         /// <summary>
         /// Returns an empty string when no acquisition is running. The timestamp is read under the
-        /// same lock btnGrab_Click uses, so _grab cannot be ended in between.
+        /// same lock btnGrab_Click uses, so _grab cannot be cleared in between.
         /// </summary>
         private string PrepareStatusText(double fps) {
-			if(_grab == null) {
-				return String.Empty;
-			}
 			string timeStamp;
             double megaByteSec;
 			lock(_acquisitionMutex) {
+				if(_grab == null) {
+					return String.Empty;
+				}
 				timeStamp = _grab.GetTimestamp();
                 // Throughput is frames per second times bytes per frame. For example, 30 FPS *
                 // 921600 bytes / 1048576 gives about 26.4 MByte/s.
@@ -323,10 +324,11 @@ namespace CSMultiCam {
         /// OnAcquisitionTerminated enables them again.
         /// </summary>
         private void btnGrab_Click(object sender, EventArgs e) {
+            AsyncAcquisitionHandler grabToEnd = null;
             lock(_acquisitionMutex) {
                 if(_grab != null) {
                     btnGrab.Enabled = false;
-                    _grab.End();
+                    grabToEnd = _grab;
                     _grab = null;
                     btnGrabberProperties.Enabled = false;
                     tsddCameraPort.Enabled = false;
@@ -339,6 +341,9 @@ namespace CSMultiCam {
                     _fpsCamera.Reset();
 			        _grab.Begin();
                 }
+            }
+            if(grabToEnd != null) {
+                grabToEnd.End();
             }
 		}
 
