@@ -896,8 +896,16 @@ namespace Evtetix.Cvb
         [DllImport(IMGLIB)]
         public static extern IntPtr GetCVBErrorCount();
 
-        [DllImport(IMGLIB)]
-        public static extern string GetCVBErrorStringPtr(int errorCode);
+        /// <summary>
+        /// The native string stays owned by the library; it is copied, not freed.
+        /// </summary>
+        public static string GetCVBErrorStringPtr(int errorCode)
+        {
+            return Marshal.PtrToStringAnsi(GetCVBErrorStringPtrNative(errorCode));
+        }
+
+        [DllImport(IMGLIB, EntryPoint = "GetCVBErrorStringPtr")]
+        private static extern IntPtr GetCVBErrorStringPtrNative(int errorCode);
 
         /// <summary>
         /// Raw-pointer overload. The caller allocates the info and context buffers, and the native

@@ -971,11 +971,15 @@ namespace Evtetix.Cvb
     [DllImport(IMGLIB)]
     public static extern System.IntPtr GetCVBErrorCount();
     /// <summary>
-    /// The return value is marshalled as a string from a native pointer. The marshaller takes
-    /// ownership of that pointer after reading it.
+    /// The return value is read as a string from a native pointer. The pointer stays owned by the
+    /// native library and is not freed here.
     /// </summary>
-    [DllImport(IMGLIB)]
-    public static extern string GetCVBErrorStringPtr(int errorCode);
+    public static string GetCVBErrorStringPtr(int errorCode)
+    {
+      return Marshal.PtrToStringAnsi(GetCVBErrorStringPtrNative(errorCode));
+    }
+    [DllImport(IMGLIB, EntryPoint = "GetCVBErrorStringPtr")]
+    private static extern System.IntPtr GetCVBErrorStringPtrNative(int errorCode);
     /// <summary>
     /// This overload takes raw buffers and reports the lengths through out parameters. It lets the
     /// caller query the sizes first without providing StringBuilders.

@@ -823,11 +823,15 @@ namespace Evtetix.Cvb
 		public static extern IntPtr GetCVBErrorCount();
 
 		/// <summary>
-		/// With a plain string return, the marshaller frees the returned native pointer using
-		/// CoTaskMemFree. The native string therefore must have been allocated with that allocator.
+		/// The native string stays owned by the library; it is copied, not freed.
 		/// </summary>
-		[DllImport(IMGLIB)]
-		public static extern string GetCVBErrorStringPtr(int errorCode);
+		public static string GetCVBErrorStringPtr(int errorCode)
+		{
+			return Marshal.PtrToStringAnsi(GetCVBErrorStringPtrNative(errorCode));
+		}
+
+		[DllImport(IMGLIB, EntryPoint = "GetCVBErrorStringPtr")]
+		private static extern IntPtr GetCVBErrorStringPtrNative(int errorCode);
 
 		/// <summary>
 		/// This raw-pointer overload leaves buffer allocation to the caller. The length outputs
