@@ -25,8 +25,13 @@ namespace Evtetix.Cvb.Wpf.Adorners
             // Correct the drag delta in respect of the actual zoom factor
             var overlay = Overlay as Overlays.Area2DOverlay;
             // Deltas arrive in display pixels and are scaled into image units here. The cast above
-            // assumes an Area2DOverlay, so a null or other overlay throws here before the null
-            // check below runs.
+            // assumes an Area2DOverlay; a null or other overlay is passed on unscaled and not moved.
+            if (overlay == null)
+            {
+                base.OnDragDelta(e);
+                return;
+            }
+
             e = new DragDeltaEventArgs(
                 e.HorizontalChange * overlay.InverseActualZoomFactor,
                 e.VerticalChange * overlay.InverseActualZoomFactor
