@@ -113,6 +113,7 @@ namespace Evtetix.Cvb.Wpf.Adorners
 				};
 			}
 			else _infoLines = null;
+			InvalidateVisual();
 		}
 
 		/// <summary>
