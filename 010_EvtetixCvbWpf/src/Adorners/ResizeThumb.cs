@@ -256,6 +256,10 @@ namespace Evtetix.Cvb.Wpf.Adorners
                 case ResizerRole.RightBottom:
                     right += translation.X;
                     break;
+                case ResizerRole.All:
+                    left += translation.X;
+                    right += translation.X;
+                    break;
             }
 
             switch (Role)
@@ -268,6 +272,10 @@ namespace Evtetix.Cvb.Wpf.Adorners
                 case ResizerRole.LeftBottom:
                 case ResizerRole.CenterBottom:
                 case ResizerRole.RightBottom:
+                    bottom += translation.Y;
+                    break;
+                case ResizerRole.All:
+                    top += translation.Y;
                     bottom += translation.Y;
                     break;
             }
