@@ -239,6 +239,12 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
         /// </summary>
         private void ParentEditor_MouseDown(object sender, MouseButtonEventArgs e)
         {
+            // Only the left button starts a line.
+            if (e.ChangedButton != MouseButton.Left)
+            {
+                return;
+            }
+
             // Abort when the surface is not the part we are interested in.
             if (!(e.OriginalSource is Controls.DisplayCanvas canvas))
             {
