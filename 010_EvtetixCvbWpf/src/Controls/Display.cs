@@ -228,11 +228,12 @@ namespace Evtetix.Cvb.Wpf.Controls
             if (canvas == null)
                 throw new InvalidOperationException("No overlay canvas associated with this display");
 
-            // The continuation runs only after a successful load. It mirrors canvas.Image back
+            // A failed load's error is passed on. After a successful load it mirrors canvas.Image back
             // into Image with _changeFromCanvas set, so OnImageChanged does not push the same
             // image back to the canvas.
             return _overlayCanvas.SetImageAsync(image).ContinueWith(t =>
             {
+                t.GetAwaiter().GetResult();
                 Action action = () => 
                 {
                     _changeFromCanvas = true;
@@ -252,7 +253,7 @@ namespace Evtetix.Cvb.Wpf.Controls
                     action();
                 else
                     Dispatcher.BeginInvoke(action);
-            }, TaskContinuationOptions.NotOnFaulted | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
+            }, TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
         }
 
         public override void OnApplyTemplate()
@@ -1633,6 +1634,16 @@ namespace Evtetix.Cvb.Wpf.Controls
                 // The handler is replayed with a null old value on every Loaded so the notifiers
                 // and handlers get attached again. Unloaded does not detach them; here they are
                 // disposed and replaced only when a canvas has already been wired up.
+                var wiredCanvas = OverlayCanvas;
+                if (wiredCanvas != null && _canvasImageViewportHeightNotifier != null)
+                {
+                    _canvasImageViewportHeightNotifier.Dispose();
+                    _canvasImageViewportHorizontalOffsetNotfier.Dispose();
+                    _canvasImageViewportVerticalOffsetNotifier.Dispose();
+                    _canvasImageViewportWidthNotfifier.Dispose();
+                    wiredCanvas.RemoveHandler(SizeChangedEvent, _overlayCanvasSizeChangedHandler);
+                    wiredCanvas.ScrollOwnerChanged -= _overlayCanvasScrollOwnerChangedHandler;
+                }
                 OnOverlayCanvasChanged(this, new DependencyPropertyChangedEventArgs(OverlayCanvasProperty, null, OverlayCanvas));
 
                 var adornerLayer = AdornerLayer.GetAdornerLayer(this);
