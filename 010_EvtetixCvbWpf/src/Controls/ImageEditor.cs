@@ -48,6 +48,17 @@ namespace Evtetix.Cvb.Wpf.Controls
     {
       if (e.OldValue is IApplicable)
         ((IApplicable)e.OldValue).Apply();
+
+      var editor = d as ImageEditor;
+      var layer = editor is null ? null : AdornerLayer.GetAdornerLayer(editor);
+      if (layer is null)
+        return;
+
+      if (e.OldValue is ImageEditorToolBase oldTool)
+        layer.Remove(oldTool);
+
+      if (editor.IsMouseOver && e.NewValue is ImageEditorToolBase newTool)
+        layer.Add(newTool);
     }
 
     /// <summary>
