@@ -37,6 +37,13 @@ namespace Evtetix.Cvb.Wpf.Converters
         for (int i = 1; i < values.Length; i++)
           product *= System.Convert.ToDouble(values[i], CultureInfo.InvariantCulture);
 
+        if (targetType == typeof(int) || targetType == typeof(int?))
+          return System.Convert.ToInt32(product);
+        if (targetType == typeof(Thickness))
+          return new Thickness(product);
+        if (targetType == typeof(GridLength))
+          return new GridLength(product);
+
         return product;
       }
       catch
