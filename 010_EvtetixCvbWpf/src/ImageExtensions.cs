@@ -69,13 +69,14 @@ namespace Evtetix.Cvb.Wpf
 
             if (fmt == PixelFormats.Bgr24) return System.Drawing.Imaging.PixelFormat.Format24bppRgb;
             if (fmt == PixelFormats.Bgr32) return System.Drawing.Imaging.PixelFormat.Format32bppArgb;
+            if (fmt == PixelFormats.Bgra32) return System.Drawing.Imaging.PixelFormat.Format32bppArgb;
             if (fmt == PixelFormats.Gray8) return System.Drawing.Imaging.PixelFormat.Format24bppRgb;
             throw new NotSupportedException(string.Format(Properties.Messages.ImageDataTypeNotSupported, fmt.ToString()));
         }
 
         private static void WriteSpecialImage(WriteableBitmap bm, Image img, Cvb.Rect sourceRect, System.Windows.Int32Rect targetRect, HighBitScaleMode mode)
         {
-            using (var tmp = img.ToBitmap(bm.PixelWidth, bm.PixelHeight, bm.GetDrawingPixelFormat(), sourceRect, new PlaneConfiguration(img), 1.0, 0, mode))
+            using (var tmp = img.ToBitmap(targetRect.Width, targetRect.Height, bm.GetDrawingPixelFormat(), sourceRect, new PlaneConfiguration(img), 1.0, 0, mode))
             {
                 // Only the temporary bitmap is locked, read-only, and it is unlocked even if
                 // WritePixels throws. The byte count passed on is Stride * Height.
