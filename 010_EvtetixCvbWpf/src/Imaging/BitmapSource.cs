@@ -265,6 +265,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
 
         protected override void CloneCore(Freezable source)
         {
+            _doInit = true;
             base.CloneCore(source);
             var original = (BitmapSource)source;
             CopyCore(original, false, false);
@@ -273,6 +274,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
 
         protected override void CloneCurrentValueCore(Freezable source)
         {
+            _doInit = true;
             base.CloneCurrentValueCore(source);
             var original = (BitmapSource)source;
             CopyCore(original, true, false);
@@ -281,6 +283,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
 
         protected override void GetAsFrozenCore(Freezable source)
         {
+            _doInit = true;
             base.GetAsFrozenCore(source);
             var original = (BitmapSource)source;
             CopyCore(original, false, true);
@@ -289,6 +292,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
 
         protected override void GetCurrentValueAsFrozenCore(Freezable source)
         {
+            _doInit = true;
             base.GetCurrentValueAsFrozenCore(source);
             var original = (BitmapSource)source;
             CopyCore(original, true, true);
