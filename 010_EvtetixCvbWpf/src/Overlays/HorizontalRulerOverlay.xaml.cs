@@ -27,7 +27,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
         {
             InitializeComponent();
 
-            ImageSourceChanged += DisplayCanvas_ImageSourceChanged;
+            ImageSourceChanged += (s, e) => DisplayCanvas_ImageSourceChanged(ParentDisplayCanvas, e);
 
             ParentDisplayCanvasChanged += delegate (object s, PropertyValueChangedEventArgs<DisplayCanvas> e)
             {
@@ -46,12 +46,18 @@ namespace Evtetix.Cvb.Wpf.Overlays
         public static readonly DependencyProperty RowProperty = DependencyProperty.Register(
             nameof(Row), typeof(double), typeof(HorizontalRulerOverlay),
             new FrameworkPropertyMetadata(double.NaN,
-                FrameworkPropertyMetadataOptions.AffectsArrange));
+                FrameworkPropertyMetadataOptions.AffectsArrange, OnRowChanged));
 
         public double Row
         {
             get => (double)GetValue(RowProperty);
             set => SetValue(RowProperty, value);
+        }
+
+        private static void OnRowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var overlay = (HorizontalRulerOverlay)d;
+            overlay.DisplayCanvas_ImageSourceChanged(overlay.ParentDisplayCanvas, null);
         }
 
         #endregion
