@@ -233,6 +233,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
         private FormattedText _text;
         private GuidelineSet _guidelineSet;
         private StreamGeometry _textBorderGeometry;
+        private bool _propertyHandlersAttached;
         #endregion // Private fields
 
         static LabeledRectOverlay()
@@ -259,7 +260,18 @@ namespace Evtetix.Cvb.Wpf.Overlays
             DefaultNonBorderOperation = RectPos.Center;
 
             // Foreground and the Font properties are not owned by this class. Their changes are
-            // observed through property descriptors instead of metadata callbacks.
+            // observed through property descriptors instead of metadata callbacks, while the
+            // overlay is loaded.
+            Loaded += (s, e) => AttachPropertyHandlers();
+            Unloaded += (s, e) => DetachPropertyHandlers();
+        }
+
+        private void AttachPropertyHandlers()
+        {
+            if (_propertyHandlersAttached)
+                return;
+            _propertyHandlersAttached = true;
+
             DependencyPropertyDescriptor.FromProperty(ForegroundProperty, typeof(LabeledRectOverlay)).
                     AddValueChanged(this, OnForegroundChanged);
             DependencyPropertyDescriptor.FromProperty(FontFamilyProperty, typeof(LabeledRectOverlay)).
@@ -272,6 +284,32 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     AddValueChanged(this, OnFontPropertyChanged);
             DependencyPropertyDescriptor.FromProperty(FontSizeProperty, typeof(LabeledRectOverlay)).
                     AddValueChanged(this, OnFontSizeChanged);
+
+            // Changes made while not loaded were not observed, so the text is brought up to date.
+            OnForegroundChanged(this, EventArgs.Empty);
+            OnFontPropertyChanged(this, EventArgs.Empty);
+            OnFontSizeChanged(this, EventArgs.Empty);
+            InvalidateVisual();
+        }
+
+        private void DetachPropertyHandlers()
+        {
+            if (!_propertyHandlersAttached)
+                return;
+            _propertyHandlersAttached = false;
+
+            DependencyPropertyDescriptor.FromProperty(ForegroundProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnForegroundChanged);
+            DependencyPropertyDescriptor.FromProperty(FontFamilyProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnFontPropertyChanged);
+            DependencyPropertyDescriptor.FromProperty(FontStyleProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnFontPropertyChanged);
+            DependencyPropertyDescriptor.FromProperty(FontWeightProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnFontPropertyChanged);
+            DependencyPropertyDescriptor.FromProperty(FontStretchProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnFontPropertyChanged);
+            DependencyPropertyDescriptor.FromProperty(FontSizeProperty, typeof(LabeledRectOverlay)).
+                    RemoveValueChanged(this, OnFontSizeChanged);
         }
 
         /// <summary>
