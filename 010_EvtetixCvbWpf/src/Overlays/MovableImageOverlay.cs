@@ -81,8 +81,8 @@ namespace Evtetix.Cvb.Wpf.Overlays
 
         private static void OnMinOverlayHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            d.CoerceValue(OverlayBase.OverlayWidthProperty);
-            d.CoerceValue(OverlayBase.RightProperty);
+            d.CoerceValue(OverlayBase.OverlayHeightProperty);
+            d.CoerceValue(OverlayBase.BottomProperty);
         }
 
         /// <summary>
