@@ -24,7 +24,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
             DependencyProperty.RegisterReadOnly("ActualZoomFactor",
                 typeof(double), typeof(OverlayCanvas),
                 new FrameworkPropertyMetadata(ActualZoomFactorDefault,
-                    FrameworkPropertyMetadataOptions.AffectsParentArrange));
+                    FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsParentArrange));
         /// <summary>
         /// Identifies the <see cref="ActualZoomFactor"/> dependency property.
         /// </summary>
