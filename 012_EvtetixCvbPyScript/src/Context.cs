@@ -96,7 +96,7 @@ namespace Evtetix.Cvb.PyScript
         /// </summary>
         public static Context CreateOrGet()
         {
-            if (_instance is null)
+            if (_instance is null || _instance.IsDisposed)
             {
                 var version = new InterpreterVersion();
                 // A negative return means failure; on success the native side has filled both the
