@@ -535,10 +535,11 @@ namespace Evtetix.Cvb.PyScript
                     Type resolvedType = typeT;
                     // typeId was passed by ref to both ObjToBuffer calls, so this reverse lookup
                     // uses the value as the native side left it. Several managed types share one
-                    // native type. The match is the first entry with that value in dictionary
-                    // enumeration, so resolvedType can differ from T before the final cast.
+                    // native type. An entry for T itself is preferred; otherwise the match is the
+                    // first entry with that value in dictionary enumeration.
                     var match = TypeMap
                         .Where(kvp => kvp.Value == typeId)            // find the type that maps to this descriptor
+                        .OrderBy(kvp => kvp.Key == typeT ? 0 : 1)
                         .FirstOrDefault();
                     // A default KeyValuePair has a null key and no TypeMap entry has one, so an
                     // unmatched lookup keeps resolvedType equal to T.
@@ -599,6 +600,10 @@ namespace Evtetix.Cvb.PyScript
                         // Only the first Marshal.SizeOf<T>() bytes of the buffer are read. For int
                         // that is four of the eight Int64 bytes, which are the low bytes on the
                         // little-endian platforms .NET Framework runs on.
+                        if (typeT == typeof(bool))
+                            return (T)(object)(Marshal.ReadByte(buffer) != 0);
+                        if (typeT == typeof(decimal))
+                            return (T)(object)(decimal)Marshal.PtrToStructure<double>(buffer);
                         return Marshal.PtrToStructure<T>(buffer);
                     }
                     finally
