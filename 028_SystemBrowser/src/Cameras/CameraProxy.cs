@@ -171,12 +171,14 @@ namespace SystemBrowser.Cameras
         /// </summary>
         private async void DisconnectTask()
         {
-            while (Device != null)
+            Device device;
+            while ((device = Device) != null)
             {
-                if (Device.ConnectionState == ConnectionState.Disconnected)
+                if (device.ConnectionState == ConnectionState.Disconnected)
                 {
                     StopGrab();
-                    await GrabTCS.Task;
+                    if (GrabTCS != null)
+                        await GrabTCS.Task;
                     Close();
 
                     DeviceDisconnected(this, EventArgs.Empty);
