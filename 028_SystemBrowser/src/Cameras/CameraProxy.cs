@@ -232,9 +232,11 @@ namespace SystemBrowser.Cameras
 
         public void StopGrab()
         {
-            // Only a running stream is aborted, so stopping twice does nothing more.
-            if (Device.Stream.IsRunning)
-                Device.Stream.Abort();
+            // Only a running stream is aborted, so stopping twice does nothing more. After a
+            // disconnect Close has already cleared Device, and there is nothing to stop.
+            var device = Device;
+            if (device != null && device.Stream.IsRunning)
+                device.Stream.Abort();
         }
         public async Task<IPAddress> ForceIP()
         {

@@ -59,6 +59,7 @@ namespace SystemBrowser.Cameras
                 StartGrab();
               }
               else { 
+                if (IsGrabbing) StopGrab();
                 CloseCamera();
               }
           }
