@@ -60,8 +60,8 @@ namespace SystemBrowser.SysInfo
     {
       Microsoft.Win32.SaveFileDialog saveFileDialog1 = new Microsoft.Win32.SaveFileDialog();
       // Default name, for example SystemReport_PC1_<short date>_9.5.7.xml. The time parts are not
-      // zero padded, and the short date follows the culture, which may contain slashes.
-      saveFileDialog1.FileName = "SystemReport_"+System.Environment.MachineName+"_"+ System.DateTime.Now.ToShortDateString()+"_"+string.Format("{0}.{1}.{2}.xml",System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
+      // zero padded, and the short date follows the culture, with any slashes replaced by dashes.
+      saveFileDialog1.FileName = "SystemReport_"+System.Environment.MachineName+"_"+ System.DateTime.Now.ToShortDateString().Replace('/', '-')+"_"+string.Format("{0}.{1}.{2}.xml",System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
       saveFileDialog1.Filter = "xml files (*.xml)|*.xml";
       saveFileDialog1.FilterIndex = 1;
       saveFileDialog1.RestoreDirectory = true;
