@@ -176,10 +176,11 @@ namespace Evtetix.Cvb {
 		/// </summary>
 		private void Trim() {
 			// Wraps by whole turns into (-PI, PI]. For example, 450° becomes 90° and -180° becomes
-			// 180°. Each loop pass removes one 2*PI, so very large values take many passes, and
+			// 180°. The value is first reduced modulo 2*PI, infinities become NaN, and
 			// NaN passes through unchanged.
 			if (!_trim) return;
 
+			_rad %= 2.0 * System.Math.PI;
 			while (_rad > System.Math.PI) _rad -= 2.0 * System.Math.PI;
 			while (_rad <= -System.Math.PI) _rad += 2.0 * System.Math.PI;
 		}
