@@ -483,9 +483,9 @@ namespace Evtetix.Cvb.Async
 
                 lock (LockAnchor)
                 {
-                    // If no worker is idle a new one is started before queuing, so a new action
-                    // never waits behind long blocking waits.
-                    if (_waitingThreads == 0)
+                    // If every idle worker already has a queued action to take, a new one is
+                    // started before queuing, so a new action never waits behind long blocking waits.
+                    if (_waitingThreads <= _actions.Count)
                     {
                         CreateWorker();
                     }
