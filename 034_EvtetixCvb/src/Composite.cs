@@ -372,6 +372,19 @@ namespace Evtetix.Cvb {
 		}
 
 		/// <summary>
+		/// Determines whether any element of the composite holds the specified native handle.
+		/// </summary>
+		private bool ContainsHandle(IntPtr handle) {
+			for (var i = 0; i < Count; i++) {
+				IntPtr childPtr;
+				int result = CVCoreLib.CompositeGetAt(Handle, i, out childPtr);
+				if (result < 0) throw CvbException.FromCvbResult(result);
+				if (childPtr == handle) return true;
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// The tests run in this order and the first match wins. A handle that passes several tests
 		/// gets the earliest wrapper type, so reordering can change the returned type.
 		/// </summary>
@@ -459,7 +472,7 @@ namespace Evtetix.Cvb {
 			if (result < 0) throw CvbException.FromCvbResult(result);
 
 			// emulate value types by addressing element by native handle..
-			if (!Contains(itemPtr)) {
+			if (!ContainsHandle(itemPtr.Handle)) {
 				// ..decache comtainer if the child is not contained anymore
 				// Note: this needs to be changed to use the count of available handles if duplicates are allowed in the future
 				_elementCache.Remove(itemPtr.Handle);
