@@ -22,7 +22,7 @@ namespace Evtetix.Cvb
          if (pc.W.HasValue)
             flags |= PointCloudFlags.XYZW;
          else
-            flags |= PointCloudFlags.Float;
+            flags |= PointCloudFlags.XYZ;
 
          if (pc.Confidence.HasValue)
             flags |= PointCloudFlags.WithConfidence;
