@@ -107,7 +107,7 @@ namespace Evtetix.Cvb.Driver
 						planeInc = new IntPtr(step);
 					}
 					layout = new LinearLayout(
-						new IntPtr(numPlanes * image.Height * Math.Abs(la[0].YInc.ToInt64())),
+						new IntPtr((numPlanes - 1) * planeInc.ToInt64() + (image.Height - 1) * Math.Abs(la[0].YInc.ToInt64()) + (image.Width - 1) * Math.Abs(la[0].XInc.ToInt64()) + planes[0].DataType.BytesPerPixel),
 						la[0].XInc, la[0].YInc, planeInc,
 						index.Select(p => p.PlaneIndex).ToArray());
 					return true;
