@@ -342,9 +342,8 @@ namespace Evtetix.Cvb.Driver
         /// </returns>
         public Composite Wait(out WaitStatus waitStatus)
         {
-            // A timeout of -1 ms is passed here, while the overloads without a status use
-            // INFINITY.
-            var timeout = UsTimeSpan.FromMilliseconds(-1);
+            // INFINITY is passed here, as in the overloads without a status.
+            var timeout = INFINITY;
             return WaitFor(timeout, out waitStatus);
         }
 
