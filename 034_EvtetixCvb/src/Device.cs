@@ -466,7 +466,7 @@ namespace Evtetix.Cvb
                 if (IsDisposed)
                     throw new ObjectDisposedException(typeof(Device).Name);
 
-                if (_nodeMaps == null)
+                if (_nodeMaps == null || _nodeMaps.IsDisposed)
                 {
                     // Either node-map capability is enough to build the dictionary.
                     if (!DriverLib.CanNodeMapHandle(Handle) && !DriverLib.CanNodeMapHandle2(Handle)) return null;

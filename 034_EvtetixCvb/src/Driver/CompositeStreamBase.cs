@@ -166,7 +166,7 @@ namespace Evtetix.Cvb.Driver
 				if( IsDisposed == true) { throw new System.ObjectDisposedException( typeof( Device).Name); }
 				// Double-checked creation: the unlocked test avoids taking the lock on every read,
 				// and the locked test keeps two threads from both creating a dictionary.
-				if( this._nodeMaps == null)
+				if( this._nodeMaps == null || this._nodeMaps.IsDisposed)
 				{
 					lock( LockAnchor)
 					{
