@@ -30,7 +30,7 @@ namespace Evtetix.Cvb.Driver
         /// </summary>
         internal DiscoveryInformation(DiscoveryInformationList parent, int index)
         {
-            Parent = parent;
+            this.parent = parent;
             _index = new IntPtr(index);
         }
 
