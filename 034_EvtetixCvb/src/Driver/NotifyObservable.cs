@@ -112,7 +112,10 @@ namespace Evtetix.Cvb.Driver
 
         // Unregisters from the driver once the last handler has been removed.
         if (_event == null)
+        {
           StandardProcessing(() => DriverLib.NOUnregister(Parent.Handle, _unregisterCookie));
+          _unregisterCookie = IntPtr.Zero;
+        }
       }
     }
 
@@ -137,6 +140,7 @@ namespace Evtetix.Cvb.Driver
           data = Marshal.PtrToStringAnsi(pBuffer);
           break;
         case Datatype.Boolean when bufferSize.ToInt64() == sizeof(bool):
+          data = *((bool*)pBuffer);
           break;
         default:
           var binaryData = new byte[bufferSize.ToInt64()];
