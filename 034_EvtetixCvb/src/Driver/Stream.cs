@@ -1002,10 +1002,12 @@ namespace Evtetix.Cvb.Driver
         private readonly List<IObserver<StreamImage>> _observers = new List<IObserver<StreamImage>>();
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly object ObserversLockAnchor = new object();
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private Task _loop;
 
         /// <summary>
-        /// The first observer starts acquisition if it is not already running. Every call starts
-        /// its own loop task, even when the observer is already in the list.
+        /// The first observer starts acquisition if it is not already running. Only the call that
+        /// adds the first observer, or finds the last loop ended, starts the loop task.
         /// </summary>
         public virtual IDisposable Subscribe(IObserver<StreamImage> observer)
         {
@@ -1016,11 +1018,16 @@ namespace Evtetix.Cvb.Driver
 
             // Start runs inside the lock, so two concurrent first subscribers cannot both start
             // acquisition.
+            Task loop = null;
             lock (ObserversLockAnchor)
             {
                 if (_observers.Count == 0 && !IsRunning)
                 {
                     Start();
+                }
+                if (_observers.Count == 0 || _loop.IsCompleted)
+                {
+                    loop = _loop = new Task(ObservableAcquisitionLoop, TaskCreationOptions.LongRunning);
                 }
 
                 // An observer is held only once, so a single Unsubscribe removes it completely.
@@ -1032,7 +1039,7 @@ namespace Evtetix.Cvb.Driver
 
             // LongRunning because the loop blocks in driver waits of up to MaxTimeoutValue for as
             // long as acquisition runs.
-            new Task(ObservableAcquisitionLoop, TaskCreationOptions.LongRunning).Start();
+            loop?.Start();
 
             return new Unsubscriber(this, observer);
         }
