@@ -232,6 +232,12 @@ namespace Evtetix.Cvb.GenApi
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly object _updatedLock = new object();
 
+        /// <summary>
+        /// Set while RaiseNativeCallException reads Name for its message on this thread.
+        /// </summary>
+        [ThreadStatic]
+        private static bool _readingNameForException;
+
         #endregion
 
         #region Construction
@@ -665,7 +671,14 @@ namespace Evtetix.Cvb.GenApi
                 var message = SystemInfo.GetLastErrorMessage();
                 if (string.IsNullOrEmpty(message))
                     message = "Error";
-                throw CvbException.FromCvbResult(result, GetType().Name + "[" + Name + "]" + ": " + message);
+                if (_readingNameForException)
+                    throw CvbException.FromCvbResult(result, GetType().Name + ": " + message);
+                string name;
+                _readingNameForException = true;
+                try { name = Name; }
+                catch { name = string.Empty; }
+                finally { _readingNameForException = false; }
+                throw CvbException.FromCvbResult(result, GetType().Name + "[" + name + "]" + ": " + message);
             }
         }
 

@@ -808,7 +808,7 @@ namespace Evtetix.Cvb.GenApi
           {
             lastErr = "Error";
           }
-          throw CvbException.FromCvbResult(result, (GetType()).Name + "[" + VendorName + " " + ModelName + " (" + TransportLayerNamespace + ")]: " + lastErr);
+          throw CvbException.FromCvbResult(result, (GetType()).Name + ": " + lastErr);
         });
     }
     #endregion
