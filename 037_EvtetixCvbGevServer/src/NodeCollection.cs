@@ -63,6 +63,12 @@ namespace Evtetix.Cvb.GevServer
                 throw new ObjectDisposedException(GetType().Name);
             }
 
+            // A node removed from its map keeps its children until it joins a map again.
+            if (Parent.NodeMap == null)
+            {
+                return;
+            }
+
             // Rebuilds from the native list and keeps existing instances, so references held by
             // callers stay valid.
             var newList = CreateChildList();

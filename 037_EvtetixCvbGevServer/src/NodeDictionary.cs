@@ -33,6 +33,12 @@ namespace Evtetix.Cvb.GevServer
                 throw new ObjectDisposedException(GetType().Name);
             }
 
+            // A node removed from its map keeps its children until it joins a map again.
+            if (Parent.NodeMap == null)
+            {
+                return;
+            }
+
             var newDict = CreateChildDictionary();
 
             // Compares by key only, so a key that is kept but now points to another node keeps its

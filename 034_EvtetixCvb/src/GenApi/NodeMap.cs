@@ -103,7 +103,7 @@ namespace Evtetix.Cvb.GenApi
     /// <param name = "nativeHandle">An existing native handle for an existing evaluation node map that will be used as the basis of the new .NET class.</param>
     public static NodeMap FromHandle(IntPtr nativeHandle)
     {
-      // Defaults to ShareObject.No, which passes the handle to ImgLib.ShareObject below.
+      // Defaults to ShareObject.No, so the map takes over the caller's reference.
       return FromHandle(nativeHandle, ShareObject.No);
     }
     /// <summary>
@@ -119,7 +119,7 @@ namespace Evtetix.Cvb.GenApi
         return null;
       }
       var nm = new NodeMap(nativeHandle);
-      if (doShare == ShareObject.No)
+      if (doShare == ShareObject.Yes)
       {
         ImgLib.ShareObject(nativeHandle);
       }
