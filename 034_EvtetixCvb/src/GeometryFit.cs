@@ -26,10 +26,10 @@ namespace Evtetix.Cvb
             var pts = new Point3Dd[0];
             while (points.Length != pts.Length)
             {
-                pl = Plane(points);
+                pts = points;
+                pl = Plane(pts);
                 // Points at a distance exactly equal to locality are kept.
-                pts = points.Where(pt => pl.DistanceToPoint(pt) <= locality).ToArray();
-                points = pts;
+                points = pts.Where(pt => pl.DistanceToPoint(pt) <= locality).ToArray();
             }
             return pl;
         }
@@ -79,9 +79,9 @@ namespace Evtetix.Cvb
             var pts = new Point3Df[0];
             while (points.Length != pts.Length)
             {
-                pl = Plane(points);
-                pts = points.Where(pt => pl.DistanceToPoint(pt) <= locality).ToArray();
-                points = pts;
+                pts = points;
+                pl = Plane(pts);
+                points = pts.Where(pt => pl.DistanceToPoint(pt) <= locality).ToArray();
             }
             return pl;
         }
