@@ -447,7 +447,7 @@ namespace Evtetix.Cvb
                     // The outcome is judged by the returned handle alone. A zero handle means the
                     // data could not be deserialized.
                     if (nativeHandle != IntPtr.Zero)
-                        return FromHandle(nativeHandle);
+                        return FromHandle(nativeHandle, ShareObject.Yes);
 
                     throw new InvalidOperationException(Messages.DeserializationFailed);
                 }
@@ -487,7 +487,7 @@ namespace Evtetix.Cvb
                 {
                     try
                     {
-                        return new MappedImage(temp.Handle, ShareObject.Yes, planes);
+                        return new MappedImage(temp.Handle, ShareObject.No, planes);
                     }
                     finally
                     {
@@ -558,9 +558,9 @@ namespace Evtetix.Cvb
             switch (mapping)
             {
                 case MappingOption.CopyPixels:
-                    return FromHandle(nativeHandle);
+                    return FromHandle(nativeHandle, ShareObject.Yes);
                 case MappingOption.LinkPixels:
-                    return new MappedImage(nativeHandle, ShareObject.No, planes.ToArray());
+                    return new MappedImage(nativeHandle, ShareObject.Yes, planes.ToArray());
                 default:
                     throw new ArgumentOutOfRangeException("mapping");
             }
@@ -600,7 +600,7 @@ namespace Evtetix.Cvb
             if (nativeImageInstance == IntPtr.Zero)
                 SystemInfo.ThrowLastError(true);
 
-            return FromHandle(nativeImageInstance);
+            return FromHandle(nativeImageInstance, ShareObject.Yes);
         }
         #region Properties
 
@@ -991,7 +991,7 @@ namespace Evtetix.Cvb
             }
 
             // The mapped image keeps this image's planes as its source planes.
-            return new MappedImage(nativeMappedImageInstance, ShareObject.No, Planes.ToArray());
+            return new MappedImage(nativeMappedImageInstance, ShareObject.Yes, Planes.ToArray());
         }
 
         /// <summary>
@@ -1023,7 +1023,7 @@ namespace Evtetix.Cvb
                 SystemInfo.ThrowLastError(true);
             }
 
-            return new MappedImage(nativeMappedImageInstance, ShareObject.No, Planes.ToArray());
+            return new MappedImage(nativeMappedImageInstance, ShareObject.Yes, Planes.ToArray());
         }
 
         /// <summary>
@@ -1107,7 +1107,7 @@ namespace Evtetix.Cvb
             if (nativeSubImage == IntPtr.Zero)
                 SystemInfo.ThrowLastError(true);
 
-            return FromHandle(nativeSubImage);
+            return FromHandle(nativeSubImage, ShareObject.Yes);
         }
 
         /// <summary>

@@ -420,7 +420,7 @@ namespace Evtetix.Cvb
             {
                 SystemInfo.ThrowLastError(true);
             }
-            return new MappedImage(map, Runtime.InteropServices.ShareObject.No, new[] { this });
+            return new MappedImage(map, Runtime.InteropServices.ShareObject.Yes, new[] { this });
         }
 
         #endregion
