@@ -43,6 +43,8 @@ namespace Evtetix.Cvb
                   throw CvbException.FromCvbResult(result, "Error getting correction of laser plane inclination");
                return Tuple.Create<AffineMatrix3D?, AffineTransformationParameters?>(value, null);
             }
+            else if (result < 0)
+               throw CvbException.FromCvbResult(result, "Error getting correction of laser plane inclination");
 
             return Tuple.Create<AffineMatrix3D?, AffineTransformationParameters?>(value, offsets);
          }
