@@ -251,7 +251,7 @@ namespace Evtetix.Cvb
 				if (DriverLib.G2GetGrabStatus(Parent.Handle, 6, out var timestamp) >= 0) {
 					result.RawTimestamp = timestamp;
 				}
-				if (oldImage != null && !oldImage.IsDisposed)
+				if (oldImage != null && !oldImage.IsDisposed && (RingBuffer.LockMode == RingBufferLockMode.Normal || !(oldImage is RingBufferImage)))
 					oldImage.Dispose();
 				_lastAcquiredImage = result;
 				return result;
