@@ -102,6 +102,10 @@ namespace Evtetix.Cvb.Foundation
                     // The array is already the exact size, so no trimming is needed.
                     return intersections;
                 }
+                else if (r < 0)
+                {
+                    SystemInfo.ThrowLastError();
+                }
                 // no intersections
                 else if (numIntersections == 0)
                 {
