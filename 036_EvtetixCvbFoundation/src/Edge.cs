@@ -699,7 +699,7 @@ namespace Evtetix.Cvb.Foundation
       if (mode == EdgeSearchMode.SecondDerivativeSubPixel)
       {
         // use the "new" OS search since it does not have a maximum edge count
-        IntPtr results = EdgeProcessing(plane, (out IntPtr x) => EdgeLib.OSFindAllEdges(plane.Parent.Handle, plane.Plane, (int)(density * 1000.0), aoi, threshold, 1, out x));
+        IntPtr results = EdgeProcessing(plane, (out IntPtr x) => EdgeLib.OSFindAllEdges(plane.Parent.Handle, plane.Plane, (int)(density * 1000.0), aoi, threshold, (int)type, out x));
         // The native list must be released even if the conversion throws, so the release sits in a
         // finally block.
         try
