@@ -66,7 +66,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa.Namespace0
         /// <summary>
         /// The source node is the parent in a server defined  hierarchy. This ReferenceType is used to support hierarchies that are defined  by Servers.
         /// </summary>
-        public static NumericNodeId Aggregates { get { return new NumericNodeId(NativeNamespace0NodeIDs.GENERATESEVENT); } }
+        public static NumericNodeId Aggregates { get { return new NumericNodeId(NativeNamespace0NodeIDs.AGGREGATES); } }
 
         /// <summary>
         /// The SubType Reference is used to define an ObjectType that others are derived from.
