@@ -12,10 +12,10 @@ namespace Evtetix.Cvb.Foundation.OpcUa.Namespace0
         public static NumericNodeId BaseDataVariable => new NumericNodeId(NativeNamespace0NodeIDs.BASEDATAVARIABLETYPE);
 
         /// <summary>
-        /// Property is built from BASEDATAVARIABLETYPE, the same constant as BaseDataVariable
-        /// above. The two properties therefore yield equal identifiers.
+        /// Property is built from PROPERTYTYPE, not the BASEDATAVARIABLETYPE constant used by
+        /// BaseDataVariable above. The two properties therefore yield different identifiers.
         /// </summary>
-        public static NumericNodeId Property => new NumericNodeId(NativeNamespace0NodeIDs.BASEDATAVARIABLETYPE);
+        public static NumericNodeId Property => new NumericNodeId(NativeNamespace0NodeIDs.PROPERTYTYPE);
 
         public static NumericNodeId DataTypeDescription => new NumericNodeId(NativeNamespace0NodeIDs.DATATYPEDESCRIPTIONTYPE);
 
