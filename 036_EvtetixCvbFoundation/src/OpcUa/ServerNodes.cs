@@ -168,7 +168,7 @@ public sealed class ServerNodes : IDisposable
              }
 
           // Retrieved node now owns an own shared instance - store in dictionary for later use
-          RequestedNodes.Add(nodeId, node);
+          RequestedNodes[nodeId] = node;
           }
 
        return node;
