@@ -68,7 +68,7 @@ namespace Evtetix.Cvb.GevServer
     public enum PayloadType : uint
     {
       Image = 1,
-      File = 2,
+      File = 3,
       ChunkImage = 0x4001
     }
 
