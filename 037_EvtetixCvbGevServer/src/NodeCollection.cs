@@ -43,7 +43,11 @@ namespace Evtetix.Cvb.GevServer
             {
                 // Only nodes that are not in the node map are disposed; nodes in the map stay
                 // owned by the map.
-                DisposeInlineNodes(Nodes);
+                if (Parent.NodeMap != null)
+                {
+                    DisposeInlineNodes(Nodes);
+                }
+
                 Nodes.Clear();
 
                 Parent = null;
@@ -205,7 +209,7 @@ namespace Evtetix.Cvb.GevServer
 
             // Nodes that are not inline are checked before the native call, so a rejected node
             // leaves both sides unchanged.
-            if (!inlineNodeAdded && item.NodeMap == null && Parent.NodeMap != item.NodeMap)
+            if (!inlineNodeAdded && (item.NodeMap == null || Parent.NodeMap != item.NodeMap))
             {
                 throw new ArgumentException("The node being added must be in the parent's node map", nameof(item));
             }
