@@ -114,10 +114,9 @@ namespace Evtetix.Cvb.GevServer
                 }
                 else if (others is IHasValueConfig<TNode, TValue>)
                 {
-                    // Recursion continues through GetTerminalRegisterNode, so below the first
-                    // level only register nodes count. A command node deeper in the chain is not
-                    // found for polling. A cyclic chain recurses without end.
-                    return GetTerminalRegisterNode(others as IHasValueConfig<TNode, TValue>);
+                    // Recursion continues with the same test, so every level of the chain is
+                    // matched alike. A cyclic chain recurses without end.
+                    return GetTerminalNode(others as IHasValueConfig<TNode, TValue>, test);
                 }
             }
 
