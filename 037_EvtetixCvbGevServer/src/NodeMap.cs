@@ -322,9 +322,11 @@ namespace Evtetix.Cvb.GevServer
                 return false;
             }
 
-            // The native removal runs before the managed one. The node keeps its NodeMap reference
-            // afterwards, and a later Add of it to another map throws.
+            // The native removal runs before the managed one. The node's NodeMap reference is
+            // cleared afterwards, so it can be added to this or another map again.
             Native.Call(Server, handle => GevServerLib.RemoveNode(handle, node.Handle));
+
+            node.NodeMap = null;
 
             return Nodes.Remove(node.Name);
         }
