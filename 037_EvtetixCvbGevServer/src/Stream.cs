@@ -194,12 +194,12 @@ namespace Evtetix.Cvb.GevServer
                     {
                         // Removal comes first so the wrapper is unrooted even if the user action
                         // throws.
-                        _nativeCallbacks.Remove(wrapper);
+                        lock (_nativeCallbacks) _nativeCallbacks.Remove(wrapper);
                         action.Invoke();
                     }
                     catch { }
                 };
-                _nativeCallbacks.Add(wrapper);
+                lock (_nativeCallbacks) _nativeCallbacks.Add(wrapper);
             }
             return wrapper;
         }
