@@ -1097,12 +1097,12 @@ namespace Evtetix.Cvb.Minos
 					{
 						return;
 					}
-					StringUtilities.UnmanagedStringCall<bool>(
+					MinosNativeCall.EnsureSuccess(StringUtilities.UnmanagedStringCall<bool>(
 						() => MinosLib.SetCLFModelDataW(Parent.Handle, index, value.Name,
 							value.AdvanceVector.X, value.AdvanceVector.Y),
 						() => MinosLib.SetCLFModelData(Parent.Handle, index, value.Name,
 							value.AdvanceVector.X, value.AdvanceVector.Y)
-						);
+						));
 				}
 			}
 		}
