@@ -58,6 +58,7 @@ namespace Evtetix.Cvb.Minos {
             this.negativesDensity_ = data.NegativesDensity;
             this.contrastTrigger_ = data.ContrastTrigger;
             this.polydromy_ = data.Polydromy;
+            this.ensembleSize_ = data.EnsembleSize;
             this.minFeatureCount_ = data.MinPairFeatures;
         }
 
