@@ -552,14 +552,14 @@ namespace Evtetix.Cvb.Minos
 
             Area2D ar;
             MinosLib.GetMTSLastFeatureWnd(Handle, out ar);
-            // Rounds by adding 0.5 and truncating toward zero. For example 2.5 becomes 3, and -2.7
-            // becomes -2.2 and then -2. Left and top come from P0, right from P1.X and bottom from
+            // Rounds by adding 0.5 and taking the floor. For example 2.5 becomes 3, and -2.7
+            // becomes -2.2 and then -3. Left and top come from P0, right from P1.X and bottom from
             // P2.Y.
             return new Rect(
-               (int)(ar.P0.X + 0.5),
-               (int)(ar.P0.Y + 0.5),
-               (int)(ar.P1.X + 0.5),
-               (int)(ar.P2.Y + 0.5));
+               (int)Math.Floor(ar.P0.X + 0.5),
+               (int)Math.Floor(ar.P0.Y + 0.5),
+               (int)Math.Floor(ar.P1.X + 0.5),
+               (int)Math.Floor(ar.P2.Y + 0.5));
          }
       }
 
@@ -1234,21 +1234,46 @@ namespace Evtetix.Cvb.Minos
          {
             instances_ = new ModelInstanceInfoCollection(parentMTS_, nativeHandle_);
             // Every ModelInfo subscribes to the training set's instance events. This includes the
-            // short-lived ones created by indexers, enumeration and InstanceInfo.Model, and each
-            // stays referenced by the set's event lists for as long as the set is alive.
-            mts.InstanceAdded += ParentMTSInstancesChanged;
-            mts.InstanceRemoved += ParentMTSInstancesChanged;
+            // short-lived ones created by indexers, enumeration and InstanceInfo.Model. The
+            // handlers hold this object only weakly and unsubscribe once it has been collected.
+            WeakReference weakSelf = new WeakReference(this);
+            EventHandler<InstanceAddedEventArgs> added = null;
+            EventHandler<InstanceRemovedEventArgs> removed = null;
+            added = (s, e) =>
+            {
+               ModelInfo self = weakSelf.Target as ModelInfo;
+               if (self != null)
+                  self.ParentMTSInstancesChanged(s, e);
+               else
+               {
+                  mts.InstanceAdded -= added;
+                  mts.InstanceRemoved -= removed;
+               }
+            };
+            removed = (s, e) =>
+            {
+               ModelInfo self = weakSelf.Target as ModelInfo;
+               if (self != null)
+                  self.ParentMTSInstancesChanged(s, e);
+               else
+               {
+                  mts.InstanceAdded -= added;
+                  mts.InstanceRemoved -= removed;
+               }
+            };
+            mts.InstanceAdded += added;
+            mts.InstanceRemoved += removed;
          }
 
          /// <summary>
-         /// Any instance added or removed anywhere in the training set rebuilds this model's image
-         /// right away, not only changes to this model's own instances.
+         /// Any instance added or removed anywhere in the training set drops this model's cached
+         /// image, not only changes to this model's own instances.
          /// </summary>
          private void ParentMTSInstancesChanged(object sender, EventArgs e)
          {
             // Instances have been added or removed => the image is regenerated
-            // by the following call.
-            _img = CreateImageRepresentation();
+            // on next access.
+            _img = null;
          }
 
          #region == and != operator overloads
@@ -1964,7 +1989,7 @@ namespace Evtetix.Cvb.Minos
 
                   MinosLib.RemoveMTSInstance(instance.nativeHandle_);
 
-                  // Every ModelInfo of this set listens for this event and rebuilds its image.
+                  // Every live ModelInfo of this set listens for this event and drops its cached image.
                   Parent.OnInstanceRemoved(args);
 
                   return true;
