@@ -198,7 +198,7 @@ namespace Evtetix.Cvb.Spectral
                     (StringBuilder s, ref IntPtr l) => CVSpectralLib.MetaDataGetFieldnameAsString(this.Handle, (int)field, s, ref l)
                 },
                 (int x) => x >= 0,
-                (int x) => { CvbException.FromCvbResult(x, "Error getting field"); }
+                (int x) => { throw CvbException.FromCvbResult(x, "Error getting field"); }
             );
         }
 
@@ -367,7 +367,7 @@ namespace Evtetix.Cvb.Spectral
                     (StringBuilder s, ref IntPtr l) => CVSpectralLib.MetaDataGetAsString(Handle, (int)field, s, ref l)
                 },
                 (int x) => x >= 0,
-                (int x) => { CvbException.FromCvbResult(x, "Error getting field"); }
+                (int x) => { throw CvbException.FromCvbResult(x, "Error getting field"); }
             );
         }
 
