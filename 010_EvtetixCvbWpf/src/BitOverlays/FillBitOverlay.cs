@@ -39,7 +39,7 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
 
         private void ParentEditor_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (CanDraw && e.OriginalSource is DisplayCanvas)
+            if (CanDraw && e.ChangedButton == MouseButton.Left && e.OriginalSource is DisplayCanvas)
             {
                 Point position = GetImagePosition(e);
                 if (ParentEditor.Image.Bounds.Contains(position))
