@@ -34,6 +34,14 @@ namespace Evtetix.Tests
             context.Eval("side = 6 * 7");
             Assert.Equal(42, context.GetItem("side").As<int>());
             Assert.True(context.Eval("side > 40").As<bool>());
+            Assert.Equal(2.5m, context.Eval("2.5").As<decimal>());
+        }
+
+        [Fact]
+        public void ContextDisposedByTheCallerIsCreatedAnew()
+        {
+            Context.CreateOrGet().Dispose();
+            Assert.Equal(42L, Context.CreateOrGet().Eval("6 * 7").As<long>());
         }
 
         [Fact]
