@@ -43,6 +43,7 @@ namespace Evtetix.Tests
                 Assert.Equal(24.5, Edge.FindFirst(plane, EdgeSearchMode.ContrastSubPixel, EdgeType.Positive, 50).X);
                 Assert.Equal(24.5, Edge.FindFirst(plane, EdgeSearchMode.IntensitySubPixel, EdgeType.Positive, 105).X);
                 Assert.Equal(EdgeResult.Empty, Edge.FindFirst(plane, EdgeSearchMode.Contrast, EdgeType.Negative, 50));
+                Assert.Empty(Edge.FindAll(plane, EdgeSearchMode.SecondDerivativeSubPixel, EdgeType.Negative, 50));
             }
         }
 

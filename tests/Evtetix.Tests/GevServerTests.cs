@@ -46,6 +46,9 @@ namespace Evtetix.Tests
                 Assert.Equal(12.5, exposure.Value);
                 Assert.True(exposure.IsFeature);
                 Assert.False(reset.IsFeature);
+                Assert.True(map.Remove(gain));
+                map.Add(gain);
+                Assert.Same(gain, map["Gain"]);
             }
         }
 
