@@ -25,6 +25,9 @@ namespace Evtetix.Tests
             var a = Deg(270);
             a.IsTrimmed = true;
             Near(-90, a.Deg);
+            var huge = System.Threading.Tasks.Task.Run(() => Angle.FromRadians(1e20, true).Rad);
+            Assert.True(huge.Wait(5000));
+            Assert.InRange(huge.Result, -Math.PI, Math.PI);
         }
 
         [Fact]

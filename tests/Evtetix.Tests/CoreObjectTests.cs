@@ -57,6 +57,9 @@ namespace Evtetix.Tests
                 img.Initialize(new Rect(3, 2, 3, 2), 11, 22, 33);
                 composite.Add(img);
                 Assert.Same(img, composite[0]);
+                composite.Add(img);
+                composite.RemoveAt(1);
+                Assert.Same(img, composite[0]);
                 Assert.Equal(CompositePurpose.Custom, composite.Purpose);
                 var planes = PlaneEnumerator.FromHandle(img.Handle, ShareObject.No);
                 Assert.Equal(3, planes.Count);
