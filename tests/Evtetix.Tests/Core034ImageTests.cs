@@ -156,6 +156,9 @@ namespace Evtetix.Tests
                     Assert.Equal(refs + 1, global::Cvb.Image.RefCount(img.Handle));
                 }
                 Assert.Equal(refs, global::Cvb.Image.RefCount(img.Handle));
+                using (var map = img.Map(new Size2D(2, 2)))
+                using (var joined = Image.FromImages(MappingOption.CopyPixels, img, img))
+                    Assert.Equal(new[] { 1, 1 }, new[] { global::Cvb.Image.RefCount(map.Handle), global::Cvb.Image.RefCount(joined.Handle) });
             }
         }
 

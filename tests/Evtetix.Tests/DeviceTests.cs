@@ -61,6 +61,8 @@ namespace Evtetix.Tests
                 using (var snapshot = device.Stream.GetSnapshot())
                     Assert.Equal(320, snapshot.Width);
                 width.Value = 640;
+                width.Dispose();
+                Assert.Throws<CvbException>(() => width.ToolTip);
             }
         }
 
