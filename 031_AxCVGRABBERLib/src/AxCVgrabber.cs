@@ -121,9 +121,7 @@ namespace AxCVGRABBERLib
 				{
 					throw new AxHost.InvalidActiveXStateException("TriggerMode", AxHost.ActiveXInvokeKind.PropertyGet); 
 				}                   
-				// The cast keeps the declared enum type even though the interface already returns
-				// it.
-				return ((CVGRABBERLib.TriggerMode)(ocx.TriggerMode));
+				return ocx.TriggerMode;
 			}
                     
 			set 
@@ -384,8 +382,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("GenerateSoftwareTrigger", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			bool generateSoftwareTriggerRet = (bool)ocx.GenerateSoftwareTrigger(triggerID);
-			return generateSoftwareTriggerRet;
+			return ocx.GenerateSoftwareTrigger(triggerID);
 		}
                 
 		/// <summary>
@@ -399,8 +396,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("ImageSize", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			bool imageSizeRet = (bool)ocx.ImageSize(imageRectCommand, ref width, ref height);
-			return imageSizeRet;
+			return ocx.ImageSize(imageRectCommand, ref width, ref height);
 		}
                 
 		/// <summary>
@@ -414,8 +410,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("ImageOffset", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			bool imageOffsetRet = (bool)ocx.ImageOffset(imageRectCommand, ref offsetX, ref offsetY);
-			return imageOffsetRet;
+			return ocx.ImageOffset(imageRectCommand, ref offsetX, ref offsetY);
 		}
                 
 		/// <summary>
@@ -429,8 +424,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("SendStringCommand", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			bool sendStringCommandRet = (bool)ocx.SendStringCommand(commandID, commandParameter, commandAnswer, ref commandAnswerSize);
-			return sendStringCommandRet;
+			return ocx.SendStringCommand(commandID, commandParameter, commandAnswer, ref commandAnswerSize);
 		}
                 
 		/// <summary>
@@ -444,8 +438,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("SendBinaryCommand", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			bool sendBinaryCommandRet = (bool)ocx.SendBinaryCommand(commandID, ref commandParameter, commandParameterSize, ref commandAnswer, ref commandAnswerSize);
-			return sendBinaryCommandRet;
+			return ocx.SendBinaryCommand(commandID, ref commandParameter, commandParameterSize, ref commandAnswer, ref commandAnswerSize);
 		}
                 
 		/// <summary>
@@ -458,8 +451,7 @@ namespace AxCVGRABBERLib
 				throw new AxHost.InvalidActiveXStateException("SendStringCommandEx", AxHost.ActiveXInvokeKind.MethodInvoke); 
 			}
                     
-			string sendStringCommandExRet = (string)ocx.SendStringCommandEx(commandID, commandOperation, commandParameter);
-			return sendStringCommandExRet;
+			return ocx.SendStringCommandEx(commandID, commandOperation, commandParameter);
 		}
                 
 		public virtual void AboutBox() 
