@@ -58,7 +58,7 @@ namespace CVCore3DViewerLib {
             // FindConnectionPoint can fail for a container that lacks this event interface; pCP
             // then stays null and Advise in add_OnSelectorBoxMove fails.
             m_ConnectionPointContainer.FindConnectionPoint(ref guid, out pCP);
-            m_ConnectionPoint = (IConnectionPoint)pCP;
+            m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         public void add_OnSelectorBoxMove(_DCVCore3DViewerEvents_OnSelectorBoxMoveEventHandler handler) {
