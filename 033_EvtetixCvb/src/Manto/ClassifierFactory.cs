@@ -151,7 +151,7 @@ namespace Evtetix.Cvb.Manto
                     // distribute the samples per image to different parameters
                     int samplesPerOperation = samplesPerImage_ / 3;
                     int numOfSymmetricOp = samplesPerOperation;
-                    int numOfTrasnlateOp = samplesPerOperation;
+                    int numOfTranslateOp = samplesPerOperation;
                     int numOfRotationOp = samplesPerOperation;
 
                     int remainder = samplesPerImage_ % 3;
@@ -161,15 +161,15 @@ namespace Evtetix.Cvb.Manto
                             numOfRotationOp += 1;
                             break;
                         case 2:
-                            numOfTrasnlateOp += 1;
+                            numOfTranslateOp += 1;
                             numOfSymmetricOp += 1;
                             break;
                     }
 
                     // The step is the range divided by the count; with a count of 0 the step falls
                     // back to 1.
-                    int dX = numOfTrasnlateOp > 0 ? TranslationRange.X / numOfTrasnlateOp : 1;
-                    int dY = numOfTrasnlateOp > 0 ? TranslationRange.Y / numOfTrasnlateOp : 1;
+                    int dX = numOfTranslateOp > 0 ? TranslationRange.X / numOfTranslateOp : 1;
+                    int dY = numOfTranslateOp > 0 ? TranslationRange.Y / numOfTranslateOp : 1;
                     int dA = numOfRotationOp > 0 ? RotationRange / numOfRotationOp : 1;
 
                     // A range smaller than the count rounds the step down to 0, so every step is
