@@ -1269,16 +1269,16 @@ namespace Evtetix.Cvb.Manto
 
             /////////////////////////////////////////////////////////////////
             // translates sample image center into Rect coordinates and converts to Point2D value
-            Point2D nd = new Point2D((mer.Right + mer.Left) / 2, (mer.Bottom + mer.Top) / 2);
+            Point2D center = new Point2D((mer.Right + mer.Left) / 2, (mer.Bottom + mer.Top) / 2);
 
             /////////////////////////////////////////////////////////////////
             // add samples from source list into the destination list
             int count = 0;
             // The count is incremented only after each add succeeds, so an exception leaves
             // earlier samples in place, and the copy is not atomic.
-            foreach (Image sms in srcList.Classes[classToCopy].Samples)
+            foreach (Image sample in srcList.Classes[classToCopy].Samples)
             {
-                dstList.AddClassSample(classToCopy, sms, nd);
+                dstList.AddClassSample(classToCopy, sample, center);
                 count++;
             }
             return count;
