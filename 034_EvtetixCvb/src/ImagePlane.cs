@@ -146,7 +146,7 @@ namespace Evtetix.Cvb
             // Unlike TryGetLinearAccess, missing linear access is an error here, raised as
             // CvbException.
             if (!TryGetLinearAccess(out var access))
-                throw CvbException.FromCvbResult(-2147483624, 
+                throw CvbException.FromCvbResult(ErrorCodes.LinearOnly, 
                                                  string.Format(Properties.Messages.LinearOnly, "Linear Access"));
             return access;
         }
@@ -157,7 +157,7 @@ namespace Evtetix.Cvb
         public LinearAccessData<T> GetLinearAccess<T>() where T : struct
         {
 			if (!TryGetLinearAccess<T>(out var access)) 
-                throw CvbException.FromCvbResult(-2147483624,
+                throw CvbException.FromCvbResult(ErrorCodes.LinearOnly,
                                                  string.Format(Properties.Messages.LinearOnly, "Linear Access"));
             return access;
         }

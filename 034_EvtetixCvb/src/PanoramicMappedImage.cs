@@ -68,7 +68,7 @@ namespace Evtetix.Cvb
 			{
 				// The native call reports only success or failure, so a fixed result code is
 				// passed.
-				throw CvbException.FromCvbResult(-2147483647);
+				throw CvbException.FromCvbResult(ErrorCodes.Error);
 			}
 			// Both sources are kept, because the panorama's buffers reference their data.
 			return new PanoramicMappedImage(hImage, image1, image2);

@@ -375,7 +375,7 @@ namespace Evtetix.Cvb.Async
             case WaitStatus.Timeout:
                 // Runs from a finally block, so this exception replaces the return value of the
                 // wait call and faults the task.
-                throw CvbException.FromCvbResult(-2147483644, string.Format(Messages.AcquisitionError, "Wait"));
+                throw CvbException.FromCvbResult(ErrorCodes.Timeout, string.Format(Messages.AcquisitionError, "Wait"));
             default:
                 break;  // do nothing
             }

@@ -125,8 +125,8 @@ namespace Evtetix.Cvb.Driver
             {
                 switch (result)
                 {
-                    case -2147483644: return WaitStatus.Timeout;
-                    case -2147483628: return WaitStatus.Abort;
+                    case ErrorCodes.Timeout: return WaitStatus.Timeout;
+                    case ErrorCodes.GrabAborted: return WaitStatus.Abort;
                 }
 
                 if (result >= 0)
@@ -181,7 +181,7 @@ namespace Evtetix.Cvb.Driver
                 // two ways of getting images never overlap.
                 if (_isRunning)
                 {
-                    throw CvbException.FromCvbResult(-2147483630, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
+                    throw CvbException.FromCvbResult(ErrorCodes.Busy, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
                 }
 
                 SetTimeout(timeSpan);
@@ -204,7 +204,7 @@ namespace Evtetix.Cvb.Driver
                 }
                 if (_isRunning)
                 {
-                    throw CvbException.FromCvbResult(-2147483630, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
+                    throw CvbException.FromCvbResult(ErrorCodes.Busy, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
                 }
 
                 // Only the flag changes here, so starting twice throws instead of being ignored.
@@ -223,7 +223,7 @@ namespace Evtetix.Cvb.Driver
                 // reported.
                 if (!_isRunning)
                 {
-                    throw CvbException.FromCvbResult(-2147483630, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
+                    throw CvbException.FromCvbResult(ErrorCodes.Busy, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
                 }
 
                 SetTimeout(timeSpan);
@@ -306,7 +306,7 @@ namespace Evtetix.Cvb.Driver
                 // as the Grabber engine.
                 if (IsRunning)
                 {
-                    throw CvbException.FromCvbResult(-2147483630, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
+                    throw CvbException.FromCvbResult(ErrorCodes.Busy, string.Format(Properties.Messages.AcquisitionError, Parent.DebugLocator));
                 }
 
                 SetTimeout(timeSpan);

@@ -72,7 +72,7 @@ namespace Evtetix.Cvb.Driver {
       else {
         // Without board select, camera select or an access-token locator the device cannot be
         // identified, so construction fails.
-        throw CvbException.FromCvbResult(-2147483631, string.Format(Messages.NoInterface, "Board- or Camera Select"));
+        throw CvbException.FromCvbResult(ErrorCodes.NoInterface, string.Format(Messages.NoInterface, "Board- or Camera Select"));
       }
     }
 

@@ -731,7 +731,7 @@ namespace Evtetix.Cvb.GenApi
             var result = GenApiLib.NListCount(Handle, (int) type, out count);
             // This one negative result code is not treated as an error; the count the native call
             // wrote is returned.
-            if (result < 0 && result != -2147483619)
+            if (result < 0 && result != ErrorCodes.WrongObject)
                 throw CvbException.FromCvbResult(result, SystemInfo.GetLastErrorMessage());
             return count;
         }
