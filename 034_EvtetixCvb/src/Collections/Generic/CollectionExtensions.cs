@@ -358,9 +358,9 @@ namespace Evtetix.Cvb.Collections.Generic {
       if (sorted == SortStatus.Unsorted) {
         en = en.OrderBy(x => x);
       }
-      var result = en.ToArray();
+      var values = en.ToArray();
       // n is the rank position, count times p.
-      var n = result.Length * p;
+      var n = values.Length * p;
       // A whole-numbered n averages the elements at n - 1 and n, clamped into range: for 1, 2, 3,
       // 4 and p = 0.5, n = 2 and the result is (2 + 3) / 2 = 2.5; p = 0 gives the first element
       // and p = 1 the last.
@@ -373,14 +373,13 @@ namespace Evtetix.Cvb.Collections.Generic {
         if (n1 < 0) {
           n1 = 0;
         }
-        if (n2 >= result.Length) {
-          n2 = result.Length - 1;
+        if (n2 >= values.Length) {
+          n2 = values.Length - 1;
         }
-        if (n1 >= result.Length) {
-          n1 = result.Length - 1;
+        if (n1 >= values.Length) {
+          n1 = values.Length - 1;
         }
-        var i = (result[n2] + result[n1]) / 2;
-        return i;
+        return (values[n2] + values[n1]) / 2;
       }
       else {
         // Otherwise the element at ceil(n) - 1 is taken: for 1 to 5 and p = 0.5, n = 2.5 and index
@@ -389,10 +388,10 @@ namespace Evtetix.Cvb.Collections.Generic {
         if (n1 < 0) {
           n1 = 0;
         }
-        if (n1 >= result.Length) {
-          n1 = result.Length;
+        if (n1 >= values.Length) {
+          n1 = values.Length;
         }
-        return result[n1];
+        return values[n1];
       }
     }
 
