@@ -422,7 +422,7 @@ namespace Evtetix.Cvb
         [DllImport(CVCORE3DLIB, EntryPoint = "CVC3DCalibratorGetCorrectionOfLaserPlaneInclination")]
         public static extern int CalibratorGetCorrectionOfLaserPlaneInclination(
             IntPtr calibrator,
-            out AffineMatrix3D instrinsicAffineMatrix
+            out AffineMatrix3D intrinsicAffineMatrix
         );
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace Evtetix.Cvb
         [DllImport(CVCORE3DLIB, EntryPoint = "CVC3DCalibratorSetCorrectionOfLaserPlaneInclination")]
         public static extern int CalibratorSetCorrectionOfLaserPlaneInclination(
             IntPtr calibrator,
-            AffineMatrix3D instrinsicAffineMatrix
+            AffineMatrix3D intrinsicAffineMatrix
         );
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace Evtetix.Cvb
         [DllImport(CVCORE3DLIB, EntryPoint = "CVC3DCalibratorGetCorrectionOfLaserPlaneInclinationParameters")]
         public static extern int CalibratorGetCorrectionOfLaserPlaneInclinationParameters(
             IntPtr calibrator,
-            out AffineMatrix3D instrinsicAffineMatrix,
+            out AffineMatrix3D intrinsicAffineMatrix,
             out AffineTransformationParameters TransformationParameters
         );
 
@@ -450,7 +450,7 @@ namespace Evtetix.Cvb
         [DllImport(CVCORE3DLIB, EntryPoint = "CVC3DCalibratorSetCorrectionOfLaserPlaneInclinationParameters")]
         public static extern int CalibratorSetCorrectionOfLaserPlaneInclinationParameters(
             IntPtr calibrator,
-            AffineMatrix3D instrinsicAffineMatrix,
+            AffineMatrix3D intrinsicAffineMatrix,
             AffineTransformationParameters TransformationParameters
         );
 
