@@ -135,12 +135,12 @@ namespace Evtetix.Cvb
         /// </summary>
         [DllImport(DRIVERLIB, CharSet = CharSet.Ansi)]
         public static extern int LoadDeviceObject(
-            string jas,
+            string accessToken,
             out IntPtr device
             );
         [DllImport(DRIVERLIB, CharSet = CharSet.Unicode)]
         public static extern int LoadDeviceObjectW(
-            string jas,
+            string accessToken,
             out IntPtr device
             );
 

@@ -56,7 +56,7 @@ namespace Evtetix.Cvb
          */
 
         [DllImport(DRIVERLIB, EntryPoint = "LoadDeviceObjectW", CharSet = CharSet.Unicode)]
-        public static extern Int32 LoadDeviceObject([MarshalAs(UnmanagedType.LPWStr)]string jas, out IntPtr device);
+        public static extern Int32 LoadDeviceObject([MarshalAs(UnmanagedType.LPWStr)]string accessToken, out IntPtr device);
 
         /*
          * Base stuff
