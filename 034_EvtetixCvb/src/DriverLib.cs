@@ -149,12 +149,12 @@ namespace Evtetix.Cvb
         /// </summary>
         [DllImport(DRIVERLIB, CharSet = CharSet.Ansi)]
         public static extern int CVDCreateOrGetDeviceObject(
-            string acessToken,
+            string accessToken,
             out IntPtr device
             );
         [DllImport(DRIVERLIB, CharSet = CharSet.Unicode)]
         public static extern int CVDCreateOrGetDeviceObjectW(
-            string acessToken,
+            string accessToken,
             out IntPtr device
             );
         #endregion
