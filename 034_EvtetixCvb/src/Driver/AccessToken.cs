@@ -283,13 +283,13 @@ namespace Evtetix.Cvb.Driver
 				{
 					if (this.TransportLayers != null)
 					{
-						var tl = TransportLayers.First() as TransportLayer;
+						var tl = TransportLayers.First();
 						// GetFileName removes the directory part of the transport layer ID, which
 						// is treated as a file path here.
 						var path = System.IO.Path.GetFileName(tl.ID);
 						if (tl.Interfaces != null)
 						{
-							var iface = tl.Interfaces.First() as Interface;
+							var iface = tl.Interfaces.First();
 							path += (PathSeparator + iface.ID);
 							if (iface.Devices != null)
 							{
