@@ -343,8 +343,7 @@ namespace Evtetix.Cvb.Driver
         public Composite Wait(out WaitStatus waitStatus)
         {
             // INFINITY is passed here, as in the overloads without a status.
-            var timeout = INFINITY;
-            return WaitFor(timeout, out waitStatus);
+            return WaitFor(INFINITY, out waitStatus);
         }
 
 
