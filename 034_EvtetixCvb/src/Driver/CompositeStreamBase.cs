@@ -475,7 +475,7 @@ namespace Evtetix.Cvb.Driver
 		public virtual void DeviceStop()
 		{
 			if( this.IsDisposed == true) { throw new System.ObjectDisposedException( this.GetType().Name); }
-			var exception = DeviceStopInteral();
+			var exception = DeviceStopInternal();
 			if( exception != null) { throw exception; }
 		}
 		/// <summary>
@@ -485,9 +485,9 @@ namespace Evtetix.Cvb.Driver
 		public virtual bool TryDeviceStop()
 		{
 			if( this.IsDisposed == true) { throw new System.ObjectDisposedException( this.GetType().Name); }
-			return DeviceStopInteral() == null;
+			return DeviceStopInternal() == null;
 		}
-		private Exception DeviceStopInteral()
+		private Exception DeviceStopInternal()
 		{
 			int result = DriverLib.StreamControlStop( this.Handle);
 			if( result < 0) { return CvbException.FromCvbResult( result); }
