@@ -135,13 +135,13 @@ namespace Evtetix.Cvb.Driver {
       lock (this.devices_) {
         // Dead keys are gathered first because the sorted list cannot be changed during
         // enumeration.
-        var krl = new List<string>();
+        var deadKeys = new List<string>();
         foreach (var kv in this.devices_) {
           if (!kv.Value.IsAlive) {
-            krl.Add(kv.Key);
+            deadKeys.Add(kv.Key);
           }
         }
-        foreach (var key in krl) {
+        foreach (var key in deadKeys) {
 
           this.devices_.Remove(key);
         }

@@ -168,13 +168,13 @@ namespace Evtetix.Cvb.Driver {
       lock (this.devices_) {
         // Dead keys are gathered first because the sorted list cannot be changed while it is being
         // enumerated.
-        var krl = new List<VinConnectionInformation>();
+        var deadKeys = new List<VinConnectionInformation>();
         foreach (var kv in this.devices_) {
           if (!kv.Value.IsAlive) {
-            krl.Add(kv.Key);
+            deadKeys.Add(kv.Key);
           }
         }
-        foreach (var key in krl) {
+        foreach (var key in deadKeys) {
 
           this.devices_.Remove(key);
         }
