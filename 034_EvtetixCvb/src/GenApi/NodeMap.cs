@@ -47,7 +47,7 @@ namespace Evtetix.Cvb.GenApi
         {
           return;
         }
-        Action<Func<int>> nmn = fn =>
+        Action<Func<int>> callChecked = fn =>
         {
           int result = fn.Invoke();
           if (result < 0)
@@ -62,7 +62,7 @@ namespace Evtetix.Cvb.GenApi
         };
 
         var numNodes = 0;
-        nmn(() =>
+        callChecked(() =>
          {
            return GenApiLib.NMNodeCount(Handle, out numNodes);
          });
