@@ -916,8 +916,7 @@ namespace Evtetix.Cvb
             {
                 // When the library has recorded no error, the failure is reported as running out
                 // of memory.
-                var cvbex = SystemInfo.GetLastError() ?? new InsufficientMemoryException();
-                throw cvbex;
+                throw SystemInfo.GetLastError() ?? new InsufficientMemoryException();
             }
 
             // The duplicate gets its own native reference and its own memory-pressure estimate.
