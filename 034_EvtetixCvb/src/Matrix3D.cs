@@ -114,8 +114,7 @@ namespace Evtetix.Cvb
          if (returnCode < 0)
             throw CvbException.FromCvbResult(returnCode, "Error calculating rotation angles.");
 
-         var result = new RotationAngles3D(Angle.FromDegrees(alpha), Angle.FromDegrees(beta), Angle.FromDegrees(gamma));
-         return result;
+         return new RotationAngles3D(Angle.FromDegrees(alpha), Angle.FromDegrees(beta), Angle.FromDegrees(gamma));
       }
 
       /// <summary>
