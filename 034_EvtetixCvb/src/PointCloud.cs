@@ -281,7 +281,7 @@ namespace Evtetix.Cvb {
             // Confidence uses its own data type, not the cloud's. A 1-byte confidence plane on
             // 1,000,000 points adds 1,000,000 bytes.
             if (PointComponents.Confidence != null) {
-                confBytes = (long)NumPoints * PointComponents.Confidence.GetValueOrDefault().DataType.BytesPerPixel;
+                confBytes = NumPoints * PointComponents.Confidence.GetValueOrDefault().DataType.BytesPerPixel;
             }
 
             return (size + confBytes);
