@@ -47,7 +47,7 @@ namespace Evtetix.Cvb
 		/// <summary>
 		/// Expects at least two values, x then y.
 		/// </summary>
-		internal Point2Dd(double[] tmp) : this(tmp[0], tmp[1])
+		internal Point2Dd(double[] xy) : this(xy[0], xy[1])
 		{
 		}
 
