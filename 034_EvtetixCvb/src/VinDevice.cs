@@ -46,7 +46,7 @@ namespace Evtetix.Cvb
 
 		internal override void OnImageAcquired(Image image)
 		{
-			(_vinImage as VinImage)?.RaisePixelContentChanged();
+			_vinImage?.RaisePixelContentChanged();
 		}
 
 		/// <summary>
@@ -98,7 +98,7 @@ namespace Evtetix.Cvb
 				// Double-checked creation: a missing or disposed image is replaced under the lock.
 				if (image == null || image.IsDisposed) {
 					lock (LockAnchor) {
-						image = _vinImage as VinImage;
+						image = _vinImage;
 						if (image == null || image.IsDisposed) {
 							image = new VinImage(this);
 							_vinImage = image;
@@ -117,7 +117,7 @@ namespace Evtetix.Cvb
 			// The field is cleared and the layout updated under the lock, so the VinImage getter
 			// cannot hand out the old image after a NewDeviceImage switch.
 			lock (LockAnchor) {
-				oldImage = _vinImage as VinImage;
+				oldImage = _vinImage;
 				if (oldImage != null && mode == DeviceUpdateMode.NewDeviceImage)
 					_vinImage = null;
 				_stream.UpdateLayout(newHandle);
