@@ -228,19 +228,19 @@ namespace Evtetix.Cvb
 				var result = DriverLib.RBBufferSeq(Parent.Handle, 0, out seqValue);
 				if (result < 0)
 					throw CvbException.FromCvbResult(result);
-				var result1 = RingBuffer[seqValue];
+				var image = RingBuffer[seqValue];
 				// The previous image is disposed only in Normal lock mode and only if it is a
 				// different buffer; in other modes it stays with its holder.
-				if (oldImage != null && !oldImage.IsDisposed && RingBuffer.LockMode == RingBufferLockMode.Normal && oldImage != result1)
+				if (oldImage != null && !oldImage.IsDisposed && RingBuffer.LockMode == RingBufferLockMode.Normal && oldImage != image)
 					oldImage.Dispose();
-				_lastAcquiredImage = result1;
+				_lastAcquiredImage = image;
 
 				// Handler exceptions are swallowed so that acquisition still returns the image.
 				try {
-					result1.RaisePixelContentChanged();
+					image.RaisePixelContentChanged();
 				} catch { }
 
-				return result1;
+				return image;
 			}
 
 			protected override StreamImage MakeSnapshotImage(IntPtr handle)
