@@ -53,7 +53,7 @@ namespace Evtetix.Cvb.CodeReader
             /// <summary>
             /// 0x40000000 is bit 30, which still fits in a positive int.
             /// </summary>
-            CVCRVS_CustumNC = unchecked((int)0x40000000)
+            CVCRVS_CustumNC = 0x40000000
         };
 
         internal enum CVCRValueSymbologyEx
