@@ -8,9 +8,9 @@ namespace Evtetix.Cvb.Spectral
 		internal ContinuousCube(System.IntPtr handle)
 			: base(handle)
 		{
-			// Rejects handles whose cube kind is not 0, so a wrapped handle always has the
-			// continuous layout.
-			if ((int)Cube.GetCubeKind(handle) != 0)
+			// Rejects handles whose cube kind is not a continuous cube, so a wrapped handle always
+			// has the continuous layout.
+			if (Cube.GetCubeKind(handle) != CubeType.ContinuousCube)
 				throw new System.ArgumentException("handle is not a continuous cube handle", "handle");
 		}
 	}
