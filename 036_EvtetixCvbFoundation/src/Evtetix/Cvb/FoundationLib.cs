@@ -208,7 +208,7 @@ namespace Evtetix.Cvb
     public extern static int AddUniformNoise(IntPtr imageIn, double lowest, double highest, int seed, out IntPtr imageOut);
 
     [DllImport(FOUNDATIONLIB)]
-    public extern static int AddGaussNoise(IntPtr imageIn, double mean, double stdDev, int seed, out IntPtr imagOut);
+    public extern static int AddGaussNoise(IntPtr imageIn, double mean, double stdDev, int seed, out IntPtr imageOut);
 
     [DllImport(FOUNDATIONLIB)]
     public extern static int CreateFilterTestImage(int width, int height, int dimension, int bitsPerPixel, bool signed, bool asFloat, out IntPtr imageOut);
@@ -242,7 +242,7 @@ namespace Evtetix.Cvb
     public extern static int DivideImages(IntPtr imageIn1, IntPtr imageIn2, int upShift, out IntPtr imageOut);
 
     [DllImport(FOUNDATIONLIB)]
-    public extern static int DivideConstant(IntPtr imaegIn, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] values, out IntPtr imageOut);
+    public extern static int DivideConstant(IntPtr imageIn, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] values, out IntPtr imageOut);
 
     [DllImport(FOUNDATIONLIB)]
     public extern static int AbsoluteImage(IntPtr imageIn, out IntPtr imageOut);
@@ -638,7 +638,7 @@ namespace Evtetix.Cvb
     /// arrays.
     /// </summary>
     [DllImport(FOUNDATIONLIB)]
-    public extern static int ForwardWaveletTransform(IntPtr imageIn, int fitlerType, int anchorLow, int anchorHigh, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] lowpassFilter, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] highpassFilter, int lengthFilter, out IntPtr imgApproximation, out IntPtr imgDetailX, out IntPtr imgDetailY, out IntPtr imgDetailXY);
+    public extern static int ForwardWaveletTransform(IntPtr imageIn, int filterType, int anchorLow, int anchorHigh, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] lowpassFilter, [In, Out, MarshalAs(UnmanagedType.LPArray)] double[] highpassFilter, int lengthFilter, out IntPtr imgApproximation, out IntPtr imgDetailX, out IntPtr imgDetailY, out IntPtr imgDetailXY);
 
     /// <summary>
     /// The filter arrays and lengthFilter must describe the same filters used for the forward
