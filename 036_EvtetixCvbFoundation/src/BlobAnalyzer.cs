@@ -27,14 +27,14 @@ namespace Evtetix.Cvb.Foundation
       // rejected before that handle is used.
       if (plane.Parent.IsDisposed)
         throw new ObjectDisposedException(plane.Parent.GetType().Name);
-      IntPtr num = FoundationLib.FBlobCreate(plane.Parent.Handle, plane.Plane);
+      IntPtr handle = FoundationLib.FBlobCreate(plane.Parent.Handle, plane.Plane);
       // A zero handle means native creation failed; no fields are set, so the finalizer sees a
       // null handle.
-      if (num == IntPtr.Zero)
+      if (handle == IntPtr.Zero)
         throw CvbException.FromCvbResult(-2147483620);
       // Holding the plane keeps its parent image reachable for as long as this analyzer is.
       this._plane = plane;
-      this._handle = new SafeCvbObjectHandle(num);
+      this._handle = new SafeCvbObjectHandle(handle);
     }
 
     ~BlobAnalyzer()
@@ -127,10 +127,10 @@ namespace Evtetix.Cvb.Foundation
       // Execution must come before the count, because the count is read from the last run. Filters
       // and the AOI set earlier apply here.
       Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobExec(this.Handle)));
-      int num1 = Processing.StandardProcessing<int>(new Processing.StandardProcessingFunction1<int>(this.GetNumBlobs));
+      int blobCount = Processing.StandardProcessing<int>(new Processing.StandardProcessingFunction1<int>(this.GetNumBlobs));
       // A run that finds no objects gives an empty array.
-      BlobResult[] blobResultArray = new BlobResult[num1];
-      for (int index = 0; index < num1; ++index)
+      BlobResult[] blobResultArray = new BlobResult[blobCount];
+      for (int index = 0; index < blobCount; ++index)
         blobResultArray[index] = new BlobResult(this, index);
       return blobResultArray;
     }
