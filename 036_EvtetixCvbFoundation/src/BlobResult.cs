@@ -19,10 +19,10 @@ namespace Evtetix.Cvb.Foundation {
       // must have run before this constructor is called.
       FoundationLib.FBlobGetCenterEx(analyzer.Handle, index, out x_, out y_);
       this.Center = new Point2Dd(x_, y_);
-      int slop;
+      int size;
       // The native call returns the size as an integer; it is stored in a double property.
-      FoundationLib.FBlobGetSize(analyzer.Handle, index, out slop);
-      this.Size = slop;
+      FoundationLib.FBlobGetSize(analyzer.Handle, index, out size);
+      this.Size = size;
       int l, t, r, b;
       FoundationLib.FBlobGetBoundingBoxEx(analyzer.Handle, index, out l, out t, out r, out b);
       // r and b are passed to Size2D as width and height without subtracting l and t.
