@@ -23,10 +23,10 @@ namespace Evtetix.Cvb.Foundation {
       // The native call returns the size as an integer; it is stored in a double property.
       FoundationLib.FBlobGetSize(analyzer.Handle, index, out size);
       this.Size = size;
-      int l, t, r, b;
-      FoundationLib.FBlobGetBoundingBoxEx(analyzer.Handle, index, out l, out t, out r, out b);
-      // r and b are passed to Size2D as width and height without subtracting l and t.
-      this.BoundingBox = new Rect() {Location = new Point2D(l, t), Size = new Size2D(r, b)};
+      int x, y, width, height;
+      FoundationLib.FBlobGetBoundingBoxEx(analyzer.Handle, index, out x, out y, out width, out height);
+      // The native call gives the box's width and height, so they go to Size2D as they are.
+      this.BoundingBox = new Rect() {Location = new Point2D(x, y), Size = new Size2D(width, height)};
       double min, max, ratio, angle;
       FoundationLib.FBlobGetMoments(analyzer.Handle, index, out min, out max, out ratio, out angle);
       this.MinimumMoment = min;
