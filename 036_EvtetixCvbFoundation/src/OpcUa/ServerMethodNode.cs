@@ -220,7 +220,7 @@ public class ServerMethodNode : ServerNodeBase, IServerMethodNode
   #endregion
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  private IntPtr _callbackCooky;
+  private IntPtr _callbackCookie;
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   private readonly OpcUaLib.NodeCallback _called;
@@ -374,7 +374,7 @@ public class ServerMethodNode : ServerNodeBase, IServerMethodNode
     {
     if (disposing)
        { // N.B. ignore result on purpose here
-       OpcUaLib.NDeregisterMethodCallback(Handle, _callbackCooky);
+       OpcUaLib.NDeregisterMethodCallback(Handle, _callbackCookie);
        }
     base.Dispose(disposing);
     }
@@ -392,7 +392,7 @@ public class ServerMethodNode : ServerNodeBase, IServerMethodNode
       { // if the server is currently set...
       if (Server != null)
          { // deregister callbacks, as those are bound to this instance of OpcServer
-         OpcUaLib.NDeregisterMethodCallback(Handle, _callbackCooky);
+         OpcUaLib.NDeregisterMethodCallback(Handle, _callbackCookie);
          }
 
       // set base member
@@ -409,7 +409,7 @@ public class ServerMethodNode : ServerNodeBase, IServerMethodNode
   private void RegisterCallbacks()
     {
     // The cookie is needed later to deregister exactly this registration.
-    var result = OpcUaLib.NRegisterMethodCallback(Handle, _called, IntPtr.Zero, out _callbackCooky);
+    var result = OpcUaLib.NRegisterMethodCallback(Handle, _called, IntPtr.Zero, out _callbackCookie);
     if (result < 0)
        { // throw exception
        throw CvbException.FromCvbResult(result, OpcUaLib.GetLastErrorText());

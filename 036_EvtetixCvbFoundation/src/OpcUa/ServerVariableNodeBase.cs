@@ -16,7 +16,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
         /// later.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        IntPtr m_callbackCooky;
+        IntPtr m_callbackCookie;
 
         /// <summary>
         /// The delegates are kept in fields so the garbage collector cannot reclaim them while
@@ -90,7 +90,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
             // in that case.
             if (Server != null)
             {
-                OpcUaLib.NDeregisterVariableCallback(Handle, m_callbackCooky);
+                OpcUaLib.NDeregisterVariableCallback(Handle, m_callbackCookie);
             }
 
             base.Dispose(disposing);
@@ -111,7 +111,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
             {
                 if (Server != null)
                 {
-                    OpcUaLib.NDeregisterVariableCallback(Handle, m_callbackCooky);
+                    OpcUaLib.NDeregisterVariableCallback(Handle, m_callbackCookie);
                 }
 
                 base.Server = value;
@@ -127,7 +127,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
         {
             // The private data pointer is zero because the handlers ignore it. A negative result
             // throws with the native error text.
-            var ret = OpcUaLib.NRegisterVariableCallback(Handle, m_read, m_written, IntPtr.Zero, out m_callbackCooky);
+            var ret = OpcUaLib.NRegisterVariableCallback(Handle, m_read, m_written, IntPtr.Zero, out m_callbackCookie);
             if (ret < 0)
             {
                 throw CvbException.FromCvbResult(ret, OpcUaLib.GetLastErrorText());
