@@ -303,15 +303,15 @@ namespace Evtetix.Cvb.Foundation {
       switch (val)
       {
         case -201:
-          return -2147483605;
+          return ErrorCodes.Overflow;
         case -101:
-          return -2147483632;
+          return ErrorCodes.NoImage;
         case -102:
-          return -2147483622;
+          return ErrorCodes.InvalidDimension;
         case -104:
-          return -2147483620;
+          return ErrorCodes.InvalidDatatype;
         case 1:
-          return -2147483647;
+          return ErrorCodes.Error;
         default:
           return val;
       }

@@ -31,7 +31,7 @@ namespace Evtetix.Cvb.Foundation
       // A zero handle means native creation failed; no fields are set, so the finalizer sees a
       // null handle.
       if (handle == IntPtr.Zero)
-        throw CvbException.FromCvbResult(-2147483620);
+        throw CvbException.FromCvbResult(ErrorCodes.InvalidDatatype);
       // Holding the plane keeps its parent image reachable for as long as this analyzer is.
       this._plane = plane;
       this._handle = new SafeCvbObjectHandle(handle);

@@ -80,7 +80,7 @@ namespace Evtetix.Cvb.Foundation
 				// A zero handle means the regression failed without returning a code, so a fixed
 				// error code is used instead.
 				if (line == IntPtr.Zero)
-					throw CvbException.FromCvbResult(-2147483647);
+					throw CvbException.FromCvbResult(ErrorCodes.Error);
 
 				double distance;
 				int result = FoundationLib.GetLine2DOriginDistance(line, out distance);

@@ -69,7 +69,7 @@ namespace Evtetix.Cvb.Foundation
 
                 var r = FoundationLib.IntersectCurve2DWithLine((IntPtr)curvePtr, curve.Length, line.Normal, line.Distance, intersections.Length, (IntPtr)intersectionsPtr, out numIntersections);
                 // if there are too many intersections, retry
-                if (r == -2147483622)
+                if (r == ErrorCodes.InvalidDimension)
                 {
                     // The error result came back without a count, so there is nothing to retry
                     // with.

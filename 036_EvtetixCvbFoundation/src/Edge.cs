@@ -793,7 +793,7 @@ namespace Evtetix.Cvb.Foundation
       // Floating-point planes are rejected here, and the exception is built from a native result
       // code.
       if (plane.DataType.IsFloat)
-        throw CvbException.FromCvbResult(-2147483620);
+        throw CvbException.FromCvbResult(ErrorCodes.InvalidDatatype);
     }
 
     /// <summary>

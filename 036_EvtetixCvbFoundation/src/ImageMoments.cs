@@ -98,7 +98,7 @@ namespace Evtetix.Cvb.Foundation
             // returned.
             if (hndl == (IntPtr)0)
             {
-                throw CvbException.FromCvbResult(-2147483643);
+                throw CvbException.FromCvbResult(ErrorCodes.Memory);
             }
             _handle = new SafeCvbObjectHandle(hndl);
         }

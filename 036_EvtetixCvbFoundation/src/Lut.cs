@@ -60,7 +60,7 @@ namespace Evtetix.Cvb.Foundation
             // rejected before the native call.
             if (plane.DataType.BitsPerPixel != 8)
             {
-                throw CvbException.FromCvbResult(-2147483620);
+                throw CvbException.FromCvbResult(ErrorCodes.InvalidDatatype);
             }
 
             // The native call writes the new image handle to x. StandardProcessingImg wraps that

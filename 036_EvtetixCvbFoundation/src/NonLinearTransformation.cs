@@ -335,7 +335,7 @@ namespace Evtetix.Cvb.Foundation
 				// A non-negative result with no handle is also treated as failure, under a fixed
 				// error code.
 				if (hNonLinearTransform == IntPtr.Zero)
-					throw CvbException.FromCvbResult(-2147483647);
+					throw CvbException.FromCvbResult(ErrorCodes.Error);
 			}
 			finally {
 				// The point lists are released on success and on failure alike. Only the transform

@@ -44,7 +44,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
             // path with a fixed error code.
             if (handle == IntPtr.Zero)
             {
-                throw CvbException.FromCvbResult(-2147483647, OpcUaLib.GetLastErrorText());
+                throw CvbException.FromCvbResult(ErrorCodes.Error, OpcUaLib.GetLastErrorText());
             }
 
             _handle = new SafeCvbObjectHandle(handle);

@@ -71,7 +71,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
                 case DataType.NodeId:
                     return new ServerStringNode(handle, parent);
                 default:
-                    throw CvbException.FromCvbResult(-2147483641);
+                    throw CvbException.FromCvbResult(ErrorCodes.UnsupportedDatatype);
             }
         }
 
