@@ -45,7 +45,7 @@ namespace Evtetix.Cvb.Foundation
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     [SecurityPermission(SecurityAction.LinkDemand, UnmanagedCode = true)]
@@ -70,7 +70,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetArea(this.Handle, this._plane.Plane, value.Left, value.Top, value.Right, value.Bottom)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetArea(this.Handle, this._plane.Plane, value.Left, value.Top, value.Right, value.Bottom));
       }
     }
 
@@ -78,7 +78,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetSkipBinarization(this.Handle, value)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetSkipBinarization(this.Handle, value));
       }
     }
 
@@ -86,7 +86,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetObjectTouchBorder(this.Handle, (int) value)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetObjectTouchBorder(this.Handle, (int) value));
       }
     }
 
@@ -94,7 +94,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetLimitArea(this.Handle, value.Min, value.Max)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetLimitArea(this.Handle, value.Min, value.Max));
       }
     }
 
@@ -102,7 +102,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetLimitWidth(this.Handle, value.Min, value.Max)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetLimitWidth(this.Handle, value.Min, value.Max));
       }
     }
 
@@ -110,7 +110,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetLimitHeight(this.Handle, value.Min, value.Max)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetLimitHeight(this.Handle, value.Min, value.Max));
       }
     }
 
@@ -118,7 +118,7 @@ namespace Evtetix.Cvb.Foundation
     {
       set
       {
-        Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobSetObjectFeatureRange(this.Handle, value.Min, value.Max)));
+        Processing.StandardProcessing(() => FoundationLib.FBlobSetObjectFeatureRange(this.Handle, value.Min, value.Max));
       }
     }
 
@@ -126,7 +126,7 @@ namespace Evtetix.Cvb.Foundation
     {
       // Execution must come before the count, because the count is read from the last run. Filters
       // and the AOI set earlier apply here.
-      Processing.StandardProcessing((Processing.StandardProcessingFunctionVoid) (() => FoundationLib.FBlobExec(this.Handle)));
+      Processing.StandardProcessing(() => FoundationLib.FBlobExec(this.Handle));
       int blobCount = Processing.StandardProcessing<int>(new Processing.StandardProcessingFunction1<int>(this.GetNumBlobs));
       // A run that finds no objects gives an empty array.
       BlobResult[] blobResultArray = new BlobResult[blobCount];

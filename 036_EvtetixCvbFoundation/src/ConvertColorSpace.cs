@@ -467,7 +467,7 @@ namespace Evtetix.Cvb.Foundation
 				throw new ArgumentNullException("newArrangement");
 			// The arrangement must have at least one entry per plane. Extra entries are allowed.
 			// For a three-plane image, {0, 2} throws and {0, 2, 1} passes.
-			if (newArrangement.Length < ((InfoCollection<Image, ImagePlane>)img.Planes).Count)
+			if (newArrangement.Length < img.Planes.Count)
 				throw new ArgumentException(string.Format(Evtetix.Cvb.Foundation.Properties.Messages.InsufficientData, "plane reordering"), "values");
 			// The entries of the arrangement are not checked for range or duplicates here. They go
 			// to the native call as given.

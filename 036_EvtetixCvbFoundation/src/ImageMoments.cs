@@ -96,7 +96,7 @@ namespace Evtetix.Cvb.Foundation
             IntPtr hndl = FoundationLib.CreateImageMoments((int)calculationPreference);
             // A zero handle means the native object could not be created, and no instance is
             // returned.
-            if (hndl == (IntPtr)0)
+            if (hndl == IntPtr.Zero)
             {
                 throw CvbException.FromCvbResult(ErrorCodes.Memory);
             }

@@ -65,9 +65,7 @@ namespace Evtetix.Cvb.Foundation
 
             // The native call writes the new image handle to x. StandardProcessingImg wraps that
             // handle into the returned Image.
-            var result = Processing.StandardProcessingImg(plane.Parent, (out IntPtr x) => FoundationLib.ApplyLUT8Bit(plane.Parent.Handle, plane.Plane, values, out x));
-
-            return result;
+            return Processing.StandardProcessingImg(plane.Parent, (out IntPtr x) => FoundationLib.ApplyLUT8Bit(plane.Parent.Handle, plane.Plane, values, out x));
         }
         
         public static Image Apply(ImagePlane plane, IEnumerable<LutLevel> levels, LutInterpolation interpolation)

@@ -545,10 +545,10 @@ namespace Evtetix.Cvb.Foundation
 			// Only the four corners are mapped, and the result is their axis-aligned bounding box.
 			// Under a nonlinear mapping the edges between corners may bulge past it. For example,
 			// corners mapped to (1,2), (5,1), (0,6) and (4,7) give min/max arguments 0, 1, 5, 7.
-			var pt1 = Transform((IPosition)new Point2Dd(rect.Left, rect.Top));
-			var pt2 = Transform((IPosition)new Point2Dd(rect.Right, rect.Top));
-			var pt3 = Transform((IPosition)new Point2Dd(rect.Left, rect.Bottom));
-			var pt4 = Transform((IPosition)new Point2Dd(rect.Right, rect.Bottom));
+			var pt1 = Transform(new Point2Dd(rect.Left, rect.Top));
+			var pt2 = Transform(new Point2Dd(rect.Right, rect.Top));
+			var pt3 = Transform(new Point2Dd(rect.Left, rect.Bottom));
+			var pt4 = Transform(new Point2Dd(rect.Right, rect.Bottom));
 			return new RectD(
 				Math.Min(pt1.X, Math.Min(pt2.X, Math.Min(pt3.X, pt4.X))),
 				Math.Min(pt1.Y, Math.Min(pt2.Y, Math.Min(pt3.Y, pt4.Y))),

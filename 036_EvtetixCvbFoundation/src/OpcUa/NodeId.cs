@@ -111,8 +111,7 @@ namespace Evtetix.Cvb.Foundation.OpcUa
         {
             get
             {
-                var index = this.NativeCall<ushort>(handle_opcNamespaceIndexGet);
-                return index;
+                return this.NativeCall<ushort>(handle_opcNamespaceIndexGet);
             }
         }
 
