@@ -116,7 +116,7 @@ namespace Evtetix.Cvb.GevServer
             // A zero handle means native creation failed; the message comes from the native
             // last-error text.
             if (handle == IntPtr.Zero)
-                throw CvbException.FromCvbResult(unchecked((Int32)0x80000001), GevServerLib.GetLastErrorMessage());
+                throw CvbException.FromCvbResult(ErrorCodes.Error, GevServerLib.GetLastErrorMessage());
 
             // The handle is wrapped first because Native.Call in the registrations below needs it.
             _handle = new SafeCvbObjectHandle(handle);

@@ -25,7 +25,7 @@ namespace Evtetix.Cvb.GevServer
             {
                 if (interfaceList.IsInvalid)
                 {
-                    throw CvbException.FromCvbResult(-2147483647, GevServerLib.GetLastErrorMessage());
+                    throw CvbException.FromCvbResult(ErrorCodes.Error, GevServerLib.GetLastErrorMessage());
                 }
 
                 IntPtr numInterfaces = GevServerLib.ILCount(interfaceList.NativeHandle);

@@ -22,7 +22,7 @@ namespace Evtetix.Cvb.GevServer
         protected Node(IntPtr handle)
         {
             if (handle == IntPtr.Zero)
-                throw CvbException.FromCvbResult(-2147483647, GevServerLib.GetLastErrorMessage());
+                throw CvbException.FromCvbResult(ErrorCodes.Error, GevServerLib.GetLastErrorMessage());
 
             _handle = new SafeCvbObjectHandle(handle);
         }

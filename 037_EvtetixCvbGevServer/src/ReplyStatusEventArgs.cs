@@ -19,16 +19,16 @@ namespace Evtetix.Cvb.GevServer
                 // maps to the same code as LocalProblem.
                 switch (Status)
                 {
-                    case ReplyStatus.Success: return 0;
-                    case ReplyStatus.AccessDenied: return -2147483603;
-                    case ReplyStatus.Busy: return -2147483630;
-                    case ReplyStatus.NotImplemented: return -2147483629;
-                    case ReplyStatus.DataOverrun: return -2147483605;
-                    case ReplyStatus.InvalidParameter: return -2147483646;
-                    case ReplyStatus.WrongConfig: return -2147483626;
+                    case ReplyStatus.Success: return ErrorCodes.Ok;
+                    case ReplyStatus.AccessDenied: return ErrorCodes.Access;
+                    case ReplyStatus.Busy: return ErrorCodes.Busy;
+                    case ReplyStatus.NotImplemented: return ErrorCodes.NotSupported;
+                    case ReplyStatus.DataOverrun: return ErrorCodes.Overflow;
+                    case ReplyStatus.InvalidParameter: return ErrorCodes.Parameter;
+                    case ReplyStatus.WrongConfig: return ErrorCodes.NotEnoughData;
                     case ReplyStatus.LocalProblem:
                     default:
-                        return -2147483647;
+                        return ErrorCodes.Error;
                 }
             }
         }

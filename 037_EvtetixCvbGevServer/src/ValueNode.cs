@@ -140,7 +140,7 @@ namespace Evtetix.Cvb.GevServer
             catch (Exception)
             {
             }
-            return -2147483647;
+            return ErrorCodes.Error;
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Evtetix.Cvb.GevServer
             catch (Exception)
             {
             }
-            return -2147483647;
+            return ErrorCodes.Error;
         }
 
         /// <summary>
