@@ -59,9 +59,8 @@ namespace Evtetix.Cvb.Minos
 				try
 				{
 					FileInfo info = new FileInfo(fileName);
-					bool flag2 = !(info.Exists);
 
-					if (flag2)
+					if (!info.Exists)
 					{
 						throw new FileNotFoundException(String.Format(Properties.Messages.FileNotFound, "Minos Classifier", fileName), fileName);
 					}
@@ -547,9 +546,8 @@ namespace Evtetix.Cvb.Minos
 			// FileInfo is created after the write so that Exists and Length describe the written
 			// file.
 			FileInfo info = new FileInfo(fileName);
-			bool flag2 = !(info.Exists);
 
-			if (flag2)
+			if (!info.Exists)
 			{
 				saveSuccess = false;
 			}
