@@ -666,7 +666,7 @@ namespace Evtetix.Cvb.Minos
 				throw new ObjectDisposedException(String.Format(Evtetix.Cvb.Minos.Properties.Messages.GenericObjectDisposed, typeof(Image).Name));
 			}
 
-			bool m_bmtSuccess = false;
+			bool success = false;
  
 			double quality = 0.0;
 			double xPos = 0.0;
@@ -679,13 +679,13 @@ namespace Evtetix.Cvb.Minos
 			// Capacity is MaxSearch + 1 characters, and the native read writes the token into it.
 			StringBuilder token = new StringBuilder(MaxSearch + 1);
 
-			// A mode outside these two cases leaves m_bmtSuccess false, and that value goes to
+			// A mode outside these two cases leaves success false, and that value goes to
 			// EnsureSuccess.
 			switch (mode)
 			{
 				case ReadMode.ReturnFirstPosition:
 					{
-						m_bmtSuccess = StringUtilities.UnmanagedStringCall<bool>(
+						success = StringUtilities.UnmanagedStringCall<bool>(
 							() => MinosLib.ReadTokenFirstW(Handle, plane.Parent.Handle, plane.Plane,
 								(int)(density * 1000.0), startAOI,
 								ocrAOI, MaxSearch, out quality, out xPos, out yPos, out dX, out dY,
@@ -700,7 +700,7 @@ namespace Evtetix.Cvb.Minos
  
 				case ReadMode.ReturnLastPosition:
 					{
-						m_bmtSuccess = StringUtilities.UnmanagedStringCall<bool>(
+						success = StringUtilities.UnmanagedStringCall<bool>(
 							() => MinosLib.ReadTokenW(Handle, plane.Parent.Handle, plane.Plane,
 								(int)(density * 1000.0), startAOI,
 								ocrAOI, MaxSearch, out quality, out xPos, out yPos, out dX, out dY,
@@ -714,7 +714,7 @@ namespace Evtetix.Cvb.Minos
 					break;
 			}
 
-			MinosNativeCall.EnsureSuccess(m_bmtSuccess);
+			MinosNativeCall.EnsureSuccess(success);
 
 			// pstr is read as a zero-terminated UTF-16 string; a zero pointer gives an empty name.
 			startOrStop = new SearchResult(
