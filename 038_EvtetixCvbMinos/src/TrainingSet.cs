@@ -776,12 +776,12 @@ namespace Evtetix.Cvb.Minos
          if ((obj == null) || !(obj is TrainingSet))
             return false;
 
-         TrainingSet szt = (obj as TrainingSet);
+         TrainingSet other = (obj as TrainingSet);
          if ((obj as TrainingSet).IsDisposed)
             throw new ObjectDisposedException(String.Format(Properties.Messages.GenericObjectDisposed, typeof(TrainingSet).Name));
 
          // Two wrappers are equal when they wrap the same native handle.
-         return szt.Handle == Handle;
+         return other.Handle == Handle;
       }
 
       #endregion
