@@ -60,7 +60,7 @@ namespace Evtetix.Cvb.Minos {
             // The native call fills resultHandle with a result list. The next line converts that
             // list and releases it (releaseNativeResults is true), so this method never holds
             // native results after returning.
-            MinosLib.OptCorrelations(plane.Parent.Handle, template.Parent.Handle, plane.Plane, template.Plane, (int)(density * 1000.0), aoi, threshold, radius, CorrelationMaxSearch, null, (IntPtr)0, out resultHandle);
+            MinosLib.OptCorrelations(plane.Parent.Handle, template.Parent.Handle, plane.Plane, template.Plane, (int)(density * 1000.0), aoi, threshold, radius, CorrelationMaxSearch, null, IntPtr.Zero, out resultHandle);
             SearchResult[] results = SearchResult.CreateResultListFromNativeResults(ref resultHandle, true);
             // Every hit gets the same fixed name, replacing whatever name the native list
             // reported. Assigning through results[i] changes the array element in place; going
