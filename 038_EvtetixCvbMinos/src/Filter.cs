@@ -46,7 +46,7 @@ namespace Evtetix.Cvb.Minos {
             if((image.Planes[0].DataType.BitsPerPixel != 8) || image.Planes[0].DataType.IsSignedInteger) {
                 // Only plane 0 is inspected. A signed 8-bit plane is rejected just like a plane of
                 // any other depth.
-                throw CvbException.FromCvbResult(-2147483620, Evtetix.Cvb.Minos.Properties.Messages.FilterWith8bppOnly);
+                throw CvbException.FromCvbResult(ErrorCodes.InvalidDatatype, Evtetix.Cvb.Minos.Properties.Messages.FilterWith8bppOnly);
             }
         }
 
