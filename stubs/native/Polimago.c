@@ -594,15 +594,14 @@ static Test *testAt(void *h, int i, int j, int cols) {
   if (t) CvStubSetError(E_INDEX, "no value (%d, %d)", i, j);
   return NULL;
 }
-#define TEST(h) asTest(h)
 
-int PMGetTestResultNumExamples(void *h) { Test *t = TEST(h); return t ? t->n : -1; }
-void PMGetTestResultTrainParams(void *h, TrainParams *tp) { Test *t = TEST(h); if (t) *tp = t->tp; }
-int PMGetTestResultOutputDimension(void *h) { Test *t = TEST(h); return t ? t->dim : -1; }
-int PMGetTestResultNumClasses(void *h) { Test *t = TEST(h); return t ? t->classes : -1; }
+int PMGetTestResultNumExamples(void *h) { Test *t = asTest(h); return t ? t->n : -1; }
+void PMGetTestResultTrainParams(void *h, TrainParams *tp) { Test *t = asTest(h); if (t) *tp = t->tp; }
+int PMGetTestResultOutputDimension(void *h) { Test *t = asTest(h); return t ? t->dim : -1; }
+int PMGetTestResultNumClasses(void *h) { Test *t = asTest(h); return t ? t->classes : -1; }
 
 static double regressionValue(void *h, int i, int d, int predicted) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   t = t && !t->classes ? testAt(h, i, d, t->dim) : NULL;
   return t ? (predicted ? t->value : t->target)[i * t->dim + d] : 0;
 }
@@ -611,7 +610,7 @@ double PMGetTestResultTargetValue(void *h, int i, int d) { return regressionValu
 double PMGetTestResultNumericalPrediction(void *h, int i, int d) { return regressionValue(h, i, d, 1); }
 
 double PMGetTestResultTotalMeanSquareError(void *h) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   double s = 0;
   for (int i = 0; t && i < t->n; i++) s += t->mse[i] / t->n;
   return s;
@@ -620,7 +619,7 @@ double PMGetTestResultTotalMeanSquareError(void *h) {
 double PMGetTestResultExampleMeanSquareError(void *h, int i) { Test *t = testAt(h, i, 0, 1); return t ? t->mse[i] : 0; }
 
 static const char *testClass(void *h, int k) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   if (t && (k < 0 || k >= t->classes)) CvStubSetError(E_INDEX, "no class %d", k);
   return t && k >= 0 && k < t->classes ? t->names[k] : NULL;
 }
@@ -638,16 +637,16 @@ int PMGetTestResultClassLabelW(void *h, int k, uint16_t *label) {
 }
 
 int PMGetTestResultNumErrors(void *h) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   int e = 0;
   for (int i = 0; t && t->classes && i < t->n; i++) e += t->pred[i] != t->truth[i];
   return t ? e : -1;
 }
 
-double PMGetTestResultErrorRate(void *h) { Test *t = TEST(h); return t && t->n ? (double)PMGetTestResultNumErrors(h) / t->n : 0; }
+double PMGetTestResultErrorRate(void *h) { Test *t = asTest(h); return t && t->n ? (double)PMGetTestResultNumErrors(h) / t->n : 0; }
 
 static Test *classAt(void *h, int i, int k) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   return t && t->classes ? testAt(h, i, k, t->classes) : NULL;
 }
 
@@ -892,7 +891,7 @@ int PMOpenSearchClf(const char *name, void **clf) { return openClf(name, clf, 1)
 int PMOpenSearchClfW(const uint16_t *name, void **clf) { return CVSTUB_UTF8(u, name, openClf(u, clf, 1)); }
 
 static int saveTest(const char *name, void *h) {
-  Test *t = TEST(h);
+  Test *t = asTest(h);
   FILE *f = t ? openFile(name, 1, 2) : NULL;
   if (!f) return 0;
   size_t n = t->n, c = t->classes, d = t->dim;
