@@ -97,7 +97,7 @@ namespace Evtetix.Tests
                 Assert.Equal(3, buffer.Rank);
                 Assert.Equal(new long[] { 6, 3, 3 }, Enumerable.Range(0, 3).Select(buffer.GetLength));
                 Assert.Equal(18, buffer.GetIncrement(2).ToInt64());
-                Assert.Equal(54, (long)buffer.Size);
+                Assert.Equal(54, buffer.Size);
             }
         }
 
