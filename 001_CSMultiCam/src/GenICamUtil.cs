@@ -58,10 +58,10 @@ namespace CSMultiCam
         /// <returns>A <see cref="SharedNode"/> object if successful or <see langword="null"/>.</returns>
         internal static SharedNode GetNode(SharedNodeMap map, string nodeName)
         {
-            SharedNode nde = null;
-            // On failure nde remains null, which callers treat as "node not found".
-            GenApi.NMGetNode(map, nodeName, out nde);
-            return nde;
+            SharedNode node = null;
+            // On failure node remains null, which callers treat as "node not found".
+            GenApi.NMGetNode(map, nodeName, out node);
+            return node;
 		}
 
         /// <summary>
@@ -108,15 +108,15 @@ namespace CSMultiCam
                     else
                     {
                         // TLType
-                        using (SharedNode nde = GetNode(map, "TLType"))
+                        using (SharedNode node = GetNode(map, "TLType"))
                         {
-                            if (nde == null || nde.Handle == System.IntPtr.Zero)
+                            if (node == null || node.Handle == System.IntPtr.Zero)
                             {
                                 return false;
                             }
                             else
                             {
-                                if (GenApi.NGetAsString(nde, out sTLType) >= 0)
+                                if (GenApi.NGetAsString(node, out sTLType) >= 0)
                                 {
                                     return true;
                                 }

@@ -16,7 +16,7 @@ namespace CSMultiCam {
 		/// Frame rate is averaged over a sliding window of 50 steps.
 		/// </summary>
 		private SlidingAverageTimer _fpsCamera = new SlidingAverageTimer(50);
-		private int _i;
+		private int _counter;
 		private object _counterMutex = new object();
 		private object _acquisitionMutex = new object();
 
@@ -192,8 +192,8 @@ namespace CSMultiCam {
 			lock(_counterMutex) {
 				// The counter runs from 1 to 1000 and then wraps back to 1. The lock keeps it
 				// consistent with the read in OnImageDisplay.
-				if(_i++ == 1000) {
-					_i = 1;
+				if(_counter++ == 1000) {
+					_counter = 1;
 				}
 			}
 			_fpsCamera.Step();
@@ -217,7 +217,7 @@ namespace CSMultiCam {
 
 	    private void OnImageDisplay() {
 		    lock(_counterMutex) {
-			    axCVDisp.StatusUserText = " Our safe counter: " + _i;
+			    axCVDisp.StatusUserText = " Our safe counter: " + _counter;
 		    }
 		    axCVDisp.Refresh();
 	    }
@@ -310,10 +310,10 @@ namespace CSMultiCam {
                     }
                 }
 
-                ulong handleDsnm = 0;
+                ulong numPacketsMissing = 0;
                 IntPtr dataRead = new IntPtr(8);
-                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)DC_PARAM_GENICAM.DC_BUFFER_INFO_NUM_PACKETS_MISSING, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
-				debugText += "Number of packets that have been missing: " + handleDsnm + "\r\n";
+                Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)DC_PARAM_GENICAM.DC_BUFFER_INFO_NUM_PACKETS_MISSING, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&numPacketsMissing), ref dataRead);
+				debugText += "Number of packets that have been missing: " + numPacketsMissing + "\r\n";
             }
 
 			return debugText;
