@@ -207,8 +207,7 @@ namespace CSMultiCam
                 // The return code is not checked here; if the call fails, the ticks value from the
                 // out parameter is shown anyway.
                 Driver.IGrab2.G2GetGrabStatus(Image, Driver.IGrab2.TGrabInfoCMD.GRAB_INFO_TIMESTAMP, out ticks);
-                var s = ticks.ToString() + " Ticks";
-                return s;
+                return ticks.ToString() + " Ticks";
             }
             return "not available on this image source";
         }

@@ -174,7 +174,6 @@ namespace CSMultiCam {
                 // through a pointer. This is why the method is unsafe.
                 Driver.IDeviceControl.DCBinaryCommand(image, Driver.IDeviceControl.DeviceCtrlCmd((int)DC_PARAM_GENICAM.DC_DATASTREAM_NODEMAP, Driver.IDeviceControl.DC_OPERATION.GET), IntPtr.Zero, 0, new IntPtr(&handleDsnm), ref dataRead);
                 _nodeMapDataStream = new SharedNodeMap(new IntPtr((long)handleDsnm));
-    		    IntPtr errorCode = _nodeMapDataStream.Handle;
 				// This entry sits at index 1 only when the device entry above was added first.
 				// cbNodeMap_SelectedIndexChanged maps index 0 to the device map and index 1 to the
 				// data stream map.
