@@ -2145,7 +2145,7 @@ namespace Cvb
             // A planeOrder must name exactly one entry per plane. A mismatch returns an error code
             // without touching native code, and imgOut stays a zero-handle IMG.
             if (planeOrder != null && planeOrder.Length != numPlanes)
-                return Error.CVC_ERROR(2);
+                return Error.CVC_ERROR((int)Error.CVC_ERROR_CODES.CVC_E_PARAMETER);
 
             return Evtetix.Cvb.ImgLib.CreateImageFromPointer(pImageMem, new IntPtr(memSize), width, height,
                                                     numPlanes, dataType,
@@ -2169,7 +2169,7 @@ namespace Cvb
             if (planeOrder != null && planeOrder.Length != numPlanes)
             {
                 imgOut = null;
-                return Error.CVC_ERROR(2);
+                return Error.CVC_ERROR((int)Error.CVC_ERROR_CODES.CVC_E_PARAMETER);
             }
             nint sharedHandle;
             int result = Evtetix.Cvb.ImgLib.CreateImageFromPointer(pImageMem, new IntPtr(memSize), width, height,
@@ -2197,7 +2197,7 @@ namespace Cvb
         {
             imgOut = IntPtr.Zero;
             if (planeOrder != null && planeOrder.Length != numPlanes)
-                return Error.CVC_ERROR(2);
+                return Error.CVC_ERROR((int)Error.CVC_ERROR_CODES.CVC_E_PARAMETER);
 
             return Evtetix.Cvb.ImgLib.CreateImageFromPointer(pImageMem, new IntPtr(memSize), width, height,
                                                     numPlanes, dataType,
@@ -2221,7 +2221,7 @@ namespace Cvb
             if (planeOrder != null && planeOrder.Length != numPlanes)
             {
                 imgOut = null;
-                return Error.CVC_ERROR(2);
+                return Error.CVC_ERROR((int)Error.CVC_ERROR_CODES.CVC_E_PARAMETER);
             }
             nint sharedHandle;
             int result = Evtetix.Cvb.ImgLib.CreateImageFromPointer(pImageMem, new IntPtr(memSize), width, height,
