@@ -107,7 +107,7 @@ namespace Cvb
     {
       // The modulo keeps the value within int range on 64-bit handles, e.g. 2147483648 %
       // 2147483647 = 1. Equal handles always hash equally, matching Equals.
-      return (int)(handle_.ToInt64() % (long)int.MaxValue);
+      return (int)(handle_.ToInt64() % int.MaxValue);
     }
 
     public static bool operator !=(SharedObj lhs, SharedObj rhs)
