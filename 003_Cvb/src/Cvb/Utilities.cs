@@ -867,12 +867,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static IntPtr ReadToolListFromReg()
  {
-  IntPtr rt;
-
   // Obsolete stub. It always returns a null list handle without calling native code.
-  rt = IntPtr.Zero;
-
-  return rt;
+  return IntPtr.Zero;
  }
 
  /// <summary>
@@ -883,12 +879,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static IntPtr ReadToolListFromFile(String filename)
  {
-  IntPtr rt;
-
   // It always returns a null handle. filename is ignored.
-  rt = IntPtr.Zero;
-
-  return rt;
+  return IntPtr.Zero;
  }
 
  /// <summary>
@@ -900,12 +892,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static bool WriteToolListToFile(IntPtr toolList, String filename)
  {
-  bool rt;
-
   // It always reports failure, and nothing is written.
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -916,12 +904,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static bool WriteToolListToReg(IntPtr toolList)
  {
-  bool rt;
-
   // It always reports failure.
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -932,12 +916,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static int GetToolListLength(IntPtr toolList)
  {
-  int rt;
-
   // It always returns 0, which matches the count documented for a null list.
-  rt = 0;
-
-  return rt;
+  return 0;
  }
 
  /// <summary>
@@ -955,16 +935,12 @@ public static class Utilities
   out string version,
   out string magicNumber)
  {
-  bool rt;
-
   // The outputs are set to empty strings, not null, so callers can use them without a null check.
   // The method still returns false.
   name = string.Empty;
   version = string.Empty;
   magicNumber = string.Empty;
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -984,17 +960,13 @@ public static class Utilities
   out string magicNumber,
   out bool IsFoundation)
  {
-  bool rt;
-
   // Every output is set to a defined value, with false for IsFoundation, before the failure result
   // is returned.
   name = string.Empty;
   version = string.Empty;
   magicNumber = string.Empty;
   IsFoundation = false;
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -1008,12 +980,8 @@ public static class Utilities
  public static bool SetToolMagicNumber(IntPtr toolList, int dwIndex,
   string magicNumber)
  {
-  bool rt;
-
   // The arguments are ignored and the method always returns false.
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -1024,13 +992,9 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static bool DeleteToolList(IntPtr toolList)
  {
-  bool rt;
-
   // Nothing is freed and the method always returns false. Any handle passed in here did not come
   // from native code, because the read calls return only null handles.
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -1042,12 +1006,8 @@ public static class Utilities
  [Obsolete("This method is not implemented any more.", false)]
  public static bool AppendToolList(IntPtr toolList1, IntPtr toolList2)
  {
-  bool rt;
-
   // Neither list is changed; the method always returns false.
-  rt = false;
-
-  return rt;
+  return false;
  }
 
  /// <summary>
@@ -1151,13 +1111,9 @@ public static class Utilities
  /// <returns>TDirectDraw_Status</returns>
  public static TDirectDraw_Status CanCVBDirectDraw(IntPtr hWnd)
  {
-  int rt;
-
   // The native int is cast to TDirectDraw_Status. Codes outside the enum, which the remarks give
   // as 6 to 24, come through as bare numbers; 6 also equals DDP_INIT.
-  rt = UtilitiesLib.CanCVBDirectDraw(hWnd);
-
-  return (TDirectDraw_Status) rt;
+  return (TDirectDraw_Status) UtilitiesLib.CanCVBDirectDraw(hWnd);
  }
 
   /// <summary>
