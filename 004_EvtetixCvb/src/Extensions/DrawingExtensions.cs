@@ -90,8 +90,7 @@ namespace Evtetix.Cvb.Extensions
         {
             long memsize = (long)bmData.Stride * bmData.Height;
             WrappedImage.PixelFormatInfo fmtInfo = GetPixelFormatInfo(bmData.PixelFormat);
-            WrappedImage wrpImg = new WrappedImage(new IntPtr(bmData.Scan0.ToInt64() + fmtInfo.BaseOffset), memsize, bmData.Width, bmData.Height, fmtInfo.DataType, fmtInfo.BitsPerPixel, fmtInfo.PixelStride, bmData.Stride, 1, fmtInfo.PlaneOrder);
-            return wrpImg;
+            return new WrappedImage(new IntPtr(bmData.Scan0.ToInt64() + fmtInfo.BaseOffset), memsize, bmData.Width, bmData.Height, fmtInfo.DataType, fmtInfo.BitsPerPixel, fmtInfo.PixelStride, bmData.Stride, 1, fmtInfo.PlaneOrder);
         }
 
         /// <summary>
@@ -164,7 +163,7 @@ namespace Evtetix.Cvb.Extensions
 
         public static Point2Dd ToPoint2Dd(this Point p)
         {
-            return new Point2Dd((double)p.X, (double)p.Y);
+            return new Point2Dd(p.X, p.Y);
         }
 
         public static Point2D ToPoint2D(this Point p)

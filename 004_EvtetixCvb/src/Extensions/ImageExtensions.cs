@@ -97,7 +97,7 @@ namespace Evtetix.Cvb.Extensions
 
         public static PointF ToPointF(this Point2D pt)
         {
-            return new PointF((float)pt.X, (float)pt.Y);
+            return new PointF(pt.X, pt.Y);
         }
 
         public static Point ToPoint(this Point2D pt)
