@@ -19,12 +19,12 @@ namespace Evtetix.Cvb
         {
             // Reads at most 16 bytes starting at the first code field. The pointer never steps
             // past a zero byte, so nothing after the first zero is appended.
-            sbyte* what = (sbyte*)&fm.PreproCodePart1;
+            sbyte* codeByte = (sbyte*)&fm.PreproCodePart1;
             var stb = new System.Text.StringBuilder(PreprocessingMaxLength + 1);
             for (int i = 0; i < (PreprocessingMaxLength + 1); ++i)
             {
-                if (*what != 0)
-                    stb.Append((char)*what++);
+                if (*codeByte != 0)
+                    stb.Append((char)*codeByte++);
             }
             return stb.ToString();
         }

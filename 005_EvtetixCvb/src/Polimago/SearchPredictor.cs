@@ -271,19 +271,19 @@ namespace Evtetix.Cvb.Polimago
 
             // MaxNumResults is passed as the capacity of _pbuffer. The return value is the result
             // count, and zero or a negative count yields an empty array.
-            var resc = PolimagoLib.PMGridSearch(Handle, img.Handle, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, gridStep, threshold, locality, MaxNumResults, _pbuffer, out numCalls);
+            var resultCount = PolimagoLib.PMGridSearch(Handle, img.Handle, aoi.Left, aoi.Top, aoi.Right, aoi.Bottom, gridStep, threshold, locality, MaxNumResults, _pbuffer, out numCalls);
 
-            if (resc < 1)
+            if (resultCount < 1)
                 return new SearchResult[0];
 
-            // Entries are read at a fixed stride, so entry 2 starts 2 * tr bytes after the buffer
-            // start. The address is computed as a long so it is not truncated on 64-bit.
-            var tr = Marshal.SizeOf(typeof(SearchResultInternal));
-            var res = new SearchResult[resc];
-            for (var i = 0; i < resc; ++i)
+            // Entries are read at a fixed stride, so entry 2 starts 2 * entrySize bytes after the
+            // buffer start. The address is computed as a long so it is not truncated on 64-bit.
+            var entrySize = Marshal.SizeOf(typeof(SearchResultInternal));
+            var res = new SearchResult[resultCount];
+            for (var i = 0; i < resultCount; ++i)
             {
-                var buf = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)_pbuffer + i * tr), typeof(SearchResultInternal));
-                res[i] = new SearchResult(buf, this);
+                var entry = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)_pbuffer + i * entrySize), typeof(SearchResultInternal));
+                res[i] = new SearchResult(entry, this);
             }
             return res;
         }
@@ -389,10 +389,10 @@ namespace Evtetix.Cvb.Polimago
             }
 
             trace = null;
-            var tr = Marshal.SizeOf(typeof(SearchResultInternal));
+            var entrySize = Marshal.SizeOf(typeof(SearchResultInternal));
             // Room for 11 step results; the loop below reads searchDepth of them. The buffer is
             // freed on both return paths.
-            var pbuf = Marshal.AllocHGlobal(tr * 11);
+            var pbuf = Marshal.AllocHGlobal(entrySize * 11);
             // On failure, trace stays null.
             if (!PolimagoLib.PMInspectD(Handle, img.Handle, ref sr, out searchDepth, pbuf))
             {
@@ -406,8 +406,8 @@ namespace Evtetix.Cvb.Polimago
                 trace = new SearchResult[searchDepth];
                 for (var i = 0; i < searchDepth; ++i)
                 {
-                    var buf = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)pbuf + i * tr), typeof(SearchResultInternal));
-                    trace[i] = new SearchResult(buf, this);
+                    var entry = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)pbuf + i * entrySize), typeof(SearchResultInternal));
+                    trace[i] = new SearchResult(entry, this);
                 }
             }
 
@@ -445,8 +445,8 @@ namespace Evtetix.Cvb.Polimago
         {
             VerifyCompatibility(img);
 
-            var tr = Marshal.SizeOf(typeof(SearchResultInternal));
-            var pbuf = Marshal.AllocHGlobal(tr * 11);
+            var entrySize = Marshal.SizeOf(typeof(SearchResultInternal));
+            var pbuf = Marshal.AllocHGlobal(entrySize * 11);
             // The incoming searchDepth is not read here; it is passed on as an out argument.
             var success = PolimagoLib.PMInspectD(Handle, img.Handle, ref res._res, out searchDepth, pbuf);
             if (success)
@@ -459,8 +459,8 @@ namespace Evtetix.Cvb.Polimago
                 trace = new SearchResult[searchDepth];
                 for (var i = 0; i < searchDepth; ++i)
                 {
-                    var buf = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)pbuf + i * tr), typeof(SearchResultInternal));
-                    trace[i] = new SearchResult(buf, this);
+                    var entry = (SearchResultInternal)Marshal.PtrToStructure((IntPtr)((long)pbuf + i * entrySize), typeof(SearchResultInternal));
+                    trace[i] = new SearchResult(entry, this);
                 }
             }
             Marshal.FreeHGlobal(pbuf);

@@ -133,9 +133,9 @@ namespace Evtetix.Cvb.Polimago.Training
                 // wrap unwise entered ranges
                 if ( _searchTrainingParameters.InvarianceParams.MinAngle > _searchTrainingParameters.InvarianceParams.MaxAngle )
                 {
-                    double mangle = _searchTrainingParameters.InvarianceParams.MinAngle;
+                    double minAngle = _searchTrainingParameters.InvarianceParams.MinAngle;
                     _searchTrainingParameters.InvarianceParams.MinAngle = _searchTrainingParameters.InvarianceParams.MaxAngle;
-                    _searchTrainingParameters.InvarianceParams.MaxAngle = mangle;
+                    _searchTrainingParameters.InvarianceParams.MaxAngle = minAngle;
                 }
             }
         }
