@@ -92,7 +92,7 @@ namespace Evtetix.Cvb.Polimago
             get
             {
                 // Only zero means no interpolation; every other value maps to Linear.
-                if ((int)_trainingParameters.FeatureMap.Interpolate == 0)
+                if (_trainingParameters.FeatureMap.Interpolate == 0)
                     return InterpolationType.None;
                 else
                     return InterpolationType.Linear;
@@ -102,7 +102,7 @@ namespace Evtetix.Cvb.Polimago
         /// <summary>
         /// Returns the number of model image channels required to train the model.
         /// </summary>
-        public int ImagePlanes { get { return (int)_trainingParameters.FeatureMap.NumImgPlanes; } }
+        public int ImagePlanes { get { return _trainingParameters.FeatureMap.NumImgPlanes; } }
         /// <summary>
         /// Returns the rectangle given by the size of the Polimago feature window.
         /// </summary>
@@ -117,7 +117,7 @@ namespace Evtetix.Cvb.Polimago
         /// <summary>
         /// Returns the size of a Polimago feature retina, as determined by the feature window and pixel granularity setting.
         /// </summary>
-        public Size2D RetinaSize { get { return new Size2D((int)_trainingParameters.FeatureMap.RetinaW, (int)_trainingParameters.FeatureMap.RetinaH); } }
+        public Size2D RetinaSize { get { return new Size2D(_trainingParameters.FeatureMap.RetinaW, _trainingParameters.FeatureMap.RetinaH); } }
         /// <summary>
         /// Retina-based correction factors to offline/online feature aliasing effects.
         /// </summary>

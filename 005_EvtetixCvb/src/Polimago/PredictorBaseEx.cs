@@ -24,6 +24,6 @@ namespace Evtetix.Cvb.Polimago
         /// image retina feature extraction, which is determined by the model image size (corresponding to the granularity)
         /// and the retina size.
         /// </summary>
-        public int FeatureResolution { get { return (int)_trainingParameters.FeatureMap.FeatureResolution; } }
+        public int FeatureResolution { get { return _trainingParameters.FeatureMap.FeatureResolution; } }
     }
 }

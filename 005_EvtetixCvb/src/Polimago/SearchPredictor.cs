@@ -247,12 +247,12 @@ namespace Evtetix.Cvb.Polimago
         /// <summary>
         /// Gets the feature resolution of the first two search steps. Only 32 and 64 can be returned.
         /// </summary>
-        public int FeatureResolutionStep1And2 { get { return (int)_searchTrainingParameters.Resolution12; } }
+        public int FeatureResolutionStep1And2 { get { return _searchTrainingParameters.Resolution12; } }
 
         /// <summary>
         /// Gets the number of feature resolutions used in all steps but the first two steps.
         /// </summary>
-        public int FeatureResolutionRest { get { return (int)_searchTrainingParameters.ResolutionRest; } }
+        public int FeatureResolutionRest { get { return _searchTrainingParameters.ResolutionRest; } }
 
         /// <summary>
         /// Applies a simple multi-search on a given image using the respective search element.

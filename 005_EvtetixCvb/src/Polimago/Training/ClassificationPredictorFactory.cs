@@ -80,7 +80,7 @@ namespace Evtetix.Cvb.Polimago.Training
             // while this call runs. Interpolation is sent as a bool that is true only for Linear;
             // every other value counts as non-linear.
             int err = PolimagoLib.PMTrainClassifierFromSil(
-                ((SampleList)sil).Handle,
+                sil.Handle,
                 _progressDataPtr,
                 (int)_usage,
                 _preproCode,

@@ -47,7 +47,7 @@ namespace Evtetix.Cvb.Polimago.Training
             // Usage is always Regression, whatever else is set. This uses the same native entry
             // point as classification training.
             int err = PolimagoLib.PMTrainClassifierFromSil(
-                ((SampleList)sil).Handle,
+                sil.Handle,
                 _progressDataPtr,
                 (int)ClassifierUsageType.Regression,
                 _preproCode,

@@ -294,7 +294,7 @@ namespace Evtetix.Cvb.Polimago.Training
             // the scale fields and handles errors.
             return TrainPredictor( ( SearchPredictor.TTrainSearchParams p, out IntPtr clf ) => 
             {
-                return PolimagoLib.PMTrainSearchClassifierFromSil( ((SampleList)sil).Handle, _progressDataPtr, _preproCode, _lambda, p, out clf );
+                return PolimagoLib.PMTrainSearchClassifierFromSil( sil.Handle, _progressDataPtr, _preproCode, _lambda, p, out clf );
             } );
         }
 
