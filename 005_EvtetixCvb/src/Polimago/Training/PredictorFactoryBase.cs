@@ -165,10 +165,7 @@ namespace Evtetix.Cvb.Polimago.Training
         /// <param name="stepsTotal">Total number of steps for training classifier.</param>
         protected virtual void OnStartProgressReport( int id, string caption, int stepsTotal )
         {
-            // Copying to a local keeps the null check and the invoke on the same delegate, even if
-            // a handler unsubscribes in between.
-            EventHandler<StartProgressReportEventArgs> tmp = StartProgressReport;
-            tmp?.Invoke( this, new StartProgressReportEventArgs( id, caption, stepsTotal ) );
+            StartProgressReport?.Invoke( this, new StartProgressReportEventArgs( id, caption, stepsTotal ) );
         }
 
         /// <summary>
@@ -183,9 +180,8 @@ namespace Evtetix.Cvb.Polimago.Training
         /// <param name="retval">Progress state (<c>true</c>: Not canceled, <c>false</c>: Canceled).</param>
         protected virtual void OnProgressReport( int id, ref bool retval )
         {
-            EventHandler<ProgressReportEventArgs> tmp = ProgressReport;
             var e = new ProgressReportEventArgs( id );
-            tmp?.Invoke( this, e );
+            ProgressReport?.Invoke( this, e );
             // With no subscribers, Continue stays true. All subscribers share one args object, so
             // the last one to set Continue decides.
             retval = e.Continue;
@@ -202,8 +198,7 @@ namespace Evtetix.Cvb.Polimago.Training
         /// <param name="id">Identifier of progress report.</param>
         protected virtual void OnEndProgressReport( int id )
         {
-            EventHandler<EndProgressReportEventArgs> tmp = EndProgressReport;
-            tmp?.Invoke( this, new EndProgressReportEventArgs( id ) );
+            EndProgressReport?.Invoke( this, new EndProgressReportEventArgs( id ) );
         }
 
 
