@@ -22,8 +22,8 @@ namespace Evtetix.Cvb.Polimago.Testing
         /// </summary>
         internal InterpolationType _interpolation = InterpolationType.Linear;
         internal string _preproCode = string.Empty;
-        internal double _lambda = 0.1;
-        internal int _featureResolution = 1;
+        internal double _lambda = PredictorFactoryBase.LambdaDefault;
+        internal int _featureResolution = PredictorFactoryBase.FeatureResolutionDefault;
 
         /// <summary>
         /// The shared path for all holdout overloads; only the native test function and the usage
@@ -118,7 +118,7 @@ namespace Evtetix.Cvb.Polimago.Testing
             // list.
             return new RegressionTestResult(
                 RunTest(holdoutSize,
-                        1431633922,
+                        (int)ClassifierUsageType.Regression,
                         database.Handle, PolimagoLib.PMLeaveOutTestOnSil));
         }
 
@@ -197,7 +197,7 @@ namespace Evtetix.Cvb.Polimago.Testing
                 {
                     // The length is checked before lower-casing, so the 15-character limit applies
                     // to the input as given.
-                    if (value.Length > 15)
+                    if (value.Length > PredictorFactoryBase.PreprocessingMaxLength)
                         throw new ArgumentOutOfRangeException(string.Format(
                                 Messages.InvalidPreprocessingCode, value, "codes must not be longer than 15 characters"));
 
@@ -206,7 +206,7 @@ namespace Evtetix.Cvb.Polimago.Testing
                     // Every character must be one of 'p', 'a', 's' or '+'; an empty string passes
                     // the check.
                     for (int i = 0; i < value.Length; i++)
-                        if (!"pas+".Contains(value[i]))
+                        if (!PredictorFactoryBase.PreprocessingValidCharacters.Contains(value[i]))
                             throw new ArgumentOutOfRangeException(string.Format(
                                     Messages.InvalidPreprocessingCode, value, "it contains invalid characters"));
                 }

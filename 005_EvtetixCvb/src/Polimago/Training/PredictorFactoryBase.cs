@@ -38,9 +38,9 @@ namespace Evtetix.Cvb.Polimago.Training
         /// </summary>
         internal string _preproCode = string.Empty;
         /// <summary>
-        /// Matches LambdaDefault and lies inside LambdaRange.
+        /// Starts at LambdaDefault, which lies inside LambdaRange.
         /// </summary>
-        internal double _lambda = 0.1;
+        internal double _lambda = LambdaDefault;
         /// <summary>
         /// The internal feature resolution.
         /// </summary>
