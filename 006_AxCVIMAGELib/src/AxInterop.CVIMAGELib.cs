@@ -35,7 +35,7 @@ namespace AxCVIMAGELib
         {
             _DCVimageEvents_StartOfLineEvent e = new _DCVimageEvents_StartOfLineEvent(linesToDo, cancel);
             // Handlers receive the host control as sender, not this relay.
-            this.parent.RaiseOnStartOfLine((object) this.parent, e);
+            this.parent.RaiseOnStartOfLine(this.parent, e);
             // Writing the field back to the ref parameter is the only way a handler's cancel
             // reaches the image control; without it, changes are lost.
             cancel = e.cancel;
@@ -44,14 +44,14 @@ namespace AxCVIMAGELib
         public virtual void EndOfLine(int linesToDo, ref bool cancel)
         {
             _DCVimageEvents_EndOfLineEvent e = new _DCVimageEvents_EndOfLineEvent(linesToDo, cancel);
-            this.parent.RaiseOnEndOfLine((object) this.parent, e);
+            this.parent.RaiseOnEndOfLine(this.parent, e);
             cancel = e.cancel;
         }
 
         public virtual void NextPixel(int plane, int x, int y, ref int value, ref bool cancel)
         {
             _DCVimageEvents_NextPixelEvent e = new _DCVimageEvents_NextPixelEvent(plane, x, y, value, cancel);
-            this.parent.RaiseOnNextPixel((object) this.parent, e);
+            this.parent.RaiseOnNextPixel(this.parent, e);
             // Both ref values are copied back after all handlers run, so the image control
             // receives whatever pixel value and cancel flag the last handler left.
             value = e.value;
@@ -61,7 +61,7 @@ namespace AxCVIMAGELib
         public virtual void CVCError(CVIMAGELib.ErrorCode errorCode, string errorString, ref bool @continue)
         {
             _DCVimageEvents_CVCErrorEvent e = new _DCVimageEvents_CVCErrorEvent(errorCode, errorString, @continue);
-            this.parent.RaiseOnCVCError((object) this.parent, e);
+            this.parent.RaiseOnCVCError(this.parent, e);
             // Only @continue is returned; changes to errorCode or errorString are not passed back.
             @continue = e.@continue;
         }
@@ -69,13 +69,13 @@ namespace AxCVIMAGELib
         public virtual void ImageSnaped()
         {
             EventArgs e = new EventArgs();
-            this.parent.RaiseOnImageSnaped((object) this.parent, e);
+            this.parent.RaiseOnImageSnaped(this.parent, e);
         }
 
         public virtual void ImageUpdated()
         {
             EventArgs e = new EventArgs();
-            this.parent.RaiseOnImageUpdated((object) this.parent, e);
+            this.parent.RaiseOnImageUpdated(this.parent, e);
         }
     }
 
