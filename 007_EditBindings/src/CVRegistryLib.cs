@@ -369,7 +369,7 @@ namespace EditBindings {
     /// <summary>
     /// Retrieves the value of the specified binding parameter as a string.
     /// </summary>
-    /// <param name="hLink">
+    /// <param name="hBinding">
     /// Binding ID.
     /// </param>
     /// <param name="param">
@@ -396,13 +396,13 @@ namespace EditBindings {
     /// <seealso cref="M:EditBindings.CVRegistryLib.CVRGetLastErrorString(System.Text.StringBuilder,System.IntPtr@)"/>
     /// <seealso cref="M:EditBindings.CVRegistryLib.CVRGetLastErrorString(System.IntPtr,System.IntPtr@)"/>
     [DllImport(LIBRARYNAME, EntryPoint = "CVRBindingGetParamAsString")]
-    public static extern int CVRBindingGetParamAsString(IntPtr hLink, int param,
+    public static extern int CVRBindingGetParamAsString(IntPtr hBinding, int param,
       IntPtr value, out IntPtr valueLength);
 
     /// <summary>
     /// Retrieves the value of the specified binding parameter as a string.
     /// </summary>
-    /// <param name="hLink">
+    /// <param name="hBinding">
     /// Binding ID.
     /// </param>
     /// <param name="param">
@@ -428,7 +428,7 @@ namespace EditBindings {
     /// </returns>
     [DllImport(LIBRARYNAME, EntryPoint = "CVRBindingGetParamAsString", CharSet = CharSet.Ansi,
       ThrowOnUnmappableChar = true)]
-    public static extern int CVRBindingGetParamAsString(IntPtr hLink, int param,
+    public static extern int CVRBindingGetParamAsString(IntPtr hBinding, int param,
       [Out] [MarshalAs(UnmanagedType.LPStr)] StringBuilder value, ref IntPtr valueLength);
 
     /// <summary>

@@ -370,15 +370,14 @@ namespace EditBindings {
         throw new ObjectDisposedException("File");
       }
 
-      int result;
-      // Here "value" receives the status code and "result" receives the parameter value.
-      int value = CVRegistryLib.CVRFileGetParamAsInt(Handle, (int)param, out result);
-      if (value < 0) {
-        throw CvbException.FromCvbResult(value,
+      int value;
+      int result = CVRegistryLib.CVRFileGetParamAsInt(Handle, (int)param, out value);
+      if (result < 0) {
+        throw CvbException.FromCvbResult(result,
           string.Format("Error getting int value of {0}", param));
       }
 
-      return result;
+      return value;
     }
 
     /// <summary>
