@@ -441,8 +441,7 @@ namespace AxCVGenApiGridLib
             }
             // The success flag comes straight from the control. This wrapper neither throws nor
             // retries when it is false.
-            bool returnValue = this.ocx.LoadSet(fileName);
-            return returnValue;
+            return this.ocx.LoadSet(fileName);
         }
         
         public virtual bool LoadSetByDialog()
@@ -453,8 +452,7 @@ namespace AxCVGenApiGridLib
             }
             // Opens a dialog owned by the control, so the call waits until the user closes it. Its
             // result is passed through unchanged.
-            bool returnValue = this.ocx.LoadSetByDialog();
-            return returnValue;
+            return this.ocx.LoadSetByDialog();
         }
         
         public virtual bool SaveSet(string fileName)
@@ -464,8 +462,7 @@ namespace AxCVGenApiGridLib
                 throw new AxHost.InvalidActiveXStateException("SaveSet", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             // Passes the control's success flag through unchanged.
-            bool returnValue = this.ocx.SaveSet(fileName);
-            return returnValue;
+            return this.ocx.SaveSet(fileName);
         }
         
         public virtual bool SaveSetByDialog()
@@ -475,8 +472,7 @@ namespace AxCVGenApiGridLib
                 throw new AxHost.InvalidActiveXStateException("SaveSetByDialog", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             // Opens a dialog owned by the control and returns its result unchanged.
-            bool returnValue = this.ocx.SaveSetByDialog();
-            return returnValue;
+            return this.ocx.SaveSetByDialog();
         }
         
         public virtual bool GetAsBoolean(string nodeName)
@@ -487,8 +483,7 @@ namespace AxCVGenApiGridLib
             }
             // Lookup of nodeName and any type conversion happen inside the control. This wrapper
             // adds no handling for unknown names.
-            bool returnValue = this.ocx.GetAsBoolean(nodeName);
-            return returnValue;
+            return this.ocx.GetAsBoolean(nodeName);
         }
         
         public virtual double GetAsFloat(string nodeName)
@@ -497,10 +492,7 @@ namespace AxCVGenApiGridLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetAsFloat", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            // The cast to double keeps the return type fixed as double, whatever the interop
-            // signature reports for the value.
-            double returnValue = ((double)(this.ocx.GetAsFloat(nodeName)));
-            return returnValue;
+            return this.ocx.GetAsFloat(nodeName);
         }
         
         public virtual long GetAsInteger(string nodeName)
@@ -511,8 +503,7 @@ namespace AxCVGenApiGridLib
             }
             // The value is returned as a 64-bit long, so integer node values need no narrowing
             // here.
-            long returnValue = this.ocx.GetAsInteger(nodeName);
-            return returnValue;
+            return this.ocx.GetAsInteger(nodeName);
         }
         
         public virtual string GetAsString(string nodeName)
@@ -521,8 +512,7 @@ namespace AxCVGenApiGridLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetAsString", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = this.ocx.GetAsString(nodeName);
-            return returnValue;
+            return this.ocx.GetAsString(nodeName);
         }
         
         public virtual void SetAsBoolean(string nodeName, bool value)
@@ -572,8 +562,7 @@ namespace AxCVGenApiGridLib
             }
             // The info argument picks which metadata item of the node is read. The control decides
             // which items apply to which node types.
-            bool returnValue = this.ocx.GetInfoAsBoolean(nodeName, info);
-            return returnValue;
+            return this.ocx.GetInfoAsBoolean(nodeName, info);
         }
         
         public virtual double GetInfoAsFloat(string nodeName, Cvb.GenApi.TNodeInfo info)
@@ -582,9 +571,7 @@ namespace AxCVGenApiGridLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetInfoAsFloat", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            // Casts to double in the same way as GetAsFloat.
-            double returnValue = ((double)(this.ocx.GetInfoAsFloat(nodeName, info)));
-            return returnValue;
+            return this.ocx.GetInfoAsFloat(nodeName, info);
         }
         
         public virtual long GetInfoAsInteger(string nodeName, Cvb.GenApi.TNodeInfo info)
@@ -593,8 +580,7 @@ namespace AxCVGenApiGridLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetInfoAsInteger", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            long returnValue = this.ocx.GetInfoAsInteger(nodeName, info);
-            return returnValue;
+            return this.ocx.GetInfoAsInteger(nodeName, info);
         }
         
         public virtual string GetInfoAsString(string nodeName, Cvb.GenApi.TNodeInfo info)
@@ -603,8 +589,7 @@ namespace AxCVGenApiGridLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetInfoAsString", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string returnValue = this.ocx.GetInfoAsString(nodeName, info);
-            return returnValue;
+            return this.ocx.GetInfoAsString(nodeName, info);
         }
         
         /// <summary>
