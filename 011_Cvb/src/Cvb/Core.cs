@@ -1134,12 +1134,12 @@ namespace Cvb
         /// </summary>
         public static int PlaneEnumGetAt(PLANEENUM hPlaneEnum, int Index, out SharedPlane hPlane)
         {
-            PLANE hPos;
-            int retVal = PlaneEnumGetAt(hPlaneEnum, Index, out hPos);
+            PLANE plane;
+            int retVal = PlaneEnumGetAt(hPlaneEnum, Index, out plane);
             // This passes false for share, whereas the SharedComposite overload and the
             // one-argument Shared* constructors pass true. On failure hPlane is null, and no
             // wrapper is built.
-            hPlane = retVal >= 0 ? new SharedPlane(hPos, false) : null;
+            hPlane = retVal >= 0 ? new SharedPlane(plane, false) : null;
             return retVal;
         }
         #endregion planeenumMethods
