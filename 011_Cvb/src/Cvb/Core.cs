@@ -1234,7 +1234,7 @@ namespace Cvb
             // Coefficients must not be null, because .Length is read here. An array longer than
             // the count is passed through unchanged.
             if (Coefficients.Length < len)
-                return Error.CVC_ERROR(22);
+                return Error.CVC_ERROR((int)Error.CVC_ERROR_CODES.CVC_E_NOTENOUGHDATA);
             return CVCoreLib.TransformationSetCoefficients(hTransformation, Coefficients);
         }
         #endregion transformMethods
