@@ -129,8 +129,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetInDWORD", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.GetInDWORD(portGroup);
-            return returnValue;
+            return this.ocx.GetInDWORD(portGroup);
         }
         
         public virtual int GetOutDWORD(int portGroup)
@@ -139,8 +138,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetOutDWORD", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.GetOutDWORD(portGroup);
-            return returnValue;
+            return this.ocx.GetOutDWORD(portGroup);
         }
         
         /// <summary>
@@ -153,8 +151,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("SetOutDWORD", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.SetOutDWORD(portGroup, value, mask);
-            return returnValue;
+            return this.ocx.SetOutDWORD(portGroup, value, mask);
         }
         
         /// <summary>
@@ -166,8 +163,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("SetOutBit", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            CVDIGIOLib.State returnValue = this.ocx.SetOutBit(port, value);
-            return returnValue;
+            return this.ocx.SetOutBit(port, value);
         }
         
         public virtual bool BitListenerStart(int bitListener)
@@ -176,8 +172,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitListenerStart", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.BitListenerStart(bitListener);
-            return returnValue;
+            return this.ocx.BitListenerStart(bitListener);
         }
         
         public virtual bool BitListenerDestroy(int bitListener)
@@ -186,8 +181,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitListenerDestroy", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.BitListenerDestroy(bitListener);
-            return returnValue;
+            return this.ocx.BitListenerDestroy(bitListener);
         }
         
         /// <summary>
@@ -200,8 +194,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitListenerCreate", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.BitListenerCreate(port, value, delay);
-            return returnValue;
+            return this.ocx.BitListenerCreate(port, value, delay);
         }
         
         public virtual CVDIGIOLib.State GetInBit(int port)
@@ -210,8 +203,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetInBit", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            CVDIGIOLib.State returnValue = this.ocx.GetInBit(port);
-            return returnValue;
+            return this.ocx.GetInBit(port);
         }
         
         public virtual CVDIGIOLib.State GetOutBit(int port)
@@ -220,8 +212,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetOutBit", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            CVDIGIOLib.State returnValue = this.ocx.GetOutBit(port);
-            return returnValue;
+            return this.ocx.GetOutBit(port);
         }
         
         public virtual bool BitListenerStop(int bitListener)
@@ -230,8 +221,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitListenerStop", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.BitListenerStop(bitListener);
-            return returnValue;
+            return this.ocx.BitListenerStop(bitListener);
         }
         
         /// <summary>
@@ -244,8 +234,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("DWORDListenerCreate", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.DWORDListenerCreate(port, value, delay);
-            return returnValue;
+            return this.ocx.DWORDListenerCreate(port, value, delay);
         }
         
         public virtual bool DWORDListenerDestroy(int dWORDListener)
@@ -254,8 +243,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("DWORDListenerDestroy", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.DWORDListenerDestroy(dWORDListener);
-            return returnValue;
+            return this.ocx.DWORDListenerDestroy(dWORDListener);
         }
         
         public virtual bool DWORDListenerStart(int dWORDListener)
@@ -264,8 +252,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("DWORDListenerStart", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.DWORDListenerStart(dWORDListener);
-            return returnValue;
+            return this.ocx.DWORDListenerStart(dWORDListener);
         }
         
         public virtual bool DWORDListenerStop(int dWORDListener)
@@ -274,8 +261,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("DWORDListenerStop", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.DWORDListenerStop(dWORDListener);
-            return returnValue;
+            return this.ocx.DWORDListenerStop(dWORDListener);
         }
         
         /// <summary>
@@ -288,8 +274,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitTogglerCreate", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue = this.ocx.BitTogglerCreate(port, delay);
-            return returnValue;
+            return this.ocx.BitTogglerCreate(port, delay);
         }
         
         public virtual bool BitTogglerDestroy(int bitToggler)
@@ -298,8 +283,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitTogglerDestroy", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.BitTogglerDestroy(bitToggler);
-            return returnValue;
+            return this.ocx.BitTogglerDestroy(bitToggler);
         }
         
         public virtual bool BitTogglerStart(int bitToggler)
@@ -308,8 +292,7 @@ namespace AxCVDIGIOLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("BitTogglerStart", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue = this.ocx.BitTogglerStart(bitToggler);
-            return returnValue;
+            return this.ocx.BitTogglerStart(bitToggler);
         }
         
         public virtual void AboutBox()
