@@ -328,8 +328,7 @@ namespace VBCore3D
 					// The Visual Basic error state is set and cleared around the message to match
 					// VB On Error semantics. The exception is not rethrown.
 					ProjectData.SetProjectError(ex);
-					Exception e = ex;
-					MessageBox.Show("Cannot read file from disk. Original error: " + e.Message);
+					MessageBox.Show("Cannot read file from disk. Original error: " + ex.Message);
 					ProjectData.ClearProjectError();
 				}
 				finally
