@@ -82,7 +82,7 @@ namespace AxCVCore3DViewerLib
             // can differ if the control changes Enabled itself.
             get
             {
-                if (ocx != null && PropsValid()) return (bool) ocx.Enabled;
+                if (ocx != null && PropsValid()) return ocx.Enabled;
                 return base.Enabled;
             }
             set
@@ -277,8 +277,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool HasLabel(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("HasLabel", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.HasLabel(id);
-            return result;
+            return ocx.HasLabel(id);
         }
 
         public virtual void RemoveAllLabels()
@@ -296,8 +295,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool HasPointMarker(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("HasPointMarker", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.HasPointMarker(id);
-            return result;
+            return ocx.HasPointMarker(id);
         }
 
         public virtual void RemovePointMarker(int id)
@@ -346,8 +344,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool HasPointCloud(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("HasPointCloud", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.HasPointCloud(id);
-            return result;
+            return ocx.HasPointCloud(id);
         }
 
         /// <summary>
@@ -358,8 +355,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool AddPointCloudSolid(long pointCloudHandle, uint color, double opacity, double pointSize, double lineWidth, int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("AddPointCloudSolid", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.AddPointCloudSolid(pointCloudHandle, color, opacity, pointSize, lineWidth, id);
-            return result;
+            return ocx.AddPointCloudSolid(pointCloudHandle, color, opacity, pointSize, lineWidth, id);
         }
 
         /// <summary>
@@ -369,8 +365,7 @@ namespace AxCVCore3DViewerLib
         public virtual long RenderWindowToImage()
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("RenderWindowToImage", AxHost.ActiveXInvokeKind.MethodInvoke);
-            long result = (long) ocx.RenderWindowToImage();
-            return result;
+            return ocx.RenderWindowToImage();
         }
 
         public virtual void RemoveAllAreaMarkers()
@@ -388,8 +383,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool HasAreaMarker(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("HasAreaMarker", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.HasAreaMarker(id);
-            return result;
+            return ocx.HasAreaMarker(id);
         }
 
         /// <summary>
@@ -409,8 +403,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool GetSelectedVolume(ref double xmin, ref double xmax, ref double ymin, ref double ymax, ref double zmin, ref double zmax)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetSelectedVolume", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.GetSelectedVolume(ref xmin, ref xmax, ref ymin, ref ymax, ref zmin, ref zmax);
-            return result;
+            return ocx.GetSelectedVolume(ref xmin, ref xmax, ref ymin, ref ymax, ref zmin, ref zmax);
         }
 
         /// <summary>
@@ -421,29 +414,25 @@ namespace AxCVCore3DViewerLib
         public virtual int GetLabelId(int labelNumber)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetLabelId", AxHost.ActiveXInvokeKind.MethodInvoke);
-            int result = (int) ocx.GetLabelId(labelNumber);
-            return result;
+            return ocx.GetLabelId(labelNumber);
         }
 
         public virtual int GetPointMarkerId(int pointMarkerNumber)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointMarkerId", AxHost.ActiveXInvokeKind.MethodInvoke);
-            int result = (int) ocx.GetPointMarkerId(pointMarkerNumber);
-            return result;
+            return ocx.GetPointMarkerId(pointMarkerNumber);
         }
 
         public virtual int GetPointCloudId(int pointCloudNumber)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudId", AxHost.ActiveXInvokeKind.MethodInvoke);
-            int result = (int) ocx.GetPointCloudId(pointCloudNumber);
-            return result;
+            return ocx.GetPointCloudId(pointCloudNumber);
         }
 
         public virtual int GetAreaMarkerId(int areaMarkerNumber)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetAreaMarkerId", AxHost.ActiveXInvokeKind.MethodInvoke);
-            int result = (int) ocx.GetAreaMarkerId(areaMarkerNumber);
-            return result;
+            return ocx.GetAreaMarkerId(areaMarkerNumber);
         }
 
         public virtual void SetPointCloudColor(int id, uint color)
@@ -488,29 +477,25 @@ namespace AxCVCore3DViewerLib
         public virtual long GetPointCloud(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloud", AxHost.ActiveXInvokeKind.MethodInvoke);
-            long result = (long) ocx.GetPointCloud(id);
-            return result;
+            return ocx.GetPointCloud(id);
         }
 
         public virtual double GetPointCloudOpacity(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudOpacity", AxHost.ActiveXInvokeKind.MethodInvoke);
-            double result = (double) ocx.GetPointCloudOpacity(id);
-            return result;
+            return ocx.GetPointCloudOpacity(id);
         }
 
         public virtual double GetPointCloudPointSize(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudPointSize", AxHost.ActiveXInvokeKind.MethodInvoke);
-            double result = (double) ocx.GetPointCloudPointSize(id);
-            return result;
+            return ocx.GetPointCloudPointSize(id);
         }
 
         public virtual double GetPointCloudLineWidth(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudLineWidth", AxHost.ActiveXInvokeKind.MethodInvoke);
-            double result = (double) ocx.GetPointCloudLineWidth(id);
-            return result;
+            return ocx.GetPointCloudLineWidth(id);
         }
 
         /// <summary>
@@ -521,22 +506,19 @@ namespace AxCVCore3DViewerLib
         public virtual bool AddPointCloudVariable(long pointCloudHandle, double hueMin, double hueMax, double saturationMin, double saturationMax, double valueMin, double valueMax, double opacity, double pointSize, double lineWidth, int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("AddPointCloudVariable", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.AddPointCloudVariable(pointCloudHandle, hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, opacity, pointSize, lineWidth, id);
-            return result;
+            return ocx.AddPointCloudVariable(pointCloudHandle, hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, opacity, pointSize, lineWidth, id);
         }
 
         public virtual CVCore3DViewerLib.Core3DViewerVisualizationMode GetPointCloudVisualizationMode(int id)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudVisualizationMode", AxHost.ActiveXInvokeKind.MethodInvoke);
-            CVCore3DViewerLib.Core3DViewerVisualizationMode result = (CVCore3DViewerLib.Core3DViewerVisualizationMode) ocx.GetPointCloudVisualizationMode(id);
-            return result;
+            return ocx.GetPointCloudVisualizationMode(id);
         }
 
         public virtual bool SetPointCloudLutRanges(int id, double hueMin, double hueMax, double saturationMin, double saturationMax, double valueMin, double valueMax)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("SetPointCloudLutRanges", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.SetPointCloudLutRanges(id, hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax);
-            return result;
+            return ocx.SetPointCloudLutRanges(id, hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax);
         }
 
         /// <summary>
@@ -546,8 +528,7 @@ namespace AxCVCore3DViewerLib
         public virtual bool GetPointCloudLutRanges(int id, ref double hueMin, ref double hueMax, ref double saturationMin, ref double saturationMax, ref double valueMin, ref double valueMax)
         {
             if (ocx == null) throw new AxHost.InvalidActiveXStateException("GetPointCloudLutRanges", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool result = (bool) ocx.GetPointCloudLutRanges(id, ref hueMin, ref hueMax, ref saturationMin, ref saturationMax, ref valueMin, ref valueMax);
-            return result;
+            return ocx.GetPointCloudLutRanges(id, ref hueMin, ref hueMax, ref saturationMin, ref saturationMax, ref valueMin, ref valueMax);
         }
 
         /// <summary>
