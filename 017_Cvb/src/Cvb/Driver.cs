@@ -1965,11 +1965,11 @@ namespace Cvb
                 IntPtr pPrivate,
                 out IntPtr cookie)
             {
-                // The image is converted through Image.OBJ and ToIntPtr here, while the other
-                // INotify calls use the direct IntPtr cast. Both must yield the same handle for
-                // register and unregister to match.
+                // The image handle is read with ToIntPtr here, while the other INotify calls use
+                // the direct IntPtr cast. Both must yield the same handle for register and
+                // unregister to match.
                 return
-                    DriverLib.NORegister(((Cvb.Image.OBJ)image).ToIntPtr(), (int)eventID,
+                    DriverLib.NORegister(image.ToIntPtr(), (int)eventID,
                                          callback, pPrivate, out cookie);
             }
 

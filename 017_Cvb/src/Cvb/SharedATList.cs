@@ -12,9 +12,8 @@ namespace Cvb
 
     public static implicit operator Driver.ATLIST(SharedATList obj)
     {
-      // A null wrapper converts to a zero handle instead of throwing; casting both operands
-      // resolves the comparison at the SharedObj level.
-      return (Driver.ATLIST)((SharedObj)obj != (SharedObj)null ? obj.Handle : System.IntPtr.Zero);
+      // A null wrapper converts to a zero handle instead of throwing.
+      return (Driver.ATLIST)(obj != null ? obj.Handle : System.IntPtr.Zero);
     }
   }
 }

@@ -17,7 +17,7 @@ namespace Cvb
     public static implicit operator Driver.DEVOBJ(SharedDeviceObject obj)
     {
       // Converting a null wrapper gives a zero DEVOBJ handle.
-      return (Driver.DEVOBJ)((SharedObj)obj != (SharedObj)null ? obj.Handle : System.IntPtr.Zero);
+      return (Driver.DEVOBJ)(obj != null ? obj.Handle : System.IntPtr.Zero);
     }
   }
 }
