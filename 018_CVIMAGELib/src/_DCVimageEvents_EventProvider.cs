@@ -23,12 +23,12 @@ namespace CVIMAGELib
         // Methods
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint point1 = null;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint connectionPoint = null;
             // FindConnectionPoint picks the connection point by this interface id. If the
             // container has none for it, the failure surfaces as an exception and the add fails.
-            Guid guid1 = new Guid(new byte[] { 190, 0x2c, 0x63, 0xa9, 0xb9, 0x48, 0xd3, 0x11, 0x99, 14, 0, 0x60, 8, 0x2c, 0x35, 230 });
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref guid1, out point1);
-            this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)point1;
+            Guid eventsGuid = new Guid(new byte[] { 190, 0x2c, 0x63, 0xa9, 0xb9, 0x48, 0xd3, 0x11, 0x99, 14, 0, 0x60, 8, 0x2c, 0x35, 230 });
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
+            this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)connectionPoint;
             // The list is recreated along with the connection point, so after each call both are
             // set or both are null.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
@@ -44,15 +44,15 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
                 // Advise runs before the helper is stored, so nothing is recorded if it throws.
                 // The delegate is assigned only afterwards, so an event raised in between reaches
                 // a null delegate and is ignored.
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_StartOfLineDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_StartOfLineDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -64,25 +64,25 @@ namespace CVIMAGELib
                 // and does nothing.
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
                             // Delegate.Equals compares target and method, so a new delegate for
                             // the same method removes the one added earlier. Only the first match
                             // is removed.
-                            if ((sinkHelper1.m_StartOfLineDelegate != null) && sinkHelper1.m_StartOfLineDelegate.Equals(handler))
+                            if ((helper.m_StartOfLineDelegate != null) && helper.m_StartOfLineDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                // num2 is the count before RemoveAt, so 1 means the list is now
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                // count was read before RemoveAt, so 1 means the list is now
                                 // empty. The connection point is then released and both fields
                                 // reset, so the next add runs Init again. Example: after two adds,
-                                // the second remove sees num2 = 1 and releases.
-                                if (num2 <= 1)
+                                // the second remove sees count = 1 and releases.
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -90,9 +90,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -109,12 +109,12 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_EndOfLineDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_EndOfLineDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -127,18 +127,18 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
-                            if ((sinkHelper1.m_EndOfLineDelegate != null) && sinkHelper1.m_EndOfLineDelegate.Equals(handler))
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                            if ((helper.m_EndOfLineDelegate != null) && helper.m_EndOfLineDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                if (num2 <= 1)
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -146,9 +146,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -165,12 +165,12 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_NextPixelDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_NextPixelDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -183,18 +183,18 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
-                            if ((sinkHelper1.m_NextPixelDelegate != null) && sinkHelper1.m_NextPixelDelegate.Equals(handler))
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                            if ((helper.m_NextPixelDelegate != null) && helper.m_NextPixelDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                if (num2 <= 1)
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -202,9 +202,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -221,12 +221,12 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_CVCErrorDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_CVCErrorDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -239,18 +239,18 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
-                            if ((sinkHelper1.m_CVCErrorDelegate != null) && sinkHelper1.m_CVCErrorDelegate.Equals(handler))
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                            if ((helper.m_CVCErrorDelegate != null) && helper.m_CVCErrorDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                if (num2 <= 1)
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -258,9 +258,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -277,12 +277,12 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_ImageSnapedDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_ImageSnapedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -295,18 +295,18 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
-                            if ((sinkHelper1.m_ImageSnapedDelegate != null) && sinkHelper1.m_ImageSnapedDelegate.Equals(handler))
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                            if ((helper.m_ImageSnapedDelegate != null) && helper.m_ImageSnapedDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                if (num2 <= 1)
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -314,9 +314,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -333,12 +333,12 @@ namespace CVIMAGELib
                 {
                     this.Init();
                 }
-                _DCVimageEvents_SinkHelper sinkHelper1 = new _DCVimageEvents_SinkHelper();
-                int num1 = 0;
-                this.m_ConnectionPoint.Advise(sinkHelper1, out num1);
-                sinkHelper1.m_dwCookie = num1;
-                sinkHelper1.m_ImageUpdatedDelegate = handler;
-                this.m_aEventSinkHelpers.Add(sinkHelper1);
+                _DCVimageEvents_SinkHelper helper = new _DCVimageEvents_SinkHelper();
+                int cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_ImageUpdatedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -351,18 +351,18 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num2 = this.m_aEventSinkHelpers.Count;
-                    int num1 = 0;
-                    if (0 < num2)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    if (0 < count)
                     {
                         do
                         {
-                            _DCVimageEvents_SinkHelper sinkHelper1 = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[num1];
-                            if ((sinkHelper1.m_ImageUpdatedDelegate != null) && sinkHelper1.m_ImageUpdatedDelegate.Equals(handler))
+                            _DCVimageEvents_SinkHelper helper = (_DCVimageEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                            if ((helper.m_ImageUpdatedDelegate != null) && helper.m_ImageUpdatedDelegate.Equals(handler))
                             {
-                                this.m_aEventSinkHelpers.RemoveAt(num1);
-                                this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
-                                if (num2 <= 1)
+                                this.m_aEventSinkHelpers.RemoveAt(index);
+                                this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                                if (count <= 1)
                                 {
                                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                     this.m_ConnectionPoint = null;
@@ -370,9 +370,9 @@ namespace CVIMAGELib
                                 }
                                 break;
                             }
-                            num1++;
+                            index++;
                         }
-                        while (num1 < num2);
+                        while (index < count);
                     }
                 }
             }
@@ -405,9 +405,9 @@ namespace CVIMAGELib
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    foreach (_DCVimageEvents_SinkHelper sinkHelper1 in this.m_aEventSinkHelpers)
+                    foreach (_DCVimageEvents_SinkHelper helper in this.m_aEventSinkHelpers)
                     {
-                        this.m_ConnectionPoint.Unadvise(sinkHelper1.m_dwCookie);
+                        this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
                     }
                     Marshal.ReleaseComObject(this.m_ConnectionPoint);
                     this.m_ConnectionPoint = null;
