@@ -28,7 +28,7 @@ namespace CVIMAGELib
             // container has none for it, the failure surfaces as an exception and the add fails.
             Guid eventsGuid = new Guid(new byte[] { 190, 0x2c, 0x63, 0xa9, 0xb9, 0x48, 0xd3, 0x11, 0x99, 14, 0, 0x60, 8, 0x2c, 0x35, 230 });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-            this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)connectionPoint;
+            this.m_ConnectionPoint = connectionPoint;
             // The list is recreated along with the connection point, so after each call both are
             // set or both are null.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
