@@ -15,8 +15,8 @@ namespace CVIMAGELib
     [
         ComImport,
         Guid("A9632CBF-48B9-11D3-990E-0060082C35E6"),
-        ClassInterface((short) 0),
-        TypeLibType((short) 0x22),
+        ClassInterface(ClassInterfaceType.None),
+        TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl),
         ComSourceInterfaces("CVIMAGELib._DCVimageEvents\0\0")
     ]
     public class CVimageClass : _DCVimage, CVimage, _DCVimageEvents_Event

@@ -8,7 +8,7 @@ namespace CVIMAGELib
     /// Late-bound dispatch interface: calls go through IDispatch by DispId, so each DispId must
     /// match the control's type library, not the declaration order here.
     /// </summary>
-    [ComImport, Guid("A9632CBD-48B9-11D3-990E-0060082C35E6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short) 0x1010)]
+    [ComImport, Guid("A9632CBD-48B9-11D3-990E-0060082C35E6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
     public interface _DCVimage
     {
         [DispId(1)]
@@ -67,7 +67,7 @@ namespace CVIMAGELib
     /// Outgoing event interface; a sink must implement these DispIds for the control to deliver
     /// notifications.
     /// </summary>
-    [ComImport, Guid("A9632CBE-48B9-11D3-990E-0060082C35E6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType((short) 0x1000)]
+    [ComImport, Guid("A9632CBE-48B9-11D3-990E-0060082C35E6"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
     public interface _DCVimageEvents
     {
         [DispId(1), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
