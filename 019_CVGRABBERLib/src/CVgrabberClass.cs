@@ -11,7 +11,7 @@ namespace CVGRABBERLib
 	[Guid("4FC36257-4B46-11D3-9912-0060082C35E6")]
 	[ClassInterface(ClassInterfaceType.None)]
 	[ComImport]
-	[TypeLibType((short)34)]
+	[TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
 	public class CVgrabberClass : _DCVgrabber, CVgrabber, _DCVgrabberEvents_Event
 	{
 		[DispId(1)]

@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 namespace CVGRABBERLib
 {
 	/// <summary>
-	/// Dispatch-only interface: InterfaceType 2 routes calls through IDispatch by DispId. The ids
+	/// Dispatch-only interface: InterfaceIsIDispatch routes calls through IDispatch by DispId. The ids
 	/// must stay equal to those on CVgrabberClass.
 	/// </summary>
 	[ComImport]
 	[Guid("4FC36255-4B46-11D3-9912-0060082C35E6")]
-	[TypeLibType((short)4112)]
-	[InterfaceType((short)2)]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface _DCVgrabber
 	{
 		[DispId(1)]

@@ -8,8 +8,8 @@ namespace CVGRABBERLib
 	/// select the sink method called.
 	/// </summary>
 	[Guid("4FC36256-4B46-11D3-9912-0060082C35E6")]
-	[TypeLibType((short)4096)]
-	[InterfaceType((short)2)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[ComImport]
 	public interface _DCVgrabberEvents
 	{
