@@ -64,14 +64,14 @@ namespace CVGRABBERLib
 					{
 						Init();
 					}
-					_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = new _DCVgrabberEvents_SinkHelper();
+					_DCVgrabberEvents_SinkHelper helper = new _DCVgrabberEvents_SinkHelper();
 					int pdwCookie = default(int);
 					// Advise runs before the sink is listed. If it throws, the list stays
 					// unchanged.
-					m_ConnectionPoint.Advise(_DCVgrabberEvents_SinkHelper2, out pdwCookie);
-					_DCVgrabberEvents_SinkHelper2.m_dwCookie = pdwCookie;
-					_DCVgrabberEvents_SinkHelper2.m_ImageUpdatedDelegate = (_DCVgrabberEvents_ImageUpdatedEventHandler)Delegate.Combine(_DCVgrabberEvents_SinkHelper2.m_ImageUpdatedDelegate, value);
-					m_aEventSinkHelpers.Add(_DCVgrabberEvents_SinkHelper2);
+					m_ConnectionPoint.Advise(helper, out pdwCookie);
+					helper.m_dwCookie = pdwCookie;
+					helper.m_ImageUpdatedDelegate = (_DCVgrabberEvents_ImageUpdatedEventHandler)Delegate.Combine(helper.m_ImageUpdatedDelegate, value);
+					m_aEventSinkHelpers.Add(helper);
 				}
 				finally
 				{
@@ -88,13 +88,13 @@ namespace CVGRABBERLib
 						int count = m_aEventSinkHelpers.Count;
 						for (int i = 0; i < count; i++)
 						{
-							_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
+							_DCVgrabberEvents_SinkHelper helper = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
 							// Matches by delegate equality and detaches only the first matching
 							// sink.
-							if (_DCVgrabberEvents_SinkHelper2.m_ImageUpdatedDelegate != null && _DCVgrabberEvents_SinkHelper2.m_ImageUpdatedDelegate.Equals(value))
+							if (helper.m_ImageUpdatedDelegate != null && helper.m_ImageUpdatedDelegate.Equals(value))
 							{
 								m_aEventSinkHelpers.RemoveAt(i);
-								m_ConnectionPoint.Unadvise(_DCVgrabberEvents_SinkHelper2.m_dwCookie);
+								m_ConnectionPoint.Unadvise(helper.m_dwCookie);
 								// count was read before RemoveAt, so count <= 1 means the list is
 								// now empty. Releasing and nulling both makes the next add call
 								// Init again.
@@ -127,12 +127,12 @@ namespace CVGRABBERLib
 					{
 						Init();
 					}
-					_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = new _DCVgrabberEvents_SinkHelper();
+					_DCVgrabberEvents_SinkHelper helper = new _DCVgrabberEvents_SinkHelper();
 					int pdwCookie = default(int);
-					m_ConnectionPoint.Advise(_DCVgrabberEvents_SinkHelper2, out pdwCookie);
-					_DCVgrabberEvents_SinkHelper2.m_dwCookie = pdwCookie;
-					_DCVgrabberEvents_SinkHelper2.m_CVCErrorDelegate = (_DCVgrabberEvents_CVCErrorEventHandler)Delegate.Combine(_DCVgrabberEvents_SinkHelper2.m_CVCErrorDelegate, value);
-					m_aEventSinkHelpers.Add(_DCVgrabberEvents_SinkHelper2);
+					m_ConnectionPoint.Advise(helper, out pdwCookie);
+					helper.m_dwCookie = pdwCookie;
+					helper.m_CVCErrorDelegate = (_DCVgrabberEvents_CVCErrorEventHandler)Delegate.Combine(helper.m_CVCErrorDelegate, value);
+					m_aEventSinkHelpers.Add(helper);
 				}
 				finally
 				{
@@ -149,11 +149,11 @@ namespace CVGRABBERLib
 						int count = m_aEventSinkHelpers.Count;
 						for (int i = 0; i < count; i++)
 						{
-							_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
-							if (_DCVgrabberEvents_SinkHelper2.m_CVCErrorDelegate != null && _DCVgrabberEvents_SinkHelper2.m_CVCErrorDelegate.Equals(value))
+							_DCVgrabberEvents_SinkHelper helper = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
+							if (helper.m_CVCErrorDelegate != null && helper.m_CVCErrorDelegate.Equals(value))
 							{
 								m_aEventSinkHelpers.RemoveAt(i);
-								m_ConnectionPoint.Unadvise(_DCVgrabberEvents_SinkHelper2.m_dwCookie);
+								m_ConnectionPoint.Unadvise(helper.m_dwCookie);
 								if (count <= 1)
 								{
 									Marshal.ReleaseComObject(m_ConnectionPoint);
@@ -183,12 +183,12 @@ namespace CVGRABBERLib
 					{
 						Init();
 					}
-					_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = new _DCVgrabberEvents_SinkHelper();
+					_DCVgrabberEvents_SinkHelper helper = new _DCVgrabberEvents_SinkHelper();
 					int pdwCookie = default(int);
-					m_ConnectionPoint.Advise(_DCVgrabberEvents_SinkHelper2, out pdwCookie);
-					_DCVgrabberEvents_SinkHelper2.m_dwCookie = pdwCookie;
-					_DCVgrabberEvents_SinkHelper2.m_ImagePropertyChangedDelegate = (_DCVgrabberEvents_ImagePropertyChangedEventHandler)Delegate.Combine(_DCVgrabberEvents_SinkHelper2.m_ImagePropertyChangedDelegate, value);
-					m_aEventSinkHelpers.Add(_DCVgrabberEvents_SinkHelper2);
+					m_ConnectionPoint.Advise(helper, out pdwCookie);
+					helper.m_dwCookie = pdwCookie;
+					helper.m_ImagePropertyChangedDelegate = (_DCVgrabberEvents_ImagePropertyChangedEventHandler)Delegate.Combine(helper.m_ImagePropertyChangedDelegate, value);
+					m_aEventSinkHelpers.Add(helper);
 				}
 				finally
 				{
@@ -205,11 +205,11 @@ namespace CVGRABBERLib
 						int count = m_aEventSinkHelpers.Count;
 						for (int i = 0; i < count; i++)
 						{
-							_DCVgrabberEvents_SinkHelper _DCVgrabberEvents_SinkHelper2 = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
-							if (_DCVgrabberEvents_SinkHelper2.m_ImagePropertyChangedDelegate != null && _DCVgrabberEvents_SinkHelper2.m_ImagePropertyChangedDelegate.Equals(value))
+							_DCVgrabberEvents_SinkHelper helper = (_DCVgrabberEvents_SinkHelper)m_aEventSinkHelpers[i];
+							if (helper.m_ImagePropertyChangedDelegate != null && helper.m_ImagePropertyChangedDelegate.Equals(value))
 							{
 								m_aEventSinkHelpers.RemoveAt(i);
-								m_ConnectionPoint.Unadvise(_DCVgrabberEvents_SinkHelper2.m_dwCookie);
+								m_ConnectionPoint.Unadvise(helper.m_dwCookie);
 								if (count <= 1)
 								{
 									Marshal.ReleaseComObject(m_ConnectionPoint);
