@@ -47,7 +47,7 @@ namespace CVGRABBERLib
 				230
 			});
 			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-			m_ConnectionPoint = (IConnectionPoint)ppCP;
+			m_ConnectionPoint = ppCP;
 			m_aEventSinkHelpers = new ArrayList();
 		}
 
