@@ -131,10 +131,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetTimestamp", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            // The explicit cast keeps the public signature as double whatever numeric type the COM
-            // interface declares.
-            double returnValue_cast = (double)ocx.GetTimestamp(bufferIndex);
-            return returnValue_cast;
+            return ocx.GetTimestamp(bufferIndex);
         }
 
         public virtual double GetTag(int bufferIndex)
@@ -143,8 +140,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetTag", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            double returnValue_cast = (double)ocx.GetTag(bufferIndex);
-            return returnValue_cast;
+            return ocx.GetTag(bufferIndex);
         }
 
         public virtual bool IsLocked(int bufferIndex)
@@ -153,8 +149,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("IsLocked", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue_cast = ocx.IsLocked(bufferIndex);
-            return returnValue_cast;
+            return ocx.IsLocked(bufferIndex);
         }
 
         public virtual int GetBufferImage(int bufferIndex)
@@ -163,8 +158,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetBufferImage", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue_cast = ocx.GetBufferImage(bufferIndex);
-            return returnValue_cast;
+            return ocx.GetBufferImage(bufferIndex);
         }
 
         /// <summary>
@@ -176,8 +170,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Unlock", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool returnValue_cast = ocx.Unlock(bufferIndex);
-            return returnValue_cast;
+            return ocx.Unlock(bufferIndex);
         }
 
         /// <summary>
@@ -190,8 +183,7 @@ namespace AxCVRINGBUFFERLib
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetBufferSequence", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int returnValue_cast = ocx.GetBufferSequence(sequenceNumber);
-            return returnValue_cast;
+            return ocx.GetBufferSequence(sequenceNumber);
         }
 
         public virtual void AboutBox()
