@@ -39,7 +39,7 @@ namespace AxCVRINGBUFFERLib
                 // Every member checks ocx first because it is null until the ActiveX control is
                 // created and after the handle is destroyed; callers get
                 // InvalidActiveXStateException naming the member and access kind.
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Image", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
                 }
@@ -47,7 +47,7 @@ namespace AxCVRINGBUFFERLib
             }
             set
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Image", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertySet);
                 }
@@ -61,7 +61,7 @@ namespace AxCVRINGBUFFERLib
         {
             get
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("NumBuffers", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
                 }
@@ -69,7 +69,7 @@ namespace AxCVRINGBUFFERLib
             }
             set
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("NumBuffers", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertySet);
                 }
@@ -83,7 +83,7 @@ namespace AxCVRINGBUFFERLib
         {
             get
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("LockMode", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
                 }
@@ -91,7 +91,7 @@ namespace AxCVRINGBUFFERLib
             }
             set
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("LockMode", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertySet);
                 }
@@ -105,7 +105,7 @@ namespace AxCVRINGBUFFERLib
         {
             get
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("MaxNumBuffers", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
                 }
@@ -113,7 +113,7 @@ namespace AxCVRINGBUFFERLib
             }
             set
             {
-                if ((object)ocx == null)
+                if (ocx == null)
                 {
                     throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("MaxNumBuffers", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertySet);
                 }
@@ -127,7 +127,7 @@ namespace AxCVRINGBUFFERLib
 
         public virtual double GetTimestamp(int bufferIndex)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetTimestamp", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -136,7 +136,7 @@ namespace AxCVRINGBUFFERLib
 
         public virtual double GetTag(int bufferIndex)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetTag", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -145,7 +145,7 @@ namespace AxCVRINGBUFFERLib
 
         public virtual bool IsLocked(int bufferIndex)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("IsLocked", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -154,7 +154,7 @@ namespace AxCVRINGBUFFERLib
 
         public virtual int GetBufferImage(int bufferIndex)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetBufferImage", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -166,7 +166,7 @@ namespace AxCVRINGBUFFERLib
         /// </summary>
         public virtual bool Unlock(int bufferIndex)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Unlock", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -179,7 +179,7 @@ namespace AxCVRINGBUFFERLib
         /// </summary>
         public virtual int GetBufferSequence(int sequenceNumber)
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetBufferSequence", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
@@ -188,7 +188,7 @@ namespace AxCVRINGBUFFERLib
 
         public virtual void AboutBox()
         {
-            if ((object)ocx == null)
+            if (ocx == null)
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("AboutBox", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
