@@ -80,7 +80,7 @@ namespace Evtetix.Cvb.Wpf.Controls
             IsZoomAdornerVisibleProperty = DependencyProperty.Register("IsZoomAdornerVisible", typeof(bool), typeof(Display), 
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange));
             
-            PixelRasterMinExtentProperty = DisplayCanvas.PixelRasterMinExtentProperty.AddOwner(typeof(Display), new FrameworkPropertyMetadata(16.0, OnPixelRasterMinExtendChanged));
+            PixelRasterMinExtentProperty = DisplayCanvas.PixelRasterMinExtentProperty.AddOwner(typeof(Display), new FrameworkPropertyMetadata(16.0, OnPixelRasterMinExtentChanged));
             PixelRasterVisibleProperty = DisplayCanvas.PixelRasterVisibleProperty.AddOwner(typeof(Display), new FrameworkPropertyMetadata(false, OnPixelRasterVisibleChanged));
             
             StretchZoomFactorKey = DependencyProperty.RegisterReadOnly("StretchZoomFactor", typeof(double), typeof(Display), new PropertyMetadata(double.NaN));
@@ -497,9 +497,9 @@ namespace Evtetix.Cvb.Wpf.Controls
         private readonly EventHandler<PropertyValueChangedEventArgs<object>> CanvasImageViewportVerticalChanged;
         private readonly EventHandler<PropertyValueChangedEventArgs<object>> CanvasImageViewportHorizontalChanged;
         private PropertyChangeNotifier _canvasImageViewportHeightNotifier;
-        private PropertyChangeNotifier _canvasImageViewportHorizontalOffsetNotfier;
+        private PropertyChangeNotifier _canvasImageViewportHorizontalOffsetNotifier;
         private PropertyChangeNotifier _canvasImageViewportVerticalOffsetNotifier;
-        private PropertyChangeNotifier _canvasImageViewportWidthNotfifier;
+        private PropertyChangeNotifier _canvasImageViewportWidthNotifier;
         private readonly SizeChangedEventHandler _overlayCanvasSizeChangedHandler;
         private EventHandler<PropertyValueChangedEventArgs<ScrollViewer>> _overlayCanvasScrollOwnerChangedHandler;
 
@@ -1053,9 +1053,9 @@ namespace Evtetix.Cvb.Wpf.Controls
                     if (oldCanvas != null)
                     {
                         display._canvasImageViewportHeightNotifier.Dispose();
-                        display._canvasImageViewportHorizontalOffsetNotfier.Dispose();
+                        display._canvasImageViewportHorizontalOffsetNotifier.Dispose();
                         display._canvasImageViewportVerticalOffsetNotifier.Dispose();
-                        display._canvasImageViewportWidthNotfifier.Dispose();
+                        display._canvasImageViewportWidthNotifier.Dispose();
 
                         oldCanvas.RemoveHandler(SizeChangedEvent, display._overlayCanvasSizeChangedHandler);
                         oldCanvas.ScrollOwnerChanged -= display._overlayCanvasScrollOwnerChangedHandler;
@@ -1076,10 +1076,10 @@ namespace Evtetix.Cvb.Wpf.Controls
                         display._canvasImageViewportHeightNotifier.ValueChanged += display.CanvasImageViewportVerticalChanged;
                         display._canvasImageViewportVerticalOffsetNotifier = new PropertyChangeNotifier(newCanvas, DisplayCanvas.ImageViewportVerticalOffsetProperty);
                         display._canvasImageViewportVerticalOffsetNotifier.ValueChanged += display.CanvasImageViewportVerticalChanged;
-                        display._canvasImageViewportHorizontalOffsetNotfier = new PropertyChangeNotifier(newCanvas, DisplayCanvas.ImageViewportHorizontalOffsetProperty);
-                        display._canvasImageViewportHorizontalOffsetNotfier.ValueChanged += display.CanvasImageViewportHorizontalChanged;
-                        display._canvasImageViewportWidthNotfifier = new PropertyChangeNotifier(newCanvas, DisplayCanvas.ImageViewportWidthProperty);
-                        display._canvasImageViewportWidthNotfifier.ValueChanged += display.CanvasImageViewportHorizontalChanged;
+                        display._canvasImageViewportHorizontalOffsetNotifier = new PropertyChangeNotifier(newCanvas, DisplayCanvas.ImageViewportHorizontalOffsetProperty);
+                        display._canvasImageViewportHorizontalOffsetNotifier.ValueChanged += display.CanvasImageViewportHorizontalChanged;
+                        display._canvasImageViewportWidthNotifier = new PropertyChangeNotifier(newCanvas, DisplayCanvas.ImageViewportWidthProperty);
+                        display._canvasImageViewportWidthNotifier.ValueChanged += display.CanvasImageViewportHorizontalChanged;
 
                         newCanvas.AddHandler(SizeChangedEvent, display._overlayCanvasSizeChangedHandler, true);
                         newCanvas.ScrollOwnerChanged += display._overlayCanvasScrollOwnerChangedHandler;
@@ -1137,7 +1137,7 @@ namespace Evtetix.Cvb.Wpf.Controls
             set { SetValue(PixelRasterMinExtentProperty, value); }
         }
 
-        private static void OnPixelRasterMinExtendChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnPixelRasterMinExtentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var display = d as Display;
             if (display != null && display.OverlayCanvas != null)
@@ -1638,9 +1638,9 @@ namespace Evtetix.Cvb.Wpf.Controls
                 if (wiredCanvas != null && _canvasImageViewportHeightNotifier != null)
                 {
                     _canvasImageViewportHeightNotifier.Dispose();
-                    _canvasImageViewportHorizontalOffsetNotfier.Dispose();
+                    _canvasImageViewportHorizontalOffsetNotifier.Dispose();
                     _canvasImageViewportVerticalOffsetNotifier.Dispose();
-                    _canvasImageViewportWidthNotfifier.Dispose();
+                    _canvasImageViewportWidthNotifier.Dispose();
                     wiredCanvas.RemoveHandler(SizeChangedEvent, _overlayCanvasSizeChangedHandler);
                     wiredCanvas.ScrollOwnerChanged -= _overlayCanvasScrollOwnerChangedHandler;
                 }

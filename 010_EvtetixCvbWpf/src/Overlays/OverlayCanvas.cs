@@ -143,7 +143,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
         }
 
         // Translate a location from panel space to "image space" (divide by zoom factor).
-        private Point TranslatePontToImage(Point point, double zoomFactor)
+        private Point TranslatePointToImage(Point point, double zoomFactor)
         {
             if (double.IsNaN(zoomFactor))
             {
