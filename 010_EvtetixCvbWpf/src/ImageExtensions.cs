@@ -199,16 +199,16 @@ namespace Evtetix.Cvb.Wpf
         {
             // One table serves both axes: entry y supplies OffsetY and entry x supplies OffsetX.
             // ToInt64 keeps large offsets from truncating.
-            var entrs = (Cvb.Vpat.Entry*)vpat.VpatPtr;
+            var entries = (Cvb.Vpat.Entry*)vpat.VpatPtr;
 
             for (int y = sourceRect.Top; y <= sourceRect.Bottom; y++)
             {
-                byte* lineSrc = pBaseSrc + entrs[y].OffsetY.ToInt64();
+                byte* lineSrc = pBaseSrc + entries[y].OffsetY.ToInt64();
                 uint* pTgt = (uint*)pLineTgt;
 
                 for (int x = sourceRect.Left; x <= sourceRect.Right; x++)
                 {
-                    uint val = lineSrc[entrs[x].OffsetX.ToInt64()];
+                    uint val = lineSrc[entries[x].OffsetX.ToInt64()];
                     *pTgt = val | (val << 8) | (val << 16) | 0xff000000;
                     pTgt++;
                 }
@@ -218,16 +218,16 @@ namespace Evtetix.Cvb.Wpf
 
         private static unsafe void WriteNonlinearMono8ImageBgr24(Cvb.Rect sourceRect, byte* pBaseSrc, Cvb.Vpat vpat, byte* pLineTgt, int yIncTgt)
         {
-            var entrs = (Cvb.Vpat.Entry*)vpat.VpatPtr;
+            var entries = (Cvb.Vpat.Entry*)vpat.VpatPtr;
 
             for (int y = sourceRect.Top; y <= sourceRect.Bottom; y++)
             {
-                byte* lineSrc = pBaseSrc + entrs[y].OffsetY.ToInt64();
+                byte* lineSrc = pBaseSrc + entries[y].OffsetY.ToInt64();
                 byte* pTgt = pLineTgt;
 
                 for (int x = sourceRect.Left; x <= sourceRect.Right; x++)
                 {
-                    byte val = lineSrc[entrs[x].OffsetX.ToInt64()];
+                    byte val = lineSrc[entries[x].OffsetX.ToInt64()];
                     *pTgt++ = val;
                     *pTgt++ = val;
                     *pTgt++ = val;
@@ -238,16 +238,16 @@ namespace Evtetix.Cvb.Wpf
 
         private static unsafe void WriteNonlinearMono8ImageGray8(Cvb.Rect sourceRect, byte* pBaseSrc, Cvb.Vpat vpat, byte* pLineTgt, int yIncTgt)
         {
-            var entrs = (Cvb.Vpat.Entry*)vpat.VpatPtr;
+            var entries = (Cvb.Vpat.Entry*)vpat.VpatPtr;
 
             for (int y = sourceRect.Top; y <= sourceRect.Bottom; y++)
             {
-                byte* lineSrc = pBaseSrc + entrs[y].OffsetY.ToInt64();
+                byte* lineSrc = pBaseSrc + entries[y].OffsetY.ToInt64();
                 byte* pTgt = pLineTgt;
 
                 for (int x = sourceRect.Left; x <= sourceRect.Right; x++)
                 {
-                    *pTgt = lineSrc[entrs[x].OffsetX.ToInt64()];
+                    *pTgt = lineSrc[entries[x].OffsetX.ToInt64()];
                     pTgt++;
                 }
                 pLineTgt += yIncTgt;

@@ -129,8 +129,8 @@ namespace Evtetix.Cvb.Wpf.Adorners
 			var mouse = Mouse.GetPosition(this);
 			if (mouse.X >= _leftTopMost.X - FadeDistance && mouse.Y >= _leftTopMost.Y - FadeDistance)
 			{
-				var _textEdge = new Point(_leftTopMost.X - 30, _leftTopMost.Y - 30);
-				if (mouse.X >= _textEdge.X && mouse.Y >= _textEdge.Y)
+				var textEdge = new Point(_leftTopMost.X - 30, _leftTopMost.Y - 30);
+				if (mouse.X >= textEdge.X && mouse.Y >= textEdge.Y)
 				{
 					// Hidden rather than Collapsed, so the adorner keeps its layout slot while the
 					// mouse is over the text.
@@ -142,9 +142,9 @@ namespace Evtetix.Cvb.Wpf.Adorners
 					Visibility = AdornerVisibility;
 
 					double shortDistance;
-					if (mouse.X >= _textEdge.X) shortDistance = Math.Abs(_textEdge.Y - mouse.Y);
-					else if (mouse.Y >= _textEdge.Y) shortDistance = Math.Abs(_textEdge.X - mouse.X);
-					else shortDistance = Math.Abs((_textEdge - mouse).Length);
+					if (mouse.X >= textEdge.X) shortDistance = Math.Abs(textEdge.Y - mouse.Y);
+					else if (mouse.Y >= textEdge.Y) shortDistance = Math.Abs(textEdge.X - mouse.X);
+					else shortDistance = Math.Abs((textEdge - mouse).Length);
 
 					Opacity = shortDistance / 30;
 				}
@@ -198,9 +198,9 @@ namespace Evtetix.Cvb.Wpf.Adorners
 				{
 					activeTextPoint.X = currentTextPoint.X - formattedStrings[i].Width;
 				}
-				var lineAngchor = new Point(currentTextPoint.X - formattedStrings[i].Width, currentTextPoint.Y - formattedStrings[i].Height);
+				var lineAnchor = new Point(currentTextPoint.X - formattedStrings[i].Width, currentTextPoint.Y - formattedStrings[i].Height);
 				currentTextPoint.Y -= formattedStrings[i].Height;
-				DrawString(drawingContext, formattedStrings[i], lineAngchor);
+				DrawString(drawingContext, formattedStrings[i], lineAnchor);
 			}
 
 			//save the leftTopMost point

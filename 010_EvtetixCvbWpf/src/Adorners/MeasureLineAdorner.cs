@@ -382,13 +382,13 @@ namespace Evtetix.Cvb.Wpf.Adorners
                     p0.X += AngleRadius;
                     // The sign of the angle picks the sweep so the arc runs from the horizontal
                     // ray toward the line.
-                    var direction1 = a < 0 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
+                    var sweepDirection = a < 0 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
                     Point p1 = startPoint + direction * AngleRadius;
 
                     ctx.BeginFigure(new Point(p0.X - PointRadius, p0.Y), false, false);
                     ctx.LineTo(new Point(p0.X + PointRadius, p0.Y), true, false);
                     ctx.LineTo(p0, false, false);
-                    ctx.ArcTo(p1, AngleSize, 0, false, direction1, true, false);
+                    ctx.ArcTo(p1, AngleSize, 0, false, sweepDirection, true, false);
 
                     // AngleRadius is reused here as a degree limit: only angles of 20 degrees or
                     // more get an arrow head on the arc.

@@ -786,15 +786,15 @@ namespace Evtetix.Cvb.Wpf.Controls
             // fits with a 30-pixel margin on each side. It sits at the bottom-right corner.
             if (IsZoomAdornerVisible && OverlayCanvas != null && ImageSource != null)
             {
-                var ra = new Rect(arrangeBounds);
+                var bounds = new Rect(arrangeBounds);
                 var desired = _zoomAdorner.DesiredSize;
 
                 const double MARGIN = 30;
 
-                if (ra.Width - 2 * MARGIN > desired.Width && ra.Height - 2 * MARGIN > desired.Height)
+                if (bounds.Width - 2 * MARGIN > desired.Width && bounds.Height - 2 * MARGIN > desired.Height)
                 {
-                    _zoomAdorner.X = ra.Right - desired.Width - MARGIN;
-                    _zoomAdorner.Y = ra.Bottom - desired.Height - MARGIN;
+                    _zoomAdorner.X = bounds.Right - desired.Width - MARGIN;
+                    _zoomAdorner.Y = bounds.Bottom - desired.Height - MARGIN;
                     _zoomAdorner.Visibility = System.Windows.Visibility.Visible;
                 }
                 else

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using Evtetix.Cvb.Extensions;
-using DBitmapSource = System.Drawing.Bitmap;
+using DBitmap = System.Drawing.Bitmap;
 using DImaging = System.Drawing.Imaging;
 using WpfBitmapSource = System.Windows.Media.Imaging.BitmapSource;
 
@@ -43,7 +43,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
         private bool _useToBitmap;
         private Image _mappedImage;
         private int _lastBitmapLine = Int32.MaxValue;
-        private DBitmapSource _cachedBitmap;
+        private DBitmap _cachedBitmap;
 
 
         public BitmapSource()
@@ -578,7 +578,7 @@ namespace Evtetix.Cvb.Wpf.Imaging
         }
 
 
-        internal static void CopyBitmapPixels(DBitmapSource bitmap, Int32Rect sourceRect, IntPtr buffer, long bufferSize, int stride)
+        internal static void CopyBitmapPixels(DBitmap bitmap, Int32Rect sourceRect, IntPtr buffer, long bufferSize, int stride)
         {
             // The whole bitmap is locked read-only in its own format and is unlocked even if the
             // copy throws.

@@ -200,13 +200,13 @@ namespace Evtetix.Cvb.Wpf.Overlays
       if (transformation != null)
         transform.Children.Add(transformation);
       transform.Children.Add(new TranslateTransform(pos.X, pos.Y));
-      var gmtr = txt.BuildGeometry(new Point(0, 0));
-      gmtr.Transform = transform;
+      var geometry = txt.BuildGeometry(new Point(0, 0));
+      geometry.Transform = transform;
 
       // outline
-      dc.DrawGeometry(null, new Pen(Brushes.Black, EffectiveLineWidth), gmtr);
+      dc.DrawGeometry(null, new Pen(Brushes.Black, EffectiveLineWidth), geometry);
       // text
-      dc.DrawGeometry(Stroke, null, gmtr);
+      dc.DrawGeometry(Stroke, null, geometry);
     }
 
     private void UpdateGuideLines()

@@ -283,13 +283,13 @@ namespace Evtetix.Cvb.Wpf.Overlays
             // All limits below (effectiveRect, Left, Right, Top, Bottom and the minimum sizes) are
             // compared in image coordinates, so the canvas point is converted first.
             Point pt = canvas.TranslatePointToImage(point);
-            double Center = 0;
-            // In barycentric mode the pointer is shifted back by half a pixel, and Center carries
+            double halfPixel = 0;
+            // In barycentric mode the pointer is shifted back by half a pixel, and halfPixel carries
             // that half pixel into the right and bottom limit tests of a move.
             if (PixelCoordinateSystem == PixelCoordinateSystem.Barycentric)
             {
                 pt = new Point(pt.X - 0.5, pt.Y - 0.5);
-                Center = 0.5;
+                halfPixel = 0.5;
             }
             // Moves and resizes are confined to the rectangle supplied by the LimitedOverlayAOI
             // behavior for this overlay.
@@ -309,7 +309,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                         // A move only changes the position; the width saved at the start is kept.
                         OverlayX = effectiveRect.Left;
                     }
-                    else if (_overlayStartRect.Right + v.X + Center >= effectiveRect.Right)
+                    else if (_overlayStartRect.Right + v.X + halfPixel >= effectiveRect.Right)
                     {
                         // Keeps the far edge one unit inside the limit. With a right limit of 640
                         // and a width of 100, X becomes 539.
@@ -325,7 +325,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     {
                         OverlayY = effectiveRect.Top;
                     }
-                    else if (_overlayStartRect.Bottom + v.Y + Center >= effectiveRect.Bottom)
+                    else if (_overlayStartRect.Bottom + v.Y + halfPixel >= effectiveRect.Bottom)
                     {
                         // Same rule as horizontally: the bottom edge stays one unit above the
                         // limit.

@@ -198,7 +198,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            Vector offset_0_5_0_5 = new Vector(0.5, 0.5);
+            Vector halfPixelOffset = new Vector(0.5, 0.5);
             Size imageCanvasSize = Size.Empty;
             // Prevent Divide-By-0 exception -> Default to panel size
             double zf = ActualZoomFactor;
@@ -293,7 +293,7 @@ namespace Evtetix.Cvb.Wpf.Overlays
                         // shifted to 10.5 and its width shrinks from 10 to 9, so it ends at 19.5.
                         if (DisplayCanvas.GetPixelCoordinateSystem(element) == PixelCoordinateSystem.Barycentric)
                         {
-                            childLocation += offset_0_5_0_5;
+                            childLocation += halfPixelOffset;
                             // Only reduce size by one pixel if size is greater than 1
                             if (childSize.Height >= 1)
                             {

@@ -132,10 +132,10 @@ namespace Evtetix.Cvb.Wpf.Overlays
         {
             for (int i = 0; i < points.Length; ++i)
             {
-                var num1 = PositionX - (points[i].Y - PositionY);
-                var num2 = PositionY + (points[i].X - PositionX);
-                points[i].X = num1;
-                points[i].Y = num2;
+                var rotatedX = PositionX - (points[i].Y - PositionY);
+                var rotatedY = PositionY + (points[i].X - PositionX);
+                points[i].X = rotatedX;
+                points[i].Y = rotatedY;
             }
         }
 
@@ -156,18 +156,18 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     // length of 2.5, an arc radius of 1.875, a bracket gap of 1.25 and a crosshair
                     // gap of 1.0.
                     var curveSize = 0.25 * BoxSize;
-                    var num1 = 0.1875 * BoxSize;
-                    var num2 = 0.125 * BoxSize;
-                    var num3 = 0.1 * BoxSize;
+                    var arcRadius = 0.1875 * BoxSize;
+                    var bracketGap = 0.125 * BoxSize;
+                    var crosshairGap = 0.1 * BoxSize;
                     var points = new Point[12];
-                    points[0].X = PositionX - 0.5 * num2;
+                    points[0].X = PositionX - 0.5 * bracketGap;
                     // The outer edge lies StrokeThickness outside half the box size, so the inner
                     // edge of the bracket sits on the box outline.
                     points[0].Y = PositionY - 0.5 * BoxSize - StrokeThickness;
                     points[1].X = points[0].X - curveSize;
                     points[1].Y = points[0].Y;
                     points[2].X = PositionX - 0.5 * BoxSize - StrokeThickness;
-                    points[2].Y = points[0].Y + num1 + StrokeThickness;
+                    points[2].Y = points[0].Y + arcRadius + StrokeThickness;
                     points[3].X = points[2].X;
                     points[3].Y = points[2].Y + curveSize;
                     points[4].X = points[3].X + StrokeThickness;
@@ -178,11 +178,11 @@ namespace Evtetix.Cvb.Wpf.Overlays
                     points[6].Y = points[1].Y + StrokeThickness;
                     points[7].X = points[0].X;
                     points[7].Y = points[0].Y + StrokeThickness;
-                    var outerCurveSize = new Size(num1 + StrokeThickness, num1 + StrokeThickness);
-                    var innerCurveSize = new Size(num1, num1);
-                    // The crosshair arm starts num3 outside the box edge and reaches
+                    var outerCurveSize = new Size(arcRadius + StrokeThickness, arcRadius + StrokeThickness);
+                    var innerCurveSize = new Size(arcRadius, arcRadius);
+                    // The crosshair arm starts crosshairGap outside the box edge and reaches
                     // CrosshairLength farther out.
-                    points[8].X = PositionX - 0.5 * BoxSize - num3;
+                    points[8].X = PositionX - 0.5 * BoxSize - crosshairGap;
                     // The arm is half StrokeThickness high and centered on PositionY, running from
                     // -0.25 to +0.25 of the thickness.
                     points[8].Y = PositionY - 0.25 * StrokeThickness;
