@@ -54,7 +54,7 @@ namespace Evtetix.Cvb.Wpf
 
         public static BitmapSource ToBitmapSource(this Image img)
         {
-            return ToBitmapSource(img, (HighBitScaleMode)(-1));
+            return ToBitmapSource(img, HighBitScaleMode.Default);
         }
 
         public static BitmapSource ToBitmapSource(this Image img, int width, int height, HighBitScaleMode mode)

@@ -308,9 +308,8 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
 
         private void ParentEditor_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            // The condition e.LeftButton == default means the left button is now released, so
-            // releases of other buttons during a left drag are ignored.
-            if (!StartPoint.IsNaN() && e.LeftButton == default)
+            // Releases of other buttons during a left drag are ignored.
+            if (!StartPoint.IsNaN() && e.LeftButton == MouseButtonState.Released)
             {
                 // The integer casts are exact because coercion has already floored both points.
                 var p0 = new Point2D((int)StartPoint.X, (int)StartPoint.Y);
@@ -391,18 +390,15 @@ namespace Evtetix.Cvb.Wpf.BitOverlays
                     // Normalize line vector
                     var lineNormVector = lineVector / lineLength;
 
-                    // Calculate the width and height of the thickness rectangle around the line.
-                    var numPixels = pixelThickness;
-
                     // Reduce thickness by 1 px
                     var numPixelsSmaller = pixelThickness - 1;
 
                     // Calculate the counterclockwise ortogonal vector with length of rectangle's height (line thickness)
-                    var orthoLineVector = lineNormVector.GetOrthogonal(Direction.CounterClockwise) * (numPixels - 1);
+                    var orthoLineVector = lineNormVector.GetOrthogonal(Direction.CounterClockwise) * (pixelThickness - 1);
 
                     // Calculate virtual rectangle edge points
-                    var p00 = p0 - lineNormVector * (numPixels / 2) + lineNormVector.GetOrthogonal(Direction.Clockwise) * (numPixelsSmaller / 2d);
-                    var p01 = p00 + lineNormVector * (lineLength + numPixels);
+                    var p00 = p0 - lineNormVector * (pixelThickness / 2) + lineNormVector.GetOrthogonal(Direction.Clockwise) * (numPixelsSmaller / 2d);
+                    var p01 = p00 + lineNormVector * (lineLength + pixelThickness);
                     var p10 = p01 + orthoLineVector;
                     var p11 = p00 + orthoLineVector;
 

@@ -342,10 +342,9 @@ namespace Evtetix.Cvb.Wpf.Overlays
             var textMargin = TextMargin;
             // The text field size is the text plus its margins. With the default margin (2,2,4,2)
             // and a 30×16 text, the field is 36×20.
-            var textSize = new Size(
+            return new Size(
                     textMargin.Left + _text.Width + textMargin.Right,
                     textMargin.Top + _text.Height + textMargin.Bottom);
-            return textSize;
         }
 
         private void UpdateTextBorderGeometry()

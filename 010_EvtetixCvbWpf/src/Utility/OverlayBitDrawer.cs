@@ -22,7 +22,7 @@ namespace Evtetix.Cvb.Wpf.Utility
         /// </summary>
         private static double Intensity(ImagePlane plane, OverlayBitDrawMode mode)
         {
-            return mode == OverlayBitDrawMode.Erase ? (double)((1L << plane.DataType.BitsPerPixel) - 2) : 1.0;
+            return mode == OverlayBitDrawMode.Erase ? (1L << plane.DataType.BitsPerPixel) - 2 : 1.0;
         }
 
         public static void DrawLine(Image image, OverlayBitDrawMode mode, int thickness, Point2D p0, Point2D p1)
