@@ -16,19 +16,19 @@ namespace Evtetix.Cvb.PyScript
         private static readonly Dictionary<Type, Func<IntPtr, object>> _map =
             new Dictionary<Type, Func<IntPtr, object>>
             {
-                { typeof(BooleanNode),       h => new BooleanNode((NodeMap)null,h) },
-                { typeof(CategoryNode),      h => new CategoryNode((NodeMap)null,h) },
-                { typeof(EnumEntryNode),     h => new EnumEntryNode((NodeMap)null,h) },
-                { typeof(EnumerationNode),   h => new EnumerationNode((NodeMap)null,h) },
-                { typeof(IntRegNode),        h => new IntRegNode((NodeMap)null,h) },
-                { typeof(IntegerNode),       h => new IntegerNode((NodeMap)null,h) },
-                { typeof(FloatNode),         h => new FloatNode((NodeMap)null,h) },
-                { typeof(CommandNode),       h => new CommandNode((NodeMap)null,h) },
-                { typeof(RegisterNode),      h => new RegisterNode((NodeMap)null,h) },
-                { typeof(StringNode),        h => new StringNode((NodeMap)null,h) },
-                { typeof(StringRegNode),     h => new StringRegNode((NodeMap)null,h) },
-                { typeof(PortNode),          h => new PortNode((NodeMap)null,h) },
-                { typeof(Node),              h => new Node((NodeMap)null,h) },
+                { typeof(BooleanNode),       h => new BooleanNode(null,h) },
+                { typeof(CategoryNode),      h => new CategoryNode(null,h) },
+                { typeof(EnumEntryNode),     h => new EnumEntryNode(null,h) },
+                { typeof(EnumerationNode),   h => new EnumerationNode(null,h) },
+                { typeof(IntRegNode),        h => new IntRegNode(null,h) },
+                { typeof(IntegerNode),       h => new IntegerNode(null,h) },
+                { typeof(FloatNode),         h => new FloatNode(null,h) },
+                { typeof(CommandNode),       h => new CommandNode(null,h) },
+                { typeof(RegisterNode),      h => new RegisterNode(null,h) },
+                { typeof(StringNode),        h => new StringNode(null,h) },
+                { typeof(StringRegNode),     h => new StringRegNode(null,h) },
+                { typeof(PortNode),          h => new PortNode(null,h) },
+                { typeof(Node),              h => new Node(null,h) },
                 { typeof(GenICamDevice),     h => new GenICamDevice(h,string.Empty) },
             };
 

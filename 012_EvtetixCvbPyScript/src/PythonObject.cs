@@ -761,14 +761,14 @@ namespace Evtetix.Cvb.PyScript
                 pyType = CVPYSObjType.CVPYSOTY_Bool;
                 // One byte: 1 for true, 0 for false.
                 buf = Marshal.AllocHGlobal(1);
-                size = (nuint)1;
+                size = 1;
                 Marshal.WriteByte(buf, boolVal ? (byte)1 : (byte)0);
             }
             else if (value is float floatVal)
             {
                 pyType = CVPYSObjType.CVPYSOTY_Float64;
                 // Widened to double, so 0.1f goes out as 0.100000001490116.
-                buf = AllocAndCopy((double)Convert.ToDouble(floatVal), out size);
+                buf = AllocAndCopy(Convert.ToDouble(floatVal), out size);
             }
             else if (value is double doubleVal)
             {
@@ -780,7 +780,7 @@ namespace Evtetix.Cvb.PyScript
                 pyType = CVPYSObjType.CVPYSOTY_Float64;
                 // Decimal is narrowed to double, which keeps only about 15 to 17 significant
                 // digits.
-                buf = AllocAndCopy((double)(double)decimalVal, out size);
+                buf = AllocAndCopy((double)decimalVal, out size);
             }
             else if (value is sbyte || value is short || value is int || value is long)
             {
