@@ -18,7 +18,7 @@ namespace Evtetix.Cvb.Telemetry
         /// Tracks every unmanaged block a queued Attribute points to, both names and values. They
         /// are freed only after the backend has stored and sent the data.
         /// </summary>
-        private readonly List<IntPtr> _allocatedStrings;
+        private readonly List<IntPtr> _allocatedBuffers;
 
         internal ITelemetryBackend _backend;
 
@@ -45,11 +45,11 @@ namespace Evtetix.Cvb.Telemetry
                 _attributes.Clear();
             }
             SendData();
-            foreach (IntPtr h in _allocatedStrings)
+            foreach (IntPtr h in _allocatedBuffers)
             {
                 Marshal.FreeHGlobal(h);
             }
-            _allocatedStrings.Clear();
+            _allocatedBuffers.Clear();
             if (disposing)
             {
                 _handle.Dispose();
@@ -89,7 +89,7 @@ namespace Evtetix.Cvb.Telemetry
                     throw new ArgumentException("handle");
                 }
 
-                _allocatedStrings = new List<IntPtr>();
+                _allocatedBuffers = new List<IntPtr>();
                 _attributes = new List<Attribute>();
 
                 _backend = backend;
@@ -109,8 +109,8 @@ namespace Evtetix.Cvb.Telemetry
             {
                 IntPtr namePtr = CopyToUnmanagedUtf8(name);
                 IntPtr valuePtr = CopyToUnmanagedUtf8(value);
-                _allocatedStrings.Add(namePtr);
-                _allocatedStrings.Add(valuePtr);
+                _allocatedBuffers.Add(namePtr);
+                _allocatedBuffers.Add(valuePtr);
                 _attributes.Add(new Attribute()
                 {
                     Name = namePtr,
@@ -158,11 +158,11 @@ namespace Evtetix.Cvb.Telemetry
                 return IntPtr.Zero;
             }
 
-            byte[] nameBytes = Encoding.UTF8.GetBytes(str + '\0');
-            int size = nameBytes.Length;
+            byte[] utf8Bytes = Encoding.UTF8.GetBytes(str + '\0');
+            int size = utf8Bytes.Length;
 
             IntPtr ptr = Marshal.AllocHGlobal(size);
-            Marshal.Copy(nameBytes, 0, ptr, nameBytes.Length);
+            Marshal.Copy(utf8Bytes, 0, ptr, utf8Bytes.Length);
             return ptr;
         }
         /// <summary>
@@ -174,8 +174,8 @@ namespace Evtetix.Cvb.Telemetry
             IntPtr namePtr = CopyToUnmanagedUtf8(name);
             IntPtr valuePtr = Marshal.AllocHGlobal(GetSizeForAttributeType(type));
             writeValue.Invoke(valuePtr);
-            _allocatedStrings.Add(namePtr);
-            _allocatedStrings.Add(valuePtr);
+            _allocatedBuffers.Add(namePtr);
+            _allocatedBuffers.Add(valuePtr);
             _attributes.Add(new Attribute() { Name = namePtr, Type = type, Data = valuePtr });
         }
         /// <summary>

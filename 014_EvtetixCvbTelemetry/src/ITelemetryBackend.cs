@@ -11,7 +11,7 @@ namespace Evtetix.Cvb.Telemetry
         void GetModule(string name, string version, out IntPtr moduleHandle, out ModuleConfig config);
         void CreateLog(IntPtr moduleHandle, LogLevel level, out IntPtr handle);
         void SendLog(IntPtr logHandle, string message);
-        void AttributeMapStore(IntPtr logHandle, Attribute[] attributes, UIntPtr count);
+        void AttributeMapStore(IntPtr handle, Attribute[] attributes, UIntPtr count);
         void ModuleStartSpan(IntPtr module, string name, out IntPtr span);
         void SpanEnd(IntPtr span, SpanStatus status, string statusMessage);
     }
