@@ -104,13 +104,13 @@ namespace Evtetix.Cvb.Match3D
                 {
                     // The native return value does double duty: it is returned to
                     // StandardProcessing and also decides the unreliable flag.
-                    var unreliableInner = CVMatch3DLib.MatchPointCloudsAdvanced(scene.Handle,
+                    var result = CVMatch3DLib.MatchPointCloudsAdvanced(scene.Handle,
                         pars.MaxScenePoints, model.Handle, pars.MaxModelPoints,
                         ref par, out finalRmsDistance, out numIterations, out x);
                     // Any positive return counts as unreliable, so the flag is computed before
                     // StandardProcessing interprets the value.
-                    unreliable = unreliableInner > 0;
-                    return unreliableInner;
+                    unreliable = result > 0;
+                    return result;
                 });
 
             // The result reports the final mean distance and the iteration count from the same
