@@ -141,10 +141,9 @@ namespace Evtetix.Cvb.Match3D
                 throw new ObjectDisposedException("scene");
             // The scene is not transformed here; align it first with IcpMatch so the distance
             // reflects the fitted pose.
-            var rmsDistance = Processing.StandardProcessing<double>(
+            return Processing.StandardProcessing<double>(
                 (out double x) => CVMatch3DLib.RmsDistanceOfPointClouds(scene.Handle,
                     model.Handle, out x));
-            return rmsDistance;
         }
 
         /// <summary>
