@@ -465,10 +465,10 @@ namespace Cvb
         return Error.CVC_ERROR(Core.CvbError.InvalidPointer);
       if (m.GetLength(0) != 4 || m.GetLength(1) != 4)
         return Error.CVC_ERROR(Core.CvbError.IndexOutOfRange); //Invalid Variant ArraySize
-      fixed (double* point = &m[0, 0])
+      fixed (double* firstEntry = &m[0, 0])
       {
         IntPtr pCalibrator;
-        var returnValue = CVCore3DLib.CreateMatrixHCalibrator(new IntPtr(point), out pCalibrator);
+        var returnValue = CVCore3DLib.CreateMatrixHCalibrator(new IntPtr(firstEntry), out pCalibrator);
         if(returnValue >= 0)
           calibrator = new CALIBRATOR(pCalibrator);
         return returnValue;
@@ -477,11 +477,11 @@ namespace Cvb
 
     public static int CalibratorGetExtrinsicMatrix(CALIBRATOR calibrator, out Transformation affineTransformation)
     {
-      Transformation aTraf;
+      Transformation native;
       // The struct is marshalled with a flat nine-element matrix, so it is reshaped before
       // returning. This runs even when the call fails.
-      int returnValue = CVCore3DLib.CalibratorGetExtrinsicMatrix((IntPtr)calibrator, out aTraf);
-      affineTransformation = aTraf.FromPInvoke();
+      int returnValue = CVCore3DLib.CalibratorGetExtrinsicMatrix((IntPtr)calibrator, out native);
+      affineTransformation = native.FromPInvoke();
       return returnValue;
     }
     
@@ -846,9 +846,9 @@ namespace Cvb
     public static unsafe int RotationMatrixFromRollPitchYaw(double roll, double pitch, double yaw, out double[,] r)
     {
       r = new double[3, 3]; //the Rotation matrix
-      fixed (double* pusrBuffer = &r[0, 0])
+      fixed (double* pUserBuffer = &r[0, 0])
       {
-        return CVCore3DLib.RotationMatrixFromRollPitchYaw(roll, pitch, yaw, new IntPtr(pusrBuffer));
+        return CVCore3DLib.RotationMatrixFromRollPitchYaw(roll, pitch, yaw, new IntPtr(pUserBuffer));
       }
     }
 
