@@ -81,7 +81,7 @@ namespace Cvb
       {
         get
         {
-          var result = new Transformation
+          return new Transformation
           {
             Translation = new double[3],
             Matrix = new[,]
@@ -91,7 +91,6 @@ namespace Cvb
               { 0.0, 0.0, 1 }
             }
           };
-          return result;
         }
       }
 }
