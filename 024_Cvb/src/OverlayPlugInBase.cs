@@ -68,17 +68,17 @@ namespace Cvb
             _pData = pStruct;
 
             // copy struct to a byte array
-            byte[] hGlobalMemory = new byte[structSize];
+            byte[] structBytes = new byte[structSize];
             // The returned block is a shallow byte copy, so its nested pointers still refer to
             // memory owned through _pData. They become invalid on the next ToIntPtr call or on
             // disposal. This object never frees the returned block itself.
-            Marshal.Copy(_pData, hGlobalMemory, 0, structSize);
+            Marshal.Copy(_pData, structBytes, 0, structSize);
 
             // allocate memory for structure
             IntPtr pExternPlugInData = Marshal.AllocHGlobal(structSize);
 
             // copy byte array to allocated unmanaged memory
-            Marshal.Copy(hGlobalMemory, 0, pExternPlugInData, structSize);
+            Marshal.Copy(structBytes, 0, pExternPlugInData, structSize);
 
             // return pointer to unmanaged memory
             return pExternPlugInData;
