@@ -934,9 +934,9 @@ namespace Cvb
             public TPixelListPlugInData(Image.PIXELLIST pixelList, TPenStyle penStyle, int penWidth) : base(typeof(Data))
             {
                 _data = new Data();
-                // The conversion goes through Image.OBJ to get the raw handle. The PIXELLIST
-                // object itself is not kept, so its lifetime is not tied to this object.
-                _data.PixelList = (IntPtr)(Image.OBJ)pixelList;
+                // Only the raw handle is stored. The PIXELLIST object itself is not kept, so its
+                // lifetime is not tied to this object.
+                _data.PixelList = (IntPtr)pixelList;
                 _data.PenStyle = penStyle;
                 _data.PenWidth = penWidth;
             }
@@ -1346,7 +1346,7 @@ namespace Cvb
             /// <param name="right">Right</param>
             /// <param name="bottom">Bottom</param>
             /// <param name="imageHandle">The IMG object</param>
-            public TCVCImgPlugInData(int left, int top, int right, int bottom, IMG imageHandle) : this(left, top, right, bottom, (OBJ)imageHandle != (OBJ)null ? ((OBJ)imageHandle).ToIntPtr() : 0) {}
+            public TCVCImgPlugInData(int left, int top, int right, int bottom, IMG imageHandle) : this(left, top, right, bottom, imageHandle != null ? imageHandle.ToIntPtr() : 0) {}
 
             /// <summary>
             /// Copies the data from this object to unmanaged memory.
