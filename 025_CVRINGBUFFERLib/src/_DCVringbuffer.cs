@@ -7,7 +7,7 @@ namespace CVRINGBUFFERLib
     /// A dispatch-only interface (InterfaceType 2). Members bind by DispId, not by position, so
     /// their order may differ from CVringbufferClass. The ids, however, must match the control.
     /// </summary>
-    [Guid("D7173A50-C325-46CF-BBC0-68F91642E6BE"), TypeLibType((short)0x1010), ComImport, InterfaceType((short)2)]
+    [Guid("D7173A50-C325-46CF-BBC0-68F91642E6BE"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable), ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _DCVringbuffer
     {
         [DispId(1)]

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 namespace CVRINGBUFFERLib
 {
-    [ComImport, TypeLibType((short)0x1000), Guid("1CFFF0EA-F846-4F4E-B90A-8F63B6C84BD5"), InterfaceType((short)2)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable), Guid("1CFFF0EA-F846-4F4E-B90A-8F63B6C84BD5"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _DCVringbufferEvents
     {
         [DispId(2), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
