@@ -31,10 +31,10 @@ namespace SystemBrowser
     /// Subset of the camera view models whose proxy reported IsReachable false, shared with the
     /// diagnostics view.
     /// </summary>
-    readonly ObservableCollection<CameraViewModel> _notReachableCamears = new ObservableCollection<CameraViewModel>();
+    readonly ObservableCollection<CameraViewModel> _notReachableCameras = new ObservableCollection<CameraViewModel>();
     public MainViewModel()
     {
-      SysInfoViewModel = new SysInfoViewModel(_cameraViewModels, _notReachableCamears);
+      SysInfoViewModel = new SysInfoViewModel(_cameraViewModels, _notReachableCameras);
       SelectedCamera = SysInfoViewModel;      
       RefreshCamsCommand = DelegateCommand.FromAsync(DiscoverAndShowCameras);
       // Discovery starts at construction without being awaited, so the list is filled after the
@@ -111,7 +111,7 @@ namespace SystemBrowser
       {
         Cameras.Clear();
         _cameraViewModels.Clear();
-        _notReachableCamears.Clear();
+        _notReachableCameras.Clear();
         // The system info entry is added back first so it always stays at the top of the list.
         Cameras.Add(SysInfoViewModel);
         foreach (CameraProxy cam in cams)
@@ -121,7 +121,7 @@ namespace SystemBrowser
           _cameraViewModels.Add(camVM);
           if (cam.IsReachable == false)
           {
-            _notReachableCamears.Add(camVM);
+            _notReachableCameras.Add(camVM);
           }
         }
       });
@@ -139,8 +139,8 @@ namespace SystemBrowser
     {
       var allCams = await DiscoverCameras();
       var newCams = allCams.Where(n => !Cameras.OfType<CameraViewModel>().Select(n1 => n1.DeviceDiscoveryInfoProperties.SerialNumber).Contains(n.SerialNumber)).ToArray();      
-      var disc = Cameras.OfType<CameraViewModel>().Where(n => !allCams.Select(n1 => n1.SerialNumber).Contains(n.SerialNumber)).ToArray();
-      foreach (var cam in disc)
+      var lostCams = Cameras.OfType<CameraViewModel>().Where(n => !allCams.Select(n1 => n1.SerialNumber).Contains(n.SerialNumber)).ToArray();
+      foreach (var cam in lostCams)
       {
         Cameras.Remove(cam);
       }

@@ -34,11 +34,11 @@ namespace SystemBrowser.Cameras
         public static CameraProxy[] GetAll()
         {
             var allDevices = new List<CameraProxy>();
-            foreach (var deviceDiscoveryInformation in DeviceFactory.Discover(DiscoverFlags.Pcif))
+            foreach (var interfaceDiscoveryInformation in DeviceFactory.Discover(DiscoverFlags.Pcif))
             {
-                allDevices.AddRange(DiscoveryInformationHelper.BroadcastDiscover(deviceDiscoveryInformation)
+                allDevices.AddRange(DiscoveryInformationHelper.BroadcastDiscover(interfaceDiscoveryInformation)
                     .Where((discoveryInformation) => DiscoveryInformationHelper.IsSelectable(discoveryInformation))
-                    .Select((discoveryInformation) => new CameraProxy(discoveryInformation, deviceDiscoveryInformation)));
+                    .Select((discoveryInformation) => new CameraProxy(discoveryInformation, interfaceDiscoveryInformation)));
             }
             return allDevices.ToArray();
         }

@@ -194,17 +194,17 @@ namespace SystemBrowser.Cameras
     public class StatisticItem : ViewModelBase
     {
       private readonly Evtetix.Cvb.Driver.Stream _stream;
-      private readonly Evtetix.Cvb.Driver.StreamInfo _si;
+      private readonly Evtetix.Cvb.Driver.StreamInfo _streamInfo;
 
       public StatisticItem(Evtetix.Cvb.Driver.Stream stream, Evtetix.Cvb.Driver.StreamInfo si)
       {
         _stream = stream;
-        _si = si;
+        _streamInfo = si;
 
         Name = si.ToString();
       }
 
-      public double Value { get { return _stream.Statistics[_si]; } }
+      public double Value { get { return _stream.Statistics[_streamInfo]; } }
       public string Name { get; set; }
       public string Description { get; set; }
 
@@ -237,9 +237,9 @@ namespace SystemBrowser.Cameras
       // Each tick refreshes every item on a pool thread, off the timer thread.
       _pollingTask = Task.Run(() =>
       {
-        foreach (var si in StatItems)
+        foreach (var item in StatItems)
         {
-          si.UpdateValue();
+          item.UpdateValue();
         }
       });
     }

@@ -29,7 +29,7 @@ namespace SystemBrowser.Cameras
                     return null;
 
                 var deviceSubnet = info.GetDeviceSubnetAddress();
-                var interfaceSubnet = info.GetInterfaceSubnetAdress();
+                var interfaceSubnet = info.GetInterfaceSubnetAddress();
                 // True when both masked addresses match, each taken with its own mask: the device
                 // with its mask, the interface with its first mask.
                 return deviceSubnet.Equals(interfaceSubnet);
@@ -59,10 +59,10 @@ namespace SystemBrowser.Cameras
         /// e.g.: Interface has ip: 192.168.138.220 and subnet: 255.255.255.0
         /// --> returns 192.168.138.0
         /// </summary>
-        private static IPAddress GetInterfaceSubnetAdress(this DiscoveryInformation info)
+        private static IPAddress GetInterfaceSubnetAddress(this DiscoveryInformation info)
         {
             IPAddress[] addressAndMask = GetInterfacesIPAndSubnetmasks(info);
-            return CalcInterfacesSubnetAddress(
+            return CalcSubnetAddress(
                     addressAndMask[0],
                     addressAndMask[1]);
         }
@@ -81,12 +81,12 @@ namespace SystemBrowser.Cameras
 
         private static IPAddress GetDeviceSubnetAddress(this DiscoveryInformation info)
         {
-            return CalcInterfacesSubnetAddress(
+            return CalcSubnetAddress(
                 IPAddress.Parse(info[DiscoveryProperties.DeviceIP]),
                 IPAddress.Parse(info[DiscoveryProperties.DeviceSubnetMask]));
         }
 
-        private static IPAddress CalcInterfacesSubnetAddress(IPAddress address, IPAddress subnetMask)
+        private static IPAddress CalcSubnetAddress(IPAddress address, IPAddress subnetMask)
         {
             return new IPAddress(address.GetAddressBytes()
                 .Zip(subnetMask.GetAddressBytes(), (addr, mask) => (byte)(addr & mask))
@@ -132,14 +132,14 @@ namespace SystemBrowser.Cameras
 
         private static bool IsLoopbackDevice(this DiscoveryInformation discoveryInformation)
         {
-            IPAddressAndMask discoveryInfo = new IPAddressAndMask(
+            IPAddressAndMask deviceIpAndMask = new IPAddressAndMask(
                 discoveryInformation[DiscoveryProperties.DeviceIP],
                 discoveryInformation[DiscoveryProperties.DeviceSubnetMask]);
 
             foreach (IPAddressAndMask nicIpAndMask in GetNICAddressWithSubnet(discoveryInformation))
             {
-                if (discoveryInfo.Address.Equals(nicIpAndMask.Address) &&
-                    discoveryInfo.SubnetMask.Equals(nicIpAndMask.SubnetMask))
+                if (deviceIpAndMask.Address.Equals(nicIpAndMask.Address) &&
+                    deviceIpAndMask.SubnetMask.Equals(nicIpAndMask.SubnetMask))
                     return true;
             }
             return false;

@@ -46,7 +46,7 @@ namespace SystemBrowser.SysInfo
     /// </summary>
     private bool ServiceCheck(string fullPath)
     {
-      return (FileExsits(fullPath) && IsProcessRunning(fullPath));
+      return (FileExists(fullPath) && IsProcessRunning(fullPath));
     }
 
     private bool IsProcessRunning(string FullPath)
@@ -56,7 +56,7 @@ namespace SystemBrowser.SysInfo
       return processList.Length > 0;
     }
 
-    private bool FileExsits(string FullPath)
+    private bool FileExists(string FullPath)
     {
       return File.Exists(FullPath);
     }
