@@ -72,8 +72,7 @@ namespace SystemBrowser.Cameras
             {
                 try
                 {
-                    var discoInfo = DeviceDiscoveryInformation;
-                    return discoInfo[DiscoveryProperties.CamAccessStatus] == "NOACCESS";
+                    return DeviceDiscoveryInformation[DiscoveryProperties.CamAccessStatus] == "NOACCESS";
                 }
                 catch (System.Exception)
                 {
