@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVCDriver.so stands in for the native driver library
- * "CVCDriver" behind the DriverLib P/Invoke classes (034 and the classic 017 Cvb.Driver). There is
+ * "CVCDriver" behind the DriverLib P/Invoke classes (Evtetix.Cvb and the classic Cvb.Driver). There is
  * no hardware: it serves one simulated camera per driver file (*.vin, an ini file such as
  * SimCam.vin) found beside the out/ folder of this library. The camera's node map is its GenICam
  * XML loaded through libCVGenApi (CreateNodeMap, NMLoadXMLFile); each frame is computed: a

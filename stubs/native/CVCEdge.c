@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVCEdge.so stands in for the native edge library "CVCEdge"
- * behind the EdgeLib P/Invoke class (036 Edge, Projection). A plain stand-in: the search area
+ * behind the EdgeLib P/Invoke class (Evtetix.Cvb.Foundation Edge, Projection). A plain stand-in: the search area
  * (P0, P1, P2) is read as a scan line from P0 towards P1, one sample per pixel, each sample the
  * average of the pixels (nearest pixel) on the line from it parallel to P0 -> P2; density (in
  * thousandths) thins out those lines. Results are placed on the area's centre line.

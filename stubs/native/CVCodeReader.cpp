@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVCodeReader.so stands in for the native code reader
- * library "CVCodeReader" behind the CodeReaderLib P/Invoke class (035 Decoder, Result). A decoder
+ * library "CVCodeReader" behind the CodeReaderLib P/Invoke class (Evtetix.Cvb.CodeReader Decoder, Result). A decoder
  * keeps its integer properties (ids 0..1023, all starting at 0: no symbology enabled, no time
  * limit). Decoding hands the area of the plane (as 8 bit grey) to the served zxing-cpp (Debian
  * libzxing-dev, ZXing::ReadBarcodes) with the enabled symbologies it knows (Code 128, 39, 93,

@@ -1,6 +1,6 @@
 /* Stand-in, not the vendor runtime: libCVCore3D.so stands in for the native 3D core library
- * "CVCore3D" behind the CVCore3DLib P/Invoke class (034 point clouds, calibrators and matrices,
- * the classic Cvb.Core3D of 023 and the VBCore3D program). A small working replacement, plain
+ * "CVCore3D" behind the CVCore3DLib P/Invoke class (Evtetix.Cvb point clouds, calibrators and matrices,
+ * the classic Cvb.Core3D and the VBCore3D program). A small working replacement, plain
  * geometry done for real:
  * - point clouds (cvobject.h objects): dense ones on a width x height lattice, sparse ones a list;
  *   float or double points x, y, z with an optional fourth value (w or confidence), kept

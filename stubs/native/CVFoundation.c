@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVFoundation.so stands in for the native Foundation tool
- * library "CVFoundation" behind 036's FoundationLib. A plain stand-in: each entry point computes its
+ * library "CVFoundation" behind Evtetix.Cvb.Foundation's FoundationLib. A plain stand-in: each entry point computes its
  * result from its input in the plainest honest way. Filters convolve with their kernel, morphology
  * takes the min/max over its mask, thresholds compare, a blob search labels 8-connected pixels,
  * the FFT is a plain separable DFT, moments and norms are summed, LUTs map, transforms resample
@@ -8,7 +8,7 @@
  * a plain ICP, calibration targets are found as dark/bright blobs on a grid, line-scan calibration
  * fits a polynomial to the stripe edges. Not done: the vendor's speed, value scalings and refined
  * sub-pixel methods. New images are 8-bit for binary results, 32-bit float (signed | float, as
- * 036's DataTypes) for measures, else of the input's data type. Pixel lists belong to the image
+ * Evtetix.Cvb.Foundation's DataTypes) for measures, else of the input's data type. Pixel lists belong to the image
  * core; they are bound weakly, so where libCVCImg has none the calls that need them fail with
  * E_NOTSUPPORTED. */
 #include <math.h>
@@ -425,7 +425,7 @@ static void homographyMap(const void *ctx, double u, double v, double *x, double
 }
 
 /* The destination coordinates run from 0 to 1 across the target (its first and last pixel), the
- * unit square that 036's PerspectiveTransformation computes its coefficients for. */
+ * unit square that Evtetix.Cvb.Foundation's PerspectiveTransformation computes its coefficients for. */
 int PerspectiveTransformImage(void *in, int dstWidth, int dstHeight, int dstXOffset, int dstYOffset, double c00,
                               double c01, double c02, double c10, double c11, double c12, double c20, double c21,
                               double c22, int interpolation, void **out) {

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVGevServer.so stands in for the native GigE Vision server
- * library "CVGevServer" behind 037's GevServerLib. A plain stand-in: a server keeps the node map
+ * library "CVGevServer" behind Evtetix.Cvb.GevServer's GevServerLib. A plain stand-in: a server keeps the node map
  * the application builds (nodes with their info, links and lists, and values; register nodes read
  * and write the server's register memory, big-endian as on GigE Vision; an IntSwissKnife computes
  * its formula over its variables), its state (configuration until GSStartIPv4, started until

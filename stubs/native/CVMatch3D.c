@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVMatch3D.so stands in for the native 3D matching library
- * "CVMatch3D" behind the CVMatch3DLib P/Invoke class (022 Align). A plain stand-in: no ICP. The
+ * "CVMatch3D" behind the CVMatch3DLib P/Invoke class (Evtetix.Cvb.Match3D Align). A plain stand-in: no ICP. The
  * match is the translation that moves the scene's centre of gravity onto the model's (identity
  * rotation, one iteration), taken over the valid points, every k-th point where a point limit is
  * set; the RMS distance is computed for real, from each scene point to its nearest model point

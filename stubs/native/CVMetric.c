@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVMetric.so stands in for the native metric calibration
- * library "CVMetric" behind the CVMetricLib P/Invoke class (036 Metric, CalibrationConfiguration,
+ * library "CVMetric" behind the CVMetricLib P/Invoke class (Evtetix.Cvb.Foundation Metric, CalibrationConfiguration,
  * the AQS12 segmentors, LaserLineExtraction, Calibrator3DExtensions). A plain stand-in, every
  * result fitted from the points it is given by least squares:
  *   affine transformation: the 3 x 4 matrix taking the measured to the reference points;

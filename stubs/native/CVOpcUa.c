@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVOpcUa.so stands in for the native OPC UA library
- * "CVOpcUa" behind 036's OpcUaLib (OpcUaServer, ServerNodes, ClientObjects). A plain stand-in: no
+ * "CVOpcUa" behind Evtetix.Cvb.Foundation's OpcUaLib (OpcUaServer, ServerNodes, ClientObjects). A plain stand-in: no
  * network. A server keeps its namespaces and its node tree in memory: the namespace 0 folders and
  * base types, then the objects, variables, methods and types the caller adds (a node's id is the
  * string id of its name; a folder organizes its children, a type has subtypes, anything else has

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVPolarization.so stands in for the native polarisation
- * library "CVPolarization" behind the PolarizationLib P/Invoke class (036 Polarization). A plain
+ * library "CVPolarization" behind the PolarizationLib P/Invoke class (Evtetix.Cvb.Foundation Polarization). A plain
  * stand-in on integer or float images:
  *   raw image to planes: only the pattern Square_90_45_135_0 (each 2 x 2 cell holds 90, 45 in its
  *     first line and 135, 0 in its second); the polarisation image has the planes 0, 45, 90, 135

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVPyScript.so stands in for the native Python scripting
- * library "CVPyScript" behind the PyScriptLib P/Invoke class (012). A plain stand-in that hands the
+ * library "CVPyScript" behind the PyScriptLib P/Invoke class (Evtetix.Cvb.PyScript). A plain stand-in that hands the
  * work on to CPython, embedded from Debian's python3-dev: the one context is the __main__ module of
  * an interpreter started on the first CreateOrGetContext (no signal handlers) and kept until the
  * process ends. Eval evaluates an expression, or runs statements (giving None) when the text is no

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVSpectral.so stands in for the native spectral library
- * "CVSpectral" behind the CVSpectralLib P/Invoke class (041 Evtetix.Cvb.Spectral). A small working
+ * "CVSpectral" behind the CVSpectralLib P/Invoke class (Evtetix.Cvb.Spectral). A small working
  * replacement, the plain work done for real:
  * - cubes (cvobject.h objects) of samples x lines x bands values of one data type, kept in images of
  *   the image core stand-in with a plane per band. A continuous cube owns one image (its buffer
@@ -39,7 +39,7 @@ int CreateImageFromPointer(void *mem, intptr_t memSize, int width, int height, i
                            intptr_t pitchX, intptr_t pitchY, intptr_t pitchPlane, const int *planeOrder,
                            void (*release)(void *, void *), void *user, void **imageOut);
 
-enum { KIND_CONTINUOUS, KIND_LINEARNONOWNING, KIND_MAPPED, KIND_STACKED }; /* 041 Types.cs CubeType */
+enum { KIND_CONTINUOUS, KIND_LINEARNONOWNING, KIND_MAPPED, KIND_STACKED }; /* Evtetix.Cvb.Spectral Types.cs CubeType */
 enum { ENC_BIL, ENC_BSQ, ENC_BIP };                                          /* CubeEncoding */
 enum { FT_NONE = -1, FT_STRING, FT_FLOAT, FT_INTEGER, FT_STRINGS, FT_FLOATS, FT_INTEGERS }; /* FieldDataType */
 enum { F_INTERLEAVE, F_SAMPLES, F_LINES, F_BANDS, F_DATATYPE, F_BYTEORDER, F_FILETYPE, F_HEADEROFFSET,

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVTelemetry.so stands in for the native telemetry library
- * "CVTelemetry" behind the TelemetryLib P/Invoke class (014). A plain stand-in: no exporter. It
+ * "CVTelemetry" behind the TelemetryLib P/Invoke class (Evtetix.Cvb.Telemetry). A plain stand-in: no exporter. It
  * keeps modules (name, version), spans (name, random trace and span IDs, parent, start and end
  * times, status) and logs (level, message, time sent), each with the attributes stored on it, and
  * writes every finished span (SpanEnd) and sent log (SendLog) as one JSON line appended to the file

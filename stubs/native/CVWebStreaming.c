@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libCVWebStreaming.so stands in for the native web streaming
- * library "CVWebStreaming" behind the WebStreamingLib P/Invoke class (034 WebStreaming), as a
+ * library "CVWebStreaming" behind the WebStreamingLib P/Invoke class (Evtetix.Cvb WebStreaming), as a
  * small working replacement without the browser protocol. A server listens on the address and port
  * it is given (TCP, IPv4 or IPv6), accepts clients on its own thread and counts those connected (a
  * client that closes is dropped; what clients send is read and ignored). Each image sent is

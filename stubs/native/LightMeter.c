@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libLightMeter.so stands in for the native light meter library
- * "LightMeter" behind the LightMeterLib P/Invoke class (036 HistogramAnalyzer, Histogram). A plain
+ * "LightMeter" behind the LightMeterLib P/Invoke class (Evtetix.Cvb.Foundation HistogramAnalyzer, Histogram). A plain
  * stand-in: LMExecute counts the pixels of each plane to process in its area (the parallelogram P0,
  * P1, P2, corners included, or the entire image) at its density (in thousandths: every n-th column
  * and line), into a histogram of one bin per value of the plane's integer type (up to 16 bit;

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libManto.so stands in for the native library "Manto" behind
- * 033's MantoLib (sample image lists, classifiers learned from them, their search, files). A plain
+ * Evtetix.Cvb.Manto's MantoLib (sample image lists, classifiers learned from them, their search, files). A plain
  * stand-in, not the vendor's learning method:
  * - An image list keeps its samples in a sample list of libSil (string labels: the class names),
  *   each sample the list's extraction window around its position: the feature window with room

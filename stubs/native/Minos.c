@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libMinos.so stands in for the native pattern recognition library
- * "Minos" behind 038's MinosLib (TrainingSet, ClassifierFactory, Classifier, Correlation, Filter).
+ * "Minos" behind Evtetix.Cvb.Minos's MinosLib (TrainingSet, ClassifierFactory, Classifier, Correlation, Filter).
  * A plain stand-in, not the vendor's learning method:
  * - A training set keeps copies of image planes, models (a name, an advance vector and a feature
  *   window around the model's origin) and instances (a model at a position in an image). A model's

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libMovie2.so stands in for the native movie recording library
- * "Movie2" behind the Movie2Lib P/Invoke class (021 Recorder). A plain stand-in: both engines
+ * "Movie2" behind the Movie2Lib P/Invoke class (Evtetix.Cvb.Movie2 Recorder). A plain stand-in: both engines
  * (DirectShow, raw video) write an uncompressed AVI (RIFF, one 'vids' stream of bottom-up 8-bit
  * grey DIBs with a grey palette or 24-bit BGR DIBs, an idx1 index), sized by the image the recorder
  * was created with and timed by its frame rate; the one compressor is "uncompressed". Frames are

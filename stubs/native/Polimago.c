@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libPolimago.so stands in for the native library "Polimago"
- * behind 005's PolimagoLib (classification, regression and search predictors, their training from
+ * behind Evtetix.Cvb.Polimago's PolimagoLib (classification, regression and search predictors, their training from
  * sample image lists and Minos training sets, their tests, files). A plain stand-in, not the
  * vendor's learning method:
  * - Training reads each sample's feature window through libSil's exports (a Minos training set's

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libSF.so stands in for the native ShapeFinder library "SF"
- * behind 040's ShapeFinderLib (ShapeFinder2 classifiers, their search, edge and pyramid filters).
+ * behind Evtetix.Cvb.ShapeFinder's ShapeFinderLib (ShapeFinder2 classifiers, their search, edge and pyramid filters).
  * A plain stand-in, not the vendor's method:
  * - Learning keeps the edge pixels of the teach window (Sobel gradient, divided by 4 so that a step
  *   edge's gradient is its contrast, at least the threshold; don't-care points left out) as

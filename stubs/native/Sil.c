@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libSil.so stands in for the native sample image list library
- * "Sil" behind 039's SilLib (SampleClassificationImageList, SampleRegressionImageList). A small
+ * "Sil" behind Evtetix.Cvb.SampleDatabase's SilLib (SampleClassificationImageList, SampleRegressionImageList). A small
  * working replacement: a list holds image samples, each with a label (a string or a float vector
  * of the list's dimension); samples with equal labels form a class, in the order classes were first
  * met, and a class goes when its last sample does. Samples are cut from a source image by the list's

@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libZXBarcode.so stands in for the native ZXing library
- * "ZXBarcode" behind the ZXBarcodeLib P/Invoke class (036 ZxBarcode). Codes are read by the
+ * "ZXBarcode" behind the ZXBarcodeLib P/Invoke class (Evtetix.Cvb.Foundation ZxBarcode). Codes are read by the
  * served zxing-cpp (Debian libzxing-dev, ZXing::ReadBarcode(s)) from the area of the plane (as 8
  * bit grey: wider integer types shifted down, others clamped), with the formats asked for (the
  * ZxBarcodeSymbology flags; QR as the flag 0x100000), its global histogram (0) or local average

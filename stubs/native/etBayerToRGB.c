@@ -1,5 +1,5 @@
 /* Stand-in, not the vendor runtime: libetBayerToRGB.so stands in for the native Bayer conversion
- * library "etBayerToRGB" behind the BayerToRGBLib P/Invoke class (036 BayerConversion). A plain
+ * library "etBayerToRGB" behind the BayerToRGBLib P/Invoke class (Evtetix.Cvb.Foundation BayerConversion). A plain
  * stand-in on one-plane integer images. The pattern (0 GreenBlue, 1 BlueGreen, 2 RedGreen,
  * 3 GreenRed) names the first two pixels of the first line; the colour filter repeats every 2 x 2.
  * Conversion modes: 1 Linear, each missing colour the average of the neighbours of that colour in

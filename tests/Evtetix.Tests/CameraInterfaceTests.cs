@@ -15,7 +15,7 @@ using SharedImg = Cvb.SharedImg;
 namespace Evtetix.Tests
 {
     /// <summary>
-    /// The device interfaces of the simulated camera, through the 034 and the classic classes. All
+    /// The device interfaces of the simulated camera, through the Evtetix.Cvb and the classic classes. All
     /// opens of SimCam.vin share one native device, so these run in the SimCam collection.
     /// </summary>
     [Collection("SimCam")]
