@@ -86,6 +86,21 @@ int CvStubGetError(const char **text) {
 
 intptr_t GetCVBErrorCount(void) { return __atomic_load_n(&errorCount, __ATOMIC_RELAXED); }
 
+/* The text of an error code: the last error's message while it carries that code, else the code's
+ * name. The string stays owned here; the caller copies it. */
+const char *GetCVBErrorStringPtr(int code) {
+  static const struct { int code; const char *name; } names[] = {
+    {E_ERROR, "E_ERROR"}, {E_PARAMETER, "E_PARAMETER"}, {E_FILEIO, "E_FILEIO"}, {E_TIMEOUT, "E_TIMEOUT"},
+    {E_MEMORY, "E_MEMORY"}, {E_INVALIDPLANE, "E_INVALIDPLANE"}, {E_DATATYPE, "E_DATATYPE"},
+    {E_CAMERAPORT, "E_CAMERAPORT"}, {E_NOIMAGE, "E_NOIMAGE"}, {E_NOINTERFACE, "E_NOINTERFACE"},
+    {E_BUSY, "E_BUSY"}, {E_NOTSUPPORTED, "E_NOTSUPPORTED"}, {E_ABORTED, "E_ABORTED"},
+    {E_WRONGOBJ, "E_WRONGOBJ"}, {E_ACCESS, "E_ACCESS"}, {E_NOTPRESENT, "E_NOTPRESENT"}, {E_INDEX, "E_INDEX"}};
+  if (code == lastCode && lastText[0]) return lastText;
+  for (size_t i = 0; i < sizeof names / sizeof names[0]; i++)
+    if (names[i].code == code) return names[i].name;
+  return code < 0 ? "unknown error" : "no error";
+}
+
 /* ---- objects ---- */
 
 int IsImage(void *handle) { return cvobj_is(handle, CVOBJ_KIND_IMAGE); }

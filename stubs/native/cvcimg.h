@@ -9,7 +9,7 @@
 #include <stdint.h>
 #include <stdlib.h>
 
-/* result codes (the library's ErrorCodes, 034 ErrorCodes.cs) */
+/* result codes (the library's ErrorCodes, Evtetix.Cvb ErrorCodes.cs) */
 enum {
   E_ERROR = (int)0x80000001, E_PARAMETER = (int)0x80000002, E_FILEIO = (int)0x80000003,
   E_TIMEOUT = (int)0x80000004, E_MEMORY = (int)0x80000005, E_INVALIDPLANE = (int)0x80000006,
