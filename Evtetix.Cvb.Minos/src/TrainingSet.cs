@@ -1239,7 +1239,7 @@ namespace Evtetix.Cvb.Minos
             WeakReference weakSelf = new WeakReference(this);
             EventHandler<InstanceAddedEventArgs> added = null;
             EventHandler<InstanceRemovedEventArgs> removed = null;
-            added = (s, e) =>
+            void Forward(object s, EventArgs e)
             {
                ModelInfo self = weakSelf.Target as ModelInfo;
                if (self != null)
@@ -1249,18 +1249,9 @@ namespace Evtetix.Cvb.Minos
                   mts.InstanceAdded -= added;
                   mts.InstanceRemoved -= removed;
                }
-            };
-            removed = (s, e) =>
-            {
-               ModelInfo self = weakSelf.Target as ModelInfo;
-               if (self != null)
-                  self.ParentMTSInstancesChanged(s, e);
-               else
-               {
-                  mts.InstanceAdded -= added;
-                  mts.InstanceRemoved -= removed;
-               }
-            };
+            }
+            added = (s, e) => Forward(s, e);
+            removed = (s, e) => Forward(s, e);
             mts.InstanceAdded += added;
             mts.InstanceRemoved += removed;
          }
