@@ -193,7 +193,7 @@ namespace Evtetix.Cvb.Foundation
                 // a CVB error result.
                 LightMeterLib.LMCreate(out handle);
                 if (handle == IntPtr.Zero)
-                    throw CvbException.FromCvbResult(unchecked((int)0x80000005L));
+                    throw CvbException.FromCvbResult(ErrorCodes.Memory);
                 _handle = new SafeLightMeterHandle(handle);
             }
             ~Analyzer()

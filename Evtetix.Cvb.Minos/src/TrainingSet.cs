@@ -777,7 +777,7 @@ namespace Evtetix.Cvb.Minos
             return false;
 
          TrainingSet other = (obj as TrainingSet);
-         if ((obj as TrainingSet).IsDisposed)
+         if (other.IsDisposed)
             throw new ObjectDisposedException(String.Format(Properties.Messages.GenericObjectDisposed, typeof(TrainingSet).Name));
 
          // Two wrappers are equal when they wrap the same native handle.
