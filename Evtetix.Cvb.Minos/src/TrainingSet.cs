@@ -1250,8 +1250,8 @@ namespace Evtetix.Cvb.Minos
                   mts.InstanceRemoved -= removed;
                }
             }
-            added = (s, e) => Forward(s, e);
-            removed = (s, e) => Forward(s, e);
+            added = Forward;
+            removed = Forward;
             mts.InstanceAdded += added;
             mts.InstanceRemoved += removed;
          }

@@ -361,6 +361,13 @@ namespace Evtetix.Cvb {
 		/// <param name="index">The zero-based index of the item to get or set.</param>
 		/// <exception cref="Evtetix.Cvb.CvbException">Get composite child failed.</exception>
 		private INativeHandle NewWrapperFrom(int index) {
+			return ElementFromHandle(HandleAt(index));
+		}
+
+		/// <summary>
+		/// Gets the unowned native handle of the item at the specified index.
+		/// </summary>
+		private IntPtr HandleAt(int index) {
 			// retreive unowned native pointer from the item at the specified index
 			IntPtr itemPtr;
 			// The index is not range-checked here. An invalid index surfaces as a CvbException
@@ -368,7 +375,7 @@ namespace Evtetix.Cvb {
 			int result = CVCoreLib.CompositeGetAt(Handle, index, out itemPtr);
 			if (result < 0) throw CvbException.FromCvbResult(result);
 
-			return ElementFromHandle(itemPtr);
+			return itemPtr;
 		}
 
 		/// <summary>
@@ -376,10 +383,7 @@ namespace Evtetix.Cvb {
 		/// </summary>
 		private bool ContainsHandle(IntPtr handle) {
 			for (var i = 0; i < Count; i++) {
-				IntPtr childPtr;
-				int result = CVCoreLib.CompositeGetAt(Handle, i, out childPtr);
-				if (result < 0) throw CvbException.FromCvbResult(result);
-				if (childPtr == handle) return true;
+				if (HandleAt(i) == handle) return true;
 			}
 			return false;
 		}
