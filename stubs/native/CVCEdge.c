@@ -79,12 +79,12 @@ static Proj *project(void *img, int plane, int density, Area2D a) {
   Proj *p = newProj(n);
   if (!p) return NULL;
   p->ox = a.x0 + (a.x2 - a.x0) / 2, p->oy = a.y0 + (a.y2 - a.y0) / 2, p->ux = ux, p->uy = uy;
-  int w = ImageWidth(img), h = ImageHeight(img), dt;
+  int w = ImageWidth(img), h = ImageHeight(img);
   for (int i = 0; i < n; i++)
     for (int j = 0; j < m; j += step) {
       int x = (int)floor(a.x0 + i * ux + j * vx + 0.5), y = (int)floor(a.y0 + i * uy + j * vy + 0.5);
       if (x < 0 || y < 0 || x >= w || y >= h) continue;
-      p->v[i] += CvStubReadPixel(CvStubPixelAt(img, plane, x, y, &dt), dt);
+      p->v[i] += CvStubGetPixel(img, plane, x, y);
       p->cnt[i]++;
     }
   return p;

@@ -390,6 +390,18 @@ void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype) {
   return p;
 }
 
+double CvStubGetPixel(void *image, int plane, int x, int y) {
+  int dt;
+  const uint8_t *p = pixelAt(image, plane, x, y, &dt);
+  return readPixel(p, dt);
+}
+
+void CvStubSetPixel(void *image, int plane, int x, int y, double value) {
+  int dt;
+  uint8_t *p = pixelAt(image, plane, x, y, &dt);
+  writePixel(p, dt, value);
+}
+
 double *CvStubPlanesToDoubles(void *image, int plane, int count) {
   CvImage *img = asImage(image);
   if (!img) return NULL;

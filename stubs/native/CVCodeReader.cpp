@@ -82,7 +82,7 @@ int decode(void *decoder, void *img, int plane, int l, int t, int r, int b, int 
   std::vector<uint8_t> g((size_t)w * h);
   for (int y = 0; y < h; y++)
     for (int x = 0; x < w; x++) {
-      double v = CvStubReadPixel(CvStubPixelAt(img, plane, l + x, t + y, &dt), dt);
+      double v = CvStubGetPixel(img, plane, l + x, t + y);
       if (!(dt & (CVDT_FLOAT | CVDT_SIGNED))) v = std::ldexp(v, -shift);
       g[(size_t)y * w + x] = (uint8_t)std::min(255.0, std::max(0.0, v));
     }

@@ -983,11 +983,11 @@ static void calMap(const Calibrator *c, double u, double l, double r, double *p)
 static int rangeMapToCloud(void *image, const Calibrator *cal, int flags, const SensorSettings *s, double encoderStep,
                            void **pointCloud) {
   if (!IsImage(image)) return CvStubSetError(E_NOIMAGE, "%p is no range map", image);
-  int w = ImageWidth(image), h = ImageHeight(image), dt;
+  int w = ImageWidth(image), h = ImageHeight(image);
   Cloud *c = newCloud(dtOf(flags), extraOf(flags), w, h, 0);
   for (int y = 0; c && y < h; y++)
     for (int x = 0; x < w; x++) {
-      double v = CvStubReadPixel(CvStubPixelAt(image, 0, x, y, &dt), dt), raw = v, p[4] = {NAN, NAN, NAN, 1}, u = x, l = y;
+      double v = CvStubGetPixel(image, 0, x, y), raw = v, p[4] = {NAN, NAN, NAN, 1}, u = x, l = y;
       if (s) {
         u = s->left + (s->mirrored & 1 ? w - 1 - x : x) * s->reductionX, l = (s->mirrored & 2 ? h - 1 - y : y) * encoderStep;
         v = v * s->rangeScale * s->reductionY + (s->pixelPosition ? s->top : 0);
@@ -1135,7 +1135,7 @@ int CVC3DCreateDifferenceMap(void *map1, void *map2, void **difference) {
   for (int y = 0; !r && y < h; y++)
     for (int x = 0; x < w; x++)
       CvStubWritePixel(CvStubPixelAt(*difference, 0, x, y, &d), dt,
-                       CvStubReadPixel(CvStubPixelAt(map1, 0, x, y, &d1), d1) - CvStubReadPixel(CvStubPixelAt(map2, 0, x, y, &d2), d2));
+                       CvStubGetPixel(map1, 0, x, y) - CvStubGetPixel(map2, 0, x, y));
   return r;
 }
 
@@ -1151,8 +1151,8 @@ static void fillRuns(void *image, int plane, int dir, int max, double bg) {
       double v = CvStubReadPixel(p, dt);
       if (v == bg || (isnan(v) && isnan(bg))) continue;
       for (int k = last + 1; last >= 0 && i - last - 1 <= max && k < i; k++)
-        CvStubWritePixel(CvStubPixelAt(image, plane, dir ? j : k, dir ? k : j, &dt), dt,
-                         lastV + (v - lastV) * (k - last) / (i - last));
+        CvStubSetPixel(image, plane, dir ? j : k, dir ? k : j,
+                       lastV + (v - lastV) * (k - last) / (i - last));
       last = i, lastV = v;
     }
   }

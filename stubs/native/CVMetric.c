@@ -296,7 +296,7 @@ static int fromRangeMap(void *img, int plane, int l, int t, int r, int b, const 
   if (!(s->p = malloc((size_t)s->w * s->h * sizeof(P3)))) return CvStubSetError(E_MEMORY, "out of memory");
   for (int y = 0; y < s->h; y++)
     for (int x = 0; x < s->w; x++) {
-      double z = CvStubReadPixel(CvStubPixelAt(img, plane, x, y, &dt), dt);
+      double z = CvStubGetPixel(img, plane, x, y);
       s->p[(size_t)y * s->w + x] = (P3){x, y, z == sg->ignore ? NAN : z};
     }
   return aoi(s, l, t, r, b);
@@ -388,10 +388,10 @@ static int faces(const Surface *s, int window, int *label, Face *out, int max) {
 }
 
 static int labelImage(Surface *s, const Segmentor *sg, void **out) {
-  int *label = malloc((size_t)s->w * s->h * sizeof(int)), dt, r = label ? faces(s, sg->window, label, NULL, 255) : E_MEMORY;
+  int *label = malloc((size_t)s->w * s->h * sizeof(int)), r = label ? faces(s, sg->window, label, NULL, 255) : E_MEMORY;
   if (r >= 0 && !CreateGenericImageDT(1, s->w, s->h, 8, out)) r = E_MEMORY;
   for (int y = 0; r >= 0 && y < s->h; y++)
-    for (int x = 0; x < s->w; x++) CvStubWritePixel(CvStubPixelAt(*out, 0, x, y, &dt), dt, label[(size_t)y * s->w + x]);
+    for (int x = 0; x < s->w; x++) CvStubSetPixel(*out, 0, x, y, label[(size_t)y * s->w + x]);
   free(label), free(s->p);
   return r < 0 ? r : 0;
 }
@@ -549,7 +549,7 @@ enum { FIR_NONE = 1, FIR_MEAN = 2 };
 int CVMExtractLaserLineFromMonoImage(void *mono, LineParams lp, int line, void *range, void *intensity) {
   if (!IsImage(mono) || !IsImage(range) || (intensity && !IsImage(intensity)))
     return CvStubSetError(E_NOIMAGE, "the mono image, range map or intensity image is no image");
-  int w = ImageWidth(mono), h = ImageHeight(mono), dt, half = lp.filter == FIR_MEAN && lp.window > 1 ? lp.window / 2 : 0;
+  int w = ImageWidth(mono), h = ImageHeight(mono), half = lp.filter == FIR_MEAN && lp.window > 1 ? lp.window / 2 : 0;
   if (lp.peak != ARGMAX && lp.peak != COG) return CvStubSetError(E_PARAMETER, "unknown peak method %d", lp.peak);
   double *col = malloc(h * sizeof(double));
   if (!col) return CvStubSetError(E_MEMORY, "out of memory");
@@ -558,7 +558,7 @@ int CVMExtractLaserLineFromMonoImage(void *mono, LineParams lp, int line, void *
       double sum = 0;
       int n = 0;
       for (int k = y - half; k <= y + half; k++)
-        if (k >= 0 && k < h) sum += CvStubReadPixel(CvStubPixelAt(mono, 0, x, k, &dt), dt), n++;
+        if (k >= 0 && k < h) sum += CvStubGetPixel(mono, 0, x, k), n++;
       col[y] = sum / n;
     }
     int best = 0;
@@ -569,8 +569,8 @@ int CVMExtractLaserLineFromMonoImage(void *mono, LineParams lp, int line, void *
       if (col[y] >= lp.threshold) sw += col[y], swy += col[y] * y;
     int found = col[best] >= lp.threshold;
     double pos = !found ? 0 : lp.peak == ARGMAX ? best : swy / sw;
-    CvStubWritePixel(CvStubPixelAt(range, 0, x, line, &dt), dt, pos);
-    if (intensity) CvStubWritePixel(CvStubPixelAt(intensity, 0, x, line, &dt), dt, found ? col[best] : 0);
+    CvStubSetPixel(range, 0, x, line, pos);
+    if (intensity) CvStubSetPixel(intensity, 0, x, line, found ? col[best] : 0);
   }
   free(col);
   return 0;

@@ -19,13 +19,11 @@ enum { HALF = 0, FULL = 1 };
 enum { HSV1, HSV2, DEGREE, ANGLEMONO, ANGLERGB };
 
 static double px(void *img, int plane, int x, int y) {
-  int dt;
-  return CvStubReadPixel(CvStubPixelAt(img, plane, x, y, &dt), dt);
+  return CvStubGetPixel(img, plane, x, y);
 }
 
 static void put(void *img, int plane, int x, int y, double v) {
-  int dt;
-  CvStubWritePixel(CvStubPixelAt(img, plane, x, y, &dt), dt, v);
+  CvStubSetPixel(img, plane, x, y, v);
 }
 
 /* 0 if img is an image of `planes` planes, else the error */

@@ -1012,12 +1012,12 @@ static int convertImage(void *in, void *interp, int rgb, void **out) {
   *out = NULL;
   if (!ip) return err();
   if (!IsImage(in) || ImageDimension(in) < 3) return CvStubSetError(E_NOIMAGE, "handle %p is no image of 3 planes", in);
-  int w = ImageWidth(in), h = ImageHeight(in), dt = rgb ? 8 : DT_F32, pdt;
+  int w = ImageWidth(in), h = ImageHeight(in), dt = rgb ? 8 : DT_F32;
   if (!CreateGenericImageDT(3, w, h, dt, out)) return err();
   for (int y = 0; y < h; y++)
     for (int x = 0; x < w; x++) {
       double v[3];
-      for (int k = 0; k < 3; k++) v[k] = CvStubReadPixel(CvStubPixelAt(in, k, x, y, &pdt), pdt);
+      for (int k = 0; k < 3; k++) v[k] = CvStubGetPixel(in, k, x, y);
       if (rgb) toRgb8(v, v);
       else toLab(v, ip->white, v);
       for (int k = 0; k < 3; k++) CvStubWritePixel(CvStubPixelAt(*out, k, x, y, NULL), dt, v[k]);

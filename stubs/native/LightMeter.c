@@ -108,7 +108,7 @@ static int measure(void *image, int index, Plane *p) {
   for (int y = (int)fmax(0, ceil(y0 - 1e-9)); y <= (int)fmin(h - 1, floor(y1 + 1e-9)); y += step)
     for (int x = (int)fmax(0, ceil(x0 - 1e-9)); x <= (int)fmin(w - 1, floor(x1 + 1e-9)); x += step) {
       if (!inArea(&a, x, y)) continue;
-      double v = CvStubReadPixel(CvStubPixelAt(image, index, x, y, &dt), dt);
+      double v = CvStubGetPixel(image, index, x, y);
       p->hist[(intptr_t)(v + offset)]++;
       p->total++, sum += v, sum2 += v * v;
       p->min = fmin(p->min, v), p->max = fmax(p->max, v);

@@ -288,9 +288,9 @@ int SetImageListMask(void *sil, void *mask) {
   if (mask && (!IsImage(mask) || ImageWidth(mask) != m->fw || ImageHeight(mask) != m->fh))
     return fail(E_PARAMETER, "the mask is no image of the feature window's size");
   if (mask && CreateGenericImageDT(1, m->fw, m->fh, 8, &copy))
-    for (int y = 0, dt, st; y < m->fh; y++)
+    for (int y = 0; y < m->fh; y++)
       for (int x = 0; x < m->fw; x++)
-        CvStubWritePixel(CvStubPixelAt(copy, 0, x, y, &dt), dt, CvStubReadPixel(CvStubPixelAt(mask, 0, x, y, &st), st));
+        CvStubSetPixel(copy, 0, x, y, CvStubGetPixel(mask, 0, x, y));
   if (mask && !copy) return 0;
   ReleaseObject(&m->mask);
   m->mask = copy;
@@ -342,17 +342,17 @@ static char *getText(FILE *f) {
 /* the mask's pixels as doubles (fw x fh), if there is a mask */
 static int putMask(FILE *f, void *mask, int fw, int fh) {
   int ok = put(f, &(int){mask != NULL}, sizeof(int));
-  for (int y = 0, dt; ok && mask && y < fh; y++)
-    for (int x = 0; ok && x < fw; x++) ok = put(f, &(double){CvStubReadPixel(CvStubPixelAt(mask, 0, x, y, &dt), dt)}, sizeof(double));
+  for (int y = 0; ok && mask && y < fh; y++)
+    for (int x = 0; ok && x < fw; x++) ok = put(f, &(double){CvStubGetPixel(mask, 0, x, y)}, sizeof(double));
   return ok;
 }
 
 static int getMask(FILE *f, void **mask, int fw, int fh) {
   int has = 0, ok = get(f, &has, sizeof has) && (!has || CreateGenericImageDT(1, fw, fh, 8, mask));
-  for (int y = 0, dt; ok && has && y < fh; y++)
+  for (int y = 0; ok && has && y < fh; y++)
     for (int x = 0; ok && x < fw; x++) {
       double v;
-      if ((ok = get(f, &v, sizeof v))) CvStubWritePixel(CvStubPixelAt(*mask, 0, x, y, &dt), dt, v);
+      if ((ok = get(f, &v, sizeof v))) CvStubSetPixel(*mask, 0, x, y, v);
     }
   return ok;
 }
@@ -465,12 +465,11 @@ static int best(const MC *mc, const double *v, double *q) {
 
 /* the feature window of a list's sample, mirrored as sym's bit m asks (1: in x, 2: in y, 3: both) */
 static void window(const List *m, void *image, int mirror, double *v) {
-  int dt;
   for (int k = 0; k < m->planes; k++)
     for (int j = 0; j < m->fh; j++)
       for (int i = 0; i < m->fw; i++) {
         int x = mirror & 1 ? m->fw - 1 - i : i, y = mirror & 2 ? m->fh - 1 - j : j;
-        *v++ = CvStubReadPixel(CvStubPixelAt(image, k, -m->ox - m->l + x, -m->oy - m->t + y, &dt), dt);
+        *v++ = CvStubGetPixel(image, k, -m->ox - m->l + x, -m->oy - m->t + y);
       }
 }
 
@@ -507,8 +506,8 @@ int CreateMCFromImageList(void *sil, const char *control, Notify cb, void *priv,
   double v[mcArea(c)];
   int ok = 1;
   if (m->mask && (ok = (c->w = malloc(sizeof(double) * m->fw * m->fh)) != NULL))
-    for (int y = 0, dt; y < m->fh; y++)
-      for (int x = 0; x < m->fw; x++) c->w[y * m->fw + x] = CvStubReadPixel(CvStubPixelAt(m->mask, 0, x, y, &dt), dt) > 0;
+    for (int y = 0; y < m->fh; y++)
+      for (int x = 0; x < m->fw; x++) c->w[y * m->fw + x] = CvStubGetPixel(m->mask, 0, x, y) > 0;
   for (int k = 0, count = 0; ok && k < n; k++, count = 0) {
     Class *cl = &c->c[k];
     for (int s = 0, ns = SilGetNumDataReferences(SilGetLabel(m->sil, li[k])); s < ns; s++)
@@ -646,7 +645,7 @@ int MCSearch(void *mcf, void *image, int l, int t, int r, int b, unsigned char v
              unsigned char resultImage, double *x, double *y, double *quality, char *name, void **result) {
   MC *c = AS_MC(mcf);
   Map m;
-  int at = 0, dt;
+  int at = 0;
   *result = NULL;
   if (!c || !mapOf(c, image, l, t, r, b, 1, &m)) return 0;
   for (int i = 1; i < m.nx * m.ny; i++)
@@ -657,7 +656,7 @@ int MCSearch(void *mcf, void *image, int l, int t, int r, int b, unsigned char v
     ReleaseObject(&c->acc);
     if (CreateGenericImageDT(1, ImageWidth(image), ImageHeight(image), 8, &c->acc))
       for (int i = 0; i < m.nx * m.ny; i++)
-        CvStubWritePixel(CvStubPixelAt(c->acc, 0, m.x0 + i % m.nx, m.y0 + i / m.nx, &dt), dt, 255 * m.q[i]);
+        CvStubSetPixel(c->acc, 0, m.x0 + i % m.nx, m.y0 + i / m.nx, 255 * m.q[i]);
     *result = c->acc;
   }
   free(m.q), free(m.k);

@@ -1202,12 +1202,12 @@ static void putImage(Buf *b, void *img) {
 }
 
 static void *getImage(Buf *b) {
-  int dt = getI(b), w = getI(b), h = getI(b), d;
+  int dt = getI(b), w = getI(b), h = getI(b);
   void *img = NULL;
   if (b->bad || w < 1 || h < 1 || (size_t)w * h * BytesPerPixel(dt) > b->cap - b->n || !CreateGenericImageDT(1, w, h, dt, &img))
     return b->bad = 1, NULL;
   for (int y = 0; y < h; y++)
-    for (int x = 0; x < w; x++) get(b, CvStubPixelAt(img, 0, x, y, &d), BytesPerPixel(d));
+    for (int x = 0; x < w; x++) get(b, CvStubPixelAt(img, 0, x, y, NULL), BytesPerPixel(dt));
   return img;
 }
 

@@ -806,13 +806,13 @@ int PMSearchResultToImage(void *clf, void *source, Transformation g, void **targ
     return c ? CvStubSetError(E_PARAMETER, "no image with %d planes", c->planes), 0 : 0;
   Matrix2D m = matrixOf(c, g.v);
   if (!CreateGenericImageDT(c->planes, c->w, c->h, ImageDatatype(source, 0), target)) return 0;
-  for (int k = 0, dt, st; k < c->planes; k++)
+  for (int k = 0; k < c->planes; k++)
     for (int j = 0; j < c->h; j++)
       for (int i = 0; i < c->w; i++) {
         int x = (int)lround(g.v[0] + m.a11 * (i - c->ox) + m.a12 * (j - c->oy));
         int y = (int)lround(g.v[1] + m.a21 * (i - c->ox) + m.a22 * (j - c->oy));
         int in = x >= 0 && y >= 0 && x < ImageWidth(source) && y < ImageHeight(source);
-        CvStubWritePixel(CvStubPixelAt(*target, k, i, j, &dt), dt, in ? CvStubReadPixel(CvStubPixelAt(source, k, x, y, &st), st) : 0);
+        CvStubSetPixel(*target, k, i, j, in ? CvStubGetPixel(source, k, x, y) : 0);
       }
   return 1;
 }

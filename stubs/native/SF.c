@@ -74,8 +74,8 @@ static int gradOf(void *img, int plane, Grad *g) {
   size_t n = (size_t)g->w * g->h;
   if (!(g->v = malloc(3 * n * sizeof(double)))) return fail(E_MEMORY, "out of memory");
   g->gx = g->v + n, g->gy = g->v + 2 * n;
-  for (int y = 0, dt; y < g->h; y++)
-    for (int x = 0; x < g->w; x++) g->v[y * g->w + x] = CvStubReadPixel(CvStubPixelAt(img, plane, x, y, &dt), dt);
+  for (int y = 0; y < g->h; y++)
+    for (int x = 0; x < g->w; x++) g->v[y * g->w + x] = CvStubGetPixel(img, plane, x, y);
   for (int y = 0; y < g->h; y++)
     for (int x = 0; x < g->w; x++) {
       g->gx[y * g->w + x] = (val(g, x + 1, y - 1) + 2 * val(g, x + 1, y) + val(g, x + 1, y + 1) - val(g, x - 1, y - 1) -
@@ -318,12 +318,11 @@ int SF2SearchEx(void *h, void *img, int plane, int l, int t, int r, int b, Symme
 /* the gradient's magnitude of a plane as a new 8 bit image */
 int GetSF2EdgeImage(void *img, int plane, void **out) {
   Grad g;
-  int dt;
   *out = NULL;
   if (!gradOf(img, plane, &g)) return 0;
   if (CreateGenericImageDT(1, g.w, g.h, 8, out))
     for (int y = 0; y < g.h; y++)
-      for (int x = 0; x < g.w; x++) CvStubWritePixel(CvStubPixelAt(*out, 0, x, y, &dt), dt, hypot(g.gx[y * g.w + x], g.gy[y * g.w + x]));
+      for (int x = 0; x < g.w; x++) CvStubSetPixel(*out, 0, x, y, hypot(g.gx[y * g.w + x], g.gy[y * g.w + x]));
   free(g.v);
   return *out != NULL;
 }
@@ -332,7 +331,7 @@ int GetSF2EdgeImage(void *img, int plane, void **out) {
 int PyramidFilter(void *img, void **out) {
   *out = NULL;
   if (!IsImage(img)) return fail(E_NOIMAGE, "no image");
-  int w = ImageWidth(img), h = ImageHeight(img), W = (w + 1) / 2, H = (h + 1) / 2, dt, st;
+  int w = ImageWidth(img), h = ImageHeight(img), W = (w + 1) / 2, H = (h + 1) / 2;
   if (!CreateGenericImageDT(ImageDimension(img), W, H, ImageDatatype(img, 0), out)) return 0;
   for (int p = 0; p < ImageDimension(img); p++)
     for (int y = 0; y < H; y++)
@@ -342,9 +341,9 @@ int PyramidFilter(void *img, void **out) {
           for (int i = -1; i <= 1; i++) {
             int u = 2 * x + i, v = 2 * y + j;
             u = u < 0 ? 0 : u >= w ? w - 1 : u, v = v < 0 ? 0 : v >= h ? h - 1 : v;
-            s += (2 - abs(i)) * (2 - abs(j)) * CvStubReadPixel(CvStubPixelAt(img, p, u, v, &st), st) / 16;
+            s += (2 - abs(i)) * (2 - abs(j)) * CvStubGetPixel(img, p, u, v) / 16;
           }
-        CvStubWritePixel(CvStubPixelAt(*out, p, x, y, &dt), dt, s);
+        CvStubSetPixel(*out, p, x, y, s);
       }
   return 1;
 }

@@ -53,7 +53,7 @@ int grey(void *img, int plane, int l, int t, int r, int b, std::vector<uint8_t> 
   out.resize((size_t)w * h);
   for (int y = 0; y < h; y++)
     for (int x = 0; x < w; x++) {
-      double v = CvStubReadPixel(CvStubPixelAt(img, plane, l + x, t + y, &dt), dt);
+      double v = CvStubGetPixel(img, plane, l + x, t + y);
       if (!(dt & (CVDT_FLOAT | CVDT_SIGNED))) v = std::ldexp(v, -shift);
       out[(size_t)y * w + x] = (uint8_t)std::min(255.0, std::max(0.0, v));
     }
@@ -124,7 +124,7 @@ int32_t ZXBinarize(void *img, int32_t plane, int32_t l, int32_t t, int32_t r, in
   std::vector<uint8_t> g;
   int area[4], e = out ? grey(img, plane, l, t, r, b, g, area) : E_PARAMETER;
   if (e) return e;
-  int w = area[2], h = area[3], dt, global = 0;
+  int w = area[2], h = area[3], global = 0;
   if (binarizer != 0 && binarizer != 1) return CvStubSetError(E_PARAMETER, "unknown binarizer %d", binarizer);
   if (!CreateGenericImageDT(1, w, h, 8, out)) return E_MEMORY;
   std::vector<double> sum((size_t)(w + 1) * (h + 1)); /* integral image for the local mean */
@@ -152,7 +152,7 @@ int32_t ZXBinarize(void *img, int32_t plane, int32_t l, int32_t t, int32_t r, in
         thr = (sum[(size_t)y1 * (w + 1) + x1] - sum[(size_t)y0 * (w + 1) + x1] - sum[(size_t)y1 * (w + 1) + x0] +
                sum[(size_t)y0 * (w + 1) + x0]) / ((x1 - x0) * (y1 - y0));
       }
-      CvStubWritePixel(CvStubPixelAt(*out, 0, x, y, &dt), dt, g[(size_t)y * w + x] < thr ? 0 : 255);
+      CvStubSetPixel(*out, 0, x, y, g[(size_t)y * w + x] < thr ? 0 : 255);
     }
   return 0;
 }

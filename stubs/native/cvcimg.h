@@ -40,6 +40,9 @@ void *CvStubPixelAt(void *image, int plane, int x, int y, int *datatype);
 /* a pixel of any data type as double; writing rounds and clamps integer types to their range */
 double CvStubReadPixel(const void *p, int datatype);
 void CvStubWritePixel(void *p, int datatype, double value);
+/* the same for pixel (x, y) of a plane, which must lie in the image */
+double CvStubGetPixel(void *image, int plane, int x, int y);
+void CvStubSetPixel(void *image, int plane, int x, int y, double value);
 /* planes plane .. plane + count - 1 as width * height doubles each, plane after plane, line by line
  * (the caller frees them); NULL with the error set */
 double *CvStubPlanesToDoubles(void *image, int plane, int count);

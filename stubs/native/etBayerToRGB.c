@@ -26,8 +26,7 @@ static int colourAt(int pattern, int x, int y) {
 }
 
 static double px(void *img, int plane, int x, int y) {
-  int dt;
-  return CvStubReadPixel(CvStubPixelAt(img, plane, x, y, &dt), dt);
+  return CvStubGetPixel(img, plane, x, y);
 }
 
 /* an integer one-plane image (0) or an error code */
@@ -71,16 +70,16 @@ static double finish(double v, int wb, int gammaMode, double max) {
 
 /* the RGB (or with mono set the grey) result of the conversion into out */
 static int convert(void *in, void *out, int pattern, int mode, int gammaMode, const WhiteBalance *wb, int mono) {
-  int dt = ImageDatatype(in, 0), w = ImageWidth(out), h = ImageHeight(out), odt;
+  int dt = ImageDatatype(in, 0), w = ImageWidth(out), h = ImageHeight(out);
   double max = ldexp(1, BitsPerPixel(dt)) - 1;
   int f[3] = {wb ? wb->r : 256, wb ? wb->g : 256, wb ? wb->b : 256};
   for (int y = 0; y < h; y++)
     for (int x = 0; x < w; x++) {
       double rgb[3];
       for (int c = 0; c < 3; c++) rgb[c] = finish(colour(in, pattern, mode, c, x, y), f[c], gammaMode, max);
-      if (mono) CvStubWritePixel(CvStubPixelAt(out, 0, x, y, &odt), odt, 0.299 * rgb[0] + 0.587 * rgb[1] + 0.114 * rgb[2]);
+      if (mono) CvStubSetPixel(out, 0, x, y, 0.299 * rgb[0] + 0.587 * rgb[1] + 0.114 * rgb[2]);
       else
-        for (int c = 0; c < 3; c++) CvStubWritePixel(CvStubPixelAt(out, c, x, y, &odt), odt, rgb[c]);
+        for (int c = 0; c < 3; c++) CvStubSetPixel(out, c, x, y, rgb[c]);
     }
   return 0;
 }
@@ -130,10 +129,10 @@ int etRGBToBayer(void *in, void **out, int pattern) {
   *out = NULL;
   if (!IsImage(in)) return CvStubSetError(ERR_NOIMAGE, "%p is no image", in);
   if (ImageDimension(in) != 3) return CvStubSetError(ERR_SIZE, "an RGB image has three planes");
-  int w = ImageWidth(in), h = ImageHeight(in), dt;
+  int w = ImageWidth(in), h = ImageHeight(in);
   if (!CreateGenericImageDT(1, w, h, ImageDatatype(in, 0), out)) return E_MEMORY;
   for (int y = 0; y < h; y++)
-    for (int x = 0; x < w; x++) CvStubWritePixel(CvStubPixelAt(*out, 0, x, y, &dt), dt, px(in, colourAt(pattern, x, y), x, y));
+    for (int x = 0; x < w; x++) CvStubSetPixel(*out, 0, x, y, px(in, colourAt(pattern, x, y), x, y));
   return 0;
 }
 
