@@ -44,14 +44,14 @@ namespace Evtetix.Cvb.Foundation
 
         /// <summary>
         /// Returns the first bin at which the running count reaches half the total. Example: bins
-        /// {2,3,5}, NumPixels 10: sums 0, 2, 5 stop at index 2. An empty histogram returns 0; if
+        /// {2,3,5}, NumPixels 10: sums 2, 5 stop at index 1. An empty histogram returns 0; if
         /// the total is never reached the result is Count.
         /// </summary>
         private int CalculateMedian()
         {
             int index = 0;
-            // NumPixels / 2 is integer division, so for 11 pixels the target is 5.
-            for (long numPixInHalf = 0; index < Count && numPixInHalf < NumPixels / 2; numPixInHalf += this[index], index++) { }
+            // (NumPixels + 1) / 2 rounds up, so for 11 pixels the target is 6.
+            for (long numPixInHalf = 0; index < Count && (numPixInHalf += this[index]) < (NumPixels + 1) / 2; index++) { }
             return index;
         }
 

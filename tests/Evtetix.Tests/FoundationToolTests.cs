@@ -96,7 +96,7 @@ namespace Evtetix.Tests
                     Put(img, i % 4, i / 4, values[i]);
                 var all = HistogramAnalyzer.Create(img)[0];
                 Assert.Equal((256, 3L, 2L), (all.Count, all[10], all[20]));
-                Assert.Equal((8L, 30.0, 10.0, 10.0, 100.0, 800.0), (all.NumPixels, all.Mean, all.Mode, all.Min, all.Max, all.Variance));
+                Assert.Equal((8L, 30.0, 10.0, 10.0, 100.0, 800.0, 20L), (all.NumPixels, all.Mean, all.Mode, all.Min, all.Max, all.Variance, all.Median));
                 Assert.Equal(17.5, HistogramAnalyzer.Create(img, new Rect(0, 0, 1, 1))[0].Mean);
             }
         }
