@@ -1298,10 +1298,10 @@ namespace Evtetix.Cvb {
             if (ext.Top + pos.Y < 0) ext.Top = -pos.Y;
             // Cut outside of image at right edge
             if (imageSize != Size2D.Empty) {
-                // Right is clipped so that pos.X + Right equals the image width. With a width of
-                // 640, pos.X 630 and Right 20, Right becomes 10.
-                if (ext.Right + pos.X >= imageSize.Width) ext.Right = imageSize.Width - pos.X;
-                if (ext.Bottom + pos.Y >= imageSize.Height) ext.Bottom = imageSize.Height - pos.Y;
+                // Right is clipped so that pos.X + Right is the last image column. With a width of
+                // 640, pos.X 630 and Right 20, Right becomes 9.
+                if (ext.Right + pos.X >= imageSize.Width) ext.Right = imageSize.Width - pos.X - 1;
+                if (ext.Bottom + pos.Y >= imageSize.Height) ext.Bottom = imageSize.Height - pos.Y - 1;
             }
             // ext was passed by value, so the caller's rectangle is unchanged unless it uses the
             // returned value.

@@ -88,6 +88,7 @@ namespace Evtetix.Tests
             Assert.False(new Rect(0, 0, 4, 4).IntersectsWith(new Rect(6, 6, 9, 9)));
             Assert.Equal(new Rect(0, -1, 9, 9), Rect.Union(new Rect(0, 0, 4, 4), new Rect(6, -1, 9, 9)));
             Assert.Equal(new RectD(5, 2, 9, 4), RectD.Intersect(new RectD(9, 4, 0, 0), new RectD(5, 2, 20, 20)));
+            Assert.Equal(new Rect(-5, -3, 9, 1), Rect.CropExtent(new Rect(-5, -3, 20, 4), new Point2D(630, 3), new Size2D(640, 5)));
             var r = new Rect(0, 0, 9, 4);
             Assert.True(r.Contains(P(9, 4)) && !r.Contains(P(10, 4)));
             Assert.True(r.Contains(new Point2Dd(9 + 1e-11, 0)) && !r.Contains(new Point2Dd(9.1, 0)));
