@@ -83,7 +83,16 @@ namespace Evtetix.Cvb.Wpf
                 var bmpData = tmp.LockBits(new System.Drawing.Rectangle(0, 0, tmp.Width, tmp.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, tmp.PixelFormat);
                 try
                 {
-                    bm.WritePixels(targetRect, bmpData.Scan0, bmpData.Stride * bmpData.Height, bmpData.Stride);
+                    // A Gray8 target gets the 24-bit temporary bitmap converted to 8-bit grey.
+                    if (bm.Format == PixelFormats.Gray8)
+                    {
+                        var gray = new FormatConvertedBitmap(System.Windows.Media.Imaging.BitmapSource.Create(tmp.Width, tmp.Height, 96, 96, PixelFormats.Bgr24, null, bmpData.Scan0, bmpData.Stride * bmpData.Height, bmpData.Stride), PixelFormats.Gray8, null, 0);
+                        var pixels = new byte[tmp.Width * tmp.Height];
+                        gray.CopyPixels(pixels, tmp.Width, 0);
+                        bm.WritePixels(targetRect, pixels, tmp.Width, 0);
+                    }
+                    else
+                        bm.WritePixels(targetRect, bmpData.Scan0, bmpData.Stride * bmpData.Height, bmpData.Stride);
                 }
                 finally
                 {
