@@ -149,11 +149,13 @@ namespace Evtetix.Cvb
 		public static extern void SetRectArea(double left, double top, double right, double bottom, out Area2D area);
 
 		/// <summary>
-		/// This overload takes the rectangle as a struct. The native side must accept the same
-		/// struct layout as the four-double overload above.
+		/// This overload takes the rectangle as a struct and passes its four edges to the
+		/// four-double overload above, the form the native side takes.
 		/// </summary>
-		[DllImport(IMGLIB)]
-		public static extern void SetRectArea(RectD rect, out Area2D area);
+		public static void SetRectArea(RectD rect, out Area2D area)
+		{
+			SetRectArea(rect.Left, rect.Top, rect.Right, rect.Bottom, out area);
+		}
 
 		/// <summary>
 		/// Composition is not commutative, so swapping coordinateSystem1 and coordinateSystem2
