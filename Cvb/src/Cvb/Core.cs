@@ -591,8 +591,9 @@ namespace Cvb
             COMPOSITE hC;
             bool retVal = CreateComposite(purpose, out hC);
             // The SharedComposite is built from hC using the one-argument constructor, which
-            // passes share = true. retVal is returned unchanged from the COMPOSITE overload.
-            composite = new SharedComposite(hC);
+            // passes share = true. retVal is returned unchanged from the COMPOSITE overload. On
+            // failure composite is null, and no wrapper is built.
+            composite = retVal ? new SharedComposite(hC) : null;
             return retVal;
         }
         /// <summary>
@@ -1290,8 +1291,8 @@ namespace Cvb
         public SharedPlane(IntPtr handle, bool share) : base(handle, share) { }
         public SharedPlane(IntPtr handle) : this(handle, true) { }
         public SharedPlane(long handle) : this(new IntPtr(handle)) { }
-        public SharedPlane(Core.PLANEENUM handle, bool share) : this(handle.ToIntPtr(), share) { }
-        public SharedPlane(Core.PLANEENUM handle) : this(handle, true) { }
+        public SharedPlane(Core.PLANE handle, bool share) : this(handle.ToIntPtr(), share) { }
+        public SharedPlane(Core.PLANE handle) : this(handle, true) { }
         public SharedPlane() : this(IntPtr.Zero, false) { }
 
         public static implicit operator Core.PLANE(SharedPlane obj)
@@ -1306,13 +1307,13 @@ namespace Cvb
         public SharedPlaneEnum(IntPtr handle, bool share) : base(handle, share) { }
         public SharedPlaneEnum(IntPtr handle) : this(handle, true) { }
         public SharedPlaneEnum(long handle) : this(new IntPtr(handle)) { }
-        public SharedPlaneEnum(Core.PLANE handle, bool share) : this(handle.ToIntPtr(), share) { }
-        public SharedPlaneEnum(Core.PLANE handle) : this(handle, true) { }
+        public SharedPlaneEnum(Core.PLANEENUM handle, bool share) : this(handle.ToIntPtr(), share) { }
+        public SharedPlaneEnum(Core.PLANEENUM handle) : this(handle, true) { }
         public SharedPlaneEnum() : this(IntPtr.Zero, false) { }
 
-        public static implicit operator Core.PLANE(SharedPlaneEnum obj)
+        public static implicit operator Core.PLANEENUM(SharedPlaneEnum obj)
         {
-            return (Core.PLANE)(obj == null ? IntPtr.Zero : obj.Handle);
+            return (Core.PLANEENUM)(obj == null ? IntPtr.Zero : obj.Handle);
         }
     }
 
@@ -1321,13 +1322,13 @@ namespace Cvb
         public SharedTransform(IntPtr handle, bool share) : base(handle, share) { }
         public SharedTransform(IntPtr handle) : this(handle, true) { }
         public SharedTransform(long handle) : this(new IntPtr(handle)) { }
-        public SharedTransform(Core.PLANE handle, bool share) : this(handle.ToIntPtr(), share) { }
-        public SharedTransform(Core.PLANE handle) : this(handle, true) { }
+        public SharedTransform(Core.TRANSFORM handle, bool share) : this(handle.ToIntPtr(), share) { }
+        public SharedTransform(Core.TRANSFORM handle) : this(handle, true) { }
         public SharedTransform() : this(IntPtr.Zero, false) { }
 
-        public static implicit operator Core.PLANE(SharedTransform obj)
+        public static implicit operator Core.TRANSFORM(SharedTransform obj)
         {
-            return (Core.PLANE)(obj == null ? IntPtr.Zero : obj.Handle);
+            return (Core.TRANSFORM)(obj == null ? IntPtr.Zero : obj.Handle);
         }
     }
     #endregion sharedhandlesclasses
