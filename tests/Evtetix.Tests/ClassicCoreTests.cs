@@ -33,6 +33,12 @@ namespace Evtetix.Tests
                 Assert.Equal(0, Core.PlaneEnumGetAt(planes, 2, out Core.PLANE raw));
                 using (var plane = new SharedPlane(raw))
                     Assert.Equal((3, 5L), (count, Core.PlaneGetWidth(plane, out long width) == 0 ? width : -1));
+                // a plane taken as a SharedPlane holds its own reference while it lives
+                int refs = ClassicImage.RefCount(raw);
+                Assert.Equal(0, Core.PlaneEnumGetAt(planes, 2, out SharedPlane shared));
+                using (shared)
+                    Assert.Equal(refs + 1, ClassicImage.RefCount(raw));
+                Assert.Equal(refs, ClassicImage.RefCount(raw));
             }
             // the stand-in point undistortion filter is a 3x3 transformation
             using (var filter = UndistortPointFilter.Create("fx=100 fy=200 cx=3 cy=4"))

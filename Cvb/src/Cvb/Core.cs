@@ -1137,10 +1137,9 @@ namespace Cvb
         {
             PLANE plane;
             int retVal = PlaneEnumGetAt(hPlaneEnum, Index, out plane);
-            // This passes false for share, whereas the SharedComposite overload and the
-            // one-argument Shared* constructors pass true. On failure hPlane is null, and no
-            // wrapper is built.
-            hPlane = retVal >= 0 ? new SharedPlane(plane, false) : null;
+            // The plane enum lends its plane, so the wrapper takes its own reference. On failure
+            // hPlane is null, and no wrapper is built.
+            hPlane = retVal >= 0 ? new SharedPlane(plane, true) : null;
             return retVal;
         }
         #endregion planeenumMethods
