@@ -669,9 +669,8 @@ namespace Cvb
             /// <param name="val">The item to remove</param>
             public void Remove(TMultipleRotatedRectPlugInData val)
             {
-                // Removal compares by reference. AdjustNumObjects replaces items with new
-                // instances, so the references that callers kept from Add no longer match after
-                // any change.
+                // Removal compares by reference. AdjustNumObjects keeps the stored instances and
+                // only sets their counts, so a reference kept from Add still matches.
                 list.Remove(val);
                 AdjustNumObjects();
             }
@@ -737,15 +736,15 @@ namespace Cvb
                 // rewritten.
                 if (Count <= 0) return;
 
-                // Item 0 is rebuilt with NumObjects set to the list count, so the first element of
-                // the unmanaged array carries the element count. The position, size and rotation
-                // of item 0 are copied over unchanged.
-                this[0] = new TMultipleRotatedRectPlugInData(Count, this[0].PosX, this[0].PosY, this[0].Width, this[0].Height, this[0].Rotation);
-                // Every other item is rebuilt with NumObjects of 0, so only the head of the array
-                // carries a count. Items move when inserting or removing, so an item that used to
-                // be first loses its stale count here.
+                // Item 0 gets NumObjects set to the list count, so the first element of the
+                // unmanaged array carries the element count. The items are set in place, so they
+                // stay the instances the caller added.
+                this[0].NumObjects = Count;
+                // Every other item gets NumObjects of 0, so only the head of the array carries a
+                // count. Items move when inserting or removing, so an item that used to be first
+                // loses its stale count here.
                 for (int i = 1; i < Count; ++i)
-                    this[i] = new TMultipleRotatedRectPlugInData(this[i].PosX, this[i].PosY, this[i].Width, this[i].Height, this[i].Rotation);
+                    this[i].NumObjects = 0;
             }
             #endregion
         }
@@ -2085,10 +2084,9 @@ namespace Cvb
             // Allocates exactly the marshaled size of the structure, and the returned block
             // belongs to the caller.
             IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(structure));
-            // Passing true makes StructureToPtr first free any unmanaged data referenced by the
-            // old contents at p. The memory at p has only just come from AllocHGlobal, so it holds
-            // arbitrary bytes at that moment.
-            Marshal.StructureToPtr(structure, p, true);
+            // Passing false, because the memory at p has only just come from AllocHGlobal and
+            // holds no old structure whose unmanaged data StructureToPtr could free.
+            Marshal.StructureToPtr(structure, p, false);
             return p;
         }
 

@@ -24,6 +24,12 @@ namespace Evtetix.Tests
                 Assert.Equal(30.0, BitConverter.Int64BitsToDouble(Marshal.ReadInt64(block, 48)));
             }
             finally { Marshal.FreeHGlobal(block); }
+            // the list keeps the instances it was given, so one kept from Add can be removed
+            var kept = new Plugin.TMultipleRotatedRectPlugInData(13, 14, 15, 16, 40.0);
+            list.Add(kept);
+            list.Add(new Plugin.TMultipleRotatedRectPlugInData(17, 18, 19, 20, 50.0));
+            list.Remove(kept);
+            Assert.Equal(3, list.Count);
         }
 
         [Fact]
