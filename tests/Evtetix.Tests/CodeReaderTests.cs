@@ -73,5 +73,18 @@ namespace Evtetix.Tests
                 Assert.Throws<ArgumentOutOfRangeException>(() => decoder.GetConfig<Ean13>().SupplementalCode = (SupplementalCode)4);
             }
         }
+
+        [Fact]
+        public void SupplementalRequiredIsKeptApartFromTheCompositeFlags()
+        {
+            using (var decoder = Decoder.Create())
+            {
+                var ean8 = decoder.GetConfig<Ean8>().SetSupplemental(SupplementalCode.SupplementAll, true);
+                var upcA = decoder.GetConfig<UpcA>().SetSupplemental(SupplementalCode.SupplementAll, true);
+                ean8.IsCCAEnabled = false;
+                upcA.IsCCAEnabled = false;
+                Assert.True(ean8.IsSupplementalRequiredEnabled && upcA.IsSupplementalRequiredEnabled);
+            }
+        }
     }
 }

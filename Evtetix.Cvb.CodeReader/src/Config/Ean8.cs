@@ -51,7 +51,7 @@ public sealed class Ean8 : UpcEanBase<Ean8>
 
 	private Ean8(Decoder decoder) :
 		base(decoder, CVCRSymbologies.CVCRS_EAN8, CVCRSymbologyPropertiesEAN8.CVCRSPE8_Supplemental2digit,
-			CVCRSymbologyPropertiesEAN8.CVCRSPE8_Supplemental5digit, CVCRSymbologyPropertiesEAN8.CVCRSPE8_CompositeRequired, CVCRSymbologyPropertiesEAN8.CVCRSPE8_SupplementalAddSpace, CVCRSymbologyPropertiesEAN8.CVCRSPE8_StripChar)
+			CVCRSymbologyPropertiesEAN8.CVCRSPE8_Supplemental5digit, CVCRSymbologyPropertiesEAN8.CVCRSPE8_SupplementalRequired, CVCRSymbologyPropertiesEAN8.CVCRSPE8_SupplementalAddSpace, CVCRSymbologyPropertiesEAN8.CVCRSPE8_StripChar)
 	{
 	}
 

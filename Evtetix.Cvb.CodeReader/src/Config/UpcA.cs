@@ -66,7 +66,7 @@ public sealed class UpcA : UpcEanBase<UpcA>
 
 	private UpcA(Decoder decoder) :
 		base(decoder, CVCRSymbologies.CVCRS_UPCA, CVCRSymbologyPropertiesUPCA.CVCRSPUA_Supplemental2digit,
-			CVCRSymbologyPropertiesUPCA.CVCRSPUA_Supplemental5digit, CVCRSymbologyPropertiesUPCA.CVCRSPUA_CompositeRequired, CVCRSymbologyPropertiesUPCA.CVCRSPUA_SupplementalAddSpace, CVCRSymbologyPropertiesUPCA.CVCRSPUA_StripChar)
+			CVCRSymbologyPropertiesUPCA.CVCRSPUA_Supplemental5digit, CVCRSymbologyPropertiesUPCA.CVCRSPUA_SupplementalRequired, CVCRSymbologyPropertiesUPCA.CVCRSPUA_SupplementalAddSpace, CVCRSymbologyPropertiesUPCA.CVCRSPUA_StripChar)
 	{
 	}
 
