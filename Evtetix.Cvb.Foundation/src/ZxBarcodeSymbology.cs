@@ -54,7 +54,7 @@ namespace Evtetix.Cvb.Foundation
         /// <summary>QR-Code</summary>
         Qr = 1048576,
         /// <summary>2D Barcodes</summary>
-        All2D = -All1D,
+        All2D = ~All1D,
         /// <summary>All Codes</summary>
         All = All1D | All2D
     }

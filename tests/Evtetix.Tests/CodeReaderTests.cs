@@ -30,6 +30,20 @@ namespace Evtetix.Tests
             return img;
         }
 
+        // A Codabar symbol of digits between start/stop A and B: 7 elements a character, bar first,
+        // narrow 2 and wide 5 pixels, a narrow space between characters, 20 pixels of quiet zone.
+        static Image Codabar(string text)
+        {
+            int[] enc = { 0x03, 0x06, 0x09, 0x60, 0x12, 0x42, 0x21, 0x24, 0x30, 0x48, 0x1A, 0x29 };
+            var w = text.SelectMany(c => Enumerable.Range(0, 8).Select(i => i < 7 && (enc[c >= 'A' ? c - 'A' + 10 : c - '0'] >> (6 - i) & 1) == 1 ? 5 : 2)).ToArray();
+            var img = new Image(40 + w.Sum(), 50);
+            img.Initialize(255);
+            for (int i = 0, x = 20; i < w.Length; x += w[i++])
+                if (i % 2 == 0)
+                    img.Initialize(new Rect(x, 5, x + w[i] - 1, 44), 0);
+            return img;
+        }
+
         [Fact]
         public void DecoderReadsTheDrawnCodeAndNothingOnABlankImage()
         {
@@ -52,11 +66,14 @@ namespace Evtetix.Tests
         {
             using (var code = Ean13("590123412345", out var text))
             using (var blank = new Image(code.Width, code.Height))
+            using (var codabar = Codabar("A123456B"))
             {
                 var result = ZxBarcode.Read(code.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.All1D);
                 Assert.Equal((text, ZxBarcodeSymbology.Ean13), (result.Text, result.Format));
                 Assert.InRange(result.Location[0].X, 10, 60);
                 Assert.Null(ZxBarcode.ReadMultiple(code.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.Qr));
+                Assert.Equal(ZxBarcodeSymbology.Codabar, ZxBarcode.Read(codabar.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.Codabar).Format);
+                Assert.Equal(ZxBarcodeSymbology.None, ZxBarcode.Read(codabar.Planes[0], ZxBarcodeBinarizationMode.Hybrid, ZxBarcodeThoroughness.Default, ZxBarcodeSymbology.All2D).Format);
                 blank.Initialize(255);
                 Assert.Null(ZxBarcode.ReadMultiple(blank.Planes[0], ZxBarcodeBinarizationMode.Histogram, ZxBarcodeThoroughness.TryHarder, ZxBarcodeSymbology.All));
             }
